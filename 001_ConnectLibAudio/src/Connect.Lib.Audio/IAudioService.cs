@@ -1,0 +1,7 @@
+namespace Connect.Audio
+{
+  public interface IAudioService
+  {
+    void PlaySound(UnityEngine.AudioClip sound);
+  }
+}

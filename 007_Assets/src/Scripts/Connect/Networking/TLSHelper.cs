@@ -1,0 +1,42 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Net.Security;
+using System.Security.Cryptography.X509Certificates;
+using Connect.Logging;
+
+namespace Connect.Networking
+{
+    public static class TLSHelper
+    {
+        private static readonly string[] PublicKeys = {
+            "3082010A0282010100AE46D2C136D8F884772D834ED41EF44DA82C639F5BF0C21114A8491A8A798390B7D7E4AC9F04B75D9B9D6A0F86C075DF20BBF81A83CC6C0A4D0D1CE9185253471FDCA92B0B8F1525D961E97CA77514B248F10C316BE78752CB70D2B7EDAED60D29FE8B3A3F03FE8432C1EFD90F9D1A81094A2CDBFABA04D6027026474B0A63721B65045EA6BCAA3FFF49597E573E6D72C657FD4B2C9C4BC88CCFB77EBB61544BB11AC0B9C6D7AE6FDA9BF048AAD5BADAA3EE5B66A5AE1F72A68C639F4E0CFDDF02176A8346AD8C6F4511AB3049186C1CAC6A3423C1A69F7F765CC7404A50D556F11924279E2288CD6259052581FCF633F34846848DEE05E4053A55BD2B05853F0203010001",
+
+            "3082010A0282010100AD6C57DDA216E2BB549A07418AB3665863C34029E44BAC1FE957A0BCFAFA727E7A8FCC122C67F9CCF435897676AB912A5F7ADDF2227CD902178284CF5977EC3921B675B2E1A5E515A694E99345C1B29E0854E3AD6F036F54BAF6143CA9F7AD3054072AD9305669F8B2B25C14B11FC4C7873F694A7620B19E9C101B486839A49FC6901B8622E24844BFE74B7BD8C99F4B880CE06A8409B92AB4795B16E80B6F0946D8C7229A8A41F5821DF8A725E62EA7D1CE2349B3BDA903B9F76CB5345A9AE16E75DAA795B5B62375D3A0A870F0F312875CEEBE630F57FC25C392F839308641E8860A3FF938CDF43D6337486C9BCE53EEDD1BD7121028F4C78B51EA404226B70203010001",
+        };
+
+        public static void SetupCertificatePinning()
+        {
+            ServicePointManager.ServerCertificateValidationCallback += (sender, certificate, chain, errors) =>
+            {
+                if (certificate == null)
+                {
+                    Log.Warning("Certificate == null");
+                    return false;
+                }
+                if (certificate.GetPublicKeyString() == null)
+                {
+                    Log.Warning("Certificate.GetPublicKeyString() == null");
+                    return false;
+                }
+                if (!PublicKeys.Contains(certificate.GetPublicKeyString()))
+                {
+                    Log.Warning("Certificate.GetPublicKeyString() == {0}", certificate.GetPublicKeyString());
+                    return false;
+                }
+
+                return true;
+            };
+        }
+    }
+}

@@ -1,0 +1,10 @@
+using UniRx;
+using UnityEngine;
+
+namespace Connect.UnityBridge.Provider
+{
+    public interface IAudioClipProvider
+    {
+        IObservable<AudioClip> GetDefaultNotificationSound();
+    }
+}

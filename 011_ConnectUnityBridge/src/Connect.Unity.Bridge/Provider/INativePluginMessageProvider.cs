@@ -1,0 +1,10 @@
+using System;
+using UniRx;
+
+namespace Connect.UnityBridge.Provider
+{
+    public interface INativePluginMessageProvider
+    {
+        IObservable<string> OnNativePluginMessageReceived { get; }
+    }
+}

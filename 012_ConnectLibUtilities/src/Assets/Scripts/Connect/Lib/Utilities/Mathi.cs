@@ -1,0 +1,14 @@
+using System;
+
+// Math for integers
+
+namespace Connect.Utilities
+{
+    public static class Mathi
+    {
+        public static int CeilDiv(int dividend, int divisor) =>
+            (dividend + divisor - 1) / divisor;
+        public static int FloorDiv(int dividend, int divisor) =>
+            dividend / divisor;
+    }
+}

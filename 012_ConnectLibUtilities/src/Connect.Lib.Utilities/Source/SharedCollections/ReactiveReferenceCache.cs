@@ -1,0 +1,35 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UniRx;
+
+namespace Connect.Utilities.Collections
+{
+    public class ReactiveReferenceCache<TKey, TValue> where TValue : class
+    {
+        readonly ReactiveCache<TKey, TValue> _reactiveCache = new ReactiveCache<TKey, TValue>(TimeSpan.Zero);
+        readonly Dictionary<TKey, WeakReference> _referenceCache = new Dictionary<TKey, WeakReference>();
+
+        public IObservable<TValue> Lookup(TKey key, Func<TKey, IObservable<TValue>> evaluateFunc)
+        {
+            return Lookup(key, ()=>evaluateFunc(key));
+        }
+
+        public IObservable<TValue> Lookup(TKey key, Func<IObservable<TValue>> evaluateFunc)
+        {
+            WeakReference cachedObject;
+            
+            if (_referenceCache.TryGetValue(key, out cachedObject))
+            {
+                // First check if reference is still alive
+                if (cachedObject.IsAlive && cachedObject.IsAlive)
+                {
+                    // The cacheReference is a weak reference and so it could become unavailable
+                    return Observable.Return((TValue)cachedObject.Target);
+                }
+            }
+
+            return _reactiveCache.Lookup(key, _ =>evaluateFunc().Do(value => _referenceCache[key] = new WeakReference(value)));
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+using Connect.Account.Types;
+using UniRx;
+
+namespace Connect.Account
+{
+	public interface IAccountService
+	{
+		IObservable<bool> IsLoginComplete { get; }
+	}
+}

@@ -1,0 +1,11 @@
+namespace Connect.Account.Types
+{
+	public enum LoginStatus
+	{
+		Uninitialized,
+		RequiresRegistration,
+		RequiresLogin,
+		LoginDeferredOffline,
+		LoginSuccessful,
+	}
+}

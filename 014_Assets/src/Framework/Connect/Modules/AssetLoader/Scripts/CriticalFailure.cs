@@ -1,0 +1,6 @@
+using System;
+
+namespace Connect.AssetLoader
+{
+  public class CriticalFailureException : Exception {}
+}

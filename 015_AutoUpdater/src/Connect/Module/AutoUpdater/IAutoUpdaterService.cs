@@ -1,0 +1,10 @@
+using System;
+using UniRx;
+
+namespace Connect.AutoUpdater
+{
+    public interface IAutoUpdaterService
+    {
+        IObservable<UpdateType> Update { get; }
+    }
+}

@@ -1,0 +1,11 @@
+using UniRx;
+
+namespace Connect.AutoUpdater
+{
+    public enum UpdateType
+    {
+        None,
+        Background,
+        Foreground
+    }
+}

@@ -1,0 +1,7 @@
+namespace Connect.Common.Interfaces
+{
+	public interface IInitializePostLogin
+	{
+		void Initialize();
+	}
+}

@@ -1,0 +1,7 @@
+namespace Connect.Common.Interfaces
+{
+	public interface IInitializePreLogin
+	{
+		void Initialize();
+	}
+}

@@ -1,0 +1,89 @@
+using System;
+using System.Linq;
+using Connect.Actors;
+using Connect.Persistence.Contexts;
+using Connect.Persistence.Entities;
+using Connect.Persistence.Types;
+using Connect.Shared.ProtoMessages.Crypto;
+using Connect.User.Service;
+using Connect.Utilities.ExtensionMethods.Reactive;
+using Google.Protobuf;
+using UniRx;
+using Zenject;
+using static Connect.Shared.ProtoMessages.Extensions;
+using static Connect.Utilities.ExtensionMethods.Reactive.ExtensionMethods;
+
+namespace Connect.Crypto.Internal
+{
+	internal class CryptoSystem : IAutoSpawnActor
+	{
+		[Inject]
+		private IUserService		UserService;
+
+		[Inject]
+		private RSAKeyRepository	RSAKeyRepository;
+
+		[Inject]
+		void					ForTestingDeleteAllKeys()
+		{
+			Database.Alter((ClientContext db) =>
+				{
+					db.RemoveRange(db.AESEncryptionKeys);
+					db.RemoveRange(db.AESDecyptionKeys);
+				});
+		}
+
+		public IObservable<byte[]>	GetKeyForEncryption(Guid receiverID)
+		{
+			return Database.Read(db => db.AESEncryptionKeys.SingleOrDefault(key => key.ReceiverID == receiverID))
+				.Or(() => CreateEncryptionKey(receiverID))
+				.Select(aes => aes.Key);
+		}
+
+		public IObservable<byte[]>	GetKeyForDecryption(Guid senderID)
+		{
+			return Database.Read(db => db.AESDecyptionKeys.Single(key => key.SenderID == senderID).Key);
+		}
+
+		public string				ActorName => "CryptoSystem";
+
+		public void					SetupContext(IActorContext ctx)
+		{
+			ctx.Handle<AESKey>(SaveKey);
+		}
+
+		private IObservable<AESEncryptionKey>	CreateEncryptionKey(Guid receiverID)
+		{
+			var entity = new AESEncryptionKey {
+				ReceiverID	= receiverID,
+				Key			= Internal.Crypto.CreateAESKey()
+			};
+
+			Database.Save(entity);
+
+			return UploadEncryptionKey(entity).Select(_ => entity);
+		}
+
+		private IObservable<Unit>	UploadEncryptionKey(AESEncryptionKey entity)
+		{
+			return RSAKeyRepository.GetPublicKeyForUser(entity.ReceiverID).Do(theirPublicKey =>
+				this.Mirror(entity.ReceiverID).Tell(new AESKey {
+					SenderUserId	= UserService.LocalUserID.ToUUID(),
+					EncryptedKey	= ByteString.CopyFrom(Internal.Crypto.EncryptAsymmetric(entity.Key, theirPublicKey))
+				})).SelectUnit();
+		}
+
+		private void				SaveKey(AESKey receivedKey)
+		{
+			RSAKeyRepository.GetLocalKeys()
+				.Select(keys => keys.AccountPrivateKey)
+				.Select(myPrivateKey => {
+				var symmetricKey = Internal.Crypto.DecryptAsymmetric(receivedKey.EncryptedKey.ToByteArray(), myPrivateKey);
+				return new AESDecryptionKey {
+					SenderID	= receivedKey.SenderUserId.ToGuid(),
+					Key			= symmetricKey
+				};
+				}).Subscribe(Database.Save);
+		}
+	}
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Connect.Files
+{
+	public class DownloadCanceledException : Exception
+	{
+		public DownloadCanceledException () {}
+	}
+}

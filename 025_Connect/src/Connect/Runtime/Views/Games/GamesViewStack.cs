@@ -1,0 +1,11 @@
+using Connect.GUISupport;
+
+namespace Connect.Games
+{
+    public class GamesViewStack : ViewStack
+    {
+        public GamesViewStack() : base("Games")
+        {
+        }
+    }
+}

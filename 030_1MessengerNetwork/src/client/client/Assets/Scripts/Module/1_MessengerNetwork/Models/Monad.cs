@@ -1,0 +1,5 @@
+namespace Connect.MessengerNetwork.Models {
+  class Monad<T> {
+    T value;
+  }
+}

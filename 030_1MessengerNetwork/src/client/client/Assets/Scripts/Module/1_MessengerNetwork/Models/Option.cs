@@ -1,0 +1,27 @@
+using System;
+
+namespace Connect.MessengerNetwork.Models {
+  struct Option <T> {
+    bool hasValue;
+    T value;
+
+    Option (bool hasValue, T value) {
+      this.hasValue = hasValue;
+      this.value = value;
+    }
+
+    private Option<TR> Map<TR>(Func<T, TR> f){
+      if (hasValue) {
+        return new Option<TR>(true, f(value));
+      }
+      else {
+        return new Option<TR>(false, default(TR));
+      }
+    }
+
+    void foo () {
+      var opt = new Option<int>(true, 123);
+      var ret = opt.Map(i => i*2);
+    }
+  }
+}

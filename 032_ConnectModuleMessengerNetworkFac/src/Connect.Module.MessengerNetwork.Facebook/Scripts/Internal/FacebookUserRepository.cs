@@ -1,0 +1,34 @@
+using System;
+using System.Collections.Generic;
+using Connect.MessengerNetwork.Facebook.Models;
+using Connect.MessengerNetwork.Interfaces;
+using Connect.Utilities;
+using Connect.Utilities.ExtensionMethods;
+using Connect.Utilities.ExtensionMethods.Reactive;
+using Connect.MultiMessenger.Protobuf;
+using UniRx;
+using Zenject;
+
+namespace Connect.MessengerNetwork.Facebook.Internal
+{
+	class FacebookUserRepository
+	{
+		public IObservable<IUserInfo> Contacts => _contacts;
+		public static readonly IUserInfo LocalUser = FacebookUserInfo.Builder.BuildLocalUser();
+
+		private readonly ReplaySubject<IUserInfo> _contacts = new ReplaySubject<IUserInfo>();
+		private readonly Dictionary<string, IUserInfo> _userInfoByNetworkID = new Dictionary<string, IUserInfo>();
+
+		[Inject] private FacebookUserInfo.Builder FacebookUserInfoBuilder;
+
+		public IUserInfo GetUserInfo (string networkUserID)
+		{
+			return _userInfoByNetworkID.GetValueOr (networkUserID.Replace ("fbid:", ""));
+		}
+
+		private void IndexUserInfo (FacebookUserInfo userInfo)
+		{
+			_userInfoByNetworkID [userInfo.NetworkUserID] = userInfo;
+		}
+	}
+}

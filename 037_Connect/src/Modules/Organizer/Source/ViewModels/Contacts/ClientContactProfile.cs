@@ -1,0 +1,202 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Connect.Contacts;
+using Connect.Contacts.Types;
+using Connect.GUISupport;
+using Connect.Organizer.Types;
+using Connect.Organizer.ViewModels.Profiles;
+using Connect.Profiles;
+using Connect.Profiles.Types;
+using Connect.ScreenSpace;
+using Connect.ScreenSpace.ViewModels;
+using Connect.Shared.ProtoMessages.Contacts;
+using Connect.Shared.ProtoMessages.Profile;
+using Connect.TutorBot;
+using Connect.UnityBridge.Provider;
+using Connect.Utilities;
+using Connect.Utilities.ExtensionMethods.Reactive;
+using Connect.Translation;
+using UniRx;
+using UnityEngine;
+using Zenject;
+using Connect.Logging;
+
+namespace Connect.Organizer.ViewModels.Contacts
+{
+	public class ClientContactProfile : StackedOrganizerPageModel, IContactCategoryTabInteractor
+	{
+		public override OrganizerPageIndex       PageIndex              => new OrganizerPageIndex(OrganizerTabType.Contacts);
+
+		public ContactInfo                       ContactInfo            { get; }
+		public IReactiveProperty<ProfileSection[]> Sections             { get; }
+		public ContactCategoryTab[]              CategoryTabs           { get; }
+		public ReactiveCommand                   LoadNextContactCommand     { get; }
+		public ReactiveCommand                   LoadPreviousContactCommand { get; }
+
+		public ClientContactProfile(ContactInfo contactInfo, IReactiveProperty<ProfileSection[]> sections, ContactCategoryTab[] categoryTabs, ReactiveCommand loadNextContactCommand, ReactiveCommand loadPreviousContactCommand)
+		{
+			ContactInfo            = contactInfo;
+			Sections               = sections;
+			CategoryTabs           = categoryTabs;
+			LoadNextContactCommand = loadNextContactCommand;
+			LoadPreviousContactCommand = loadPreviousContactCommand;
+		}
+
+		internal class Builder
+		{
+			[Inject] private Memo2Buttons.Builder Memo2ButtonsBuilder;
+			[Inject] private IContactColorsProvider ContactColorsProvider;
+			[Inject] private IContactService ContactService;
+			[Inject] private IProfileService ProfileService;
+			[Inject] private OrganizerViewStack OrganizerViewStack;
+			[Inject] private ScreenSpaceViewStack ScreenSpaceViewStack;
+			[Inject] private ProfileSection.Builder ProfileSectionBuilder;
+			[Inject] private ContactCategoryTab.Builder ContactCategoryTabBuilder;
+			[Inject] private ContactList.Builder ContactListBuilder;
+
+			public ClientContactProfile Build(IList<ContactInfo> contactInfos, int index)
+			{
+				ContactInfo contactInfo = contactInfos[index];
+
+				QuestTrigger.ContactProfileOpened.Execute();
+
+				return new ClientContactProfile(contactInfo, GetSections(contactInfo), GetContactCategoryTabs(contactInfo), GetLoadPreviousContactCommand(contactInfos, index), GetLoadNextContactCommand(contactInfos, index));
+			}
+
+			private IReactiveProperty<ProfileSection[]> GetSections(ContactInfo contactInfo)
+			{
+				if (contactInfo.ConnectUserID.HasValue)
+				{
+					return ProfileService.GetProfileDefinition(contactInfo.ConnectUserID.Value)
+					                     .Select(x => x.ProfileSections.Select(ProfileSectionBuilder.BuildReadOnly).ToArray())
+					                     .ToReactiveProperty();
+				}
+				else
+				{
+					return new ReactiveProperty<ProfileSection[]>(
+						contactInfo.NetworkUserInfos
+						           .Select(nui => new ProfileSectionDefinition
+						                          {
+							                          ProfileSectionID = "..",
+							                          Name             = "[NoSection]",
+							                          ProfileLabels    = nui.Properties
+							                                                .Select(prop => new ProfileLabelValueDefinition
+							                                                                {
+								                                                                Name           = prop.Key,
+								                                                                Value          = prop.Value,
+								                                                                AnswerType     = ProfileLabelAnswerType.ProfileTextField,
+								                                                                ProfileLabelID = prop.Key,
+								                                                                Options        = null
+							                                                                })
+							                                                .ToArray()
+						                          })
+						           .Select(ProfileSectionBuilder.BuildReadOnly)
+						           .ToArray());
+				}
+			}
+
+			private ContactCategoryTab[] GetContactCategoryTabs(ContactInfo contactInfo)
+			{
+				return EnumUtils.AsArray<ContactCategoryType>().Select(cat => {
+					IReadOnlyReactiveProperty<string> labelValue = cat == ContactCategoryType.PublicContact ? Translator.tr2(R.PublicContact) : null;
+					ReactiveProperty<bool> isInCategory = contactInfo.AssignedCategories.Select(cats => cats.Contains(cat)).ToReactiveProperty();
+					ReactiveProperty<bool> isInCategoryReverse = contactInfo.ReverseCategories.Select(cats => cats.Contains(cat)).ToReactiveProperty();
+					// Public cannot be on the reverse list:
+					if (cat == ContactCategoryType.PublicContact) isInCategoryReverse.Value = false;
+
+					Action tickCommand = cat == ContactCategoryType.PublicContact
+						? (Action) (() => ShowContactRemoveMemo(contactInfo))
+						: () => ShowContactToggleCategoryMemo(contactInfo, cat, isInCategory, isInCategoryReverse);
+
+					return ContactCategoryTabBuilder.Build(cat, labelValue, isInCategory, isInCategoryReverse, tickCommand);
+				}).ToArray();
+			}
+
+			private ReactiveCommand GetLoadPreviousContactCommand(IList<ContactInfo> contactInfos, int index)
+			{
+				return Command.Create(Observable.Return(index > 0), () => {
+					QuestTrigger.SwipeToChangeContact.Execute();
+					OrganizerViewStack.Load(Build(contactInfos, index - 1));
+				});
+			}
+
+			private ReactiveCommand GetLoadNextContactCommand(IList<ContactInfo> contactInfos, int index)
+			{
+				return Command.Create(Observable.Return(index < contactInfos.Count - 1), () => {
+					QuestTrigger.SwipeToChangeContact.Execute();
+					OrganizerViewStack.Load(Build(contactInfos, index + 1));
+				});
+			}
+
+			private Color Colorized(ContactCategoryType ccType)
+			{
+				switch (ccType)
+				{
+					case ContactCategoryType.PrivateContact:	return ContactColorsProvider.GetPrivateColor();
+					case ContactCategoryType.FriendsContact:	return ContactColorsProvider.GetFriendsColor();
+					case ContactCategoryType.ColleaguesContact:	return ContactColorsProvider.GetColleaguesColor();
+					case ContactCategoryType.PublicContact:		return ContactColorsProvider.GetPublicColor();
+					default: throw new ArgumentOutOfRangeException(nameof(ccType), ccType, null);
+				}
+			}
+
+			private Memo2Buttons CreateContactRemoveMemo(ContactInfo contactInfo)
+			{
+				ReactiveCommand rc = Command.Create( () => {
+					ContactService.RemoveContact(contactInfo.ClientContactID);
+					ScreenSpaceViewStack.Clear();
+					OrganizerViewStack.TurnToPageCommand.Execute(ContactListBuilder.Build());
+				});
+
+				return Memo2ButtonsBuilder.Build(
+					Translator.tr("R.RemoveContact", contactInfo.Name),
+					Command.Create(false, () => {} ),
+					rc, Translator.tr("R.RemoveNamedContact", contactInfo.Name.Value), "Sprites.ContactIcons.Remove",
+					rc, "", "Sprites.ContactIcons.Remove");
+			}
+
+			private void ShowContactRemoveMemo(ContactInfo contactInfo)
+			{
+				QuestTrigger.ContactRemoveConfirmationShowed.Execute();
+				ScreenSpaceViewStack.Load(CreateContactRemoveMemo(contactInfo));
+			}
+
+			private void ShowContactToggleCategoryMemo(ContactInfo contactInfo, ContactCategoryType cat, ReactiveProperty<bool> isInCategory, ReactiveProperty<bool> isInCategoryReverse)
+			{
+				Log.Verbose("ScreenSpaceViewStack.Load(CreateContactToggleCategoryMemo());");
+				ScreenSpaceViewStack.Load(CreateContactToggleCategoryMemo(contactInfo, cat, isInCategory, isInCategoryReverse));
+			}
+
+			private Memo2Buttons CreateContactToggleCategoryMemo(ContactInfo contactInfo, ContactCategoryType cat, ReactiveProperty<bool> isInCategory, ReactiveProperty<bool> isInCategoryReverse)
+			{
+				bool addToCategory = !isInCategory.Value;
+				bool cfr = !isInCategoryReverse.Value;
+
+				ReactiveProperty<string> rtr = new ReactiveProperty<string>(ColorUtils.Colorized(Translator.tr(string.Format("ContactCategoryType.{0}", cat)), Colorized(cat)));
+
+				ReactiveCommand rc = Command.Create( () => {
+					ContactService.SetContactCategories(
+						contactInfo.ClientContactID, 
+						new KeyValuePair<ContactCategoryType, bool>(cat, addToCategory));
+					ScreenSpaceViewStack.Clear();
+					QuestTrigger.ContactAddedToCategory.Execute();
+				});
+
+				ReactiveCommand cfrse = Command.Create(Observable.Return(contactInfo.ConnectUserID.HasValue && cfr), () => {
+					ContactService.CreateContactRequest(contactInfo.ConnectUserID.Value, cat);
+					ScreenSpaceViewStack.Clear();
+				});
+				
+				return Memo2ButtonsBuilder.Build(
+					Translator.tr("R.RemoveContact", rtr.Value),
+					Command.Create(false, () => {} ), rc,
+					Translator.tr(addToCategory ? "R.AddContactToCategory" : "R.RemoveContactFromCategory", rtr.Value),
+					addToCategory ? "Sprites.ContactIcons.Add" : "Sprites.ContactIcons.Remove",
+					cfrse, 
+					Translator.tr("R.ContactCategoryRequest", rtr.Value),
+					cfr ? "Sprites.ContactIcons.Inquiry" : "Sprites.ContactIcons.AlreadyAdded");
+			}
+		}
+	}
+}

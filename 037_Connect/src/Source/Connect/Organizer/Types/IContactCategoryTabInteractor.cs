@@ -1,0 +1,9 @@
+using Connect.Organizer.ViewModels;
+
+namespace Connect.Organizer.Types
+{
+    internal interface IContactCategoryTabInteractor
+    {
+        ContactCategoryTab[] CategoryTabs { get; }
+    }
+}

@@ -1,0 +1,13 @@
+namespace Connect.Organizer.ViewModels
+{
+    public enum OrganizerTabType
+    {
+        Profile,
+
+        Contacts,
+        Messages,
+
+        Blog,
+        Album,
+    }
+}

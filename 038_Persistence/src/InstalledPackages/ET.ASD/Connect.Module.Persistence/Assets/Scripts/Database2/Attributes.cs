@@ -1,0 +1,9 @@
+using System;
+
+namespace Connect.Persistence.Internal {
+    public class KeyAttribute : Attribute {
+    }
+
+    public class IndexAttribute : Attribute {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Connect.ServerProxy._Generated.Enums
+{
+    public enum SessionActivationResult
+    {
+        Success = 0,
+        InvalidActivationCode = 1,
+        ActivationCodeExpired = 2
+    }
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace Connect.Startup.ViewModels
+{
+	class InjectAttribute : Attribute
+	{
+	}
+}

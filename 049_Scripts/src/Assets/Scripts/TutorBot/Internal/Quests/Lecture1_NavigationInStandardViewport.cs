@@ -1,0 +1,50 @@
+using System;
+using UniRx;
+
+using Connect.Shared.ProtoMessages;
+using Connect.Shared.ProtoMessages.Chat;
+
+using Connect.Utilities.ExtensionMethods.Reactive;
+
+namespace Connect.TutorBot.Internal.Quests
+{
+    /**
+     * navigation in StandardViewPort
+     * Navigation imageId:1
+     */
+    internal class Lecture1_NavigationInStandardViewport_PC : IQuest
+    {
+        int _questId;
+        int _ignoredQuestsCount;
+
+        public string QuestName { get { return "Lecture1_NavigationInStandardViewport_PC"; }}
+
+		public Lecture1_NavigationInStandardViewport_PC (int questId, int ignoredQuestsCount)
+		{
+            _questId = questId;
+            _ignoredQuestsCount = ignoredQuestsCount;
+        }
+
+        public Any[] QuestContent { get {
+
+                return new Any[]{
+                   Any.Pack(new ChatMessagePayloadText{ Text = Translation.Translator.tr("Quests." + QuestName + ".Description", _questId + 1) }),
+                   Any.Pack(new ChatMessagePayloadAssetImage{AssetBundleType = AssetBundleType.Universal, TextureId = 1 }),
+                   Any.Pack(new ChatMessagePayloadText{ Text = Translation.Translator.tr("Quests." + QuestName + ".Task") }),
+                };
+            }
+        }
+
+        public Any[] SuccessContent { get {
+                return new Any[]{
+                   Any.Pack(new ChatMessagePayloadText{ Text = Translation.Translator.tr("Quests." + QuestName + ".Success") })
+                };
+            }
+        }
+
+        public IObservable<Unit>OnConditionMet => Observable.Zip(
+            QuestTrigger.MovedToLeftViewport,
+            QuestTrigger.MovedToRightViewport
+            ).Take(1).SelectUnit();
+	}
+}

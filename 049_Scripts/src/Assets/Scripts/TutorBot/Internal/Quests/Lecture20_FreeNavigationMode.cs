@@ -1,0 +1,52 @@
+using System;
+using UniRx;
+
+using Connect.Shared.ProtoMessages;
+using Connect.Shared.ProtoMessages.Chat;
+
+using Connect.Utilities.ExtensionMethods.Reactive;
+
+namespace Connect.TutorBot.Internal.Quests
+{
+    /**
+    * free navigation mode imageId:24.
+    */
+    internal class Lecture20_FreeNavigationMode_PC: IQuest
+    {
+        int _questId;
+        int _ignoredQuestsCount;
+        public string QuestName { get { return "Lecture20_FreeNavigationMode_PC"; }}
+
+		public Lecture20_FreeNavigationMode_PC (int questId, int ignoredQuestsCount)
+        {
+			_questId = questId;
+            _ignoredQuestsCount = ignoredQuestsCount;
+        }
+
+        public Any[] QuestContent
+        {
+            get
+            {
+                return new Any[]{
+                   Any.Pack(new ChatMessagePayloadText{ Text = Translation.Translator.tr("Quests." + QuestName + ".Description", _questId + 1) }),
+                   Any.Pack(new ChatMessagePayloadAssetImage{AssetBundleType = AssetBundleType.Universal, TextureId = 24 }),
+                   Any.Pack(new ChatMessagePayloadText { Text = Translation.Translator.tr("Quests." + QuestName + ".Task") }),
+                };
+            }
+        }
+
+        public Any[] SuccessContent
+        {
+            get
+            {
+                return new Any[]{
+                   Any.Pack(new ChatMessagePayloadText{ Text = Translation.Translator.tr("Quests." + QuestName + ".Success") })
+                };
+            }
+        }
+
+       public IObservable<Unit> OnConditionMet => Observable.Zip(
+          QuestTrigger.FreeNavigationModeEntered
+       ).Take(1).SelectUnit();
+    }
+}
