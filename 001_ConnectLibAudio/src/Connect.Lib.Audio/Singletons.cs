@@ -5,7 +5,7 @@ namespace Connect.Audio
 
   public static class Singletons
   {
-    public static UniRx.IObservable<UnityEngine.AudioClip> OnSoundPlayed { get; } =
+    public static IObservable<UnityEngine.AudioClip> OnSoundPlayed { get; } =
       Injector.Resolve<AudioService>().OnSoundPlayed;
   }
 }

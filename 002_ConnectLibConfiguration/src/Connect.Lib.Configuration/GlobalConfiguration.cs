@@ -28,7 +28,7 @@ namespace Connect.Configuration
             this.SelectedLanguage = new Property<String>(this, "English",
                 new[] { "SelectedLanguage" });
 
-            this.LogLevel = new Property<LogLevel>(this, Connect.Logging.LogLevel.Info,
+            this.LogLevel = new Property<LogLevel>(this, Connect.Logging.LogLevel.Information,
                 new[] { "LogLevel" });
 
             this.HasEverOpenedLoadingOptions = new Property<bool>(this, false,

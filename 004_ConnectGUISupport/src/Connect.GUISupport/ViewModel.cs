@@ -7,6 +7,11 @@ namespace Connect.GUISupport {
 	{
 		readonly CompositeDisposable _disposables = new CompositeDisposable();
 
+		public void AddSubscriptions(params IDisposable[] subscriptions) {
+			foreach (var subscription in subscriptions)
+				_disposables.Add(subscription);
+		}
+
 		public void Dispose() {
 			_disposables.Dispose();
 		}

@@ -34,7 +34,7 @@ namespace Connect.Networking
             cookies.ForEach(AddCookie);
 
             _socket.Log.Level     = WebSocketSharp.LogLevel.Warn;
-            _socket.Log.SetOutput((data, s) =>
+            _socket.Log.Output = ((data, s) =>
             {
                 // "The current output action has been replaced." will occur when sending the close code 1006 on
                 // application quit. It should be a purely cosmetic thing, so this check should be sufficient to
@@ -75,7 +75,7 @@ namespace Connect.Networking
 
                 NetworkStatus.NetworkAvailabilityTrigger.Execute();
 
-                if (args.Type == Opcode.Binary)
+                if (args.IsBinary)
                     _incomingMessages.OnNext(args.RawData);
             };
 
@@ -129,12 +129,12 @@ namespace Connect.Networking
         {
             switch (ll)
             {
-                case WebSocketSharp.LogLevel.Trace: return LogLevel.Trace;
+                case WebSocketSharp.LogLevel.Trace: return LogLevel.Verbose;
                 case WebSocketSharp.LogLevel.Debug: return LogLevel.Debug;
                 case WebSocketSharp.LogLevel.Info: return LogLevel.Information;
                 case WebSocketSharp.LogLevel.Warn: return LogLevel.Warning;
                 case WebSocketSharp.LogLevel.Error: return LogLevel.Error;
-                case WebSocketSharp.LogLevel.Fatal: return LogLevel.Critical;
+                case WebSocketSharp.LogLevel.Fatal: return LogLevel.Fatal;
                 default: throw new ArgumentOutOfRangeException();
             }
         }

@@ -38,7 +38,7 @@ namespace Connect.LoggingImpl.Loggers
 					Debug.LogError(message, unityEngineObj);
 					break;
 				case LogLevel.Debug:
-				case LogLevel.Info:
+				case LogLevel.Information:
 				case LogLevel.Verbose:
 					Debug.Log(message, unityEngineObj);
 					break;

@@ -15,7 +15,22 @@ namespace Connect.Translation
             return FormatArgs(Provider.Translate(resource), args);
         }
 
-        public static UniRx.IObservable<string> TranslateOnLanguageChange(string resource, params object[] args)
+        public static string tr(this string resource, params object[] args)
+        {
+            return Translate(resource, args);
+        }
+
+        public static IReadOnlyReactiveProperty<string> tr2(R resource, params object[] args)
+        {
+            return rtr($"R.{resource}", args).ToReactiveProperty();
+        }
+
+        public static IObservable<string> rtr(string resource, params object[] args)
+        {
+            return TranslateOnLanguageChange(resource, args);
+        }
+
+        public static IObservable<string> TranslateOnLanguageChange(string resource, params object[] args)
         {
             return Provider.SelectedLanguage.Select(_ => Translate(resource, args));
         }

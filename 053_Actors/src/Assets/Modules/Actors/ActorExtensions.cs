@@ -17,7 +17,7 @@ namespace Connect.Actors
 
 		public static void Request(this PID @this, IMessage message, PID sender) => Router.SendStatic(@this, message, sender);
 
-		public static UniRx.IObservable<T> Request<T>(this PID @this, IMessage message) where T : class, IMessage =>
+		public static IObservable<T> Request<T>(this PID @this, IMessage message) where T : class, IMessage =>
 			Observable.Create<T>(observer =>
 			{
 				var sender = new Internal.ActorContext(new Internal.RequestActor<T>(observer)).PID;

@@ -62,7 +62,7 @@ namespace Connect.Games.Internal
         #endregion
 
         #region Read Handlers
-        public UniRx.IObservable<Connect.Persistence.Entities.Play> GetPlayAndUpdates(System.Guid playID)
+        public IObservable<Connect.Persistence.Entities.Play> GetPlayAndUpdates(System.Guid playID)
         {
             return this._cachedPlayInfos.Lookup(playID, this.PlaySystem.GetPlayWithUpdates);
         }

@@ -45,7 +45,7 @@ namespace Connect.Utilities
         public static ReactiveCommand<T> Create<T>(IObservable<Action<T>> actionSource)
         {
             var actionProp = actionSource.ToReactiveProperty();
-            return Create(actionProp.IsNotNull(), t => actionProp.Value(t));
+            return Create<T>(actionProp.IsNotNull(), t => actionProp.Value(t));
         }
         
         public static ReactiveCommand Create<TR>(Func<IObservable<TR>> action)

@@ -28,19 +28,19 @@ namespace Connect.Persistence.Types {
         /// <typeparam name="T">the type returned from the transaction executed</typeparam>
         /// <param name="f">the database operation to execute on the database</param>
         /// <returns>Returns an observable that can be subscribed to</returns>
-        public static UniRx.IObservable<T> Read<T>(Func<ClientContext, T> f) {
+        public static IObservable<T> Read<T>(Func<ClientContext, T> f) {
             return DatabaseService.Read(s => f(new ClientContext {Session = s}));
         }
 
-        public static UniRx.IObservable<T> Read<T>(Func<ClientContext, IQueryable<T>> f) {
+        public static IObservable<T> Read<T>(Func<ClientContext, IQueryable<T>> f) {
             return DatabaseService.Read(s => f(new ClientContext {Session = s}).ToList()).Split();
         }
 
-        public static UniRx.IObservable<T> Read<T>(Func<ClientContext, IOrderedQueryable<T>> f) {
+        public static IObservable<T> Read<T>(Func<ClientContext, IOrderedQueryable<T>> f) {
             return DatabaseService.Read(s => f(new ClientContext {Session = s}).ToList()).Split();
         }
 
-        public static UniRx.IObservable<T> Read<T>(Func<ClientContext, ClientContext.DbSet<T>> f) where T : Entity {
+        public static IObservable<T> Read<T>(Func<ClientContext, ClientContext.DbSet<T>> f) where T : Entity {
             return
                 DatabaseService.Read(
                     s => f(new ClientContext {Session = s}).ToList()
@@ -60,23 +60,23 @@ namespace Connect.Persistence.Types {
         /// <typeparam name="T">the type returned from the transaction executed</typeparam>
         /// <param name="f">the database operation to execute on the database</param>
         /// <returns>Returns an observable that can be subscribed to</returns>
-        public static UniRx.IObservable<Unit> Write(Action<ClientContext> f) {
+        public static IObservable<Unit> Write(Action<ClientContext> f) {
             return DatabaseService.Write(s => f(new ClientContext {Session = s}));
         }
 
-        public static UniRx.IObservable<T> Write<T>(Func<ClientContext, T> f) {
+        public static IObservable<T> Write<T>(Func<ClientContext, T> f) {
             return DatabaseService.Write(s => f(new ClientContext {Session = s}));
         }
 
-        public static UniRx.IObservable<T> Write<T>(Func<ClientContext, IQueryable<T>> f) {
+        public static IObservable<T> Write<T>(Func<ClientContext, IQueryable<T>> f) {
             return DatabaseService.Write(s => f(new ClientContext {Session = s}).ToList()).Split();
         }
 
-        public static UniRx.IObservable<T> Write<T>(Func<ClientContext, IOrderedQueryable<T>> f) {
+        public static IObservable<T> Write<T>(Func<ClientContext, IOrderedQueryable<T>> f) {
             return DatabaseService.Write(s => f(new ClientContext {Session = s}).ToList()).Split();
         }
 
-        public static UniRx.IObservable<T> Write<T>(Func<ClientContext, ClientContext.DbSet<T>> f) where T : Entity {
+        public static IObservable<T> Write<T>(Func<ClientContext, ClientContext.DbSet<T>> f) where T : Entity {
             return
                 DatabaseService.Write(
                     s => f(new ClientContext {Session = s}).ToList()
@@ -108,11 +108,11 @@ namespace Connect.Persistence.Types {
             Write(db => db.Session.Delete(db.Session.Get<T>(key))).Subscribe();
         }
 
-        public static UniRx.IObservable<T> Get<T>(object key) where T : Entity {
+        public static IObservable<T> Get<T>(object key) where T : Entity {
             return Read(db => db.Session.Get<T>(key));
         }
 
-        public static UniRx.IObservable<T> GetOrCreate<T>(object key, Func<T> factoryFunc) where T : Entity {
+        public static IObservable<T> GetOrCreate<T>(object key, Func<T> factoryFunc) where T : Entity {
             return
                 Write(
                     db => {

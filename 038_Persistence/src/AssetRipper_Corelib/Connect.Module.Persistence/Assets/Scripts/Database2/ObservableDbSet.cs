@@ -12,11 +12,11 @@ namespace Connect.Persistence.Types {
     /// so all side effects will be properly triggered
     /// </remarks>
     /// <typeparam name="T">The entity type which is managed by the db set</typeparam>
-    public class ObservableDbSet<T> : UniRx.IObservable<T>
+    public class ObservableDbSet<T> : IObservable<T>
         where T : Entity {
         private readonly Subject<T> _subject = new Subject<T>();
 
-        public IDisposable Subscribe(UniRx.IObserver<T> observer) => _subject.ObserveOnMainThread().Subscribe(observer);
+        public IDisposable Subscribe(IObserver<T> observer) => _subject.ObserveOnMainThread().Subscribe(observer);
 
         public void Alter(object key, Action<T> writeChanges) {
             Database.Alter(
@@ -27,7 +27,7 @@ namespace Connect.Persistence.Types {
                 });
         }
 
-        public UniRx.IObservable<TR> Write<TR>(object key, Func<T, TR> writeChanges) {
+        public IObservable<TR> Write<TR>(object key, Func<T, TR> writeChanges) {
             return Database.Write(
                 db => {
                     T entity = db.Session.Get<T>(key);

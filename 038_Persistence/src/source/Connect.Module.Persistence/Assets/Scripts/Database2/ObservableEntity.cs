@@ -12,13 +12,13 @@ namespace Connect.Persistence.Types {
     /// if there are no subscribers anymore.
     /// </remarks>
     /// <typeparam name="T">A database entity</typeparam>
-    public class ObservableEntity<T> : UniRx.IObservable<T> where T : Entity {
+    public class ObservableEntity<T> : IObservable<T> where T : Entity {
         private readonly ReplaySubject<T> _entity = new ReplaySubject<T>(1);
 
         private ObservableEntity() {
         }
 
-        public IDisposable Subscribe(UniRx.IObserver<T> observer) {
+        public IDisposable Subscribe(IObserver<T> observer) {
             return _entity.Subscribe(observer);
         }
 
