@@ -50,6 +50,7 @@ namespace UniRx
         public static IObservable<T> Switch<T>(this IObservable<IObservable<T>> sources) => Rx.Switch(sources);
 
         public static IObservable<IList<T>> Zip<T>(params IObservable<T>[] sources) => Rx.Zip(sources);
+        public static IObservable<IList<T>> Zip<T>(this IEnumerable<IObservable<T>> sources) => Rx.Zip(sources);
         public static IObservable<TR> Zip<T1, T2, TR>(this IObservable<T1> source1, IObservable<T2> source2, Func<T1, T2, TR> selector) =>
             Rx.Zip(source1, source2, selector);
         public static IObservable<TR> Zip<T1, T2, T3, TR>(this IObservable<T1> source1, IObservable<T2> source2, IObservable<T3> source3,

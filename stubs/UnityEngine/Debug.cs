@@ -15,11 +15,12 @@ namespace UnityEngine
 
         public static void LogError(string message, Object context) { Write(message, "", LogType.Error); }
 
-        internal static void LogException(Exception e) { Write(e.Message, e.StackTrace ?? "", LogType.Exception); }
+        internal static void LogException(Exception e) { Write(e.GetType().Name + ": " + e.Message, e.ToString(), LogType.Exception); }
 
         static void Write(string message, string stackTrace, LogType type)
         {
             Console.WriteLine(type == LogType.Log ? message : type + ": " + message);
+            if (type == LogType.Exception) Console.WriteLine(stackTrace);
             Application.RaiseLogMessage(message, stackTrace, type);
         }
     }

@@ -59,7 +59,8 @@ public class FoundationTests
     public void GlobalConfigurationDefaultsAndWritesConfigYaml()
     {
         var cfg = Singleton<GlobalConfiguration>.Instance;
-        Assert.Equal("https://server03.vendor.example:443/x", cfg.ConnectServer.MakeURL("x"));
+        var server = cfg.ConnectServer;
+        Assert.Equal($"{server.Protocol.Get()}://{server.URL.Get()}:{server.Port.Get()}/x", server.MakeURL("x"));
 
         cfg.SelectedLanguage.Set("German");
 

@@ -4,6 +4,8 @@ using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Connect.Tests;
 
 /// <summary>Points the engine's data paths at a fresh folder before any test touches Storage, and drives frames.</summary>

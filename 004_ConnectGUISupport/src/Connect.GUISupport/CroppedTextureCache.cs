@@ -26,6 +26,28 @@ namespace Connect.GUISupport {
 			_srcUrl = srcUrl;
 		}
 
+		/// <summary>The source texture cropped to a square of the given size; one shared copy per size while anyone
+		/// subscribes, unloaded a while after the last one leaves.</summary>
+		public IObservable<Texture2D> LoadCroppedAndScaled(int res)
+		{
+			return Observable.Create<Texture2D>(observer =>
+			{
+				RegisterSubscription();
+				ReplaySubject<Texture2D> cropped;
+				if (!_cache.TryGetValue(res, out cropped)) {
+					cropped = new ReplaySubject<Texture2D>();
+					_cache[res] = cropped;
+					SrcTexture()
+						.Select(tex => tex.CropToSquare(res))
+						.Do(_texturesToCleanUp.Add)
+						.Subscribe(cropped);
+				}
+				return StableCompositeDisposable.Create(
+					cropped.Subscribe(observer),
+					Disposable.Create(UnregisterSubscription));
+			});
+		}
+
 		IObservable<Texture2D> SrcTexture()
 		{
 			if (_srcDisposable == null) {

@@ -1,6 +1,6 @@
 using Connect.GUISupport;
 using Connect.GUISupport.FormElements;
-using Connect.Lib.Translation;
+using Connect.Translation;
 using Connect.Utilities.ExtensionMethods;
 using UniRx;
 

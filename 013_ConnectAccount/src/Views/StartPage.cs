@@ -1,9 +1,8 @@
 using Connect.GUISupport;
 using Zenject;
-using Connect.Lib.Translation;
+using Connect.Translation;
 using Connect.ScreenSpace;
 using Connect.Utilities.ExtensionMethods;
-using Connect.Utilities.ExtensionMethods.AsyncOperationExtensions;
 using UniRx;
 
 namespace Connect.Account.ViewModels

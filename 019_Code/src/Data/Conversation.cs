@@ -13,7 +13,16 @@ namespace Connect.Common
 		Responded = 0,
 		NotResponded = 1,
 		NotAnswered = 2,
-		NotRead = 3
+		NotRead = 3,
+
+		Off = Responded,
+		Answered = NotResponded,
+		Unanswered = NotAnswered,
+		Unread = NotRead,
+
+		NoResponseNeeded = Responded,
+		ResponseNeeded = NotResponded,
+		ResponseNeededPing = NotAnswered
 	}
 
 	public static class Extensions

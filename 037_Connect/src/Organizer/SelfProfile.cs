@@ -22,7 +22,6 @@ using Connect.Utilities;
 using Connect.Utilities.Collections;
 using Connect.Utilities.ExtensionMethods;
 using Connect.Utilities.ExtensionMethods.Reactive;
-using Connect.Utilities.ExtensionMethods.System.Collections.Generic;
 using Connect.Utilities.Types;
 using UniRx;
 using UnityEngine;
@@ -257,7 +256,7 @@ namespace Connect.Organizer.ViewModels.Profiles
                 return EnumUtils.AsArray<ContactCategoryType>().Select(ccType =>
                 {
                     var toggle = UIStateRepository.SelfProfileFilters.Contains(ccType).ToReactiveProperty();
-                    var cct = ContactCategoryTabBuilder.Build(ccType, null, toggle, isInEditModeObs: isInEditMode);
+                    var cct = ContactCategoryTabBuilder.Build(ccType, null, toggle, isInEditMode: isInEditMode);
                     cct.ClickCommand.Subscribe(_ =>
                     {
                         isInEditMode.Value = false;
@@ -284,7 +283,7 @@ namespace Connect.Organizer.ViewModels.Profiles
                     {
                         MediaGalleryService
                             .SelectSingleImage(true)
-                            .Then(url => url.GetRescaledImageURL(2048))
+                            .Then(url => TextureUtils.GetRescaledImageURL(url, 2048))
                             .Subscribe(url =>
                             {
                                 ProfileService.UpdatePhoto(url);

@@ -42,7 +42,7 @@ namespace Connect.GUISupport.FormElements {
 		/// <summary>A dropdown of the enum's values (translated as FormElementDropdownEnum.Value) bound to the setting.</summary>
 		public static FormElementDropdown FromEnum<TEnum>(ReactiveProperty<TEnum> setting) where TEnum : struct
 		{
-			var values = (TEnum[]) Enum.GetValues(typeof(TEnum));
+			var values = ((TEnum[]) Enum.GetValues(typeof(TEnum))).Distinct().ToArray();
 			var dropdown = new FormElementDropdown(
 				values.Select(v => Translator.tr($"FormElementDropdownEnum.{v}")).ToArray(),
 				Array.IndexOf(values, setting.Value));

@@ -13,6 +13,10 @@ namespace Connect.GUISupport.FormElements {
 			return true;
 		}
 
+		public FormElementLabelButton() : this("")
+		{
+		}
+
 		public FormElementLabelButton(string buttonText) : this(new ReactiveProperty<string>(buttonText))
 		{
 		}

@@ -8,7 +8,15 @@ namespace Connect.UnityBridge.Provider
         Letter,
         OrganizerLeft,
         OrganizerRight,
-        Games
+        Games,
+        None = Unknown,
+        CONTACTS = Letter,
+        GamesDisplay = Games,
+        Organizer,
+        OrganizerBook,
+        MessengerTab,
+        MessagingDisplay,
+        ChatBar
     }
 
     public interface IFocusObjectProvider

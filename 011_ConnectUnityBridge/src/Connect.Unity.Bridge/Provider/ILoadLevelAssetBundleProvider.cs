@@ -8,7 +8,9 @@ namespace Connect.UnityBridge.Provider
         Nothing,
         Basic,
         Media,
-        Home
+        Home,
+        MainMenu = Basic,
+        Content = Media
     }
 
     public struct PrefabLoadingProgress

@@ -6,14 +6,17 @@ namespace Connect.UnityBridge.Provider
     public enum NotificationCountShape
     {
         Round,
-        Square
+        Square,
+        SingleCharacter
     }
 
     public enum NotificationCountColor
     {
         Gray,
         Orange,
-        Red
+        Red,
+        Green,
+        White
     }
 
 	public interface INotificationCountSpriteProvider

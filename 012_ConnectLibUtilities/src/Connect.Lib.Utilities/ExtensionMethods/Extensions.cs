@@ -37,6 +37,12 @@ namespace Connect.Utilities.ExtensionMethods
             return @this.FindIndex(item => EqualityComparer<T>.Default.Equals(item, value));
         }
 
+        /// <summary>Each element followed by everything its children lead to, depth first.</summary>
+        public static IEnumerable<T> Flatten<T>(this IEnumerable<T> @this, Func<T, IEnumerable<T>> children)
+        {
+            return @this.SelectMany(item => item.Yield().Concat(children(item).Flatten(children)));
+        }
+
         /// <summary>The value as a sequence of one.</summary>
         public static IEnumerable<T> Yield<T>(this T @this)
         {

@@ -3,7 +3,6 @@ using Connect.Account.Types;
 using Connect.Account.ViewModels;
 using Connect.AutoUpdater;
 using Connect.Common.Interfaces;
-using Connect.Common.Types;
 using Connect.DependencyInjection;
 using Connect.ScreenSpace;
 using Connect.Utilities.ExtensionMethods;

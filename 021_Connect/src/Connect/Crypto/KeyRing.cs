@@ -31,8 +31,8 @@ namespace Connect.Crypto.ViewModels
 			private Memo NYIMemo()
 			{
 				return new Memo(
-					tr("Objects.KeyRing.NYIMemo.Title"), new object[] {
-						new Memo.Element.MultiLineText(tr("Objects.KeyRing.NYIMemo.Description"))
+					Translation.Translator.tr("Objects.KeyRing.NYIMemo.Title"), new object[] {
+						new Memo.Element.MultiLineText(Translation.Translator.tr("Objects.KeyRing.NYIMemo.Description"))
 					}, Command.Create(ScreenSpaceViewStack.Clear));
 			}
 		}

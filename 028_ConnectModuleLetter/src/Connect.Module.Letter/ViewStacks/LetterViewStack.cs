@@ -14,7 +14,6 @@ using Connect.Shared.ProtoMessages.Contacts;
 using Connect.Shared.ProtoMessages.Chat;
 
 using Connect.Contacts.Types;
-using Connect.Contacts.Model;
 
 namespace Connect.Letter
 {

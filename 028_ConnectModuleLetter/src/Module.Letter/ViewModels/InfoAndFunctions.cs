@@ -3,7 +3,6 @@ using Zenject;
 using UniRx;
 
 using Connect.GUISupport;
-using Connect.Media.GUIElements;
 using Connect.GUISupport.FormElements;
 using DynamicTextManager;
 using Connect.MessengerNetwork.Interfaces;

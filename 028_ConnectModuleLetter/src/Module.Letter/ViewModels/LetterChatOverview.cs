@@ -7,7 +7,6 @@ using Zenject;
 using UniRx;
 
 using Connect.GUISupport;
-using Connect.Media.GUIElements;
 using Connect.GUISupport.FormElements;
 using DynamicTextManager;
 using Connect.MessengerNetwork;
@@ -17,10 +16,6 @@ using Connect.Utilities.ExtensionMethods.Reactive;
 using Connect.Utilities;
 using Connect.Utilities.Types;
 using Connect.Utilities.Collections;
-using Connect.GUISupport.Bases.Helper;
-using Connect.Contacts.ViewModels;
-using Connect.Common.ViewModels;
-using Connect.Common.Bases;
 
 namespace Connect.Letter.ViewModels
 {
@@ -47,6 +42,16 @@ namespace Connect.Letter.ViewModels
 		{
 			[Inject]
 			IMessengerNetworkService MessengerNetworkService;
+
+			public LetterChatOverview Build()
+			{
+				var conversations = CreateOrderedConversations();
+				return new LetterChatOverview(
+					header: Translation.Translator.tr2(Translation.R.ConversationsTitle),
+					subHeader: conversations.Select(list => list.Count.ToString()).ToReactiveProperty(),
+					conversations: conversations,
+					loadMoreConversationsCommand: Command.Create(() => MessengerNetworkService.LoadMoreConversations()));
+			}
 
 			IReadOnlyReactiveList<ConversationInfo> CreateOrderedConversations()
 			{

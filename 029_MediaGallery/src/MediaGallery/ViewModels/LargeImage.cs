@@ -7,7 +7,6 @@ namespace Connect.MediaGallery.ViewModels
     using Translation;
     using UniRx;
     using Utilities;
-    using Utilities.ExtensionMethods.Collections;
     using Utilities.ExtensionMethods.Reactive;
     using Zenject;
     using UnityBridge.Provider;

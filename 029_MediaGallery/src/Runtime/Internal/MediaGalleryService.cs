@@ -1,5 +1,5 @@
 using Connect.GUISupport;
-using Connect.MediaGallery.ViewModels.AlbumList;
+using static Connect.MediaGallery.ViewModels.AlbumList;
 using Connect.NativePluginInteraction.Plugins;
 using Connect.ScreenSpace;
 using Connect.Utilities.Assertions;

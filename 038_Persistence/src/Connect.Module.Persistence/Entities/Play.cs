@@ -17,6 +17,19 @@ namespace Connect.Persistence.Entities
     
     Done = 0x08,
     Hidden = 0x09,
+    Stopped = 0x0A,
+
+    // names the callers of other client versions write
+    Pending = RequestPending,
+    Cancelled = Canceled,
+    CanceledBySender = Canceled,
+    InterruptedByRequest = Canceled,
+    RejectedByReceiver = Rejected,
+    Started = Playing,
+    Drawn = Draw,
+    Finished = Done,
+    Offline = Done,
+    Removed = Hidden,
   }
 
 }

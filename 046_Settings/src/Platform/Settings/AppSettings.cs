@@ -185,7 +185,7 @@ namespace Connect.Settings
                     entity = new Setting { Key = key };
                     db.Add(entity);
                 }
-                entity.Value = value.ToString();
+                entity.Value = Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
             });
         }
         #endregion

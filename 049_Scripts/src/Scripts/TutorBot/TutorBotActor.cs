@@ -12,7 +12,7 @@ using Connect.UnityBridge.Provider;
 using Connect.User.Service;
 using Connect.Utilities.ExtensionMethods;
 using Connect.Utilities.ExtensionMethods.Reactive;
-using Connect.Utilities.Strings;
+using Connect.TutorBot.Internal;
 using Zenject;
 using Object = System.Object;
 using UniRx;

@@ -97,6 +97,27 @@ namespace Connect.Translation
         DownloadingAssets,
         FailedToDownloadAssets,
         Loading,
-        DownloadUsingMobileData
+        DownloadUsingMobileData,
+        ContactSearch,
+        ContactsTitleRecommended,
+        NumberOfItemsGlobally,
+        PublicContact,
+        Rarity,
+        CropPictureHeader,
+        Global_Yes,
+        Global_No,
+        Settings_TextureQuality_Low,
+        Settings_TextureQuality_Medium,
+        Settings_TextureQuality_High,
+        Settings_TextureQuality_Ultra,
+        Startup_SettingsMenu_Header,
+        Startup_SettingsMenu_PatchOnlyWithWiFi,
+        Startup_SettingsMenu_Reflections,
+        Startup_SettingsMenu_TextureQuality,
+        Startup_SettingsMenu_LogLevel,
+        Startup_SettingsMenu_Language,
+        StartupRegisterScreenRequestSubmit,
+        StartupRegisterScreenSubmitSubmit,
+        StartupRegisterScreenActivationCodeExpiredSubmit
     }
 }

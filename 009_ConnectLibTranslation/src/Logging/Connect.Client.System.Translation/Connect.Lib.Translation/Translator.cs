@@ -20,6 +20,11 @@ namespace Connect.Translation
             return Translate(resource, args);
         }
 
+        public static string tr(R resource, params object[] args)
+        {
+            return Translate($"R.{resource}", args);
+        }
+
         public static IReadOnlyReactiveProperty<string> tr2(R resource, params object[] args)
         {
             return rtr($"R.{resource}", args).ToReactiveProperty();

@@ -6,6 +6,7 @@ namespace Connect.AutoUpdater
     {
         None,
         Background,
-        Foreground
+        Foreground,
+        debug
     }
 }

@@ -5,7 +5,7 @@ namespace Connect.Crypto.Internal
 {
 	public static class RSAKeyFormatter
 	{
-		public static byte[] ToBytes(RSAParameters parameters)
+		public static byte[] ToBytes(this RSAParameters parameters)
 		{
 			var memStream = new MemoryStream();
 			var writer = new BinaryWriter(memStream);

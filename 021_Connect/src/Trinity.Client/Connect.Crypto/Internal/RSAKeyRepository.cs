@@ -10,7 +10,7 @@ using System.Linq;
 using System.Security.Cryptography;
 using UniRx;
 using Connect.Persistence.Types;
-using Connect.Shared.ProtoMessages.Extensions;
+using static Connect.Shared.ProtoMessages.Extensions;
 using Connect.Actors;
 
 namespace Connect.Crypto.Internal
@@ -92,6 +92,15 @@ namespace Connect.Crypto.Internal
         }
 
         public IObservable<RSALocalKeys> GetLocalKeys() => _localKeys;
+
+        [Zenject.Inject]
+        private void LoadOrCreateLocalKeys()
+        {
+            Database
+                .Read((db) => db.RSALocalKeys.SingleOrDefault())
+                .Then((keys) => keys != null ? Observable.Return(keys) : CreateLocalKeys())
+                .Subscribe(_localKeys);
+        }
 
         public void Initialize()
         {

@@ -8,7 +8,9 @@ namespace Connect.Files
 		{
 			InQueue,
 			NoWIFI,
-			NoInternet
+			NoInternet,
+			WaitingForStart = InQueue,
+			WaitingForWIFI = NoWIFI
 		}
 
         public long BytesDownloaded { get; }

@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using Connect.Shared.ProtoMessages.Extensions;
+using static Connect.Shared.ProtoMessages.Extensions;
 using Connect.Utilities.ExtensionMethods;
 using Connect.Utilities.ExtensionMethods.Reactive;
 using UniRx;

@@ -2,14 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Connect.Actors;
-using Connect.Actors.Extensions;
+using static Connect.Actors.Extensions;
 using Connect.Common.Interfaces;
 using Connect.Files;
 using Connect.GUISupport;
 using Connect.Persistence.Entities;
 using Connect.Persistence.Types;
 using Connect.Shared.ProtoMessages;
-using Connect.Shared.ProtoMessages.Extensions;
+using static Connect.Shared.ProtoMessages.Extensions;
 using Connect.Shared.ProtoMessages.Items;
 using Connect.Translation;
 using Connect.Utilities.ExtensionMethods;
@@ -20,6 +20,7 @@ using UnityEngine;
 using Zenject;
 using ItemDefinition = Connect.Shared.ProtoMessages.Items.ItemDefinition;
 using ItemDefinitionEntity = Connect.Persistence.Entities.ItemDefinition;
+using ItemStack = Connect.Shared.ProtoMessages.Items.ItemStack;
 
 namespace Connect.Items.Internal {
 	

@@ -9,7 +9,6 @@ using Connect.MessengerNetwork.Models;
 using Connect.Shared.ProtoMessages.Contacts;
 using Connect.Shared.ProtoMessages.Chat;
 using Connect.Utilities.Collections;
-using Connect.Utilities.Collections.ReactiveDeque;
 using Connect.Utilities.ExtensionMethods.Reactive;
 using Connect.MediaGallery;
 using Connect.AudioGallery;

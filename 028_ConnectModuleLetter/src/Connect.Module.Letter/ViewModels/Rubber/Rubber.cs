@@ -32,7 +32,7 @@ namespace Connect.Letter.ViewModels
 				// Show Memo on click
 				return new Rubber (
 					clickCommand: ScreenSpaceViewStack.CreateLoadCommand (
-						loadViewModelFunction: NYIMemo
+						createViewModelFunc: NYIMemo
 					)
 				);
 			}
@@ -48,7 +48,7 @@ namespace Connect.Letter.ViewModels
 							text: Translator.tr ("Objects.Rubber.NYIMemo.Description")
 						)
 					},
-					dismissCommand: Command.Create (ScreenSpaceViewStack.Clear)
+					closeCommand: Command.Create (ScreenSpaceViewStack.Clear)
 				);
 			}
 

@@ -19,6 +19,7 @@ using UniRx;
 using Connect.Constants;
 using Connect.Persistence.Entities;
 using Connect.Logging;
+using Google.Protobuf;
 using ChatMessage = Connect.Shared.ProtoMessages.Chat.ChatMessage;
 using ChatMessageEntity = Connect.Persistence.Entities.ChatMessage;
 
@@ -64,7 +65,7 @@ namespace Connect.MessengerNetwork.Connect.Internal
                     var updateMessage = new ChatMessageEvent
                     {
                         MessageId = message.MessageID.ToUUID(),
-                        EventType = ChatMessageEventType.ChatMessageSeenByReceiver,
+                        EventType = ChatMessageEventType.SeenByReceiver,
                         Time = message.TimeSeenByReceiver
                     };
 
@@ -128,7 +129,7 @@ namespace Connect.MessengerNetwork.Connect.Internal
                 var updateMessage = new ChatMessageEvent
                 {
                     MessageId = result.NewMessage.MessageID.ToUUID(),
-                    EventType = ChatMessageEventType.ChatMessageReceivedByReceiver,
+                    EventType = ChatMessageEventType.ReachedReceiver,
                     Time = result.NewMessage.TimeReachedReceiver
                 };
                 sender.Tell(updateMessage);
@@ -246,14 +247,14 @@ namespace Connect.MessengerNetwork.Connect.Internal
                 conv.LastMessageIDByMe = message.MessageID;
                 conv.NumMessagesSinceMyLastResponse = 0;
                 conv.NumMessagesUnread = 0;
-                conv.StatusType = ConversationStatusType.NoResponseNeeded;
+                conv.StatusType = ConversationStatusType.Responded;
             }
             else
             {
                 conv.LastMessageIDByChatPartner = message.MessageID;
                 conv.NumMessagesUnread++;
                 conv.NumMessagesSinceMyLastResponse++;
-                conv.StatusType = ConversationStatusType.Unread;
+                conv.StatusType = ConversationStatusType.NotRead;
 
                 var content = Any.Unpack(msg.Payload);
                 if (content is ChatMessagePayloadText && ((ChatMessagePayloadText) content).Text.Contains("?"))
@@ -285,21 +286,21 @@ namespace Connect.MessengerNetwork.Connect.Internal
 
             switch (ev.EventType)
             {
-                case ChatMessageEventType.ChatMessageAdded:
+                case ChatMessageEventType.Sent:
                     throw new InvalidOperationException();
-                case ChatMessageEventType.ChatMessageReceivedByServer:
+                case ChatMessageEventType.ReachedServer:
                     msg.TimeReachedServer = ev.Time;
                     break;
-                case ChatMessageEventType.ChatMessageReceivedByReceiver:
+                case ChatMessageEventType.ReachedReceiver:
                     msg.TimeReachedReceiver = ev.Time;
                     break;
-                case ChatMessageEventType.ChatMessageSeenByReceiver:
+                case ChatMessageEventType.SeenByReceiver:
                     msg.TimeSeenByReceiver = ev.Time;
                     break;
-                case ChatMessageEventType.ChatMessageUpdated:
+                case ChatMessageEventType.Edited:
                     msg.TimeEdited = ev.Time;
                     break;
-                case ChatMessageEventType.ChatMessageDeleted:
+                case ChatMessageEventType.Deleted:
                     msg.TimeDeleted = ev.Time;
                     break;
                 default:
@@ -307,7 +308,7 @@ namespace Connect.MessengerNetwork.Connect.Internal
                     return null;
             }
 
-            if (ev.EventType == ChatMessageEventType.ChatMessageReceivedByReceiver)
+            if (ev.EventType == ChatMessageEventType.ReachedReceiver)
             {
                 var conv = db.Conversations.Find(msg.ConversationID);
                 var lastMessageIDReceivedByChatPartner = conv.LastMessageIDReceivedByChatPartner.HasValue
@@ -320,7 +321,7 @@ namespace Connect.MessengerNetwork.Connect.Internal
                 }
             }
             
-            if (ev.EventType == ChatMessageEventType.ChatMessageSeenByReceiver)
+            if (ev.EventType == ChatMessageEventType.SeenByReceiver)
             {
                 var conv = db.Conversations.Find(msg.ConversationID);
                 var lastMessageIDSeenByChatPartner = conv.LastMessageIDSeenByChatPartner.HasValue
@@ -355,7 +356,7 @@ namespace Connect.MessengerNetwork.Connect.Internal
             conv.NumMessagesUnread = 0;
             if (conv.NumMessagesSinceMyLastResponse == 0)
             {
-                conv.StatusType = ConversationStatusType.NoResponseNeeded;
+                conv.StatusType = ConversationStatusType.Responded;
             }
             else
             {
@@ -364,11 +365,11 @@ namespace Connect.MessengerNetwork.Connect.Internal
 
                 if (questionLastMsgInd > myLastMsgInd)
                 {
-                    conv.StatusType = ConversationStatusType.ResponseNeededPing;
+                    conv.StatusType = ConversationStatusType.NotAnswered;
                 }
                 else
                 {
-                    conv.StatusType = ConversationStatusType.ResponseNeeded;
+                    conv.StatusType = ConversationStatusType.NotResponded;
                 }
             }
 

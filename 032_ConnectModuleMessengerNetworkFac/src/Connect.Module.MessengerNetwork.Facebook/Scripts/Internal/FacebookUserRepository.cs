@@ -23,7 +23,17 @@ namespace Connect.MessengerNetwork.Facebook.Internal
 
 		public IUserInfo GetUserInfo (string networkUserID)
 		{
-			return _userInfoByNetworkID.GetValueOr (networkUserID.Replace ("fbid:", ""));
+			return _userInfoByNetworkID.GetValueOr (networkUserID.Replace ("fbid:", ""), null);
+		}
+
+		public IObservable<Unit> Synchronize (FacebookPlugin plugin)
+		{
+			return plugin.GetUsers ()
+				.SelectMany (res => res.User)
+				.Select (FacebookUserInfoBuilder.Build)
+				.Do (IndexUserInfo)
+				.Do (_contacts.OnNext)
+				.CompleteAsUnit ();
 		}
 
 		private void IndexUserInfo (FacebookUserInfo userInfo)

@@ -50,6 +50,8 @@ namespace Connect.Notebook.ViewModels
         });
 
         forceLoadButton.ClickCommand.Subscribe(() => forceLoadButtonPressed.Value = true);
+        playButton.ClickCommand.Subscribe(() => isPlaying.Value = true);
+        pauseButton.ClickCommand.Subscribe(() => isPlaying.Value = false);
 
         isPlaying.CombineLatest(loadingAllowed, (playing, allowed) => new { playing, allowed }).Subscribe(t => {
           if (t.allowed == false)

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Connect.Persistence.Internal;
 using Connect.Persistence.Types;
 using Connect.Shared.ProtoMessages.Contacts;
@@ -92,6 +93,13 @@ namespace Connect.Persistence.Entities
 				default:
 					throw new ArgumentOutOfRangeException(nameof(ccType), ccType, null);
 			}
+		}
+
+		public static ContactCategoryType[] GetCategoryTypes(this ClientContact @this)
+		{
+			return new[] { ContactCategoryType.Private, ContactCategoryType.Friends, ContactCategoryType.Colleagues, ContactCategoryType.Public }
+				.Where(ccType => @this.GetCategory(ccType))
+				.ToArray();
 		}
 	}
 }

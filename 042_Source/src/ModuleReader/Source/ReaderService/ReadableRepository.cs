@@ -21,6 +21,7 @@ namespace Connect.Reader.Internal
                 .Subscribe(x =>
                 {
                     string folderPath = UnityBridge.Storage.PersistentFilePath($"Reader/{x.ID}");
+                    Directory.CreateDirectory(folderPath);
 
                     x.Files.ForEach(f =>
                     {

@@ -8,7 +8,6 @@ using Connect.Networking;
 using Connect.Startup;
 using Connect.UnityBridge.Provider;
 using Connect.Utilities;
-using Connect.Utilities.ExtensionMethods.NET;
 using Connect.Utilities.ExtensionMethods.Reactive;
 using UniRx;
 using UnityEngine;
@@ -126,7 +125,7 @@ namespace Connect.ScreenSpace.ViewModels
                 checkForDownloads.CombineLatest(isDownloading, (check, downloading) => check && !downloading)
                                  .WhereTrue()
                                  .DelayFrame(1)
-                                 .Subscribe(_ => checkForDownloads.Value = true);
+                                 .Subscribe(_ => StartDownload(forceDownload, checkForDownloads, isDownloading, downloadFailed, progressSubject));
 
                 AssetLoaderService.HasDownloadedRelevantAssets().WhereFalse().Subscribe(i => checkForDownloads.Value = true);
 

@@ -110,6 +110,14 @@ namespace Connect.ScreenSpace.ViewModels
                 public string Label { get; }
                 public IReadOnlyReactiveProperty<bool> IsSelected { get; }
                 public ReactiveCommand ToggleCommand { get; }
+
+                public LabelToggleButton(string label, ReactiveProperty<bool> isSelected)
+                {
+                    Label = label;
+                    IsSelected = isSelected;
+                    ToggleCommand = new ReactiveCommand();
+                    ToggleCommand.Subscribe(_ => isSelected.Value = !isSelected.Value);
+                }
             }
 
             public class SingleLineText

@@ -5,6 +5,7 @@ namespace Connect.ServerProxy._Generated.Enums
         None = 0,
         Unconfirmed = 1,
         Confirmed = 2,
-        Secured = 3
+        Secured = 3,
+        LOGGED_IN = Confirmed
     }
 }

@@ -4,6 +4,12 @@ namespace Connect.ServerProxy._Generated.Enums
     {
         Success = 0,
         InvalidActivationCode = 1,
-        ActivationCodeExpired = 2
+        ActivationCodeExpired = 2,
+        Ok = Success,
+        Succeeded = Success,
+        InvalidToken = InvalidActivationCode,
+        WrongActivationCode = InvalidActivationCode,
+        ExpiredToken = ActivationCodeExpired,
+        ExpiredActivationCode = ActivationCodeExpired
     }
 }

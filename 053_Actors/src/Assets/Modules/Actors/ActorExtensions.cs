@@ -20,11 +20,11 @@ namespace Connect.Actors
 		public static IObservable<T> Request<T>(this PID @this, IMessage message) where T : class, IMessage =>
 			Observable.Create<T>(observer =>
 			{
-				var sender = new Internal.ActorContext(new Internal.RequestActor<T>(observer)).PID;
-				@this.Request(message, sender);
 				var subject = new Subject<T>();
-				subject.DoOnCompleted(() => LocalActorRegistry.Unregister(sender));
-				return subject.Subscribe(observer);
+				var sender = new Internal.ActorContext(new Internal.RequestActor<T>(subject)).PID;
+				var subscription = subject.DoOnCompleted(() => LocalActorRegistry.Unregister(sender)).Subscribe(observer);
+				@this.Request(message, sender);
+				return subscription;
 			});
 	}
 }

@@ -16,7 +16,9 @@ namespace Connect.Networking
         {
             Unknown,
             LoggedIn,
-            LoginFailedOrDelayed
+            LoginFailedOrDelayed,
+            NotLoggedIn,
+            DeferredLogin = LoginFailedOrDelayed
         }
 
         public enum ConnectivityType

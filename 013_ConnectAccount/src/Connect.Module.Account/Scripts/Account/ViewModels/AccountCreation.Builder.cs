@@ -15,7 +15,6 @@ using Connect.Translation;
 using Connect.Utilities;
 using Connect.Utilities.ExtensionMethods;
 using Connect.Utilities.ExtensionMethods.Reactive;
-using Connect.Utilities.ExtensionMethods.UniRx;
 using UniRx;
 using UnityEngine;
 using Zenject;
@@ -116,7 +115,7 @@ namespace Connect.Account.ViewModels
 				});
 
 
-				currentPhase.Switch(x =>
+				currentPhase.Switch<Phase, string>(x =>
 				{
 					x.Case(Phase.SubmitAccountDetails).Return(Translator.tr2(R.CreateAccount));
 					x.Case(Phase.SubmitActivationCode).Return(Translator.tr2(R.SubmitActivationCode));
@@ -130,7 +129,7 @@ namespace Connect.Account.ViewModels
                 var currentlyExecutingSubmitAction = new ReactiveProperty<bool>(false);
 				ObservableUtils.AllTrue(
 					currentlyExecutingSubmitAction.IsFalse(),
-					currentPhase.Switch(x => x
+					currentPhase.Switch<Phase, bool>(x => x
 						.Case(Phase.SubmitAccountDetails).Return(model.PhoneNumber.Text.IsNotNullOrEmpty())
 						.Case(Phase.SubmitActivationCode).Return(true)
 						.Case(Phase.RequestNewActivationCode).Return(activationCodeTimeout.Select(d => d.Ticks < 0))
@@ -140,7 +139,7 @@ namespace Connect.Account.ViewModels
 
 				model.SubmitButton.ClickCommand.Do(_ => currentlyExecutingSubmitAction.Value = true)
 				.Select(_ => currentPhase.Value)
-				.Switch(x =>
+				.Switch<Phase, IObservable<Unit>>(x =>
 				{
 					x.Case(Phase.SubmitAccountDetails).Return(this.SubmitAccountDetails(model, activationCodeExpirationDate));
 					x.Case(Phase.SubmitActivationCode).Return(this.SubmitActivationCode(model));
@@ -185,7 +184,7 @@ namespace Connect.Account.ViewModels
                 model.ErrorDescriptionLocalizedText = Translator.tr("Startup.RegisterScreen.ErrorReportDescription");
                 model.ErrorLinkButton = new FormElementButton();
                 model.ErrorLinkButton.ClickCommand.Subscribe(d => Application.OpenURL("mailto: support@company.example"));
-                model.ErrorLinkButton.Content.Value = Translator.tr("Startup.RegisterScreen.ErrorReportButton");
+                ((ReactiveProperty<string>) model.ErrorLinkButton.Content).Value = Translator.tr("Startup.RegisterScreen.ErrorReportButton");
 
                 model.SwitchRegitrationModeButton.ClickCommand.Subscribe(d =>
                 {

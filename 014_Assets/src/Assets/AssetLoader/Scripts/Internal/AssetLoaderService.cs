@@ -2,7 +2,7 @@ namespace Connect.AssetLoader.Internal
 {
 	using AssetLoader;
 	using Files;
-	using Networking.FileDownload;
+	using static Networking.FileDownload;
 	using Persistence.Entities;
 	using Settings;
 	using System;

@@ -1,4 +1,5 @@
 using System;
+using Connect.Files;
 using UniRx;
 
 namespace Connect.AssetLoader.Internal

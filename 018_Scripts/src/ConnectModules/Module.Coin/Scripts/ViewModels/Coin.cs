@@ -1,5 +1,4 @@
 using System;
-using Connect.GUISupport.Elements;
 using Connect.Items;
 using Connect.ScreenSpace;
 using Connect.ScreenSpace.ViewModels;
@@ -41,9 +40,8 @@ namespace Connect.Objects.Coin.ViewModels
             {
                 return new Memo(
                      Translator.tr("Objects.Coin.NYIMemo.Title"),
-                     new Memo.Element.MultiLineText(Translator.tr("Objects.Coin.NYIMemo.Description"))
-                     {
-                         LayoutInformation = SectionElement.LayoutInformation.Max()
+                     new object[] {
+                         new Memo.Element.MultiLineText(Translator.tr("Objects.Coin.NYIMemo.Description"))
                      },
                      Command.Create(ScreenSpaceViewStack.Clear)
                 );

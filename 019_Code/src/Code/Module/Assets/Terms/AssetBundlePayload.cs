@@ -10,6 +10,11 @@ namespace Connect.Shared.ProtoMessages.Chat {
   #region Enums
   public enum AssetBundleType {
     [pbr::OriginalName("tutorial_textures")] TutorialTextures = 0,
+    [pbr::OriginalName("TutorBot", PreferredAlias = false)] TutorBot = 0,
+    [pbr::OriginalName("Bot", PreferredAlias = false)] Bot = 0,
+    [pbr::OriginalName("Assets", PreferredAlias = false)] Assets = 0,
+    [pbr::OriginalName("Universal", PreferredAlias = false)] Universal = 0,
+    [pbr::OriginalName("SceneAsset", PreferredAlias = false)] SceneAsset = 0,
   }
 
   #endregion

@@ -11,6 +11,8 @@ namespace Connect.Shared.ProtoMessages.Videos {
   public enum VideoCategory {
     [pbr::OriginalName("Promo")] Promo = 0,
     [pbr::OriginalName("Tutorial")] Tutorial = 1,
+    [pbr::OriginalName("Notebook")] Notebook = 2,
+    [pbr::OriginalName("Advertisement")] Advertisement = 3,
   }
 
   #endregion

@@ -46,9 +46,9 @@ namespace Connect.Shared.ProtoMessages.Contacts {
 
     /// <summary>Field number for the "lastOnline" field.</summary>
     public const int LastOnlineFieldNumber = 2;
-    private global::Connect.Shared.ProtoMessages.Contacts.UnixTime lastOnline_;
+    private global::Connect.Shared.ProtoMessages.UnixTime lastOnline_;
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-    public global::Connect.Shared.ProtoMessages.Contacts.UnixTime LastOnline {
+    public global::Connect.Shared.ProtoMessages.UnixTime LastOnline {
       get { return lastOnline_; }
       set {
         lastOnline_ = value;
@@ -120,7 +120,7 @@ namespace Connect.Shared.ProtoMessages.Contacts {
       }
       if (other.lastOnline_ != null) {
         if (lastOnline_ == null) {
-          lastOnline_ = new global::Connect.Shared.ProtoMessages.Contacts.UnixTime();
+          lastOnline_ = new global::Connect.Shared.ProtoMessages.UnixTime();
         }
         LastOnline.MergeFrom(other.LastOnline);
       }
@@ -140,7 +140,7 @@ namespace Connect.Shared.ProtoMessages.Contacts {
           }
           case 18: {
             if (lastOnline_ == null) {
-              lastOnline_ = new global::Connect.Shared.ProtoMessages.Contacts.UnixTime();
+              lastOnline_ = new global::Connect.Shared.ProtoMessages.UnixTime();
             }
             input.ReadMessage(lastOnline_);
             break;
@@ -182,9 +182,9 @@ namespace Connect.Shared.ProtoMessages.Contacts {
 
     /// <summary>Field number for the "userId" field.</summary>
     public const int UserIdFieldNumber = 1;
-    private global::Connect.Shared.ProtoMessages.Contacts.UUID userId_;
+    private global::Connect.Shared.ProtoMessages.UUID userId_;
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-    public global::Connect.Shared.ProtoMessages.Contacts.UUID UserId {
+    public global::Connect.Shared.ProtoMessages.UUID UserId {
       get { return userId_; }
       set {
         userId_ = value;
@@ -264,7 +264,7 @@ namespace Connect.Shared.ProtoMessages.Contacts {
       }
       if (other.userId_ != null) {
         if (userId_ == null) {
-          userId_ = new global::Connect.Shared.ProtoMessages.Contacts.UUID();
+          userId_ = new global::Connect.Shared.ProtoMessages.UUID();
         }
         UserId.MergeFrom(other.UserId);
       }
@@ -286,7 +286,7 @@ namespace Connect.Shared.ProtoMessages.Contacts {
             break;
           case 10: {
             if (userId_ == null) {
-              userId_ = new global::Connect.Shared.ProtoMessages.Contacts.UUID();
+              userId_ = new global::Connect.Shared.ProtoMessages.UUID();
             }
             input.ReadMessage(userId_);
             break;

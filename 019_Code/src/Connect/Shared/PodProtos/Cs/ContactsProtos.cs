@@ -256,9 +256,9 @@ namespace Connect.Shared.ProtoMessages.Contacts {
 
     /// <summary>Field number for the "requesteruserid" field.</summary>
     public const int RequesterUserIdFieldNumber = 1;
-    private global::Connect.Shared.ProtoMessages.Contacts.UUID requesterUserId_;
+    private global::Connect.Shared.ProtoMessages.UUID requesterUserId_;
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
-    public global::Connect.Shared.ProtoMessages.Contacts.UUID RequesterUserId {
+    public global::Connect.Shared.ProtoMessages.UUID RequesterUserId {
       get { return requesterUserId_; }
       set {
         requesterUserId_ = value;
@@ -338,7 +338,7 @@ namespace Connect.Shared.ProtoMessages.Contacts {
       }
       if (other.requesterUserId_ != null) {
         if (requesterUserId_ == null) {
-          requesterUserId_ = new global::Connect.Shared.ProtoMessages.Contacts.UUID();
+          requesterUserId_ = new global::Connect.Shared.ProtoMessages.UUID();
         }
         RequesterUserId.MergeFrom(other.RequesterUserId);
       }
@@ -357,7 +357,7 @@ namespace Connect.Shared.ProtoMessages.Contacts {
             break;
           case 10: {
             if (requesterUserId_ == null) {
-              requesterUserId_ = new global::Connect.Shared.ProtoMessages.Contacts.UUID();
+              requesterUserId_ = new global::Connect.Shared.ProtoMessages.UUID();
             }
             input.ReadMessage(requesterUserId_);
             break;

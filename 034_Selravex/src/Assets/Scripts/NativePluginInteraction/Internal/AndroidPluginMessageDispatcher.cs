@@ -4,6 +4,8 @@ using Connect.Logging;
 using Connect.NativePluginInteraction.Messages;
 using ProtoBuf;
 using System.IO;
+using Connect.UnityBridge.Provider;
+using Zenject;
 
 namespace Connect.NativePluginInteraction.Internal
 {
@@ -11,6 +13,15 @@ namespace Connect.NativePluginInteraction.Internal
     {
         public IObservable<MessageWrapper> OnNativePluginMessageReceived { get { return _onNativePluginMessageReceived; } }
         private readonly Subject<MessageWrapper> _onNativePluginMessageReceived = new Subject<MessageWrapper>();
+
+        [Inject]
+        private void ListenToNativePlugins(INativePluginMessageProvider provider)
+        {
+            provider.OnNativePluginMessageReceived
+                .Select(Deserialize)
+                .Do(OnNewNativePluginMessage)
+                .Subscribe(_onNativePluginMessageReceived.OnNext);
+        }
 
         private MessageWrapper Deserialize(string serializedMessage)
         {

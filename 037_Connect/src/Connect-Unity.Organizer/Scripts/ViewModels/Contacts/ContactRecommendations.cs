@@ -67,7 +67,7 @@ namespace Connect.Organizer.ViewModels.Contacts
                     Enumerable.Range(0, results.Length)
                         .Select(index => ContactRecommendationsEntryBuilder.Build(results, index, (info) =>
                         {
-                            ContactService.AddContact(NetworkUser.FromConnectUserID(info.ConnectUserID), ContactCategoryType.Recommended);
+                            ContactService.AddContact(NetworkUser.FromConnectUserID(info.ConnectUserID), ContactCategoryType.Public);
                             
                             resultsProp.Value = results.Except(info).ToArray();
                         }))

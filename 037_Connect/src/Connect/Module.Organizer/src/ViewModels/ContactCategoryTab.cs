@@ -28,6 +28,9 @@ namespace Connect.Organizer.ViewModels
         // Es ist Default vom Design
         public IReadOnlyReactiveProperty<bool> IsBold { get; private set; }
 
+        // Zahl am Tab (z.B. Anfragen)
+        public IReadOnlyReactiveProperty<int> BadgeNumber { get; private set; }
+
         // Wird von ContactList aufgerufen
         public ReactiveCommand ClickCommand { get; private set; }
 
@@ -49,10 +52,25 @@ namespace Connect.Organizer.ViewModels
                     Label = label ?? GetTranslatedLabel(categoryType),
                     IsPulledDown = isPulledDown ?? new ReactiveProperty<bool>(false),
                     IsBold = isBold ?? new ReactiveProperty<bool>(false),
+                    BadgeNumber = new ReactiveProperty<int>(0),
                     ClickCommand = isInEditMode == null ? new ReactiveCommand() : new ReactiveCommand(isInEditMode.IsFalse(), true),
                 };
                 if (clickAction != null)
                     tab.ClickCommand.Subscribe(clickAction);
+                return tab;
+            }
+
+            //für Filter-Tabs (Kontaktliste, Nachrichten): angehakt, wenn die Kategorie gefiltert wird
+            public ContactCategoryTab Build(
+                ContactCategoryType cat,
+                [CanBeNull] IReadOnlyReactiveProperty<string> label,
+                IReadOnlyReactiveProperty<bool> filterIsChecked,
+                [CanBeNull] IReadOnlyReactiveProperty<int> badgeNumber,
+                Action action)
+            {
+                var tab = Build(cat, label, isPulledDown: filterIsChecked, clickAction: action);
+                if (badgeNumber != null)
+                    tab.BadgeNumber = badgeNumber;
                 return tab;
             }
 
@@ -70,6 +88,7 @@ namespace Connect.Organizer.ViewModels
                     Label = proxyTab.Select(tab => tab?.Label ?? GetTranslatedLabel(categoryType)).Then(s => s).ToReactiveProperty(),
                     IsPulledDown = proxyTab.Select(tab => tab?.IsPulledDown ?? Observable.Return(false)).Then(s => s).ToReactiveProperty(),
                     IsBold = proxyTab.Select(tab => tab?.IsBold ?? Observable.Return(false)).Then(s => s).ToReactiveProperty(),
+                    BadgeNumber = proxyTab.Select(tab => tab?.BadgeNumber ?? Observable.Return(0)).Then(s => s).ToReactiveProperty(),
                     ClickCommand = new ReactiveCommand().WithSubscription(() =>
                     {
                         proxyTab.Value?.ClickCommand?.Execute();
@@ -80,14 +99,14 @@ namespace Connect.Organizer.ViewModels
             {
                 switch (categoryType)
                 {
-                    case ContactCategoryType.Contacts:
-                        return Translator.tr2(R.Contacts);
-                    case ContactCategoryType.Chatrooms:
-                        return Translator.tr2(R.Chatrooms);
-                    case ContactCategoryType.BrowsePublicChatrooms:
-                        return Translator.tr2(R.BrowsePublicChatrooms);
-                    case ContactCategoryType.InvitationsInbox:
-                        return Translator.tr2(R.InvitationsInbox);
+                    case ContactCategoryType.Private:
+                        return Translator.tr2(R.Private);
+                    case ContactCategoryType.Friends:
+                        return Translator.tr2(R.Friends);
+                    case ContactCategoryType.Colleagues:
+                        return Translator.tr2(R.Colleagues);
+                    case ContactCategoryType.Public:
+                        return Translator.tr2(R.Public);
                     default:
                         throw new ArgumentOutOfRangeException(nameof(categoryType), categoryType, null);
                 }

@@ -23,6 +23,8 @@ using FluentNHibernate.Conventions.Inspections;
 
 namespace Connect.Persistence.Internal
 {
+	using Configuration = NHibernate.Cfg.Configuration;
+
 	internal class DatabaseConfiguration : IAppUpdateListener
 	{
 		[Inject] private DatabaseThread DatabaseThread;
@@ -93,7 +95,7 @@ namespace Connect.Persistence.Internal
 				{
 					ConfigurationFile deserialized;
 					using (FileStream file = File.Open(dbConfigurationFilePath, FileMode.Open, FileAccess.Read))
-						deserialized = new BinaryFormatter().Deserialize(file) as ConfigurationFile;
+						deserialized = new BinaryFormatter { SurrogateSelector = new ReflectionSurrogateSelector() }.Deserialize(file) as ConfigurationFile;
 
 					if (deserialized.AppVersion == appVersion)
 						return deserialized;
@@ -112,7 +114,7 @@ namespace Connect.Persistence.Internal
 			var configurationFile = new ConfigurationFile { AppVersion = appVersion, NHibernateConfiguration = nhConfiguration, KeyByEntityType = NHibernateSucks.KeyByEntityType };
 
 			using (FileStream file = File.Open(dbConfigurationFilePath, FileMode.CreateNew, FileAccess.Write))
-				new BinaryFormatter().Serialize(file, configurationFile);
+				new BinaryFormatter { SurrogateSelector = new ReflectionSurrogateSelector() }.Serialize(file, configurationFile);
 
 			return configurationFile;
 		}
@@ -129,7 +131,7 @@ namespace Connect.Persistence.Internal
 
 		private static IPersistenceConfigurer SelectDatabaseProvider()
 		{
-			return MonoSQLiteConfiguration.Standard.UsingFile(dbFilePath);
+			return MsSqliteConfiguration.Standard.UsingFile(dbFilePath);
 		}
 
 		private static void BuildMappings(MappingConfiguration m)

@@ -1,4 +1,7 @@
+using Connect.AssetLoader;
 using Connect.GUISupport;
+using Connect.StickerGallery.ViewModels;
+using Connect.Utilities;
 
 namespace Connect.StickerGallery
 {
@@ -7,6 +10,12 @@ namespace Connect.StickerGallery
         public StickerViewStack()
             : base("Sticker3d")
         {
+        }
+
+        /// <summary>Shows the sticker's 3D form; clicking it closes it.</summary>
+        public void Push(StickerManifestation manifestation, AssetUri assetUri)
+        {
+            Load(new Sticker3d(assetUri, Command.Create(Clear)));
         }
     }
 }

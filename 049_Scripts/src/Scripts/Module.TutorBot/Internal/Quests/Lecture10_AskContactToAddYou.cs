@@ -1,5 +1,4 @@
 using Connect.Actors;
-using Connect.Common.Asset;
 using Connect.Shared.ProtoMessages;
 using Connect.Shared.ProtoMessages.Chat;
 using Connect.Translation;
@@ -7,7 +6,6 @@ using Connect.UnityBridge.Provider;
 using Connect.Utilities.Assertions;
 using Connect.Utilities.ExtensionMethods.Reactive;
 using UniRx;
-using Connect.Shared.ProtoMessages.Navigation;
 using Connect.DependencyInjection;
 
 namespace Connect.TutorBot.Internal.Quests

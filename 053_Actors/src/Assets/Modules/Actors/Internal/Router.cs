@@ -17,6 +17,7 @@ using Connect.Utilities.Extensions;
 using Google.Protobuf;
 using UniRx;
 using Zenject;
+using Enums = Connect.ServerProxy._Generated.Enums;
 
 namespace Connect.Actors.Internal
 {

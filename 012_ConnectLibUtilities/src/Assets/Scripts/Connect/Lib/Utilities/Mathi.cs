@@ -6,7 +6,7 @@ namespace Connect.Utilities
 {
     public static class Mathi
     {
-        public static int CeilDiv(int dividend, int divisor) =>
+        public static int CeilDiv(this int dividend, int divisor) =>
             (dividend + divisor - 1) / divisor;
         public static int FloorDiv(int dividend, int divisor) =>
             dividend / divisor;

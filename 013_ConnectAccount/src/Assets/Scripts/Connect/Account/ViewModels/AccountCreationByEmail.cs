@@ -97,7 +97,7 @@ namespace Connect.Account.ViewModels
 					});
 
 				currentPhase
-					.Switch(x =>
+					.Switch<Phase, string>(x =>
 					{
 						x.Case(Phase.SubmitAccountDetails).Return(Translator.tr2(R.StartupRegisterScreenRequestSubmit));
 
@@ -114,7 +114,7 @@ namespace Connect.Account.ViewModels
 				var currentlyExecutingSubmitAction = new ReactiveProperty<bool>(false);
 				ObservableUtils
 					.AllTrue(currentlyExecutingSubmitAction.IsFalse(), currentPhase
-						.Switch(x =>
+						.Switch<Phase, bool>(x =>
 						{
 							x.Case(Phase.SubmitAccountDetails).Return(model.EmailAddress.Text.IsNotNullOrEmpty());
 
@@ -130,7 +130,7 @@ namespace Connect.Account.ViewModels
 				model.SubmitButton.ClickCommand
 					.Do(_ => currentlyExecutingSubmitAction.Value = true)
 					.Select(_ => currentPhase.Value)
-					.Switch(x =>
+					.Switch<Phase, IObservable<Unit>>(x =>
 					{
 						x.Case(Phase.SubmitAccountDetails).Return(SubmitAccountDetails(model, activationCodeExpirationDate));
 
@@ -144,7 +144,7 @@ namespace Connect.Account.ViewModels
 				model.ErrorLinkButton = new FormElementButton();
 
 				model.ErrorLinkButton.ClickCommand.Subscribe(_ => Application.OpenURL("mailto: support@helpdesk.example"));
-				model.ErrorLinkButton.Content.Value = Translator.tr("Startup.RegisterScreen.ErrorReportButton");
+				((ReactiveProperty<string>) model.ErrorLinkButton.Content).Value = Translator.tr("Startup.RegisterScreen.ErrorReportButton");
 
 				model.SwitchRegitrationModeButton.ClickCommand
 					.Subscribe(_ => ScreenSpaceViewStack.Load(AccountCreationBuilder.Build()));

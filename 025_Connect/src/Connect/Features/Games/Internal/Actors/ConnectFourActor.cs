@@ -76,6 +76,7 @@ namespace Connect.Games.Internal.Actors
                     LocalPlayerWon = _game.Winner.Value == ConnectFourGameLogic.Player.Local,
                     WinningIndices = _game.WinningIndices
                 });
+                _canRestart.Value = true;
             }
 
             ItsMyTurn.Value = _game.ItsMyTurn;

@@ -15,7 +15,6 @@ using Connect.Utilities;
 using Connect.Utilities.Assertions;
 using Connect.Utilities.Collections;
 using Connect.Utilities.ExtensionMethods;
-using Connect.Utilities.ExtensionMethods.String;
 using Connect.Utilities.ExtensionMethods.Reactive;
 using UniRx;
 using UnityEngine;
@@ -158,11 +157,10 @@ namespace Connect.MessengerNetwork.Connect.Models
 					canExecute,
 					() =>
 					{
-						var options = new ChatLoadOptions{Count = 20};
-						if (messages.Count > 0) options.BeforeID = messages.First().ID;
-						var t = ChatSystem.LoadMessages(conversationID, options);
-						t.OnResult = qr => qr.Get().Select(ConnectMessageBuilder.Build).Subscribe(messageSource.OnNext);
-						t.Execute();
+						long? beforeConversationIndex = null;
+						if (messages.Count > 0) beforeConversationIndex = messages.First().ConversationIndex;
+						ChatSystem.LoadMessages(conversationID, 20, beforeConversationIndex)
+						          .Subscribe(qr => qr.Select(ConnectMessageBuilder.Build).ForEach(messageSource.OnNext));
 					}
 				);
 			}
@@ -182,7 +180,7 @@ namespace Connect.MessengerNetwork.Connect.Models
 			{
 				return Command.Create<URL>(url =>
 				                           {
-					                           url.GetRescaledImageURL(1024)
+					                           TextureUtils.GetRescaledImageURL(url, 1024)
 					                              .Select(rescaledUrl =>
 					                                      {
 						                                      var image = new WWW(rescaledUrl.Url).texture;

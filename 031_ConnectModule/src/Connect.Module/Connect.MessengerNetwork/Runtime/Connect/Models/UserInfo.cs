@@ -34,7 +34,7 @@ namespace Connect.MessengerNetwork.Connect.Models
 				       {
 					       NetworkUserID = userID.ToString(),
 					       UserName = user.Name,
-					       Photo = user.PhotoURL.LoadScaledFromURL(),
+					       Photo = TextureUtils.LoadScaledFromURL(user.PhotoURL),
 					       OnlineStatus = user.OnlineStatus,
 				       };
 			}

@@ -59,7 +59,7 @@ namespace Connect.MessengerNetwork.Facebook.Models
 			[Inject] private FacebookMessage.Builder FacebookMessageBuilder;
 			[InjectOptional] private AndroidToastPlugin AndroidToastPlugin;
 
-			public FacebookConversation Build(string conversationId, IUserInfo chatPartner, int? messageCount)
+			public FacebookConversation Build(string conversationId, IUserInfo chatPartner, int? messageCount = null)
 			{
 				var props = ConversationProperties.Create(FacebookUserRepository.LocalUser);
 

@@ -31,7 +31,7 @@ namespace Connect.MessengerNetwork.Facebook.Models
 
 		internal class Builder
 		{
-			public FacebookUserInfo Build(User u)
+			public FacebookUserInfo Build(MultiMessenger.Protobuf.User u)
 			{
 				var imageCacheLarge = new CroppedTextureCache(u.ImageSrc.ToURL());
 				var imageCacheSmall = new CroppedTextureCache(u.ImageThumbSrc.ToURL());

@@ -73,7 +73,12 @@ namespace Connect.NativePluginInteraction.Plugins
             gallery,
             video,
             videoGallery,
-            gif
+            gif,
+
+            AlbumButton = gallery,
+            PictureButton = camera,
+            StickerButton = sticker,
+            EmojiButton = sticker3d
         }
 
         public IObservable<SpecialButton> KeyboardShortcut =>

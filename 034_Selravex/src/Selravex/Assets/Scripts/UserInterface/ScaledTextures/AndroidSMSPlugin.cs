@@ -7,6 +7,7 @@ using Connect.UnityBridge;
 using Connect.Utilities;
 using Connect.Utilities.ExtensionMethods.Reactive;
 using ProtoBuf;
+using Random = Connect.Utilities.Random;
 using UniRx;
 
 namespace Connect.NativePluginInteraction.Plugins

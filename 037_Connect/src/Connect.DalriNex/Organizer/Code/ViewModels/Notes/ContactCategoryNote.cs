@@ -88,13 +88,13 @@ namespace Connect.Organizer.ViewModels.Notes
             {
                 switch (ccType)
                 {
-                    case ContactCategoryType.ContactCategoryPrivate:
+                    case ContactCategoryType.Private:
                         return ContactColorsProvider.GetPrivateColor();
-                    case ContactCategoryType.ContactCategoryFriends:
+                    case ContactCategoryType.Friends:
                         return ContactColorsProvider.GetFriendsColor();
-                    case ContactCategoryType.ContactCategoryColleagues:
+                    case ContactCategoryType.Colleagues:
                         return ContactColorsProvider.GetColleaguesColor();
-                    case ContactCategoryType.ContactCategoryPublic:
+                    case ContactCategoryType.Public:
                         return ContactColorsProvider.GetPublicColor();
                     default:
                         throw new ArgumentOutOfRangeException("ccType", ccType, null);

@@ -52,11 +52,22 @@ namespace Connect.Organizer.ViewModels.Chat
             public Builder() { }
 
 
+            public ChatOverview Build()
+            {
+                return new ChatOverview(
+                    GetContactCategoryTabs(),
+                    Translator.tr2(R.ConversationsTitle),
+                    GetConversationInfos(),
+                    Command.Create(() => MessengerNetworkService.LoadMoreConversations())
+                );
+            }
+
+
             ContactCategoryTab[] GetContactCategoryTabs()
             {
                 return EnumUtils.AsArray<ContactCategoryType>().Select(cat =>
                 {
-                    var label = cat == ContactCategoryType.OTHER ? TR.filter : null;
+                    IReadOnlyReactiveProperty<string> label = null;
                     return ContactCategoryTabBuilder.Build(
                         cat: cat,
                         label: (IReadOnlyReactiveProperty<string>)label,

@@ -88,7 +88,7 @@ namespace Connect.Organizer.ViewModels.Contacts
             {
                 return EnumUtils.AsArray<ContactCategoryType>().Select(cat =>
                 {
-                    var label = cat == ContactCategoryType.OTHER ? TR.filter : null;
+                    IReadOnlyReactiveProperty<string> label = null;
                     return ContactCategoryTabBuilder.Build(
                         cat: cat,
                         label: (IReadOnlyReactiveProperty<string>)label,
@@ -105,7 +105,7 @@ namespace Connect.Organizer.ViewModels.Contacts
 			FormElementLabelButton GetHeaderButton()
 			{
 				return new FormElementLabelButton(
-					label: TR.contacts.ToReactiveProperty()
+					buttonText: Translator.tr2(R.ContactListTitle)
 				);
 			}
 

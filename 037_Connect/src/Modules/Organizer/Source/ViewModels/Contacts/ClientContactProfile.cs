@@ -99,13 +99,13 @@ namespace Connect.Organizer.ViewModels.Contacts
 			private ContactCategoryTab[] GetContactCategoryTabs(ContactInfo contactInfo)
 			{
 				return EnumUtils.AsArray<ContactCategoryType>().Select(cat => {
-					IReadOnlyReactiveProperty<string> labelValue = cat == ContactCategoryType.PublicContact ? Translator.tr2(R.PublicContact) : null;
+					IReadOnlyReactiveProperty<string> labelValue = cat == ContactCategoryType.Public ? Translator.tr2(R.PublicContact) : null;
 					ReactiveProperty<bool> isInCategory = contactInfo.AssignedCategories.Select(cats => cats.Contains(cat)).ToReactiveProperty();
 					ReactiveProperty<bool> isInCategoryReverse = contactInfo.ReverseCategories.Select(cats => cats.Contains(cat)).ToReactiveProperty();
 					// Public cannot be on the reverse list:
-					if (cat == ContactCategoryType.PublicContact) isInCategoryReverse.Value = false;
+					if (cat == ContactCategoryType.Public) isInCategoryReverse.Value = false;
 
-					Action tickCommand = cat == ContactCategoryType.PublicContact
+					Action tickCommand = cat == ContactCategoryType.Public
 						? (Action) (() => ShowContactRemoveMemo(contactInfo))
 						: () => ShowContactToggleCategoryMemo(contactInfo, cat, isInCategory, isInCategoryReverse);
 
@@ -133,10 +133,10 @@ namespace Connect.Organizer.ViewModels.Contacts
 			{
 				switch (ccType)
 				{
-					case ContactCategoryType.PrivateContact:	return ContactColorsProvider.GetPrivateColor();
-					case ContactCategoryType.FriendsContact:	return ContactColorsProvider.GetFriendsColor();
-					case ContactCategoryType.ColleaguesContact:	return ContactColorsProvider.GetColleaguesColor();
-					case ContactCategoryType.PublicContact:		return ContactColorsProvider.GetPublicColor();
+					case ContactCategoryType.Private:	return ContactColorsProvider.GetPrivateColor();
+					case ContactCategoryType.Friends:	return ContactColorsProvider.GetFriendsColor();
+					case ContactCategoryType.Colleagues:	return ContactColorsProvider.GetColleaguesColor();
+					case ContactCategoryType.Public:		return ContactColorsProvider.GetPublicColor();
 					default: throw new ArgumentOutOfRangeException(nameof(ccType), ccType, null);
 				}
 			}

@@ -2,6 +2,8 @@ using Connect.Persistence.Entities;
 using Connect.Persistence.Types;
 
 namespace Connect.Persistence.Contexts {
+    using Account = Connect.Persistence.Entities.Account;
+
     public class ClientContext : DbContext {
         #region Database Tables
 

@@ -18,6 +18,15 @@ namespace Connect.Persistence.Types {
         private ObservableEntity() {
         }
 
+        /// <summary>
+        /// Observes the entity with the given key; it is created with the factory and saved, if it is not in the database yet.
+        /// </summary>
+        public static ObservableEntity<T> ObserveOrCreate(object key, Func<T> factoryFunc) {
+            var observableEntity = new ObservableEntity<T>();
+            Database.GetOrCreate(key, factoryFunc).Subscribe(entity => observableEntity._entity.OnNext(entity));
+            return observableEntity;
+        }
+
         public IDisposable Subscribe(IObserver<T> observer) {
             return _entity.Subscribe(observer);
         }

@@ -7,7 +7,6 @@ using Connect.GUISupport;
 using Connect.Persistence.Entities;
 using Connect.Persistence.Contexts;
 using Connect.Persistence.Types;
-using Connect.ServerProxy.WebServices;
 using Connect.ServerProxy._Generated.WebServices;
 using Connect.Actors;
 using Connect.Shared.ProtoMessages;
@@ -55,8 +54,8 @@ namespace Connect.Profiles.Internal
 					this.ProfileLabelRepository.SetProfileLabelValue(dto.ProfileLabelId, dto.Value);
 
 					setPermissionHelper(ContactCategoryType.Private, dto.IsVisiblePrivate);
-					setPermissionHelper(ContactCategoryType.Friend, dto.IsVisibleFriends);
-					setPermissionHelper(ContactCategoryType.Colleague, dto.IsVisibleColleagues);
+					setPermissionHelper(ContactCategoryType.Friends, dto.IsVisibleFriends);
+					setPermissionHelper(ContactCategoryType.Colleagues, dto.IsVisibleColleagues);
 					setPermissionHelper(ContactCategoryType.Public, dto.IsVisiblePublic);
 
 					void setPermissionHelper(ContactCategoryType ccType, bool isVisible)

@@ -6,7 +6,6 @@ using Connect.GUISupport;
 using Connect.Persistence.Entities;
 using Connect.Persistence.Contexts;
 using Connect.Persistence.Types;
-using Connect.ServerProxy.WebServices;
 using Connect.ServerProxy._Generated.WebServices;
 using Connect.Shared.Status;
 using Connect.Shared.ProtoMessages.Contacts;

@@ -8,7 +8,6 @@ using Connect.GUISupport;
 using Connect.Persistence.Entities;
 using Connect.Persistence.Contexts;
 using Connect.Persistence.Types;
-using Connect.ServerProxy.WebServices;
 using Connect.ServerProxy._Generated.WebServices;
 using Connect.ServerProxy._Generated.DTOs;
 using Zenject;
@@ -42,7 +41,7 @@ namespace Connect.Profiles.Internal
 			{
 				FileID = photoFileID,
 				FileName = Path.GetFileName(photoFilePath),
-				Content = File.ReadAllBytes(photoFilePath),
+				Content = System.IO.File.ReadAllBytes(photoFilePath),
 			};
 
 			this.ProfileWebService.UpdateProfilePhoto( fileDTO).Subscribe();

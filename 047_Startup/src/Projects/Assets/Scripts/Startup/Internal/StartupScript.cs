@@ -14,7 +14,6 @@ using Connect.ThreadSupport;
 using Connect.TranslationImpl;
 using Connect.UnityBridge;
 using Connect.UnityBridge.Provider;
-using Connect.UnityBridge.ScriptableObjects;
 using Connect.Utilities;
 using Connect.Utilities.ExtensionMethods;
 using Connect.Utilities.ExtensionMethods.Reactive;
@@ -104,7 +103,7 @@ namespace Connect.Startup
 
 			Device.Initialize();
 			Storage.Initialize();
-			MainThread.Initialize();
+			UnityBridge.MainThread.Initialize();
 
 			Observable.Timer(TimeSpan.Zero).Subscribe();
 			NetworkStatus.IsServerReachable.Take(1).Subscribe();

@@ -9,6 +9,7 @@ using Connect.Utilities.ExtensionMethods.Reactive;
 using Connect.Utilities.Types;
 using UniRx;
 using UnityEngine;
+using Zenject;
 
 namespace Connect.Startup.ViewModels
 {

@@ -1,7 +1,5 @@
 using System;
-using Connect.I18N;
 using Connect.GUISupport;
-using Connect.GUISupport.Widgets;
 using UniRx;
 using Connect.ScreenSpace;
 using Zenject;

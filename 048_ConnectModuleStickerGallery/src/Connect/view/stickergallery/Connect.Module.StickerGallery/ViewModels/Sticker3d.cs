@@ -1,8 +1,6 @@
 using UniRx;
 using Connect.AssetLoader;
 using Connect.GUISupport;
-using Connect.GUISupport.Widgets;
-using Connect.I18N;
 
 namespace Connect.StickerGallery.ViewModels
 {

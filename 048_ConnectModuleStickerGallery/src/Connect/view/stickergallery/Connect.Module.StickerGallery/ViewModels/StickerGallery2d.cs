@@ -2,8 +2,6 @@ using System;
 using UniRx;
 using Connect.AssetLoader;
 using Connect.GUISupport;
-using Connect.GUISupport.Widgets;
-using Connect.I18N;
 using Connect.Utilities.ExtensionMethods.Reactive;
 
 namespace Connect.StickerGallery.ViewModels
@@ -24,6 +22,26 @@ namespace Connect.StickerGallery.ViewModels
 
         internal class Builder
         {
+            public StackedViewModel Build(IObserver<StickerManifestation> observer)
+            {
+                StickerGallery2d vm = null;
+                var sendStickerCommand = new ReactiveCommand<StickerManifestation>();
+                sendStickerCommand.Subscribe(sticker =>
+                {
+                    observer.OnNext(sticker);
+                    observer.OnCompleted();
+                });
+                vm = new StickerGallery2d(
+                    sendStickerCommand,
+                    () =>
+                    {
+                        // completing ends the selection, whose disposal goes back once more: the stack pops once
+                        vm.GoBackEnabled.Value = false;
+                        observer.OnCompleted();
+                    }
+                );
+                return vm;
+            }
         }
     }
 }

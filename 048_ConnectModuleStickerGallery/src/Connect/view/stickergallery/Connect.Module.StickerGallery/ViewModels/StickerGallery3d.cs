@@ -21,6 +21,26 @@ namespace Connect.StickerGallery.ViewModels
 
         internal class Builder
         {
+            public StackedViewModel Build(IObserver<StickerManifestation> observer)
+            {
+                StickerGallery3d vm = null;
+                var sendStickerCommand = new ReactiveCommand<StickerManifestation>();
+                sendStickerCommand.Subscribe(sticker =>
+                {
+                    observer.OnNext(sticker);
+                    observer.OnCompleted();
+                });
+                vm = new StickerGallery3d(
+                    sendStickerCommand,
+                    () =>
+                    {
+                        // completing ends the selection, whose disposal goes back once more: the stack pops once
+                        vm.GoBackEnabled.Value = false;
+                        observer.OnCompleted();
+                    }
+                );
+                return vm;
+            }
         }
     }
 }

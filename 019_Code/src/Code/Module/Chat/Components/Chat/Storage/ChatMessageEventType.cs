@@ -18,6 +18,12 @@ namespace Connect.Shared.ProtoMessages.Chat {
     [pbr::OriginalName("seen_by_receiver")] SeenByReceiver = 3,
     [pbr::OriginalName("edited")] Edited = 4,
     [pbr::OriginalName("deleted")] Deleted = 5,
+    [pbr::OriginalName("ChatMessageAdded", PreferredAlias = false)] ChatMessageAdded = 0,
+    [pbr::OriginalName("ChatMessageReceivedByServer", PreferredAlias = false)] ChatMessageReceivedByServer = 1,
+    [pbr::OriginalName("ChatMessageReceivedByReceiver", PreferredAlias = false)] ChatMessageReceivedByReceiver = 2,
+    [pbr::OriginalName("ChatMessageSeenByReceiver", PreferredAlias = false)] ChatMessageSeenByReceiver = 3,
+    [pbr::OriginalName("ChatMessageUpdated", PreferredAlias = false)] ChatMessageUpdated = 4,
+    [pbr::OriginalName("ChatMessageDeleted", PreferredAlias = false)] ChatMessageDeleted = 5,
   }
 
   #endregion

@@ -16,6 +16,9 @@ namespace Connect.Shared.ProtoMessages.Chat {
     [pbr::OriginalName("sticker2d")] Sticker2D = 0,
     /// <summary>3D sticker for 3D chat</summary>
     [pbr::OriginalName("sticker3d")] Sticker3D = 1,
+    [pbr::OriginalName("TWO_D", PreferredAlias = false)] TWO_D = 0,
+    [pbr::OriginalName("ST_2D", PreferredAlias = false)] ST_2D = 0,
+    [pbr::OriginalName("THREE_D", PreferredAlias = false)] THREE_D = 1,
   }
 
   #endregion

@@ -25,6 +25,9 @@ namespace Connect.Shared.ProtoMessages.Profile {
     [pbr::OriginalName("time_range")] TimeRange = 10,
     [pbr::OriginalName("boolean")] Boolean = 11,
     [pbr::OriginalName("computed")] Computed = 12,
+    [pbr::OriginalName("ProfileTextField", PreferredAlias = false)] ProfileTextField = 0,
+    [pbr::OriginalName("DateOfBirth", PreferredAlias = false)] DateOfBirth = 7,
+    [pbr::OriginalName("DifferentiateByPermission", PreferredAlias = false)] DifferentiateByPermission = 12,
   }
 
   #endregion

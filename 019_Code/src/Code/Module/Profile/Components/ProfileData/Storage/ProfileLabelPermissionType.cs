@@ -14,6 +14,10 @@ namespace Connect.Shared.ProtoMessages.Profile {
   public enum ProfileLabelPermissionType {
     [pbr::OriginalName("Always")] Always = 0,
     [pbr::OriginalName("Never")] Never = 1,
+    [pbr::OriginalName("Visible", PreferredAlias = false)] Visible = 0,
+    [pbr::OriginalName("ShowToCategory", PreferredAlias = false)] ShowToCategory = 0,
+    [pbr::OriginalName("Official", PreferredAlias = false)] Official = 0,
+    [pbr::OriginalName("Hidden", PreferredAlias = false)] Hidden = 1,
   }
 
   #endregion

@@ -16,7 +16,7 @@ namespace Connect.Shared.ProtoMessages.MessengerNetwork {
 
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
         public static pbr::MessageDescriptor Descriptor {
-            get { return global::Connect.Shared.ProtoMessages.MessengerNetwork.MessengerNetworkReflection.Descriptor.MessageTypes[8]; }
+            get { return global::Connect.Shared.ProtoMessages.MessengerNetwork.MessengerNetworkReflection.Descriptor.MessageTypes[0]; }
         }
 
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute]

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Connect.Common;
-using Connect.Lib.DependencyInjection;
+using Connect.DependencyInjection;
 using Connect.MessengerNetwork.Interfaces;
 using Connect.MessengerNetwork.Models;
 using Connect.NativePluginInteraction.Plugins;

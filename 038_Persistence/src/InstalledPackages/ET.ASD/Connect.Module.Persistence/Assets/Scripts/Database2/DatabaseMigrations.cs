@@ -6,6 +6,8 @@ using NHibernate.Cfg;
 using NHibernate.Tool.hbm2ddl;
 
 namespace Connect.Persistence.Internal {
+    using Configuration = NHibernate.Cfg.Configuration;
+
     /// <summary>
     /// This class is applying the database migrations.
     /// All entries in the Migrations array are applied as SQL statements agains the database.

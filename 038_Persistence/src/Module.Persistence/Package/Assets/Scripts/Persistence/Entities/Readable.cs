@@ -8,7 +8,7 @@ namespace Connect.Persistence.Entities
 	{
 		public enum ReadableType
 		{
-			Book, Magazine
+			Book, Magazine, Binder
 		}
 		[Key] public Guid ID { get; set; }
 

@@ -91,8 +91,8 @@ namespace Connect.MessengerNetwork.Models
                     conversation.ConversationStatus.Then(s =>
                     {
                         var type = s.StatusType;
-                        if (type == Common.ConversationStatusType.Off)
-                            return Connect.Utilities.ExtensionMethods.Reactive.Extensions.YieldObservable<Sprite>(null);
+                        if (type == Common.ConversationStatusType.Responded)
+                            return global::Connect.Utilities.ExtensionMethods.Reactive.Extensions.YieldObservable<Sprite>(null);
                         
                         var color = type.GetNotificationCountColor();
                         return NotificationCountSpriteProvider.GetNotificationCountSprite(NotificationCountShape.SingleCharacter, color);

@@ -16,12 +16,12 @@ namespace Connect.MessengerNetwork.Types
         {
             switch (StatusType)
             {
-                case Common.ConversationStatusType.Off:
+                case Common.ConversationStatusType.Responded:
                     return 0;
-                case Common.ConversationStatusType.Unanswered:
-                case Common.ConversationStatusType.Answered:
+                case Common.ConversationStatusType.NotAnswered:
+                case Common.ConversationStatusType.NotResponded:
                     return NumMessageSinceMyLastResponse;
-                case Common.ConversationStatusType.Unread:
+                case Common.ConversationStatusType.NotRead:
                     return NumMessagesUnread;
                 default:
                     throw new ArgumentOutOfRangeException();

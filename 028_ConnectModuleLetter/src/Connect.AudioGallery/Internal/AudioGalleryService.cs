@@ -1,0 +1,6 @@
+namespace Connect.AudioGallery.Internal
+{
+    internal class AudioGalleryService : IAudioGalleryService
+    {
+    }
+}

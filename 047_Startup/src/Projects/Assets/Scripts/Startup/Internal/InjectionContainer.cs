@@ -1,8 +1,0 @@
-using System;
-
-namespace Connect.Startup.ViewModels
-{
-	class InjectAttribute : Attribute
-	{
-	}
-}

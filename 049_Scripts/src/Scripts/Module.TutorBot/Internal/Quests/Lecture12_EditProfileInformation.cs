@@ -1,0 +1,71 @@
+using Connect.Shared.ProtoMessages;
+using Connect.Shared.ProtoMessages.Chat;
+using Connect.Translation;
+using Connect.Utilities.ExtensionMethods.Reactive;
+using UniRx;
+
+namespace Connect.TutorBot.Internal.Quests
+{
+    class Lecture12_EditProfileInformation : IQuest
+    {
+        private int _questId;
+        private int _ignoredQuestsCount;
+        public string QuestName { get { return "Lecture12"; } }
+
+        public Lecture12_EditProfileInformation(int questId, int ignoredQuestsCount)
+        {
+            _questId = questId;
+            _ignoredQuestsCount = ignoredQuestsCount;
+        }
+
+        public Any[] QuestContent
+        {
+            get
+            {
+                return new[]
+                {
+                    Any.Pack(new ChatMessagePayloadText
+                    {
+                        Text = $"Quests.{QuestName}.Description".tr(_questId+1)
+                    }),
+                    Any.Pack(new ChatMessagePayloadAssetImage
+                    {
+                        AssetBundleType = AssetBundleType.SceneAsset,
+                        TextureId = 12
+                    }),
+                    Any.Pack(new ChatMessagePayloadText
+                    {
+                        Text = $"Quests.{QuestName}.Task".tr()
+                    }),
+                };
+            }
+        }
+
+        public Any[] SuccessContent
+        {
+            get
+            {
+                return new[]
+                {
+                    Any.Pack(new ChatMessagePayloadText
+                    {
+                        Text = $"Quests.{QuestName}.Success".tr()
+                    }),
+                };
+            }
+        }
+
+        public IObservable<Unit> OnConditionMet
+        {
+            get
+            {
+                return
+                    Observable.Zip(QuestTrigger.ProfileInformationSaved)
+                                .Take(1)
+                                .SelectUnit();
+            }
+
+        }
+
+    }
+}

@@ -1,0 +1,137 @@
+using System.Collections.Concurrent;
+using Connect.Actors;
+using Connect.Actors.Internal;
+using Connect.Common.Interfaces;
+using Connect.DependencyInjection;
+using Connect.ServerProxy._Generated.Enums;
+using Connect.ServerProxy._Generated.WebServices;
+using Connect.ServerProxy.Internal;
+using Connect.Shared.ProtoMessages;
+using Connect.Shared.ProtoMessages.Games;
+using Google.Protobuf;
+using Xunit;
+
+namespace Connect.Tests;
+
+/// <summary>
+/// The thread the actors live on: LocalActorRegistry only registers on the thread that first touched
+/// Connect.UnityBridge.MainThread, so every actor test runs here, frames included.
+/// </summary>
+static class ActorThread
+{
+    static readonly BlockingCollection<Action> Work = new();
+
+    static ActorThread()
+    {
+        new Thread(() =>
+        {
+            UnityBridge.MainThread.Initialize();
+            foreach (var action in Work.GetConsumingEnumerable()) action();
+        }) { IsBackground = true, Name = "Actors main thread" }.Start();
+    }
+
+    public static void Run(Action body)
+    {
+        Exception failure = null;
+        using var done = new ManualResetEventSlim();
+        Work.Add(() =>
+        {
+            try { Assert.True(UnityBridge.MainThread.IsCurrent, "another thread touched MainThread first"); body(); }
+            catch (Exception e) { failure = e; }
+            finally { done.Set(); }
+        });
+        done.Wait();
+        if (failure != null) System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(failure).Throw();
+    }
+}
+
+[Collection("ConnectLoopback")]
+public class ActorsTests
+{
+    static readonly Guid Me = Guid.NewGuid();
+
+    public class Probe : IActor
+    {
+        public readonly List<IMessage> Received = new();
+
+        public void SetupContext(IActorContext ctx) => ctx.Handle<IsGameAvailableRequest>(Received.Add);
+    }
+
+    static void LogIn()
+    {
+        var actorService = typeof(Router).Assembly.GetType("Connect.Actors.Internal.ActorService");
+        ((IAccountLoginListener) Injector.Resolve(actorService)).OnLogin(Me);
+    }
+
+    [Fact]
+    public void LocalTellReachesTheActorAndARedirectKeepsAMessageLocal()
+    {
+        ActorThread.Run(() =>
+        {
+            LogIn();
+            var probe = Actor.Spawn<Probe>();
+            Assert.Equal($"user:{Me}", probe.PID.Address);
+
+            var framesBefore = ConnectLoopback.Frames.Count;
+            var request = new IsGameAvailableRequest();
+            probe.PID.Tell(request);
+            Assert.Same(request, Assert.Single(probe.Instance.Received));
+
+            var bot = PID.User(Guid.NewGuid(), "ChatSystem");
+            Router.RegisterRedirect(pid => pid.Address == bot.Address ? probe.PID : pid);
+            bot.Request(new IsGameAvailableRequest(), probe.PID);
+            Assert.Equal(2, probe.Instance.Received.Count);
+
+            for (var frame = 0; frame < 10; frame++) { UnityEngine.FrameLoop.RunFrame(); Thread.Sleep(5); }
+            Assert.Equal(framesBefore, ConnectLoopback.Frames.Count);
+        });
+    }
+
+    [Fact]
+    public void RemoteRequestLeavesAsARemotingFrameAndItsAnswerComesBack()
+    {
+        ActorThread.Run(() =>
+        {
+            LogIn();
+            ConnectLoopback.MakeReachable();
+            ConnectLoopback.Routes["api/Session/Login"] = _ => (200, ConnectLoopback.Serialize(true),
+                new Dictionary<string, string> { ["Set-Cookie"] = "ConnectSession=actors1; path=/", ["SecurityLevel"] = "2" });
+            ConnectLoopback.AnswerFrame = frame =>
+            {
+                var remoting = RemotingMessage.Parser.ParseFrom(frame);
+                if (remoting.Receiver.Id != "PlaySystem" || !(Any.Unpack(remoting.Message) is IsGameAvailableRequest)) return null;
+                var answer = new RemotingMessage { Receiver = remoting.Sender, Message = Any.Pack(new IsGameAvailableResponse { GameIsAvailable = true }) };
+                return answer.ToByteArray();
+            };
+            var client = Injector.Resolve<WebApiClient>();
+            client.CurrentSecurityLevel.Value = SecurityLevel.None;
+            Injector.Resolve<Router>();
+
+            var loggedIn = false;
+            Injector.Resolve<SessionWebService>().Login(Guid.NewGuid()).Subscribe(x => loggedIn = x);
+            TestEnvironment.RunFramesUntil(() => loggedIn);
+
+            bool? available = null;
+            var completed = false;
+            var framesBefore = ConnectLoopback.Frames.Count;
+            PID.Server("PlaySystem").Request<IsGameAvailableResponse>(new IsGameAvailableRequest())
+                .Subscribe(x => available = x.GameIsAvailable, () => completed = true);
+            TestEnvironment.RunFramesUntil(() => completed);
+
+            Assert.True(available);
+            Assert.Contains("ConnectSession=", ConnectLoopback.WebSocketCookie);
+            var sent = RemotingMessage.Parser.ParseFrom(ConnectLoopback.Frames[framesBefore]);
+            Assert.Equal("PlaySystem", sent.Receiver.Id);
+            Assert.Equal($"user:{Me}", sent.Sender.Address);
+            Assert.IsType<IsGameAvailableRequest>(Any.Unpack(sent.Message));
+
+            // the temporary request actor is gone once it has its answer
+            Assert.Throws<KeyNotFoundException>(() => sent.Sender.Tell(new IsGameAvailableResponse()));
+
+            // a Tell leaves without a sender
+            PID.User(Guid.NewGuid(), "ChatSystem").Tell(new IsGameAvailableRequest());
+            TestEnvironment.RunFramesUntil(() => ConnectLoopback.Frames.Count == framesBefore + 2);
+            Assert.Null(RemotingMessage.Parser.ParseFrom(ConnectLoopback.Frames[framesBefore + 1]).Sender);
+        });
+    }
+}
