@@ -33,6 +33,17 @@ static class TestEnvironment
         }
     }
 
+    /// <summary>Waits, without running frames, until the condition holds (another process or thread is doing the work).</summary>
+    public static void WaitUntil(Func<bool> condition, int timeoutMs = 30000, int pollMs = 50)
+    {
+        var watch = Stopwatch.StartNew();
+        while (!condition())
+        {
+            if (watch.ElapsedMilliseconds > timeoutMs) throw new TimeoutException("condition not met within " + timeoutMs + " ms");
+            Thread.Sleep(pollMs);
+        }
+    }
+
     public static int FreePort()
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);

@@ -1,10 +1,13 @@
 using System;
 using Connect.Account.Types;
 using Connect.Account.ViewModels;
+using Connect.AssetLoader;
 using Connect.AutoUpdater;
+using Connect.GUISupport;
 using Connect.Common.Interfaces;
 using Connect.DependencyInjection;
 using Connect.ScreenSpace;
+using Connect.ScreenSpace.ViewModels;
 using Connect.Utilities.ExtensionMethods;
 using Connect.Utilities.ExtensionMethods.Reactive;
 using UniRx;
@@ -25,10 +28,16 @@ namespace Connect.Account.Internal
 		Account.ViewModels.AccountCreationByEmail.Builder AccountCreationByEmailBuilder;
 		[Inject]
 		private ScreenSpaceViewStack ScreenSpaceViewStack;
+		[Inject]
+		private IAssetLoaderService AssetLoaderService;
 
 		public void Initialize()
 		{
-			AutoUpdaterService.Update.Where(t => t != UpdateType.debug).Subscribe(() => AccountService.TryLogin());
+			// the account screens follow the loading screen, once it has downloaded the relevant assets
+			AutoUpdaterService.Update.Where(t => t != UpdateType.debug)
+				.Then(_ => ScreenSpaceViewStack.OfType<LoadingScreen>().First())
+				.Then(_ => AssetLoaderService.HasDownloadedRelevantAssets().FirstTrue())
+				.Subscribe(() => AccountService.TryLogin());
 
 			AccountService.LocalUserID.SelectValue().Subscribe(localUserID =>
 			{

@@ -1,0 +1,59 @@
+using Xunit;
+
+namespace Connect.Tests;
+
+/// <summary>The program as a user starts it: the player stand-in against the stand-in Connect server.</summary>
+[Collection("Player")]
+public class StartTests
+{
+    static string NewDataDir() => Path.Combine(TestEnvironment.DataPath, "player-" + Guid.NewGuid().ToString("N"));
+
+    [Fact]
+    public void ANewDataFolderStartsThroughTheLoadingScreenToTheAccountScreen()
+    {
+        using var server = new ServerUnderTest();
+        var dataDir = NewDataDir();
+        using var player = new PlayerUnderTest(dataDir, server.Port, "LogLevel: Debug\n");
+
+        var screen = player.WaitForStack("ScreenSpace", s => s.Contains("AccountCreationByEmail"));
+
+        Assert.Contains("Client started", player.Output);
+        Assert.Contains("\"ScreenSpace\" -> \"LoadingScreen\"", player.Output);
+        Assert.True(player.Output.IndexOf("\"ScreenSpace\" -> \"LoadingScreen\"") < player.Output.LastIndexOf("\"ScreenSpace\" -> \"AccountCreationByEmail\""));
+        foreach (var bundle in new[] { "basic", "media", "home" })
+            Assert.True(File.Exists(Path.Combine(dataDir, "AssetBundles/master/Standalone", bundle)), bundle + " was not downloaded");
+        Assert.Contains("button SubmitButton \"Send activation code\" (disabled)", screen);
+    }
+
+    [Fact]
+    public void AnAccountIsCreatedWithTheMailedCodeAndTheStoredSessionLogsInAgain()
+    {
+        using var server = new ServerUnderTest();
+        var dataDir = NewDataDir();
+        using (var player = new PlayerUnderTest(dataDir, server.Port, "LogLevel: Debug\n"))
+        {
+            player.WaitForStack("ScreenSpace", s => s.Contains("AccountCreationByEmail"));
+            player.Send("ScreenSpace EmailAddress anna@example.org");
+            player.Send("ScreenSpace SubmitButton");
+            var code = server.ActivationCodeFor("anna@example.org");
+
+            player.Send("ScreenSpace ActivationCode " + (code == "000000" ? "111111" : "000000"));
+            player.Send("ScreenSpace SubmitButton");
+            player.WaitForStack("ScreenSpace", s => s.Contains("StatusMessage = \"The activation code is not valid."));
+
+            player.Send("ScreenSpace ActivationCode " + code);
+            player.Send("ScreenSpace SubmitButton");
+            player.WaitForStack("ScreenSpace", s => s.Contains("(empty)"));
+            TestEnvironment.WaitUntil(() => server.Console.Contains("SessionSystem: user"));
+        }
+
+        var loginsBefore = server.Console.Split('\n').Count(l => l.StartsWith("Login of user"));
+        using (var player = new PlayerUnderTest(dataDir, server.Port))
+        {
+            TestEnvironment.WaitUntil(() => server.Console.Split('\n').Count(l => l.StartsWith("Login of user")) > loginsBefore, 60000);
+            player.WaitForStack("ScreenSpace", s => s.Contains("(empty)"));
+            Assert.Contains("\"ScreenSpace\" -> \"LoadingScreen\"", player.Output);
+            Assert.DoesNotContain("AccountCreationByEmail", player.Output);
+        }
+    }
+}
