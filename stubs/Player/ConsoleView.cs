@@ -104,6 +104,13 @@ namespace Connect.Player
                 var line = Line(property.Name, value);
                 if (line != null) output.WriteLine(indent + line);
                 if (value is ViewModel && depth < 3) Print(value, indent + "  ", depth + 1);
+                if (value is IList list && !(value is string) && depth < 3)
+                    for (var i = 0; i < list.Count; i++)
+                        if (list[i] != null && !(list[i] is string) && !list[i].GetType().IsPrimitive)
+                        {
+                            output.WriteLine($"{indent}  [{i}] {Describe(list[i])}");
+                            Print(list[i], indent + "    ", depth + 1);
+                        }
             }
         }
 
@@ -167,6 +174,11 @@ namespace Connect.Player
             var current = root;
             foreach (var name in path.Split('.'))
             {
+                if (current is IList list && int.TryParse(name, out var index))
+                {
+                    current = list[index];
+                    continue;
+                }
                 var parts = current is CompositeViewModel composite ? composite.ViewModels.Cast<object>() : new[] { current };
                 var owner = parts.FirstOrDefault(p => p?.GetType().GetProperty(name) != null);
                 if (owner == null) throw new ArgumentException($"no {name} on {Describe(current)}");

@@ -13,6 +13,8 @@ public class StartTests
     {
         using var server = new ServerUnderTest();
         var dataDir = NewDataDir();
+        Directory.CreateDirectory(Path.Combine(dataDir, "Updater"));
+        File.WriteAllText(Path.Combine(dataDir, "Updater/previousVersion"), "0"); // as an update to this version leaves it
         using var player = new PlayerUnderTest(dataDir, server.Port, "LogLevel: Debug\n");
 
         var screen = player.WaitForStack("ScreenSpace", s => s.Contains("AccountCreationByEmail"));
@@ -23,6 +25,9 @@ public class StartTests
         foreach (var bundle in new[] { "basic", "media", "home" })
             Assert.True(File.Exists(Path.Combine(dataDir, "AssetBundles/master/Standalone", bundle)), bundle + " was not downloaded");
         Assert.Contains("button SubmitButton \"Send activation code\" (disabled)", screen);
+        Assert.Contains("Applying Migration from 0 to 1", player.Output);
+        Assert.False(File.Exists(Path.Combine(dataDir, "Updater/previousVersion")));
+        Assert.True(File.Exists(Path.Combine(dataDir, "Resources/splashscreen.png")), "the splash screen was not refreshed");
     }
 
     [Fact]
@@ -54,6 +59,34 @@ public class StartTests
             player.WaitForStack("ScreenSpace", s => s.Contains("(empty)"));
             Assert.Contains("\"ScreenSpace\" -> \"LoadingScreen\"", player.Output);
             Assert.DoesNotContain("AccountCreationByEmail", player.Output);
+        }
+    }
+
+    [Fact]
+    public void LoadingOptionsChangeSettingsThatStayAfterARestart()
+    {
+        var dataDir = NewDataDir();
+        var noServer = TestEnvironment.FreePort(); // the loading screen stays while nothing can be downloaded
+        using (var player = new PlayerUnderTest(dataDir, noServer))
+        {
+            player.WaitForStack("ScreenSpace", s => s.Contains("command OpenOptionsCommand"));
+            player.Send("ScreenSpace OpenOptionsCommand");
+            player.WaitForStack("ScreenSpace", s => s.Contains("LoadingOptions"));
+            player.Send("ScreenSpace OptionModules.7.Dropdown Warning");
+            player.Send("ScreenSpace OptionModules.5.Dropdown Don't load");
+            player.Send("ScreenSpace OptionModules.0.Dropdown Deutsch");
+            player.WaitForStack("ScreenSpace", s => s.Contains("Dropdown = \"Deutsch\""));
+        }
+        Assert.Contains("LogLevel: Warning", File.ReadAllText(Path.Combine(dataDir, "config.yaml")));
+
+        using (var player = new PlayerUnderTest(dataDir, noServer))
+        {
+            player.WaitForStack("ScreenSpace", s => s.Contains("command OpenOptionsCommand"));
+            player.Send("ScreenSpace OpenOptionsCommand");
+            var options = player.WaitForStack("ScreenSpace", s => s.Contains("LoadingOptions"));
+            Assert.Contains("element Dropdown = \"Deutsch\"", options);
+            Assert.Contains("element Dropdown = \"Warning\"", options);
+            Assert.Matches("\\[5\\][^\\[]*element Dropdown = \"Nicht laden\"", options);
         }
     }
 }

@@ -1,0 +1,85 @@
+using Connect.AssetLoader;
+using Connect.Configuration;
+using Connect.Crypto;
+using Connect.DependencyInjection;
+using Connect.Files;
+using Connect.Persistence.Types;
+using Connect.UnityBridge;
+using Connect.UnityBridge.Provider;
+using Connect.Utilities;
+using UniRx;
+using Xunit;
+
+namespace Connect.Tests;
+
+/// <summary>Services of the start, in this process, joined by the Injector.</summary>
+[Collection("ConnectLoopback")]
+public class StartupServicesTests
+{
+    class LoadLevels : ILoadLevelAssetBundleProvider
+    {
+        public IDisposable PauseAssetLoading() => Disposable.Empty;
+        public IObservable<bool> IsAssetLoadingPaused => Observable.Return(false);
+        public IObservable<PrefabLoadingProgress> LoadingProgress => Observable.Never<PrefabLoadingProgress>();
+        public string[] GetAssetBundles(LoadLevel loadLevel) => loadLevel == LoadLevel.Basic ? new[] { "basic" } : new[] { "media", "home" };
+    }
+
+    [Fact]
+    public void RelevantAssetBundlesDownloadFromTheServerWithProgress()
+    {
+        using var server = new ServerUnderTest();
+        Context.BuildConfiguration.GitBranch ??= "master";
+        var port = Singleton<GlobalConfiguration>.Instance.ConnectServer.Port;
+        var previousPort = port.Get();
+        port.Set(server.Port.ToString());
+        try
+        {
+            Injector.RegisterInstance<ILoadLevelAssetBundleProvider>(new LoadLevels());
+            var loader = Injector.Resolve<IAssetLoaderService>();
+
+            var progress = new List<DownloadProgress>();
+            var done = false;
+            loader.DownloadRelevantAssets(false).Subscribe(progress.Add, e => throw e, () => done = true);
+            TestEnvironment.RunFramesUntil(() => done, 30000);
+
+            Assert.True(File.Exists(Storage.PersistentFilePath("AssetBundles/master/Standalone/basic")));
+            Assert.Contains(progress, p => p.DownloadError == null && p.BytesTotal > 0);
+            Assert.Equal(1f, progress.Last().NormalizedProgress);
+            var downloaded = false;
+            loader.HasDownloadedRelevantAssets().Subscribe(d => downloaded = d);
+            TestEnvironment.RunFramesUntil(() => downloaded);
+        }
+        finally
+        {
+            port.Set(previousPort);
+        }
+    }
+
+    [Fact]
+    public void LocalKeysAreCreatedOnceAndKeptInTheDatabase()
+    {
+        BackgroundWorkerStarted();
+        var crypto = Injector.Resolve<ICryptoService>();
+        byte[] accountKey = null, deviceKey = null;
+        crypto.GetAccountPublicKey().Subscribe(k => accountKey = k);
+        crypto.GetDevicePublicKey().Subscribe(k => deviceKey = k);
+        TestEnvironment.RunFramesUntil(() => accountKey != null && deviceKey != null, 30000);
+        Assert.NotEqual(accountKey, deviceKey);
+
+        RSALocalKeysStored stored = null;
+        Database.Read(db => db.RSALocalKeys.ToList()).Subscribe(keys => stored = new RSALocalKeysStored(keys.Count, keys.Single().AccountPublicKey));
+        TestEnvironment.RunFramesUntil(() => stored != null);
+        Assert.Equal(1, stored.Count);
+        Assert.Equal(accountKey, stored.AccountKey);
+    }
+
+    record RSALocalKeysStored(int Count, byte[] AccountKey);
+
+    static void BackgroundWorkerStarted()
+    {
+        if (!started) ThreadSupport.BackgroundWorkerThread.Start();
+        started = true;
+    }
+
+    static bool started;
+}
