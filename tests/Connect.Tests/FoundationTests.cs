@@ -39,6 +39,27 @@ public class FoundationTests
     }
 
     [Fact]
+    public void InjectorJoinsServicesThroughInjectedMembersAndFindsEveryImplementer()
+    {
+        Context.BuildConfiguration ??= new BuildConfiguration { AppName = "Connect", AppVersion = 1 };
+
+        // [Inject] AppSettings and an [InjectOptional] Android plugin, which a desktop doesn't bind
+        var updater = Injector.Resolve<Connect.AutoUpdater.IAutoUpdaterService>();
+        Assert.Same(updater, Injector.Resolve<Connect.AutoUpdater.IAutoUpdaterService>());
+        var update = Connect.AutoUpdater.UpdateType.Foreground;
+        updater.Update.Subscribe(u => update = u);
+        Assert.Equal(Connect.AutoUpdater.UpdateType.None, update);
+
+        // [Inject] fields and an [Inject] method: the crypto service answers through its key repository
+        byte[] key = null;
+        Injector.Resolve<Connect.Crypto.ICryptoService>().GetDevicePublicKey().Subscribe(k => key = k);
+        if (key == null) BackgroundWorkerThread.Start();
+        TestEnvironment.RunFramesUntil(() => key != null, 30000);
+
+        Assert.Contains(Injector.ResolveAll<Connect.Common.Interfaces.IAppUpdateListener>(), l => l.GetType().Name == "DatabaseConfiguration");
+    }
+
+    [Fact]
     public void ConfigYamlIsReadDefaultedAndWrittenBack()
     {
         var path = Path.Combine(TestEnvironment.DataPath, "yaml-" + Guid.NewGuid().ToString("N") + ".yaml");
