@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Globalization;
 using System.IO;
+using Connect.Utilities.ExtensionMethods;
 using YamlDotNet.Serialization;
 
 namespace Connect.Configuration
@@ -17,10 +17,8 @@ namespace Connect.Configuration
         public YAML(string path)
         {
             this.path = path;
-            root = File.Exists(path)
-                ? new Deserializer().Deserialize<Dictionary<object, object>>(File.ReadAllText(path))
-                : null;
-            root = root ?? new Dictionary<object, object>();
+            root = (File.Exists(path) ? new Deserializer().Deserialize<Dictionary<object, object>>(File.ReadAllText(path)) : null)
+                ?? new Dictionary<object, object>();
         }
 
         public T Get<T>(string[] path)
@@ -31,8 +29,7 @@ namespace Connect.Configuration
                 foreach (var key in path)
                     node = ((Dictionary<object, object>) node)[key];
                 if (node is T) return (T) node;
-                var text = Convert.ToString(node, CultureInfo.InvariantCulture);
-                return (T) TypeDescriptor.GetConverter(typeof(T)).ConvertFromInvariantString(text);
+                return Convert.ToString(node, CultureInfo.InvariantCulture).ConvertTo<T>();
             }
         }
 
