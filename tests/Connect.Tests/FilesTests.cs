@@ -22,7 +22,7 @@ public class FilesTests
         client.Cookie.Value = "ConnectSession=files1; path=/";
         client.CurrentSecurityLevel.Value = SecurityLevel.Confirmed;
         ConnectLoopback.MakeReachable();
-        BackgroundWorkerThread.Start();
+        TestEnvironment.StartBackgroundWorker();
         return Injector.Resolve<IFileService>();
     }
 

@@ -51,9 +51,9 @@ public class FoundationTests
         Assert.Equal(Connect.AutoUpdater.UpdateType.None, update);
 
         // [Inject] fields and an [Inject] method: the crypto service answers through its key repository
+        TestEnvironment.StartBackgroundWorker();
         byte[] key = null;
         Injector.Resolve<Connect.Crypto.ICryptoService>().GetDevicePublicKey().Subscribe(k => key = k);
-        if (key == null) BackgroundWorkerThread.Start();
         TestEnvironment.RunFramesUntil(() => key != null, 30000);
 
         Assert.Contains(Injector.ResolveAll<Connect.Common.Interfaces.IAppUpdateListener>(), l => l.GetType().Name == "DatabaseConfiguration");

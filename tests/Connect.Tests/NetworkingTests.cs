@@ -65,7 +65,7 @@ public class NetworkingTests
     [Fact]
     public void BackgroundWorkComesBackOnTheFrameLoop()
     {
-        BackgroundWorkerThread.Start();
+        TestEnvironment.StartBackgroundWorker();
         var workerThread = 0;
         var resultThread = 0;
         var result = 0;

@@ -33,7 +33,7 @@ public class OrganizerTests
     [Fact]
     public void ReaderRendersAPageFromTheReadablesDownloadedPdfAndSkipsAMissingOne()
     {
-        BackgroundWorkerThread.Start();
+        TestEnvironment.StartBackgroundWorker();
         var failures = new List<Exception>();
         using var _ = BackgroundWorkerThread.Exceptions.Subscribe(failures.Add);
 

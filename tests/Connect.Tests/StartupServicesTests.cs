@@ -58,7 +58,7 @@ public class StartupServicesTests
     [Fact]
     public void LocalKeysAreCreatedOnceAndKeptInTheDatabase()
     {
-        BackgroundWorkerStarted();
+        TestEnvironment.StartBackgroundWorker();
         var crypto = Injector.Resolve<ICryptoService>();
         byte[] accountKey = null, deviceKey = null;
         crypto.GetAccountPublicKey().Subscribe(k => accountKey = k);
@@ -74,12 +74,4 @@ public class StartupServicesTests
     }
 
     record RSALocalKeysStored(int Count, byte[] AccountKey);
-
-    static void BackgroundWorkerStarted()
-    {
-        if (!started) ThreadSupport.BackgroundWorkerThread.Start();
-        started = true;
-    }
-
-    static bool started;
 }

@@ -21,6 +21,11 @@ static class TestEnvironment
         Application.persistentDataPath = DataPath;
     }
 
+    static readonly Lazy<bool> backgroundWorker = new(() => { Connect.ThreadSupport.BackgroundWorkerThread.Start(); return true; });
+
+    /// <summary>Starts the background worker once for the whole run, as the program's start does.</summary>
+    public static void StartBackgroundWorker() => _ = backgroundWorker.Value;
+
     /// <summary>Runs frames until the condition holds (real I/O may take a moment), failing after the timeout.</summary>
     public static void RunFramesUntil(Func<bool> condition, int timeoutMs = 10000)
     {
