@@ -22,7 +22,7 @@ namespace ConnectServer
     /// user:{id} goes on unchanged; while that user is offline, frames for its named actors wait in order and frames for
     /// numbered (request, game) actors are dropped, since the client throws on actor ids it has not registered. Any other
     /// address is a server actor, named by the receiver id; a reply goes to the request's sender.</summary>
-    class ActorHub
+    partial class ActorHub
     {
         static readonly string[] NamedActors = { "ChatSystem", "ContactSystem", "CryptoSystem", "PlaySystem" };
         static readonly TimeSpan OpenDelay = TimeSpan.FromSeconds(1);

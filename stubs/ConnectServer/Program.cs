@@ -65,7 +65,7 @@ namespace ConnectServer
         }
     }
 
-    class User
+    partial class User
     {
         public Guid ID;
         public string EmailAddress, PhoneNumber, FirebaseToken, Locale;
@@ -89,7 +89,7 @@ namespace ConnectServer
 
     /// <summary>Users, sessions and the cookies issued for them; every cookie stays valid while the process lives.
     /// Callers lock the instance.</summary>
-    class ServerState
+    partial class ServerState
     {
         public const string CookieName = "ConnectSession";
 

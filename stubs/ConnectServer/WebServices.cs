@@ -19,7 +19,7 @@ namespace ConnectServer
     /// <summary>Request body: 0xFF, then the protobuf-net argument (several arguments in an ...Input struct); reply body: the
     /// protobuf-net result, lists and objects in an ...Output struct. SET-COOKIE and SECURITYLEVEL drive the client's session
     /// state. Business errors are 200 with an error payload (the client hangs on other errors, retries on 404).</summary>
-    static class WebServices
+    static partial class WebServices
     {
         static readonly TimeSpan ActivationCodeLifetime = TimeSpan.FromMinutes(10);
         static readonly Guid TutorBotID = new Guid("d6055417-0267-487f-a864-da3d6ead5d25");
