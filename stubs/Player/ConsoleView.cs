@@ -53,8 +53,8 @@ namespace Connect.Player
                 if (stack == null) throw new ArgumentException("no view stack " + words[0]);
                 if (words.Length < 2) throw new ArgumentException("say what to press or fill on " + words[0]);
                 var target = Find(stack.Value, words[1]);
-                if (words.Length == 3) SetValue(target, words[2]);
-                else Press(target, words[1]);
+                if (words.Length == 3) SetValue(stack.Value, target, words[1], words[2]);
+                else Press(target, words[1], null);
             }
             catch (Exception e)
             {
@@ -103,15 +103,38 @@ namespace Connect.Player
                 catch (Exception e) { value = "(" + (e.InnerException ?? e).Message + ")"; }
                 var line = Line(property.Name, value);
                 if (line != null) output.WriteLine(indent + line);
-                if (value is ViewModel && depth < 3) Print(value, indent + "  ", depth + 1);
-                if (value is IList list && !(value is string) && depth < 3)
-                    for (var i = 0; i < list.Count; i++)
-                        if (list[i] != null && !(list[i] is string) && !list[i].GetType().IsPrimitive)
+                if (depth >= MaxDepth) continue;
+                var shown = CurrentValue(value) is var current && current != NoValue ? current : value;
+                if (IsModel(shown)) Print(shown, indent + "  ", depth + 1);
+                var entries = Entries(value);
+                if (entries != null)
+                    for (var i = 0; i < entries.Count; i++)
+                        if (!IsPlain(entries[i]))
                         {
-                            output.WriteLine($"{indent}  [{i}] {Describe(list[i])}");
-                            Print(list[i], indent + "    ", depth + 1);
+                            output.WriteLine($"{indent}  [{i}] {Describe(entries[i])}");
+                            Print(entries[i], indent + "    ", depth + 1);
                         }
             }
+        }
+
+        const int MaxDepth = 4;
+
+        /// <summary>A view model, or an object of the program's own (a message's content, a user) that a view shows.</summary>
+        static bool IsModel(object value) =>
+            value is ViewModel || value != null && value.GetType().Assembly == typeof(ViewModel).Assembly && value.GetType().IsClass
+            && !value.GetType().IsDefined(typeof(System.Runtime.CompilerServices.CompilerGeneratedAttribute), false)
+            && !(value is FormElement) && !IsCommand(value.GetType()) && Entries(value) == null;
+
+        static bool IsPlain(object value) =>
+            value == null || value is string || value.GetType().IsPrimitive || value.GetType().IsEnum || value is Guid || value is DateTime;
+
+        /// <summary>The entries of a collection, or of a reactive property that holds one; null for anything else.</summary>
+        static IList<object> Entries(object value)
+        {
+            if (value == null || value is string || value is FormElement) return null;
+            var current = CurrentValue(value);
+            if (current != NoValue) return current is string || current is FormElement ? null : Entries(current);
+            return value is IEnumerable enumerable ? enumerable.Cast<object>().ToList() : null;
         }
 
         static string Line(string name, object value)
@@ -122,10 +145,13 @@ namespace Connect.Player
             if (element != null) return $"element {name} = \"{element.Content.Value}\"{State(element)}{Options(element)}";
             if (value != null && IsCommand(value.GetType()))
                 return $"command {name}{(CanExecute(value) ? "" : " (disabled)")}";
-            if (value is ViewModel) return $"{name}: {Describe(value)}";
+            if (IsModel(value)) return $"{name}: {Describe(value)}";
             var current = CurrentValue(value);
+            if (IsModel(current)) return $"{name}: {Describe(current)}";
             if (value is string || value == null || value.GetType().IsPrimitive || value.GetType().IsEnum) current = value;
-            else if (current == NoValue) return value is IEnumerable enumerable ? $"{name}: {enumerable.Cast<object>().Count()} entries" : null;
+            var entries = Entries(value);
+            if (entries != null && !entries.All(IsPlain)) return $"{name}: {entries.Count} entries";
+            if (current == NoValue) return entries != null ? $"{name} = {Format(entries)}" : null;
             return $"{name} = {Format(current)}";
         }
 
@@ -168,41 +194,89 @@ namespace Connect.Player
             return !(current is bool) || (bool) current;
         }
 
-        /// <summary>Finds a property by a dotted path, looking into every part of a composite view model.</summary>
+        /// <summary>Finds a property by a dotted path, looking into every part of a composite view model, into the value
+        /// of a reactive property and into the entries of a collection (by index).</summary>
         static object Find(object root, string path)
         {
             var current = root;
             foreach (var name in path.Split('.'))
             {
-                if (current is IList list && int.TryParse(name, out var index))
+                var entries = Entries(current);
+                if (entries != null && int.TryParse(name, out var index))
                 {
-                    current = list[index];
+                    current = entries[index];
                     continue;
                 }
                 var parts = current is CompositeViewModel composite ? composite.ViewModels.Cast<object>() : new[] { current };
                 var owner = parts.FirstOrDefault(p => p?.GetType().GetProperty(name) != null);
+                if (owner == null && CurrentValue(current) is object inner && inner != NoValue && inner?.GetType().GetProperty(name) != null)
+                    owner = inner;
                 if (owner == null) throw new ArgumentException($"no {name} on {Describe(current)}");
                 current = owner.GetType().GetProperty(name).GetValue(owner);
             }
             return current;
         }
 
-        void Press(object target, string name)
+        /// <summary>Executes a command or presses a button; a command that takes a parameter gets argument.</summary>
+        void Press(object target, string name, Func<Type, object> argument)
         {
             var command = target is FormElementButton button ? button.ClickCommand : target;
             if (command == null || !IsCommand(command.GetType())) throw new ArgumentException(name + " is not a command or button");
-            var execute = command.GetType().GetMethods().First(m => m.Name == "Execute" && m.GetParameters().Length <= 1);
-            var parameters = execute.GetParameters();
+            var execute = command.GetType().GetMethods().First(m => m.Name == "Execute" && m.GetParameters().Length == 1);
+            var type = execute.GetParameters()[0].ParameterType;
             if (!CanExecute(command)) throw new InvalidOperationException(name + " can't be executed now");
-            execute.Invoke(command, parameters.Length == 0 ? null
-                : new[] { parameters[0].ParameterType.IsValueType ? Activator.CreateInstance(parameters[0].ParameterType) : null });
+            execute.Invoke(command, new[] { argument != null ? argument(type) : type.IsValueType ? Activator.CreateInstance(type) : null });
         }
 
-        void SetValue(object target, string value)
+        /// <summary>Fills a form element, sets a reactive property, or executes a command with value as its parameter:
+        /// converted to the parameter's type, or, for a view model or entry, found by value as a dotted path.</summary>
+        void SetValue(object root, object target, string name, string value)
         {
-            var element = target as FormElement;
-            if (element == null) throw new ArgumentException("not a form element");
-            if (!element.TrySetValue(value)) throw new ArgumentException("the element refused " + value);
+            if (target is FormElement element && !(target is FormElementButton))
+            {
+                if (!element.TrySetValue(value)) throw new ArgumentException("the element refused " + value);
+                return;
+            }
+            if (target is FormElementButton || target != null && IsCommand(target.GetType()))
+            {
+                Press(target, name, type => IsPlainType(type) ? Convert(value, type) : Argument(root, value, type));
+                return;
+            }
+            var property = target?.GetType().GetInterfaces()
+                .FirstOrDefault(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IReactiveProperty<>))
+                ?.GetProperty("Value");
+            if (property == null || !IsPlainType(property.PropertyType))
+                throw new ArgumentException(name + " is not a form element, a reactive value or a command");
+            property.SetValue(target, Convert(value, property.PropertyType));
+        }
+
+        /// <summary>The view model or entry that value names as a dotted path, or else a type of plain values (a URL, a
+        /// rectangle) built from value's comma-separated parts.</summary>
+        static object Argument(object root, string value, Type type)
+        {
+            object found = null;
+            try { found = Find(root, value); }
+            catch (Exception) { }
+            if (type.IsInstanceOfType(found)) return found;
+            var parts = value.Split(',');
+            var constructor = type.GetConstructors().FirstOrDefault(c => c.GetParameters().Length == parts.Length
+                && c.GetParameters().All(p => IsPlainType(p.ParameterType)));
+            if (constructor == null) throw new ArgumentException($"no {type.Name} at {value}");
+            return constructor.Invoke(parts.Select((part, i) => Convert(part.Trim(), constructor.GetParameters()[i].ParameterType)).ToArray());
+        }
+
+        static bool IsPlainType(Type type)
+        {
+            type = Nullable.GetUnderlyingType(type) ?? type;
+            return type == typeof(string) || type.IsPrimitive || type.IsEnum || type == typeof(decimal) || type == typeof(Guid);
+        }
+
+        static object Convert(string value, Type type)
+        {
+            type = Nullable.GetUnderlyingType(type) ?? type;
+            if (type.IsEnum) return Enum.Parse(type, value, true);
+            if (type == typeof(Guid)) return Guid.Parse(value);
+            return System.Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture);
         }
     }
 }

@@ -75,6 +75,7 @@ namespace Connect.Player
             }
             Application.Quit();
             FrameLoop.RunFrame();
+            Environment.Exit(0); // as Unity ends its process: the project's foreground threads would keep it alive
             return 0;
         }
     }

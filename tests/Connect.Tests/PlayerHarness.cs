@@ -1,6 +1,7 @@
 using System.Diagnostics;
 using System.Text;
 using Microsoft.AspNetCore.Builder;
+using Xunit;
 
 namespace Connect.Tests;
 
@@ -73,6 +74,14 @@ sealed class PlayerUnderTest : IDisposable
             return condition(listing);
         }, timeoutMs, 500);
         return listing;
+    }
+
+    /// <summary>Ends the player with the console's quit line; returns its exit code.</summary>
+    public int Quit()
+    {
+        Send("quit");
+        Assert.True(process.WaitForExit(20000), "the player did not end");
+        return process.ExitCode;
     }
 
     public void Dispose()

@@ -50,6 +50,12 @@ public class StartTests
             player.Send("ScreenSpace SubmitButton");
             player.WaitForStack("ScreenSpace", s => s.Contains("(empty)"));
             TestEnvironment.WaitUntil(() => server.Console.Contains("SessionSystem: user"));
+
+            player.WaitForStack("Letter", s => s.Contains("ChatPartner: NetworkUserInfo"));
+            player.Send("Letter CurrentlyEnteredText hello tutor");
+            player.Send("Letter SubmitMessageCommand");
+            Assert.Matches("IsSentByMe = True[^\\[]*Text = \"hello tutor\"", player.WaitForStack("Letter", s => s.Contains("\"hello tutor\"")));
+            Assert.Equal(0, player.Quit());
         }
 
         var loginsBefore = server.Console.Split('\n').Count(l => l.StartsWith("Login of user"));
