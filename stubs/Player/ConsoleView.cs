@@ -73,6 +73,7 @@ namespace Connect.Player
 
         void List()
         {
+            output.WriteLine($"focus {focus.CurrentFocusObject.Value}{(focus.IsInZoomInMode.Value ? ", zoomed in" : "")}");
             foreach (var stack in Stacks())
             {
                 output.WriteLine($"[{stack.Key}] {Describe(stack.Value.Value)}");

@@ -28,8 +28,8 @@ namespace Connect.Player
         public IObservable<Sprite> GetRemoveContactSprite() => Blank();
         public IObservable<Sprite> GetRequestContactSprite() => Blank();
         public IObservable<Sprite> GetHappyFaceSprite() => Blank();
-        public IObservable<Sprite> GetHappyFace() => Blank();
-        public IObservable<Sprite> GetSadFace() => Blank();
+        public IObservable<Sprite> GetHappyFace() => Observable.Return(new Sprite { name = "happy face" });
+        public IObservable<Sprite> GetSadFace() => Observable.Return(new Sprite { name = "sad face" });
         public IObservable<Sprite> GetNormalNetworkSprite(string networkID) => Blank();
         public IObservable<Sprite> GetGrayNetworkSprite(string networkID) => Blank();
         public IObservable<Sprite> GetTransparentNetworkSprite(string networkID) => Blank();
@@ -54,8 +54,17 @@ namespace Connect.Player
     {
         readonly ReactiveProperty<FocusObject> current = new ReactiveProperty<FocusObject>(FocusObject.None);
         readonly ReactiveProperty<bool> zoomedIn = new ReactiveProperty<bool>(false);
-        public void RequestFocus(FocusObject focusObject) => current.Value = focusObject;
-        public void RequestLeaveZoomInMode() => zoomedIn.Value = false;
+        /// <summary>The camera zooms in on the object asked for; leaving zoom-in mode returns it to the whole desk.</summary>
+        public void RequestFocus(FocusObject focusObject)
+        {
+            current.Value = focusObject;
+            zoomedIn.Value = focusObject != FocusObject.None;
+        }
+        public void RequestLeaveZoomInMode()
+        {
+            zoomedIn.Value = false;
+            current.Value = FocusObject.None;
+        }
         public IReadOnlyReactiveProperty<FocusObject> CurrentFocusObject => current;
         public IReadOnlyReactiveProperty<bool> IsInZoomInMode => zoomedIn;
     }

@@ -16,14 +16,6 @@ namespace Connect.Tests;
 [Collection("ConnectLoopback")]
 public class StartupServicesTests
 {
-    class LoadLevels : ILoadLevelAssetBundleProvider
-    {
-        public IDisposable PauseAssetLoading() => Disposable.Empty;
-        public IObservable<bool> IsAssetLoadingPaused => Observable.Return(false);
-        public IObservable<PrefabLoadingProgress> LoadingProgress => Observable.Never<PrefabLoadingProgress>();
-        public string[] GetAssetBundles(LoadLevel loadLevel) => loadLevel == LoadLevel.Basic ? new[] { "basic" } : new[] { "media", "home" };
-    }
-
     [Fact]
     public void RelevantAssetBundlesDownloadFromTheServerWithProgress()
     {
@@ -34,7 +26,7 @@ public class StartupServicesTests
         port.Set(server.Port.ToString());
         try
         {
-            Injector.RegisterInstance<ILoadLevelAssetBundleProvider>(new LoadLevels());
+            _ = TestEnvironment.Providers;
             var loader = Injector.Resolve<IAssetLoaderService>();
 
             var progress = new List<DownloadProgress>();

@@ -1,7 +1,9 @@
 using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.CompilerServices;
+using Connect.Startup;
 using UnityEngine;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -25,6 +27,27 @@ static class TestEnvironment
 
     /// <summary>Starts the background worker once for the whole run, as the program's start does.</summary>
     public static void StartBackgroundWorker() => _ = backgroundWorker.Value;
+
+    static readonly Lazy<UnityBridgeProviders> providers = new(() =>
+    {
+        var sprites = new Connect.Player.SpritesProvider();
+        var scene = new UnityBridgeProviders
+        {
+            AudioClipProvider = new Connect.Player.AudioClipProvider(), ContactColorsProvider = new Connect.Player.ContactColorsProvider(),
+            ContactSpritesProvider = sprites, FirebaseProvider = new Connect.Player.FirebaseProvider(),
+            FocusObjectProvider = new Connect.Player.FocusObjectProvider(), GameSpritesProvider = sprites,
+            HardwareButtonProvider = new Connect.Player.HardwareButtonProvider(),
+            LoadLevelAssetBundleProvider = new Connect.Player.LoadLevelAssetBundleProvider(),
+            MobileKeyboardProvider = new Connect.Player.MobileKeyboardProvider(),
+            NativePluginMessageProvider = new Connect.Player.NativePluginMessageProvider(), NetworkSpriteProvider = sprites,
+            NotificationCountSpriteProvider = sprites, ProfilePlaceholderProvider = new Connect.Player.ProfilePlaceholderProvider()
+        };
+        typeof(UnityBridgeProviders).GetMethod("RegisterWithInjector", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(scene, null);
+        return scene;
+    });
+
+    /// <summary>The player stand-in's scene providers, registered with the Injector once for the run, as the start does.</summary>
+    public static UnityBridgeProviders Providers => providers.Value;
 
     /// <summary>Runs frames until the condition holds (real I/O may take a moment), failing after the timeout.</summary>
     public static void RunFramesUntil(Func<bool> condition, int timeoutMs = 10000)

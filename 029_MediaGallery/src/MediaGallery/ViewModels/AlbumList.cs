@@ -93,6 +93,7 @@ namespace Connect.MediaGallery.ViewModels
 
             string GetKnownFolderPath(Guid knownFolderId)
             {
+                if (!RuntimeInformation.IsOSPlatform(OSPlatform.Windows)) return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "Downloads");
                 IntPtr pszPath = IntPtr.Zero;
                 try
                 {

@@ -35,7 +35,7 @@ namespace Connect.Navigation.Internal
                 case FocusObject.Letter:        return ViewStacks.Letter;
                 case FocusObject.Organizer:     return ViewStacks.Organizer;
                 case FocusObject.OrganizerBook: return ViewStacks.Organizer;
-                default:                        throw new ArgumentOutOfRangeException();
+                default:                        return null;
             }
         }
     }

@@ -135,6 +135,7 @@ namespace Connect.Games.Types
                                 return senderIsLocalUser
                                     ? Translator.tr("R.PlayRequestSent", gameName)
                                     : Translator.tr("R.PlayRequestReceived", gameName);
+                            case PlayCondition.Accepted:
                             case PlayCondition.Playing:
                             case PlayCondition.Stopped:
                                 return Translator.tr("R.PlayRequestPlaying", gameName, otherUser);
@@ -143,7 +144,7 @@ namespace Connect.Games.Types
                             case PlayCondition.Won:
                                 return Translator.tr("R.PlayRequestWon", otherUser, gameName);
                             case PlayCondition.Lost:
-                                return Translator.tr("R.PlayRequestSent", otherUser, gameName);
+                                return Translator.tr("R.PlayRequestLost", otherUser, gameName);
                             case PlayCondition.Finished:
                                 return (p.WinCount + p.LoseCount) == 0
                                     ? Translator.tr("R.PlayRequestNotPlayed", gameName, otherUser)
@@ -175,6 +176,7 @@ namespace Connect.Games.Types
                             case PlayCondition.Cancelled:
                             case PlayCondition.Rejected:
                                 return (ViewModel)new Finished(GetResponseText(p));
+                            case PlayCondition.Accepted:
                             case PlayCondition.Playing:
                             case PlayCondition.Stopped:
                                 return new Playing(GetStopCommand(p));
