@@ -1,6 +1,4 @@
-using System.Reflection;
 using Connect.Common;
-using Connect.Common.Interfaces;
 using Connect.DependencyInjection;
 using Connect.Dice;
 using Connect.Games;
@@ -16,10 +14,7 @@ using Connect.Shared.ProtoMessages.Chat;
 using Connect.Shared.ProtoMessages.Contacts;
 using Connect.Shared.ProtoMessages.Games;
 using Connect.Shared.ProtoMessages.Games.ConnectFour;
-using Connect.Translation;
-using Connect.TranslationImpl;
 using Connect.UnityBridge.Provider;
-using Connect.User.Service;
 using Connect.Utilities;
 using Google.Protobuf;
 using UniRx;
@@ -35,7 +30,7 @@ namespace Connect.Tests;
 [Collection("ConnectLoopback")]
 public class GamesTests
 {
-    static readonly Guid Me = Guid.NewGuid(), Partner = Guid.NewGuid();
+    static readonly Guid Me = Desk.Me, Partner = Desk.Partner;
 
     static ConnectFourGameLogic Play(bool localStarts, string columns)
     {
@@ -72,20 +67,6 @@ public class GamesTests
         Assert.Null(game.Winner);
     }
 
-    static void LogIn()
-    {
-        var actorService = typeof(Connect.Actors.Actor).Assembly.GetType("Connect.Actors.Internal.ActorService");
-        ((IAccountLoginListener) Injector.Resolve(actorService)).OnLogin(Me);
-        ((IAccountLoginListener) Injector.Resolve<IUserService>()).OnLogin(Me);
-        _ = TestEnvironment.Providers;
-        Translator.Provider = new JsonTranslator();
-        Frames.Await(Database.Write(db =>
-        {
-            if (db.UserInfos.Find(Me) == null) db.Add(new UserInfo { UserID = Me, Name = "anna" });
-            if (db.UserInfos.Find(Partner) == null) db.Add(new UserInfo { UserID = Partner, Name = "ben" });
-        }));
-    }
-
     /// <summary>The bubble's view model by kind, its enabled commands, and for a result its score and face.</summary>
     static string Describe(ViewModel viewModel)
     {
@@ -113,7 +94,7 @@ public class GamesTests
     [InlineData(true, PlayCondition.Done, 0, 0, "Connect Four with ben was not played.", "Result 0:0")]
     public void ThePlayRequestBubbleShowsEachConditionOfThePlay(bool iSent, PlayCondition condition, int won, int lost, string text, string bubble)
     {
-        LogIn();
+        Desk.LogIn();
         var builder = Injector.Resolve<MessageContentPlayRequest.Builder>();
         var play = new Play
         {
@@ -165,22 +146,13 @@ public class GamesTests
         ColumnPlayed Move() => new ColumnPlayed { ColumnIndex = moves++ % 2 == 0 ? 6 : 5 };
     }
 
-    static T Sent<T>(int from) where T : class, IMessage
-    {
-        lock (ConnectLoopback.Frames)
-            return ConnectLoopback.Frames.Skip(from).Select(f => Any.Unpack(RemotingMessage.Parser.ParseFrom(f).Message)).OfType<T>().LastOrDefault();
-    }
-
     [Fact]
     public void TheDiceSendsAPlayRequestThePartnerAcceptsAndTheGameIsPlayedStoppedAndRestarted()
     {
         ActorThread.Run(() =>
         {
-            LogIn();
+            Desk.Connect();
             var partner = new Partner_();
-            ConnectLoopback.MakeReachable();
-            ConnectLoopback.Routes["api/Session/Login"] = _ => (200, ConnectLoopback.Serialize(true),
-                new Dictionary<string, string> { ["Set-Cookie"] = "ConnectSession=games1; path=/", ["SecurityLevel"] = "2" });
             ConnectLoopback.AnswerFrame = frame =>
             {
                 var remoting = RemotingMessage.Parser.ParseFrom(frame);
@@ -188,13 +160,7 @@ public class GamesTests
                     ? new RemotingMessage { Receiver = remoting.Sender, Message = Any.Pack(new IsGameAvailableResponse { GameIsAvailable = true }) }.ToByteArray()
                     : partner.Answer(frame);
             };
-            var loggedIn = false;
-            Injector.Resolve<Connect.ServerProxy._Generated.WebServices.SessionWebService>().Login(Guid.NewGuid()).Subscribe(x => loggedIn = x);
-            TestEnvironment.RunFramesUntil(() => loggedIn);
-            var playSystem = Injector.Resolve(typeof(IGamesService).Assembly.GetType("Connect.Games.Internal.PlaySystem"));
-            var registry = typeof(Connect.Actors.Actor).Assembly.GetType("Connect.Actors.Internal.LocalActorRegistry");
-            if (!((System.Collections.IDictionary) registry.GetField("_localActors", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Contains("PlaySystem"))
-                Activator.CreateInstance(registry.Assembly.GetType("Connect.Actors.Internal.ActorContext"), playSystem, "PlaySystem");
+            Desk.Actor("Connect.Games.Internal.PlaySystem");
             var focus = TestEnvironment.Providers.FocusObjectProvider;
             var games = Injector.Resolve<GamesViewStack>();
             var dice = Injector.Resolve<DiceViewStack>();
@@ -219,7 +185,8 @@ public class GamesTests
                 // the click sends the request to the partner and puts it into the chat; the partner accepts, the game starts
                 var framesBefore = ConnectLoopback.Frames.Count;
                 ((Connect.Dice.ViewModels.Dice) dice.Value).ClickCommand.Execute();
-                var request = Sent<PlayRequest>(framesBefore);
+                PlayRequest request = null;
+                TestEnvironment.RunFramesUntil(() => (request = Desk.Sent<PlayRequest>(framesBefore)) != null);
                 Assert.Equal(Partner, request.ReceiverUserId.ToGuid());
                 var playID = ((ChatMessagePayloadPlayRequest) Assert.Single(chatPayloads)).PlayId.ToGuid();
                 Assert.Equal(playID, request.PlayId.ToGuid());
@@ -228,7 +195,7 @@ public class GamesTests
                 Assert.IsType<MessageContentPlayRequest.Playing>(bubble.ActiveViewModel.Value);
                 Assert.Equal(FocusObject.GamesDisplay, focus.CurrentFocusObject.Value);
                 Assert.Null(dice.Value);
-                TestEnvironment.RunFramesUntil(() => Sent<PlayRequestStarted>(framesBefore) != null && partner.MyGame != null);
+                TestEnvironment.RunFramesUntil(() => Desk.Sent<PlayRequestStarted>(framesBefore) != null && partner.MyGame != null);
 
                 // a move out of turn is refused; my four chips in column 0 win against the partner's answers
                 var model = (ConnectFourModel) games.Value;
@@ -247,20 +214,20 @@ public class GamesTests
                 Assert.True(Assert.Single(wins).LocalPlayerWon);
                 TestEnvironment.RunFramesUntil(() => bubble.MainText.Value == "You won against ben in Connect Four!");
                 Assert.Equal("Result 1:0 happy face RestartCommand", Describe(bubble.ActiveViewModel.Value));
-                Assert.Equal(Me, Sent<PlayRequestFinished>(framesBefore).WinnerUserId.ToGuid());
+                TestEnvironment.RunFramesUntil(() => Desk.Sent<PlayRequestFinished>(framesBefore)?.WinnerUserId.ToGuid() == Me);
 
                 // the board is torn down on both sides; restart begins a new game, stopping it gives focus back to messaging
                 var teardowns = 0;
                 model.OnTeardownBoard.Subscribe(_ => teardowns++);
                 model.TeardownBoardCommand.Execute();
                 Assert.Equal(1, teardowns);
-                Assert.NotNull(Sent<TeardownBoard>(framesBefore));
+                TestEnvironment.RunFramesUntil(() => Desk.Sent<TeardownBoard>(framesBefore) != null);
                 ((MessageContentPlayRequest.Result) bubble.ActiveViewModel.Value).RestartCommand.Execute();
                 TestEnvironment.RunFramesUntil(() => games.Value != model && games.Value is ConnectFourModel && bubble.ActiveViewModel.Value is MessageContentPlayRequest.Playing);
                 ((MessageContentPlayRequest.Playing) bubble.ActiveViewModel.Value).StopCommand.Execute();
                 TestEnvironment.RunFramesUntil(() => games.Value == null && focus.CurrentFocusObject.Value == FocusObject.MessagingDisplay, 15000);
                 Assert.Equal("Result 1:0 happy face RestartCommand", Describe(bubble.ActiveViewModel.Value));
-                Assert.NotNull(Sent<PlayRequestCanceled>(framesBefore));
+                TestEnvironment.RunFramesUntil(() => Desk.Sent<PlayRequestCanceled>(framesBefore) != null);
             }
             finally
             {

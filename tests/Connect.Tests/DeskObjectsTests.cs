@@ -1,0 +1,366 @@
+using System.Collections;
+using System.Reflection;
+using Connect.Actors;
+using Connect.Clock;
+using Connect.Clock.ViewModels;
+using Connect.Common;
+using Connect.Common.Interfaces;
+using Connect.Contacts;
+using Connect.Contacts.Types;
+using Connect.DependencyInjection;
+using Connect.Globals;
+using Connect.GUISupport;
+using Connect.Items;
+using Connect.MessengerNetwork.Models;
+using Connect.Persistence.Entities;
+using Connect.Persistence.Types;
+using Connect.Pets;
+using Connect.Pets.ViewModels;
+using Connect.Phone.ViewModels;
+using Connect.ScreenSpace;
+using Connect.ScreenSpace.ViewModels;
+using Connect.Settings;
+using Connect.Shared.ProtoMessages;
+using Connect.Shared.ProtoMessages.Contacts;
+using Connect.Shared.ProtoMessages.Items;
+using Connect.Translation;
+using Connect.TranslationImpl;
+using Connect.TutorBot;
+using Connect.UnityBridge.Provider;
+using Connect.User.Service;
+using Connect.WeatherDevice;
+using Google.Protobuf;
+using UniRx;
+using UnityEngine;
+using Xunit;
+using SafeModel = Connect.Safe.ViewModels.Safe;
+using File = System.IO.File;
+using ItemDefinition = Connect.Shared.ProtoMessages.Items.ItemDefinition;
+using ItemStack = Connect.Shared.ProtoMessages.Items.ItemStack;
+
+namespace Connect.Tests;
+
+/// <summary>The logged-in desk of the in-process tests: one user and a partner, the scene's providers, the translations,
+/// the loopback server as the Connect server, and the named actors a test needs.</summary>
+static class Desk
+{
+    public static readonly Guid Me = Guid.NewGuid(), Partner = Guid.NewGuid();
+
+    public static void LogIn()
+    {
+        var actorService = typeof(Actor).Assembly.GetType("Connect.Actors.Internal.ActorService");
+        ((IAccountLoginListener) Injector.Resolve(actorService)).OnLogin(Me);
+        ((IAccountLoginListener) Injector.Resolve<IUserService>()).OnLogin(Me);
+        _ = TestEnvironment.Providers;
+        Translator.Provider = new JsonTranslator();
+        Frames.Await(Database.Write(db =>
+        {
+            if (db.UserInfos.Find(Me) == null) db.Add(new UserInfo { UserID = Me, Name = "anna" });
+            if (db.UserInfos.Find(Partner) == null) db.Add(new UserInfo { UserID = Partner, Name = "ben" });
+        }));
+    }
+
+    /// <summary>Logs in to the loopback server and opens the actor socket (on the actors' thread).</summary>
+    public static void Connect()
+    {
+        LogIn();
+        ConnectLoopback.MakeReachable();
+        ConnectLoopback.Routes["api/Session/Login"] = _ => (200, ConnectLoopback.Serialize(true),
+            new Dictionary<string, string> { ["Set-Cookie"] = "ConnectSession=desk1; path=/", ["SecurityLevel"] = "2" });
+        var loggedIn = false;
+        Injector.Resolve<Connect.ServerProxy._Generated.WebServices.SessionWebService>().Login(Guid.NewGuid()).Subscribe(x => loggedIn = x);
+        TestEnvironment.RunFramesUntil(() => loggedIn);
+    }
+
+    /// <summary>The auto-spawned actor of that type, registered under its name as the post-login start does.</summary>
+    public static IAutoSpawnActor Actor(string typeName)
+    {
+        var actor = (IAutoSpawnActor) Injector.Resolve(typeof(Actor).Assembly.GetType(typeName, true));
+        var registry = typeof(Actor).Assembly.GetType("Connect.Actors.Internal.LocalActorRegistry");
+        if (!((IDictionary) registry.GetField("_localActors", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Contains(actor.ActorName))
+            Activator.CreateInstance(registry.Assembly.GetType("Connect.Actors.Internal.ActorContext"), actor, actor.ActorName);
+        return actor;
+    }
+
+    /// <summary>The last message of that type the client sent since frame number from.</summary>
+    public static T Sent<T>(int from) where T : class, IMessage
+    {
+        lock (ConnectLoopback.Frames)
+            return ConnectLoopback.Frames.Skip(from).Select(f => Any.Unpack(RemotingMessage.Parser.ParseFrom(f).Message)).OfType<T>().LastOrDefault();
+    }
+
+    public static object Build(Type owner, params object[] arguments)
+    {
+        var builder = Injector.Resolve(owner.GetNestedType("Builder", BindingFlags.NonPublic | BindingFlags.Public));
+        return builder.GetType().GetMethods().Single(m => m.Name == "Build" && m.GetParameters().Length == arguments.Length).Invoke(builder, arguments);
+    }
+}
+
+/// <summary>The objects on the desk: safe, coin, key ring, dictaphone, USB stick, rubber, phone, the item objects (clock,
+/// weather device, pets, locket, roses) and the hardware back button (J23, J24, J29, J31, J36, J39, J47, J57, J58, J61, J72, J76).</summary>
+[Collection("ConnectLoopback")]
+public class DeskObjectsTests
+{
+    /// <summary>Clockwise past 3, back through 0 and down to 5 (so 6 is the lowest passed), clockwise through 0 to 2,
+    /// back through 0: the combination 3-6-2.</summary>
+    static readonly float[] Combination362 = { 0, 40, 80, 110, 80, 40, 10, 350, 310, 270, 230, 190, 230, 270, 310, 350, 10, 40, 80, 40, 10, 350 };
+
+    [Theory]
+    [InlineData(new[] { 0f, 40, 80, 110, 80, 40, 10, 350 }, "12345", true, SafeModel.LightColor.Red, SafeModel.LightColor.Off)]
+    [InlineData(null, "12346", true, SafeModel.LightColor.Off, SafeModel.LightColor.Red)]
+    [InlineData(null, "12345", false, SafeModel.LightColor.Off, SafeModel.LightColor.Green)]
+    public void TheWheelCombinationAndThenTheNumPadCodeUnlockTheSafesDoors(float[] wheel, string code, bool locked,
+        SafeModel.LightColor wheelLight, SafeModel.LightColor numPadLight)
+    {
+        var safe = (SafeModel) Desk.Build(typeof(SafeModel));
+        var unlocked = false;
+        safe.OnFirstUnlock.Subscribe(_ => unlocked = true);
+        foreach (var angle in wheel ?? Combination362) safe.RotateWheelCommand.Execute(angle);
+        Assert.Equal(wheel == null, !safe.RotateWheelCommand.CanExecute.Value);
+        foreach (var digit in code) safe.EnterNumPadDigitCommand.Execute(digit - '0');
+
+        TestEnvironment.RunFramesUntil(() => safe.WheelLightColor.Value == wheelLight && safe.NumPadLightColor.Value == numPadLight);
+        Assert.Equal(locked, safe.OuterDoor.IsLocked.Value);
+        Assert.Equal(!locked, unlocked);
+        Assert.Equal(!locked, safe.OuterDoor.OpenCommand.CanExecute.Value);
+        Assert.True(safe.InnerDoor.IsLocked.Value);
+        if (locked) return;
+        Assert.Equal("30, 60, 20", safe.WheelCombination.Value);
+        safe.OuterDoor.OpenCommand.Execute();
+        safe.InnerDoor.OpenCommand.Execute();
+        Assert.True(safe.InnerDoor.IsOpen.Value);
+        safe.OuterDoor.CloseCommand.Execute();
+        Assert.True(safe.InnerDoor.IsLocked.Value);
+    }
+
+    [Theory]
+    [InlineData(typeof(Connect.Objects.Coin.CoinViewStack), "Coin")]
+    [InlineData(typeof(Connect.Crypto.KeyRingViewStack), "Key ring")]
+    [InlineData(typeof(Connect.Objects.Dictaphone.DictaphoneViewStack), "Dictaphone")]
+    [InlineData(typeof(Connect.Objects.USBStick.USBStickViewStack), "USB stick")]
+    [InlineData(typeof(Connect.Letter.RubberViewStack), "Eraser")]
+    public void ClickingADeskObjectShowsItsMemoUntilClosed(Type stackType, string title)
+    {
+        ActorThread.Run(() =>
+        {
+            Desk.Connect();
+            var screen = Injector.Resolve<ScreenSpaceViewStack>();
+            var stack = (ViewStack) Injector.Resolve(stackType);
+            var framesBefore = ConnectLoopback.Frames.Count;
+            var coinClicked = false;
+            using (QuestTrigger.CoinClicked.Subscribe(_ => coinClicked = true))
+                ((ReactiveCommand) stack.Value.GetType().GetProperty("ClickCommand").GetValue(stack.Value)).Execute();
+
+            var memo = Assert.IsType<Memo>(screen.Value);
+            Assert.Equal(title, memo.Title);
+            Assert.NotEqual("", Assert.IsType<Memo.Element.MultiLineText>(Assert.Single(memo.Elements)).Text);
+            memo.CloseCommand.Execute();
+            Assert.Null(screen.Value);
+            // the coin also tells the server that the tutorials are finished
+            Assert.Equal(title == "Coin", coinClicked);
+            if (title == "Coin") TestEnvironment.RunFramesUntil(() => Desk.Sent<TutorialsState>(framesBefore)?.Finished == true);
+        });
+    }
+
+    [Fact]
+    public void ThePhoneChangesItsWallpaperThroughTheGalleryAndShowsTheCalleeOfTheContactInFocus()
+    {
+        var home = Path.Combine(TestEnvironment.DataPath, "home");
+        Directory.CreateDirectory(Path.Combine(home, "Pictures/Holiday"));
+        File.Copy(Path.Combine(AppContext.BaseDirectory, "Resources/DefaultTextures/default_splashscreen.png"), Path.Combine(home, "Pictures/Holiday/beach.png"), true);
+        Directory.CreateDirectory(Path.Combine(TestEnvironment.DataPath, "Resources"));
+        var previousHome = Environment.GetEnvironmentVariable("HOME");
+        ActorThread.Run(() =>
+        {
+            Desk.LogIn();
+            var phone = Injector.Resolve<Connect.Phone.PhoneViewStack>();
+            var screen = Injector.Resolve<ScreenSpaceViewStack>();
+            var inactive = Assert.IsType<InactivePhone>(phone.Value);
+
+            // a long click opens the gallery on the user's pictures; the picture chosen becomes the wallpaper
+            Environment.SetEnvironmentVariable("HOME", home);
+            try { inactive.LongClickCommand.Execute(); }
+            finally { Environment.SetEnvironmentVariable("HOME", previousHome); }
+            var albums = Assert.IsType<Connect.MediaGallery.ViewModels.AlbumList>(screen.Value);
+            TestEnvironment.RunFramesUntil(() => albums.Albums.Value.Length == 1);
+            Assert.Equal("Holiday", albums.Albums.Value[0].Name);
+            albums.Albums.Value[0].SelectCommand.Execute();
+            var album = Assert.IsType<Connect.MediaGallery.ViewModels.Album>(screen.Value);
+            TestEnvironment.RunFramesUntil(() => album.Rows.Value?.Length == 1);
+            album.Rows.Value[0].Cells[0].ClickCommand.Execute();
+            TestEnvironment.RunFramesUntil(() => screen.Value is Connect.MediaGallery.ViewModels.LargeImage);
+            ((Connect.MediaGallery.ViewModels.LargeImage) screen.Value).SubmitCommand.Execute();
+            TestEnvironment.RunFramesUntil(() => inactive.BackgroundTexture.Value?.name.EndsWith("beach.png") == true);
+            Assert.Null(screen.Value);
+            Assert.Equal(File.ReadAllBytes(Path.Combine(home, "Pictures/Holiday/beach.png")),
+                File.ReadAllBytes(Path.Combine(TestEnvironment.DataPath, "Resources/phone_background.png")));
+
+            // a Connect contact in focus: the phone shows the callee; calls stay disabled
+            var contacts = Injector.Resolve<IContactService>();
+            var ben = new ContactInfo(new ReactiveProperty<ClientContact>(new ClientContact { ClientContactID = Guid.NewGuid() }),
+                new ReactiveProperty<ReverseContact>(), new NetworkUserInfo(new ReactiveProperty<string>("ben"), _ => Observable.Never<Texture2D>(),
+                    new ReactiveProperty<OnlineStatus>(), false, Desk.Partner, new NetworkUser("CONNECT", Desk.Partner.ToString()), null));
+            contacts.RequestFocusContact(FocusObject.Letter, ben);
+            try
+            {
+                var webRTC = Assert.IsType<WebRTCPhone>(phone.Value);
+                TestEnvironment.RunFramesUntil(() => webRTC.CalleeName.Value == "ben");
+                Assert.False(webRTC.RequestAudioCallCommand.CanExecute.Value);
+                Assert.False(webRTC.RequestVideoCallCommand.CanExecute.Value);
+            }
+            finally { contacts.RequestFocusContact(FocusObject.Letter, null); }
+            Assert.IsType<InactivePhone>(phone.Value);
+        });
+    }
+
+    class Page : StackedViewModel { }
+    class Overview : ViewModel { }
+
+    [Fact]
+    public void TheBackButtonPopsTheActiveStackOrLeavesZoomInMode()
+    {
+        Desk.LogIn();
+        var focus = TestEnvironment.Providers.FocusObjectProvider;
+        var back = ((Connect.Player.HardwareButtonProvider) TestEnvironment.Providers.HardwareButtonProvider).BackButton;
+        ((IInitializePreLogin) Injector.Resolve(typeof(IInitializePreLogin).Assembly.GetType("Connect.Navigation.Internal.Initializer", true))).Initialize();
+        var overview = new Overview();
+        ViewStacks.Letter.Load(overview);
+        ViewStacks.Letter.Load(new Page());
+        try
+        {
+            // the games display has no stack of its own: back leaves zoom-in mode, and keeps working afterwards
+            focus.RequestFocus(FocusObject.GamesDisplay);
+            back.OnNext(Unit.Default);
+            Assert.False(focus.IsInZoomInMode.Value);
+
+            focus.RequestFocus(FocusObject.Letter);
+            ViewStacks.ScreenSpace.Load(new Page());
+            back.OnNext(Unit.Default);
+            Assert.Null(ViewStacks.ScreenSpace.Value);
+            Assert.IsType<Page>(ViewStacks.Letter.Value);
+
+            back.OnNext(Unit.Default);
+            Assert.Same(overview, ViewStacks.Letter.Value);
+            Assert.True(focus.IsInZoomInMode.Value);
+            back.OnNext(Unit.Default);
+            Assert.Same(overview, ViewStacks.Letter.Value);
+            Assert.False(focus.IsInZoomInMode.Value);
+        }
+        finally { ViewStacks.Letter.Clear(); }
+    }
+
+    static readonly Guid SteelWatch = new("91f91906-7141-11e7-8cf7-a6006ad3dba0"), WeatherDeviceItem = new("91f91258-7141-11e7-8cf7-a6006ad3dba0"),
+        YellowDuckling = new("91f9033a-7141-11e7-8cf7-a6006ad3dba0"), LocketItem = new("91f9180c-7141-11e7-8cf7-a6006ad3dba0"),
+        RosesItem = new("91f9135c-7141-11e7-8cf7-a6006ad3dba0");
+
+    [Fact]
+    public void OwnedItemsBringTheirDeskObjectsAndThePetKeepsItsTraits()
+    {
+        ActorThread.Run(() =>
+        {
+            Desk.Connect();
+            var items = new[] { SteelWatch, WeatherDeviceItem, YellowDuckling, LocketItem, RosesItem };
+            var response = new RestoreItemsResponse { UpdatedAt = DateTime.UtcNow };
+            foreach (var item in items)
+            {
+                response.ItemDefinitions.Add(new ItemDefinition { Id = item.ToUUID(), Name = "Item", ImageFileId = Guid.NewGuid().ToUUID(), NumberOfItemsGlobally = "1" });
+                response.ItemStacks.Add(new ItemStack { ItemStackId = Guid.NewGuid().ToUUID(), ItemDefinitionId = item.ToUUID(), Count = 1 });
+            }
+            ConnectLoopback.AnswerFrame = frame =>
+            {
+                var remoting = RemotingMessage.Parser.ParseFrom(frame);
+                return Any.Unpack(remoting.Message) is RestoreItemsRequest
+                    ? new RemotingMessage { Receiver = remoting.Sender, Message = Any.Pack(response) }.ToByteArray()
+                    : null;
+            };
+            var stacks = new ViewStack[]
+            {
+                Injector.Resolve<ClockViewStack>(), Injector.Resolve<WeatherDeviceViewStack>(), Injector.Resolve<PetsViewStack>(),
+                Injector.Resolve<LocketViewStack>(), Injector.Resolve<RosesViewStack>()
+            };
+            ((IInitializePostLogin) Desk.Actor("Connect.Items.Internal.ItemSystem")).Initialize();
+
+            TestEnvironment.RunFramesUntil(() => stacks.All(s => s.Value != null));
+            Assert.Equal(Watch.SkinType.Steel, ((Watch) stacks[0].Value).Skin);
+            Assert.IsType<Connect.WeatherDevice.WeatherDevice>(stacks[1].Value);
+            Assert.IsType<Locket>(stacks[3].Value);
+            Assert.IsType<Roses>(stacks[4].Value);
+            var duckling = (Duckling) stacks[2].Value;
+            Assert.Equal(Duckling.FurType.Yellow, duckling.Fur);
+            TestEnvironment.RunFramesUntil(() => duckling.HeadTrickBias.Value != 0);
+            duckling.Confidence.Value = 0.4f;
+
+            // deactivated items take their objects from the desk; the pet comes back with the traits it had
+            var owned = Injector.Resolve<IItemService>().OwnedItems.Value;
+            foreach (var item in owned.Where(i => items.Contains(i.ItemDefinitionID))) item.IsActivated.Value = false;
+            Assert.All(stacks, s => Assert.Null(s.Value));
+            owned.Single(i => i.ItemDefinitionID == YellowDuckling).IsActivated.Value = true;
+            var again = Assert.IsType<Duckling>(stacks[2].Value);
+            Assert.NotSame(duckling, again);
+            TestEnvironment.RunFramesUntil(() => again.Confidence.Value == 0.4f);
+            Assert.Equal(duckling.HeadTrickBias.Value, again.HeadTrickBias.Value);
+            Assert.Equal(duckling.FurGenerationHash, again.FurGenerationHash);
+        });
+    }
+
+    [Fact]
+    public void TheWeatherDeviceSetsTimeSpeedWindAndScenarioAndTheTimeStaysAfterARestart()
+    {
+        var settings = Frames.Loaded(Injector.Resolve<AppSettings>());
+        var device = (Connect.WeatherDevice.WeatherDevice) Desk.Build(typeof(Connect.WeatherDevice.WeatherDevice));
+        try
+        {
+            // the time jumps to the next of 5, 10, 16 and 21 o'clock, and a new speed keeps the time of day it starts from
+            var hour = TimeOfDay.Scaled.Value.Hour;
+            device.IncreaseAbsoluteTimeCommand.Execute();
+            var set = new[] { 5f, 10, 16, 21 }.Where(h => h > hour).DefaultIfEmpty(5).First();
+            TestEnvironment.RunFramesUntil(() => device.TimeText.Value == $"{set:00}:00");
+            Assert.False(settings.WeatherDeviceAutoMode.Value);
+            device.IncreaseTimeSpeedCommand.Execute();
+            Assert.Equal("50<sub>x</sub>", device.TimeFactorText.Value);
+            FrameLoop.RunFrame();
+            Assert.InRange(TimeOfDay.Scaled.Value.Hour, set - 0.001f, set + 0.05f);
+            device.DecreaseTimeSpeedCommand.Execute();
+            device.DecreaseTimeSpeedCommand.Execute();
+            Assert.False(device.DecreaseTimeSpeedCommand.CanExecute.Value);
+            FrameLoop.RunFrame();
+            var stopped = TimeOfDay.Scaled.Value.Hour;
+            Thread.Sleep(100);
+            FrameLoop.RunFrame();
+            Assert.Equal(stopped, TimeOfDay.Scaled.Value.Hour);
+            TestEnvironment.RunFramesUntil(() => settings.TimeScale.Value == 0);
+
+            device.IncreaseWindSpeedCommand.Execute();
+            Assert.Equal("20<sub>KM/H</sub>", device.WindSpeedText.Value);
+            device.DecreaseWindSpeedCommand.Execute();
+            device.DecreaseWindSpeedCommand.Execute();
+            Assert.False(device.DecreaseWindSpeedCommand.CanExecute.Value);
+            device.PreviousScenarioCommand.Execute();
+            Assert.Equal(WeatherScenario.Snow, device.Scenario.Value);
+            device.EnterWeatherSubMenuCommand.Execute();
+            device.SetScenarioCommand.Execute(WeatherScenario.Thunder);
+            Assert.Equal(Connect.WeatherDevice.WeatherDevice.SubMenuType.Main, device.CurrentlyOpenSubMenu.Value);
+            device.NextScenarioCommand.Execute();
+            Assert.Equal(WeatherScenario.Snow, device.Scenario.Value);
+
+            // a new start reads the stopped time and its speed from the stored settings
+            var restarted = Frames.Loaded(new AppSettings());
+            var scale = typeof(TimeOfDay).GetField("_scale", BindingFlags.Static | BindingFlags.NonPublic);
+            var offset = typeof(TimeOfDay).GetField("_offset", BindingFlags.Static | BindingFlags.NonPublic);
+            scale.SetValue(null, 1f);
+            offset.SetValue(null, 0f);
+            var time = new TimeState();
+            typeof(TimeState).GetMethod("Init", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(time, new object[] { restarted, Injector.Resolve<IItemService>() });
+            TestEnvironment.RunFramesUntil(() => (float) scale.GetValue(null) == 0f);
+            Assert.Equal(0f, time.TimeScale.Value);
+            TestEnvironment.RunFramesUntil(() => Math.Abs(TimeOfDay.Scaled.Value.Hour - set) < 0.001f);
+        }
+        finally
+        {
+            // reset returns to real time
+            device.ResetAbsoluteTimeCommand.Execute();
+            TestEnvironment.RunFramesUntil(() => Math.Abs(TimeOfDay.Scaled.Value.Hour - TimeOfDay.Current.Value.Hour) < 0.01f);
+            Assert.True(settings.WeatherDeviceAutoMode.Value);
+        }
+    }
+}
