@@ -197,11 +197,14 @@ public class GamesTests
                 Assert.Null(dice.Value);
                 TestEnvironment.RunFramesUntil(() => Desk.Sent<PlayRequestStarted>(framesBefore) != null && partner.MyGame != null);
 
-                // a move out of turn is refused; my four chips in column 0 win against the partner's answers
+                // hovering is shown on both sides; a move out of turn is refused; my four chips in column 0 win against the partner's answers
                 var model = (ConnectFourModel) games.Value;
                 var wins = new List<ConnectFourModel.WinInfo>();
                 model.OnWin.Subscribe(wins.Add);
                 TestEnvironment.RunFramesUntil(() => model.ItsMyTurn.Value);
+                model.HoverOverColumnCommand.Execute(3);
+                Assert.Equal(3, model.ChipHoverPosition.Value);
+                TestEnvironment.RunFramesUntil(() => Desk.Sent<ColumnHovered>(framesBefore)?.ColumnIndex == 3);
                 for (var chip = 0; chip < 4; chip++)
                 {
                     model.ClickOnColumnCommand.Execute(0);
