@@ -51,7 +51,7 @@ static class Desk
         var actorService = typeof(Actor).Assembly.GetType("Connect.Actors.Internal.ActorService");
         ((IAccountLoginListener) Injector.Resolve(actorService)).OnLogin(Me);
         ((IAccountLoginListener) Injector.Resolve<IUserService>()).OnLogin(Me);
-        _ = TestEnvironment.Providers;
+        TestEnvironment.RegisterProviders();
         Translator.Provider = new JsonTranslator();
         Frames.Await(Database.Write(db =>
         {
@@ -220,8 +220,8 @@ public class DeskObjectsTests
     public void TheBackButtonPopsTheActiveStackOrLeavesZoomInMode()
     {
         Desk.LogIn();
-        var focus = TestEnvironment.Providers.FocusObjectProvider;
-        var back = ((Connect.Player.HardwareButtonProvider) TestEnvironment.Providers.HardwareButtonProvider).BackButton;
+        var focus = Injector.Resolve<IFocusObjectProvider>();
+        var back = ((Connect.Player.HardwareButtonProvider) Injector.Resolve<IHardwareButtonProvider>()).BackButton;
         ((IInitializePreLogin) Injector.Resolve(typeof(IInitializePreLogin).Assembly.GetType("Connect.Navigation.Internal.Initializer", true))).Initialize();
         var overview = new Overview();
         ViewStacks.Letter.Load(overview);

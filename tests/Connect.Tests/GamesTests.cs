@@ -161,7 +161,7 @@ public class GamesTests
                     : partner.Answer(frame);
             };
             Desk.Actor("Connect.Games.Internal.PlaySystem");
-            var focus = TestEnvironment.Providers.FocusObjectProvider;
+            var focus = Injector.Resolve<IFocusObjectProvider>();
             var games = Injector.Resolve<GamesViewStack>();
             var dice = Injector.Resolve<DiceViewStack>();
 

@@ -16,6 +16,14 @@ namespace Connect.Tests;
 [Collection("ConnectLoopback")]
 public class StartupServicesTests
 {
+    class LoadLevels : ILoadLevelAssetBundleProvider
+    {
+        public IDisposable PauseAssetLoading() => Disposable.Empty;
+        public IObservable<bool> IsAssetLoadingPaused => Observable.Return(false);
+        public IObservable<PrefabLoadingProgress> LoadingProgress => Observable.Never<PrefabLoadingProgress>();
+        public string[] GetAssetBundles(LoadLevel loadLevel) => loadLevel == LoadLevel.Basic ? new[] { "basic" } : new[] { "media", "home" };
+    }
+
     [Fact]
     public void RelevantAssetBundlesDownloadFromTheServerWithProgress()
     {
@@ -26,7 +34,7 @@ public class StartupServicesTests
         port.Set(server.Port.ToString());
         try
         {
-            _ = TestEnvironment.Providers;
+            if (Injector.TryResolve<ILoadLevelAssetBundleProvider>() == null) Injector.RegisterInstance<ILoadLevelAssetBundleProvider>(new LoadLevels());
             var loader = Injector.Resolve<IAssetLoaderService>();
 
             var progress = new List<DownloadProgress>();

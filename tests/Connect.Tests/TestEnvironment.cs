@@ -3,7 +3,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.CompilerServices;
-using Connect.Startup;
+using Connect.DependencyInjection;
 using UnityEngine;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -28,26 +28,24 @@ static class TestEnvironment
     /// <summary>Starts the background worker once for the whole run, as the program's start does.</summary>
     public static void StartBackgroundWorker() => _ = backgroundWorker.Value;
 
-    static readonly Lazy<UnityBridgeProviders> providers = new(() =>
+    static readonly Lazy<bool> providers = new(() =>
     {
-        var sprites = new Connect.Player.SpritesProvider();
-        var scene = new UnityBridgeProviders
+        foreach (var provider in typeof(Connect.Player.FocusObjectProvider).Assembly.GetTypes().Where(t => t.Name.EndsWith("Provider")))
         {
-            AudioClipProvider = new Connect.Player.AudioClipProvider(), ContactColorsProvider = new Connect.Player.ContactColorsProvider(),
-            ContactSpritesProvider = sprites, FirebaseProvider = new Connect.Player.FirebaseProvider(),
-            FocusObjectProvider = new Connect.Player.FocusObjectProvider(), GameSpritesProvider = sprites,
-            HardwareButtonProvider = new Connect.Player.HardwareButtonProvider(),
-            LoadLevelAssetBundleProvider = new Connect.Player.LoadLevelAssetBundleProvider(),
-            MobileKeyboardProvider = new Connect.Player.MobileKeyboardProvider(),
-            NativePluginMessageProvider = new Connect.Player.NativePluginMessageProvider(), NetworkSpriteProvider = sprites,
-            NotificationCountSpriteProvider = sprites, ProfilePlaceholderProvider = new Connect.Player.ProfilePlaceholderProvider()
-        };
-        typeof(UnityBridgeProviders).GetMethod("RegisterWithInjector", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(scene, null);
-        return scene;
+            var instance = Activator.CreateInstance(provider, true);
+            foreach (var contract in provider.GetInterfaces())
+                typeof(TestEnvironment).GetMethod(nameof(Provide), BindingFlags.NonPublic | BindingFlags.Static).MakeGenericMethod(contract).Invoke(null, new[] { instance });
+        }
+        return true;
     });
 
-    /// <summary>The player stand-in's scene providers, registered with the Injector once for the run, as the start does.</summary>
-    public static UnityBridgeProviders Providers => providers.Value;
+    static void Provide<T>(object instance) where T : class
+    {
+        if (!Injector.ResolveAll<T>().Any()) Injector.RegisterInstance((T) instance);
+    }
+
+    /// <summary>Binds the scene's providers as the player hands them in, once for the run (a test that binds its own keeps it).</summary>
+    public static void RegisterProviders() => _ = providers.Value;
 
     /// <summary>Runs frames until the condition holds (real I/O may take a moment), failing after the timeout.</summary>
     public static void RunFramesUntil(Func<bool> condition, int timeoutMs = 10000)
