@@ -48,6 +48,8 @@ namespace Connect.Player
                     case "focus":
                         focus.RequestFocus((FocusObject) Enum.Parse(typeof(FocusObject), words[1], true));
                         return 0;
+                    case "sms": AndroidDevice.Phone.ReceiveSms(words[1], words[2]); return 0;
+                    case "messenger": Injector.Resolve<Connect.MessengerNetwork.IMessengerNetworkService>().ShowConfigurationOptions(words[1]); return 0;
                 }
                 var stack = Stacks().FirstOrDefault(s => string.Equals(s.Key, words[0], StringComparison.OrdinalIgnoreCase)).Value;
                 if (stack == null) throw new ArgumentException("no view stack " + words[0]);

@@ -1,9 +1,11 @@
 // Stand-in of the Unity player (not Unity's code): the program a user starts. It points the engine at a data folder,
 // hands the scene's start behaviour its build configuration and providers, calls Awake, runs the frame loop on the
-// main thread and reads console-view commands from stdin (see ConsoleView).
+// main thread and reads console-view commands from stdin (see ConsoleView). With --mobile it runs as a phone build on
+// the plain stand-in of an Android phone (stubs/Device): Application.isMobilePlatform is true and it is no debug build.
 using System;
 using System.Collections.Concurrent;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using Connect.Startup;
@@ -18,7 +20,8 @@ namespace Connect.Player
 
         static int Main(string[] args)
         {
-            var dataDir = Path.GetFullPath(args.Length > 0 ? args[0] : "PlayerData");
+            Application.isMobilePlatform = args.Contains("--mobile");
+            var dataDir = Path.GetFullPath(args.FirstOrDefault(a => a != "--mobile") ?? "PlayerData");
             Directory.CreateDirectory(dataDir);
             Application.dataPath = dataDir;
             Application.persistentDataPath = dataDir;
@@ -33,7 +36,7 @@ namespace Connect.Player
             {
                 BuildConfiguration = new BuildConfiguration
                 {
-                    AppName = "Connect", AppVersion = 1, GitBranch = "master", IsDebugBuild = true, IsReleaseBuild = false
+                    AppName = "Connect", AppVersion = 1, GitBranch = "master", IsDebugBuild = !Application.isMobilePlatform, IsReleaseBuild = false
                 },
                 UnityBridgeProviders = new UnityBridgeProviders
                 {

@@ -1,5 +1,6 @@
-// Plain stand-ins of the scene's provider objects (Unity components in the real player): no art, no sound, no
-// Android; what the user does on the desk comes in through the console view (back button, focus requests).
+// Plain stand-ins of the scene's provider objects (Unity components in the real player): no art, no sound; native
+// plugin messages come from the phone stand-in (stubs/Device); what the user does on the desk comes in through the
+// console view (back button, focus requests).
 using System;
 using Connect.UnityBridge.Provider;
 using Firebase.Messaging;
@@ -95,8 +96,11 @@ namespace Connect.Player
         public IObservable<Unit> OnKeyboardCloseRequest { get; } = new Subject<Unit>();
     }
 
+    /// <summary>What the Java plugins of the phone stand-in (stubs/Device) send to Unity.</summary>
     class NativePluginMessageProvider : INativePluginMessageProvider
     {
-        public IObservable<string> OnNativePluginMessageReceived { get; } = new Subject<string>();
+        readonly Subject<string> messages = new Subject<string>();
+        public NativePluginMessageProvider() { AndroidDevice.Phone.MessageToUnity += messages.OnNext; }
+        public IObservable<string> OnNativePluginMessageReceived => messages;
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in of UnityEngine.Application (not Unity's code): the player stand-in sets the data paths; this is a desktop build.
+// Stand-in of UnityEngine.Application (not Unity's code): the player stand-in sets the data paths, and whether it runs as a phone.
 using System;
 using System.Diagnostics;
 
@@ -14,7 +14,8 @@ namespace UnityEngine
 
         public static string dataPath { get; set; } = Environment.CurrentDirectory;
         public static string persistentDataPath { get; set; } = Environment.CurrentDirectory;
-        public static bool isMobilePlatform { get { return false; } }
+        /// <summary>False (a desktop) unless the player runs in mobile mode; set before anything reads it.</summary>
+        public static bool isMobilePlatform { get; set; }
         public static bool isEditor { get { return false; } }
         public static bool isPlaying { get; set; } = true;
         public static bool runInBackground { get; set; }

@@ -1,6 +1,5 @@
-// Plain stand-in of Unity's device, graphics and Android interfaces, written for this project; not Unity's code.
+// Plain stand-in of Unity's device and graphics interfaces, written for this project; not Unity's code.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
@@ -32,7 +31,7 @@ namespace UnityEngine
 
         public static string deviceName { get { return Environment.MachineName; } }
         public static string deviceModel { get { return RuntimeInformation.OSDescription; } }
-        public static DeviceType deviceType { get { return DeviceType.Desktop; } }
+        public static DeviceType deviceType { get { return Application.isMobilePlatform ? DeviceType.Handheld : DeviceType.Desktop; } }
         /// <summary>Megabytes.</summary>
         public static int graphicsMemorySize { get { return 1024; } }
         /// <summary>Megabytes.</summary>
@@ -49,36 +48,6 @@ namespace UnityEngine
     {
         public static void DrawTexture(Rect screenRect, Texture texture) { }
         public static void DrawTexture(Rect screenRect, Texture texture, Rect sourceRect, int leftBorder, int rightBorder, int topBorder, int bottomBorder) { }
-    }
-
-    /// <summary>No Android here: records each call in Calls and returns default values.</summary>
-    public class AndroidJavaObject
-    {
-        public static readonly List<string> Calls = new List<string>();
-
-        readonly string className;
-
-        public AndroidJavaObject(string className, params object[] args) { this.className = className; Record("new", args); }
-
-        public void Call(string methodName, params object[] args) { Record(methodName, args); }
-
-        public T Call<T>(string methodName, params object[] args) { Record(methodName, args); return default(T); }
-
-        public T GetStatic<T>(string fieldName)
-        {
-            Record("static " + fieldName, new object[0]);
-            return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(className + "." + fieldName) : default(T);
-        }
-
-        void Record(string member, object[] args)
-        {
-            lock (Calls) Calls.Add(className + " " + member + "(" + string.Join(", ", (args ?? new object[0]).Select(a => a == null ? "null" : a.ToString())) + ")");
-        }
-    }
-
-    public class AndroidJavaClass : AndroidJavaObject
-    {
-        public AndroidJavaClass(string className) : base(className) { }
     }
 }
 

@@ -81,7 +81,7 @@ namespace Connect.AutoUpdater.Internal
         
         public IObservable<FileDownload.Progress> DownloadUpdate()
         {
-            var serverAddress = $"{Singleton<GlobalConfiguration>.Instance.ConnectServer.Protocol}://{Singleton<GlobalConfiguration>.Instance.ConnectServer.URL}/static/{UnityBridge.Context.BuildConfiguration.AppName}.apk";
+            var serverAddress = Singleton<GlobalConfiguration>.Instance.ConnectServer.MakeURL($"static/{UnityBridge.Context.BuildConfiguration.AppName}.apk");
 
             //--- conditionally allows download. if "wifi only" is turned off, skip wifi check
             var filter = NetworkStatus.HasWIFI.CombineLatest(AppSettings.DownloadOnlyWithWIFI, (hasWifi, onlyWifi) => hasWifi || !onlyWifi).ToReactiveProperty();

@@ -19,7 +19,7 @@ namespace Connect.NativePluginInteraction.Plugins
     {
         protected override string JavaClassName => "ecom.connect.plugins.keyboardplugin.KeyboardPlugin";
 
-        private KeyboardSettings _nonPersistentSettingsForTesting;
+        private KeyboardSettings _nonPersistentSettingsForTesting = new KeyboardSettings();
         private int _nonPersistentTimeSettingForTesting;
         private bool _subscriptionsInitializedForTesting = false;
 

@@ -28,7 +28,7 @@ namespace Connect.NativePluginInteraction.Plugins
 
             ExecuteMethod("sendSms", messageID, receiverNumber, messageBody);
 
-            return Listen().Select(x => x.SmsSendResult)
+            return Listen().Select(x => x.SmsSendResult).WhereNotNull()
                 .Where(result => result.Id == messageID)
                 .TakeWhileInclusive(result => !result.Delivered);
         }
