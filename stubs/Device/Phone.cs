@@ -97,20 +97,20 @@ namespace AndroidDevice
                     case "PhonePlugin.getDevicePhoneNumber": return s.PhoneNumber;
                     case "PhonePlugin.getLocale": return s.Locale;
                     case "ContactsPlugin.getContacts":
-                        return Async(s.Contacts.Aggregate(new Proto(), (p, c) => p.Msg(1, new Proto().Int(1, c.Id).Text(2, c.Name).Texts(3, c.PhoneNumbers))));
+                        return Async(() => s.Contacts.Aggregate(new Proto(), (p, c) => p.Msg(1, new Proto().Int(1, c.Id).Text(2, c.Name).Texts(3, c.PhoneNumbers))));
                     case "ContactsPlugin.getContactPhoto":
-                        return Async(Image(s.Contacts.FirstOrDefault(c => c.Id == Convert.ToInt64(a[0]))?.Photo, a[1]));
+                        return Async(() => Image(s.Contacts.FirstOrDefault(c => c.Id == Convert.ToInt64(a[0]))?.Photo, a[1]));
                     case "GalleryPlugin.getAndroidGalleryBuckets":
-                        return Async(Gallery().GroupBy(i => i.Bucket).Aggregate(new Proto(), (p, b) =>
+                        return Async(() => Gallery().GroupBy(i => i.Bucket).Aggregate(new Proto(), (p, b) =>
                             p.Msg(1, new Proto().Text(1, b.Key).Text(2, b.Key).Int(3, b.First().Id).Int(4, b.Count()))));
                     case "GalleryPlugin.getImageMediaIdsInBucket":
-                        return Async(Gallery().Where(i => i.Bucket == (string)a[0]).Aggregate(new Proto(), (p, i) => p.Int(1, i.Id)));
-                    case "GalleryPlugin.getSquaredImageFromMediaId": return Async(Image(GalleryFile(a[0]), a[1]));
+                        return Async(() => Gallery().Where(i => i.Bucket == (string)a[0]).Aggregate(new Proto(), (p, i) => p.Int(1, i.Id)));
+                    case "GalleryPlugin.getSquaredImageFromMediaId": return Async(() => Image(GalleryFile(a[0]), a[1]));
                     case "GalleryPlugin.getFilePathFromMediaId": return GalleryFile(a[0]);
                     case "KeyboardPlugin.openKeyboard": Record("keyboard opened with \"" + a[0] + "\"" + (Equals(a[5], true) ? " in SMS mode" : "")); return null;
                     case "KeyboardPlugin.closeKeyboard": Record("keyboard closed"); return null;
-                    case "MicrophonePlugin.startRecording": Record("recording started"); return Async(new Proto());
-                    case "MicrophonePlugin.stopRecording": Record("recording stopped"); return Async(new Proto());
+                    case "MicrophonePlugin.startRecording": Record("recording started"); return Async(() => new Proto());
+                    case "MicrophonePlugin.stopRecording": Record("recording stopped"); return Async(() => new Proto());
                     case "UpdaterPlugin.installAPK": Record("install APK " + a[0]); return null;
                     case "ToastPlugin.showToast": Record("toast \"" + a[0] + "\""); return null;
                     case "PreferencesPlugin.readValue": return s.Preferences.TryGetValue((string)a[0], out var value) ? value : "";
@@ -119,7 +119,7 @@ namespace AndroidDevice
                     case "CameraPlugin.dispatchTakeVideoIntent": Send(9, new Proto()); return true;
                     case "SMSPlugin.loadConversations":
                         var since = Convert.ToInt64(a[0]);
-                        return Async(s.Sms.Aggregate(new Proto(), (p, t) => !t.Messages.Any(m => Millis(m.Date) > since) ? p : p.Msg(1,
+                        return Async(() => s.Sms.Aggregate(new Proto(), (p, t) => !t.Messages.Any(m => Millis(m.Date) > since) ? p : p.Msg(1,
                             t.Messages.Where(m => Millis(m.Date) > since).Aggregate(new Proto().Text(1, t.Partner), (q, m) => q.Msg(2,
                                 new Proto().Text(1, m.Body).Int(2, Millis(m.Date)).Int(3, Millis(m.Date)).Bool(4, m.Outgoing).Bool(5, m.Read))))));
                     case "SMSPlugin.sendSms":
@@ -130,27 +130,36 @@ namespace AndroidDevice
                         Send(4, new Proto().Text(1, (string)a[0]).Bool(2, true).Bool(3, true));
                         return null;
                     case "MultiMessengerPlugin.tryLogin":
-                        return Async(new Proto().Bool(1, !string.IsNullOrEmpty((string)a[1]) && !string.IsNullOrEmpty((string)a[2])));
+                        return Async(() => new Proto().Bool(1, !string.IsNullOrEmpty((string)a[1]) && !string.IsNullOrEmpty((string)a[2])));
                     case "MultiMessengerPlugin.getUsers":
-                        return Async(Network(a).Users.Aggregate(new Proto(), (p, u) => p.Msg(1, new Proto().Text(1, u.Id).Text(2, u.Name).Text(3, u.Image).Text(4, u.Image))));
+                        return Async(() => Network(a).Users.Aggregate(new Proto(), (p, u) => p.Msg(1, new Proto().Text(1, u.Id).Text(2, u.Name).Text(3, u.Image ?? "").Text(4, u.Image ?? ""))));
                     case "MultiMessengerPlugin.getConversations":
-                        return Async(Network(a).Conversations.OrderByDescending(c => c.Messages.Select(m => m.Date).DefaultIfEmpty().Max())
+                        return Async(() => Network(a).Conversations.OrderByDescending(c => c.Messages.Select(m => m.Date).DefaultIfEmpty().Max())
                             .Skip(Convert.ToInt32(a[1])).Take(Convert.ToInt32(a[2]))
                             .Aggregate(new Proto(), (p, c) => p.Msg(1, new Proto().Text(1, c.Id).Texts(2, c.Users).Int(3, c.Messages.Count))));
                     case "MultiMessengerPlugin.getMessages":
-                        var before = Convert.ToInt64(a[3]);
-                        var messages = Conversation(a).Messages.Where(m => before == 0 || Seconds(m.Date) < before).ToList();
-                        return Async(messages.Skip(Math.Max(0, messages.Count - Convert.ToInt32(a[2]))).Aggregate(new Proto(), (p, m) =>
-                            p.Msg(1, new Proto().Text(1, m.Sender).Int(2, Seconds(m.Date)).Text(3, m.Body).Bool(5, m.Unread))));
+                        return Async(() =>
+                        {
+                            var before = Convert.ToInt64(a[3]);
+                            var messages = Conversation(a).Messages.Where(m => before == 0 || Seconds(m.Date) < before).ToList();
+                            return messages.Skip(Math.Max(0, messages.Count - Convert.ToInt32(a[2]))).Aggregate(new Proto(), (p, m) =>
+                                p.Msg(1, new Proto().Text(1, m.Sender).Int(2, Seconds(m.Date)).Text(3, m.Body).Bool(5, m.Unread)));
+                        });
                     case "MultiMessengerPlugin.sendMessage":
-                        Record(a[0] + " message to " + a[1] + ": " + a[2]);
-                        Conversation(a).Messages.Add(new MessengerMessage { Sender = "me", Body = (string)a[2], Date = DateTime.UtcNow });
-                        Save();
-                        return Async(new Proto());
+                        return Async(() =>
+                        {
+                            Conversation(a).Messages.Add(new MessengerMessage { Sender = "me", Body = (string)a[2], Date = DateTime.UtcNow });
+                            Save();
+                            Record(a[0] + " message to " + a[1] + ": " + a[2]);
+                            return new Proto();
+                        });
                     case "MultiMessengerPlugin.markAllAsRead":
-                        Conversation(a).Messages.ForEach(m => m.Unread = false);
-                        Save();
-                        return Async(new Proto());
+                        return Async(() =>
+                        {
+                            Conversation(a).Messages.ForEach(m => m.Unread = false);
+                            Save();
+                            return new Proto();
+                        });
                 }
             }
             throw new InvalidOperationException("java.lang.NoSuchMethodError: " + javaClass + "." + method);
@@ -199,11 +208,12 @@ namespace AndroidDevice
             return true;
         }
 
-        /// <summary>Runs an AsyncTaskRunner task: its id now, its result on the next frame.</summary>
-        static long Async(Proto result)
+        /// <summary>Runs an AsyncTaskRunner task: its id now, its result or exception on the next frame.</summary>
+        static long Async(Func<Proto> task)
         {
             var id = ++lastCallId;
-            Send(2, new Proto().Int(1, id).Bytes(2, result.ToArray()));
+            try { Send(2, new Proto().Int(1, id).Bytes(2, task().ToArray())); }
+            catch (Exception e) { Send(2, new Proto().Int(1, id).Text(3, e.GetType().Name + ": " + e.Message)); }
             return id;
         }
 

@@ -55,7 +55,8 @@ namespace Connect.Player
                 if (stack == null) throw new ArgumentException("no view stack " + words[0]);
                 if (words.Length < 2) throw new ArgumentException("say what to press or fill on " + words[0]);
                 var target = Find(stack.Value, words[1]);
-                if (words.Length == 3) SetValue(stack.Value, target, words[1], words[2]);
+                if (words.Length == 3)
+                    ((MobileKeyboardProvider) Injector.Resolve<IMobileKeyboardProvider>()).Type(target, () => SetValue(stack.Value, target, words[1], words[2]));
                 else Press(target, words[1], null);
             }
             catch (Exception e)
@@ -117,6 +118,8 @@ namespace Connect.Player
                             Print(entries[i], indent + "    ", depth + 1);
                         }
             }
+            foreach (var field in viewModel.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance)) // e.g. a memo's text
+                if (Line(field.Name, field.GetValue(viewModel)) is string text) output.WriteLine(indent + text);
         }
 
         const int MaxDepth = 4;
@@ -210,13 +213,21 @@ namespace Connect.Player
                     continue;
                 }
                 var parts = current is CompositeViewModel composite ? composite.ViewModels.Cast<object>() : new[] { current };
-                var owner = parts.FirstOrDefault(p => p?.GetType().GetProperty(name) != null);
-                if (owner == null && CurrentValue(current) is object inner && inner != NoValue && inner?.GetType().GetProperty(name) != null)
+                var owner = parts.FirstOrDefault(p => Member(p, name) != null);
+                if (owner == null && CurrentValue(current) is object inner && inner != NoValue && Member(inner, name) != null)
                     owner = inner;
                 if (owner == null) throw new ArgumentException($"no {name} on {Describe(current)}");
-                current = owner.GetType().GetProperty(name).GetValue(owner);
+                current = Member(owner, name)();
             }
             return current;
+        }
+
+        /// <summary>Reads a public property or field (a memo's text, the camera's command) of an object.</summary>
+        static Func<object> Member(object owner, string name)
+        {
+            var property = owner?.GetType().GetProperty(name);
+            var field = owner?.GetType().GetField(name);
+            return property != null ? () => property.GetValue(owner) : field != null ? () => field.GetValue(owner) : null;
         }
 
         /// <summary>Executes a command or presses a button; a command that takes a parameter gets argument.</summary>

@@ -28,6 +28,8 @@ namespace Connect.Player
             var config = Path.Combine(dataDir, "config.yaml");
             if (!File.Exists(config))
                 File.Copy(Path.Combine(AppContext.BaseDirectory, "config.yaml"), config);
+            if (Application.isMobilePlatform && !File.Exists(Path.Combine(dataDir, "device.json"))) // a phone's state to start with
+                File.Copy(Path.Combine(AppContext.BaseDirectory, "device.json"), Path.Combine(dataDir, "device.json"));
 
             var hardwareButtons = new HardwareButtonProvider();
             var focus = new FocusObjectProvider();

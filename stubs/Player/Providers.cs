@@ -2,6 +2,7 @@
 // plugin messages come from the phone stand-in (stubs/Device); what the user does on the desk comes in through the
 // console view (back button, focus requests).
 using System;
+using Connect.GUISupport.FormElements;
 using Connect.UnityBridge.Provider;
 using Firebase.Messaging;
 using UniRx;
@@ -90,10 +91,21 @@ namespace Connect.Player
         }
     }
 
+    /// <summary>On a phone, typing into a text field opens the keyboard with the field's text and closes it after.</summary>
     class MobileKeyboardProvider : IMobileKeyboardProvider
     {
-        public IObservable<MobileKeyboardOpenContext> OnKeyboardOpenRequest { get; } = new Subject<MobileKeyboardOpenContext>();
-        public IObservable<Unit> OnKeyboardCloseRequest { get; } = new Subject<Unit>();
+        readonly Subject<MobileKeyboardOpenContext> open = new Subject<MobileKeyboardOpenContext>();
+        readonly Subject<Unit> close = new Subject<Unit>();
+        public IObservable<MobileKeyboardOpenContext> OnKeyboardOpenRequest => open;
+        public IObservable<Unit> OnKeyboardCloseRequest => close;
+
+        public void Type(object field, Action type)
+        {
+            var text = field is FormElementInput input ? input.Text : field as IReactiveProperty<string>;
+            if (text != null && Application.isMobilePlatform) open.OnNext(new MobileKeyboardOpenContext { InputText = text.Value ?? "" });
+            type();
+            if (text != null && Application.isMobilePlatform) close.OnNext(Unit.Default);
+        }
     }
 
     /// <summary>What the Java plugins of the phone stand-in (stubs/Device) send to Unity.</summary>

@@ -3,6 +3,8 @@ using System.Runtime.CompilerServices;
 using System.Text.Json;
 using Connect.Configuration;
 using Connect.DependencyInjection;
+using Connect.Translation;
+using Connect.TranslationImpl;
 using Connect.UnityBridge;
 using Connect.UnityBridge.Provider;
 using Connect.Utilities;
@@ -13,7 +15,7 @@ namespace Connect.Tests;
 
 /// <summary>
 /// This test process is a phone, as the player's mobile mode is: Application.isMobilePlatform is set before anything reads
-/// it; the phone stand-in holds the device state below; the stand-in server runs in process and the configuration points
+/// it; the phone stand-in holds the device state below (and Gallery/ pictures); the stand-in server runs in process and the configuration points
 /// at it; the scene's providers the phone jobs use are handed to the Injector as the start does.
 /// </summary>
 static class Mobile
@@ -30,7 +32,7 @@ static class Mobile
         File.WriteAllText(Path.Combine(TestEnvironment.DataPath, "device.json"), JsonSerializer.Serialize(new
         {
             PhoneNumber = "+4917012345678",
-            Locale = "de_DE",
+            Locale = "English",
             Contacts = new object[]
             {
                 new { Id = 1, Name = "Anna Berg", PhoneNumbers = new[] { AnnasNumber }, Photo = "anna.png" },
@@ -59,7 +61,10 @@ static class Mobile
         server.URL.Set("127.0.0.1");
         server.Port.Set(Server.Port.ToString());
         server.WebsocketProtocol.Set("ws");
-        Context.BuildConfiguration = new BuildConfiguration { AppName = "Connect", AppVersion = 1, GitBranch = "master" };
+        // an older phone build than the server offers (static/Connect.apk_version), so the auto-updater has an update
+        Context.BuildConfiguration = new BuildConfiguration { AppName = "Connect", AppVersion = 0, GitBranch = "master" };
+        Translator.Provider = new JsonTranslator();
+        TestEnvironment.StartBackgroundWorker();
 
         // the player's stand-ins of the scene's providers, as it hands them to the start
         foreach (var type in Assembly.Load("Player").GetTypes().Where(t => t.GetInterfaces().Any(IsProvider)))
