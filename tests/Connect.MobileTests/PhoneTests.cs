@@ -1,4 +1,5 @@
 using System.Reflection;
+using Connect.Account;
 using Connect.Account.ViewModels;
 using Connect.Common.Interfaces;
 using Connect.DependencyInjection;
@@ -27,9 +28,26 @@ public class PhoneTests
     }
 
     [Fact]
+    public void APhoneNumberAccountIsCreatedWithTheCodeThatArrivesBySms()
+    {
+        using var screen = NewAccountCreation();
+        var loggedIn = false;
+        Injector.Resolve<IAccountService>().IsLoginComplete.Subscribe(complete => loggedIn = complete);
+        screen.SubmitButton.ClickCommand.Execute();
+        TestEnvironment.RunFramesUntil(() => Mobile.Server.Console.Contains("Activation code for +4917012345678"), 30000);
+        var code = Mobile.Server.ActivationCodeFor("+4917012345678");
+        TestEnvironment.RunFramesUntil(() => screen.ActivationCode.IsVisible.Value);
+
+        AndroidDevice.Phone.ReceiveSms("connect", "Your Connect code: " + (code == "000000" ? "111111" : "000000"));
+        TestEnvironment.RunFramesUntil(() => screen.StatusMessage.Value == "The activation code is not valid.");
+        AndroidDevice.Phone.ReceiveSms("connect", "Your Connect code: " + code);
+        TestEnvironment.RunFramesUntil(() => loggedIn);
+    }
+
+    [Fact]
     public void TheNumberIsTakenFromThePhoneWithoutALeadingZeroAndEmailModeIsOneClickAway()
     {
-        var screen = NewAccountCreation();
+        using var screen = NewAccountCreation();
         Assert.Equal("Germany", screen.Country.Content.Value);
         Assert.Equal("+49", screen.PhoneNumberPrefix.Value);
         Assert.Equal("17012345678", screen.PhoneNumber.Text.Value);
@@ -48,7 +66,7 @@ public class PhoneTests
     [InlineData(Mobile.AnnasNumber, "482913", "")]
     public void TheCodeIsTheFirstNumberOfAnSmsFromConnect(string sender, string body, string code)
     {
-        var screen = NewAccountCreation();
+        using var screen = NewAccountCreation();
         screen.ActivationCode.IsVisible.Value = true; // the code was requested
 
         AndroidDevice.Phone.ReceiveSms(sender, body);

@@ -37,13 +37,13 @@ sealed class PlayerUnderTest : IDisposable
     readonly Process process;
     readonly StringBuilder output = new();
 
-    public PlayerUnderTest(string dataDir, int serverPort, string extraConfig = "", bool mobile = false)
+    public PlayerUnderTest(string dataDir, int serverPort, string extraConfig = "")
     {
         Directory.CreateDirectory(dataDir);
         var config = Path.Combine(dataDir, "config.yaml");
         if (!File.Exists(config))
             File.WriteAllText(config, $"ConnectServer:\n  Protocol: http\n  URL: 127.0.0.1\n  Port: \"{serverPort}\"\n  WebsocketProtocol: ws\n{extraConfig}");
-        process = Process.Start(new ProcessStartInfo("dotnet", $"\"{Path.Combine(AppContext.BaseDirectory, "Player.dll")}\" \"{dataDir}\"" + (mobile ? " --mobile" : ""))
+        process = Process.Start(new ProcessStartInfo("dotnet", $"\"{Path.Combine(AppContext.BaseDirectory, "Player.dll")}\" \"{dataDir}\"")
         {
             RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false
         });
