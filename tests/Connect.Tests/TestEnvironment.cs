@@ -30,7 +30,7 @@ static class TestEnvironment
 
     static readonly Lazy<bool> providers = new(() =>
     {
-        foreach (var provider in typeof(Connect.Player.FocusObjectProvider).Assembly.GetTypes().Where(t => t.Name.EndsWith("Provider")))
+        foreach (var provider in Assembly.Load("Player").GetTypes().Where(t => t.Name.EndsWith("Provider")))
         {
             var instance = Activator.CreateInstance(provider, true);
             foreach (var contract in provider.GetInterfaces())
