@@ -144,6 +144,8 @@ namespace ConnectServer
                 }
                 else if (server.Id == "CryptoSystem" && message is RSAPublicKeyRestoreRequest request)
                     reply = RestorePublicKeys(from, request);
+                else if (server.Id == "ItemSystem" || server.Id == "ProfileSystem")
+                    reply = server.Id == "ItemSystem" ? ItemSystem(from, message) : ProfileSystem(from, message);
                 else
                     _state.Console.WriteLine("No server actor answers {0} to {1}", message.Descriptor.FullName, server.Id);
             }

@@ -74,7 +74,7 @@ namespace ConnectServer
         public byte[] PublicKey;
         public int PublicKeyVersion;
 
-        public string Name => !string.IsNullOrEmpty(EmailAddress) ? EmailAddress.Split('@')[0] : PhoneNumber;
+        public string Name => !string.IsNullOrEmpty(Nickname) ? Nickname : !string.IsNullOrEmpty(EmailAddress) ? EmailAddress.Split('@')[0] : PhoneNumber;
     }
 
     class Session

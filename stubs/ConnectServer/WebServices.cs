@@ -102,6 +102,9 @@ namespace ConnectServer
                     return Array.Empty<byte>();
                 case "UserInfo/GetUserInfo":
                     return level >= SecurityLevel.Confirmed ? GetUserInfo(call) : Unauthorized(call);
+                case "ProfileLabel/GetProfileSections": case "ProfileLabel/GetProfileLabels": case "ProfileLabel/GetProfileLabelOptions":
+                case "ProfileLabel/GetProfileLabelValues": case "Profile/UpdateNickname":
+                    return level >= SecurityLevel.Confirmed ? Profiles(call, route) : Unauthorized(call);
                 default:
                     call.Context.Response.StatusCode = StatusCodes.Status501NotImplemented;
                     return null;
@@ -227,7 +230,7 @@ namespace ConnectServer
             var user = call.State.Users.FirstOrDefault(u => u.ID == input.userID);
             UserInfoDTO info = null;
             if (user != null)
-                info = new UserInfoDTO { Name = user.Name, LastModified = user.LastModified };
+                info = new UserInfoDTO { Name = user.Name, PhotoFileID = user.PhotoFileID, LastModified = user.LastModified };
             else if (input.userID == TutorBotID)
                 info = new UserInfoDTO { Name = "TutorBot", LastModified = new DateTime(2018, 1, 1, 0, 0, 0, DateTimeKind.Utc) };
 

@@ -52,7 +52,7 @@ namespace Connect.Player
                 var stack = Stacks().FirstOrDefault(s => string.Equals(s.Key, words[0], StringComparison.OrdinalIgnoreCase)).Value;
                 if (stack == null) throw new ArgumentException("no view stack " + words[0]);
                 if (words.Length < 2) throw new ArgumentException("say what to press or fill on " + words[0]);
-                var target = Find(stack.Value, words[1]);
+                var target = Find(stack, words[1]);
                 if (words.Length == 3) SetValue(stack.Value, target, words[1], words[2]);
                 else Press(target, words[1], null);
             }
@@ -77,6 +77,7 @@ namespace Connect.Player
             {
                 output.WriteLine($"[{stack.Key}] {Describe(stack.Value.Value)}");
                 if (stack.Value.Value != null) Print(stack.Value.Value, "  ", 0);
+                Print(stack.Value, "  ", 0);
             }
         }
 
@@ -95,11 +96,10 @@ namespace Connect.Player
                 foreach (var part in composite.ViewModels) Print(part, indent, depth);
                 return;
             }
-            foreach (var property in viewModel.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
+            foreach (var property in Members(viewModel.GetType()))
             {
-                if (property.GetIndexParameters().Length > 0) continue;
                 object value;
-                try { value = property.GetValue(viewModel); }
+                try { value = Get(property, viewModel); }
                 catch (Exception e) { value = "(" + (e.InnerException ?? e).Message + ")"; }
                 var line = Line(property.Name, value);
                 if (line != null) output.WriteLine(indent + line);
@@ -119,9 +119,21 @@ namespace Connect.Player
 
         const int MaxDepth = 4;
 
+        /// <summary>The public properties and fields a view binds to (the profile's page elements are plain fields); of a view
+        /// stack, those its own class adds (the organizer's tabs).</summary>
+        static IEnumerable<MemberInfo> Members(Type type) =>
+            type.GetProperties(BindingFlags.Public | BindingFlags.Instance).Where(p => p.GetIndexParameters().Length == 0)
+                .Concat<MemberInfo>(type.GetFields(BindingFlags.Public | BindingFlags.Instance))
+                .Where(m => m.DeclaringType != typeof(ViewStack));
+
+        static MemberInfo Member(object owner, string name) => owner == null ? null : Members(owner.GetType()).FirstOrDefault(m => m.Name == name);
+
+        static object Get(MemberInfo member, object owner) =>
+            member is PropertyInfo property ? property.GetValue(owner) : ((FieldInfo) member).GetValue(owner);
+
         /// <summary>A view model, or an object of the program's own (a message's content, a user) that a view shows.</summary>
         static bool IsModel(object value) =>
-            value is ViewModel || value != null && value.GetType().Assembly == typeof(ViewModel).Assembly && value.GetType().IsClass
+            value is ViewModel || value != null && value.GetType().Assembly == typeof(ViewModel).Assembly && !value.GetType().IsEnum
             && !value.GetType().IsDefined(typeof(System.Runtime.CompilerServices.CompilerGeneratedAttribute), false)
             && !(value is FormElement) && !IsCommand(value.GetType()) && Entries(value) == null;
 
@@ -194,6 +206,13 @@ namespace Connect.Player
             return !(current is bool) || (bool) current;
         }
 
+        /// <summary>Finds a property by a dotted path on a stack's active view model, else on the stack itself.</summary>
+        static object Find(ViewStack stack, string path)
+        {
+            try { return Find((object) stack.Value, path); }
+            catch (ArgumentException) when (Member(stack, path.Split('.')[0]) != null) { return Find((object) stack, path); }
+        }
+
         /// <summary>Finds a property by a dotted path, looking into every part of a composite view model, into the value
         /// of a reactive property and into the entries of a collection (by index).</summary>
         static object Find(object root, string path)
@@ -208,11 +227,11 @@ namespace Connect.Player
                     continue;
                 }
                 var parts = current is CompositeViewModel composite ? composite.ViewModels.Cast<object>() : new[] { current };
-                var owner = parts.FirstOrDefault(p => p?.GetType().GetProperty(name) != null);
-                if (owner == null && CurrentValue(current) is object inner && inner != NoValue && inner?.GetType().GetProperty(name) != null)
+                var owner = parts.FirstOrDefault(p => Member(p, name) != null);
+                if (owner == null && CurrentValue(current) is object inner && inner != NoValue && Member(inner, name) != null)
                     owner = inner;
                 if (owner == null) throw new ArgumentException($"no {name} on {Describe(current)}");
-                current = owner.GetType().GetProperty(name).GetValue(owner);
+                current = Get(Member(owner, name), owner);
             }
             return current;
         }

@@ -106,18 +106,19 @@ namespace Connect.Organizer.ViewModels.Profiles
                 var entries = GetEntries(somethingChangedTrigger,
                     isInEditMode, photoTexture, selectNewPhotoCommand, 
                     sections);
+                var name = GetName(editData);
 
-                return new SelfProfile(GetCategoryTabs(isInEditMode), GetName(editData), entries, GetEditModeInteractor(allSections, isInEditMode), isInEditMode);
+                return new SelfProfile(GetCategoryTabs(isInEditMode), name, entries, GetEditModeInteractor(allSections, isInEditMode, name), isInEditMode);
             }
 
-            private IReadOnlyReactiveProperty<EditModeInteractorView> GetEditModeInteractor(IReadOnlyReactiveProperty<ProfileSection[]> allSections, ReactiveProperty<bool> isInEditMode)
+            private IReadOnlyReactiveProperty<EditModeInteractorView> GetEditModeInteractor(IReadOnlyReactiveProperty<ProfileSection[]> allSections, ReactiveProperty<bool> isInEditMode, ReactiveProperty<string> name)
             {
                 return isInEditMode.Select(editMode =>
                 {
                     if (!editMode)
                         return null;
                     
-                    return new EditModeInteractorView(GetSaveChangesCommand(allSections, isInEditMode),
+                    return new EditModeInteractorView(GetSaveChangesCommand(allSections, isInEditMode, name),
                         Command.Create(() => OrganizerViewStack.TurnToPageCommand.Execute(this.Build())),
                         isSomethingChange);
                 }).ToReactiveProperty();
@@ -339,8 +340,9 @@ namespace Connect.Organizer.ViewModels.Profiles
                     .ToReactiveProperty();
             }
 
-            private ReactiveCommand GetSaveChangesCommand(IObservable<ProfileSection[]> allSections, ReactiveProperty<bool> isInEditMode)
+            private ReactiveCommand GetSaveChangesCommand(IObservable<ProfileSection[]> allSections, ReactiveProperty<bool> isInEditMode, ReactiveProperty<string> name)
             {
+                var originalName = name.Value;
                 var originalInternalValues = new Dictionary<ProfileLabel, string>();
                 var newInternalLabelValues = new Dictionary<ProfileLabel, string>();
                 var originalDisplayValues = new Dictionary<ProfileLabel, string>();
@@ -381,6 +383,12 @@ namespace Connect.Organizer.ViewModels.Profiles
                         newPermissionValues[label] = categoryLabelPermissions.ToDictionary(item => item.Key, item => item.Value);
                     });
 
+                name.Skip(1).Subscribe(_ =>
+                {
+                    isDirty.Value = true;
+                    QuestTrigger.SelfProfileNickNameEditModeActivated.Execute();
+                });
+
                 isInEditMode.WhereFalse().Subscribe(_ =>
                 {
                     newInternalLabelValues.Clear();
@@ -392,6 +400,7 @@ namespace Connect.Organizer.ViewModels.Profiles
                     {
                         permissions.ForEach((key, value) => label.Interactive.Permissions[key].CurrentPermission.Value = value);
                     });
+                    name.Value = originalName;
                     
                     isDirty.Value = false;
                 });
@@ -399,6 +408,11 @@ namespace Connect.Organizer.ViewModels.Profiles
                 return Command.Create(isDirty, () =>
                 {
                     QuestTrigger.ProfileInformationSaved.Execute();
+                    if (name.Value != originalName)
+                    {
+                        originalName = name.Value;
+                        ProfileService.ChangeNickname(name.Value);
+                    }
                     newInternalLabelValues.ForEach((label, value) =>
                     {
                         if (value == originalInternalValues[label])
