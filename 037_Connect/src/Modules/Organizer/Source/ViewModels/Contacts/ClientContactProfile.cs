@@ -61,7 +61,7 @@ namespace Connect.Organizer.ViewModels.Contacts
 
 				QuestTrigger.ContactProfileOpened.Execute();
 
-				return new ClientContactProfile(contactInfo, GetSections(contactInfo), GetContactCategoryTabs(contactInfo), GetLoadPreviousContactCommand(contactInfos, index), GetLoadNextContactCommand(contactInfos, index));
+				return new ClientContactProfile(contactInfo, GetSections(contactInfo), GetContactCategoryTabs(contactInfo), GetLoadNextContactCommand(contactInfos, index), GetLoadPreviousContactCommand(contactInfos, index));
 			}
 
 			private IReactiveProperty<ProfileSection[]> GetSections(ContactInfo contactInfo)
