@@ -48,12 +48,15 @@ namespace Connect.Player
                     case "focus":
                         focus.RequestFocus((FocusObject) Enum.Parse(typeof(FocusObject), words[1], true));
                         return 0;
+                    case "sms": AndroidDevice.Phone.ReceiveSms(words[1], words[2]); return 0;
+                    case "messenger": Injector.Resolve<Connect.MessengerNetwork.IMessengerNetworkService>().ShowConfigurationOptions(words[1]); return 0;
                 }
                 var stack = Stacks().FirstOrDefault(s => string.Equals(s.Key, words[0], StringComparison.OrdinalIgnoreCase)).Value;
                 if (stack == null) throw new ArgumentException("no view stack " + words[0]);
                 if (words.Length < 2) throw new ArgumentException("say what to press or fill on " + words[0]);
                 var target = Find(stack, words[1]);
-                if (words.Length == 3) SetValue(stack.Value, target, words[1], words[2]);
+                if (words.Length == 3)
+                    ((MobileKeyboardProvider) Injector.Resolve<IMobileKeyboardProvider>()).Type(target, () => SetValue(stack.Value, target, words[1], words[2]));
                 else Press(target, words[1], null);
             }
             catch (Exception e)
@@ -99,7 +102,7 @@ namespace Connect.Player
             foreach (var property in Members(viewModel.GetType()))
             {
                 object value;
-                try { value = Get(property, viewModel); }
+                try { value = Member(viewModel, property.Name)(); }
                 catch (Exception e) { value = "(" + (e.InnerException ?? e).Message + ")"; }
                 var line = Line(property.Name, value);
                 if (line != null) output.WriteLine(indent + line);
@@ -119,17 +122,12 @@ namespace Connect.Player
 
         const int MaxDepth = 4;
 
-        /// <summary>The public properties and fields a view binds to (the profile's page elements are plain fields); of a view
+        /// <summary>The public properties and fields a view binds to (a memo's text, the profile's page elements); of a view
         /// stack, those its own class adds (the organizer's tabs).</summary>
         static IEnumerable<MemberInfo> Members(Type type) =>
             type.GetProperties(BindingFlags.Public | BindingFlags.Instance).Where(p => p.GetIndexParameters().Length == 0)
                 .Concat<MemberInfo>(type.GetFields(BindingFlags.Public | BindingFlags.Instance))
                 .Where(m => m.DeclaringType != typeof(ViewStack));
-
-        static MemberInfo Member(object owner, string name) => owner == null ? null : Members(owner.GetType()).FirstOrDefault(m => m.Name == name);
-
-        static object Get(MemberInfo member, object owner) =>
-            member is PropertyInfo property ? property.GetValue(owner) : ((FieldInfo) member).GetValue(owner);
 
         /// <summary>A view model, or an object of the program's own (a message's content, a user) that a view shows.</summary>
         static bool IsModel(object value) =>
@@ -231,9 +229,17 @@ namespace Connect.Player
                 if (owner == null && CurrentValue(current) is object inner && inner != NoValue && Member(inner, name) != null)
                     owner = inner;
                 if (owner == null) throw new ArgumentException($"no {name} on {Describe(current)}");
-                current = Get(Member(owner, name), owner);
+                current = Member(owner, name)();
             }
             return current;
+        }
+
+        /// <summary>Reads a public property or field (a memo's text, the camera's command) of an object.</summary>
+        static Func<object> Member(object owner, string name)
+        {
+            var property = owner?.GetType().GetProperty(name);
+            var field = owner?.GetType().GetField(name);
+            return property != null ? () => property.GetValue(owner) : field != null ? () => field.GetValue(owner) : null;
         }
 
         /// <summary>Executes a command or presses a button; a command that takes a parameter gets argument.</summary>
