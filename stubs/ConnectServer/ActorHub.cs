@@ -9,6 +9,7 @@ using System.Threading;
 using System.Threading.Channels;
 using System.Threading.Tasks;
 using Connect.Shared.ProtoMessages;
+using Connect.Shared.ProtoMessages.Chat;
 using Connect.Shared.ProtoMessages.Crypto;
 using Connect.Shared.ProtoMessages.Profile;
 using Google.Protobuf;
@@ -58,6 +59,7 @@ namespace ConnectServer
                 if (_waiting.Remove(user.ID, out var waiting))
                     foreach (var frame in waiting) outgoing.Writer.TryWrite(frame);
             }
+            OnlineStatusChanged(user);
             _state.Console.WriteLine("User {0} ({1}) connected", user.ID, user.Name);
 
             var sending = Send(socket, outgoing.Reader, cancel.Token);
@@ -73,6 +75,7 @@ namespace ConnectServer
                 lock (_state)
                     if (_online.TryGetValue(user.ID, out var current) && current == outgoing) _online.Remove(user.ID);
                 outgoing.Writer.TryComplete();
+                OnlineStatusChanged(user);
                 _state.Console.WriteLine("User {0} ({1}) disconnected", user.ID, user.Name);
             }
             try { await sending; } catch (Exception e) when (e is WebSocketException || e is OperationCanceledException) { }
@@ -122,6 +125,7 @@ namespace ConnectServer
                 }
                 if (remoting.Receiver.Address.StartsWith("user:"))
                 {
+                    if (remoting.Message.TypeName == ChatMessage.Descriptor.FullName && (frame = ChatMessageReachedServer(from, remoting)) == null) return;
                     Relay(from, remoting.Receiver, remoting.Message.TypeName, frame);
                     return;
                 }
@@ -144,6 +148,8 @@ namespace ConnectServer
                 }
                 else if (server.Id == "CryptoSystem" && message is RSAPublicKeyRestoreRequest request)
                     reply = RestorePublicKeys(from, request);
+                else if (server.Id == "ContactSystem")
+                    reply = ContactSystem(from, message);
                 else
                     _state.Console.WriteLine("No server actor answers {0} to {1}", message.Descriptor.FullName, server.Id);
             }

@@ -102,6 +102,10 @@ namespace ConnectServer
                     return Array.Empty<byte>();
                 case "UserInfo/GetUserInfo":
                     return level >= SecurityLevel.Confirmed ? GetUserInfo(call) : Unauthorized(call);
+                case "UserSearch/SearchUsers":
+                    return level >= SecurityLevel.Confirmed ? SearchUsers(call) : Unauthorized(call);
+                case "File/UploadFile": case "File/DownloadFile":
+                    return level >= SecurityLevel.Confirmed ? File(call, route) : Unauthorized(call);
                 default:
                     call.Context.Response.StatusCode = StatusCodes.Status501NotImplemented;
                     return null;

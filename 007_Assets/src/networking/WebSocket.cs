@@ -21,7 +21,7 @@ namespace Connect.Networking
         public IObservable<byte[]> Messages => _incomingMessages.ObserveOnMainThread();
 
         private readonly Subject<byte[]>    _incomingMessages = new Subject<byte[]>();
-        private readonly Stack<byte[]>      _outgoingMessages = new Stack<byte[]>();
+        private readonly Queue<byte[]>      _outgoingMessages = new Queue<byte[]>();
         private          bool               _stopAllTheThings;
         private          bool               _tryReconnect;
 
@@ -53,7 +53,7 @@ namespace Connect.Networking
                 Log.Information("Websocket connection established");
 
                 while (_outgoingMessages.Count > 0)
-                    _socket.Send(_outgoingMessages.Pop());
+                    _socket.Send(_outgoingMessages.Dequeue());
             };
             _socket.OnError   += (sender, args) =>
             {
@@ -97,7 +97,7 @@ namespace Connect.Networking
             if (_socket.ReadyState == WebSocketState.Open)
                 _socket.Send(message);
             else
-                _outgoingMessages.Push(message);
+                _outgoingMessages.Enqueue(message);
         }
 
         public void AddCookie(Cookie cookie)
