@@ -21,7 +21,7 @@ namespace Connect.Tests;
 /// actor WebSocket on "/"; GlobalConfiguration.ConnectServer points at it (http/ws on 127.0.0.1) from the module's start,
 /// before anything creates the Router, whose socket address is fixed when it is built.
 /// </summary>
-static class ConnectLoopback
+static partial class ConnectLoopback
 {
     public delegate (int Status, byte[] Body, Dictionary<string, string> Headers) Route(byte[] body);
 
@@ -85,7 +85,8 @@ static class ConnectLoopback
         {
             HttpListenerContext context;
             try { context = await Listener.GetContextAsync(); } catch { return; }
-            if (context.Request.IsWebSocketRequest) { _ = Task.Run(() => Relay(context)); continue; }
+            if (context.Request.IsWebSocketRequest) { _ = Task.Run(() => ForwardPort != 0 ? Forward(context) : Relay(context)); continue; }
+            if (ForwardPort != 0) { _ = Task.Run(() => Forward(context)); continue; }
 
             var body = new MemoryStream();
             context.Request.InputStream.CopyTo(body);
@@ -107,7 +108,7 @@ static class ConnectLoopback
     static async Task Relay(HttpListenerContext context)
     {
         WebSocketCookie = context.Request.Headers["Cookie"];
-        var socket = (await context.AcceptWebSocketAsync(null)).WebSocket;
+        var socket = Accepted = (await context.AcceptWebSocketAsync(null)).WebSocket;
         var buffer = new byte[65536];
         while (socket.State == System.Net.WebSockets.WebSocketState.Open)
         {
