@@ -95,11 +95,10 @@ namespace Connect.Player
                 foreach (var part in composite.ViewModels) Print(part, indent, depth);
                 return;
             }
-            foreach (var property in viewModel.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
+            foreach (var property in viewModel.GetType().GetMembers(BindingFlags.Public | BindingFlags.Instance).Where(IsValue))
             {
-                if (property.GetIndexParameters().Length > 0) continue;
                 object value;
-                try { value = property.GetValue(viewModel); }
+                try { value = ValueOf(property, viewModel); }
                 catch (Exception e) { value = "(" + (e.InnerException ?? e).Message + ")"; }
                 var line = Line(property.Name, value);
                 if (line != null) output.WriteLine(indent + line);
@@ -208,14 +207,23 @@ namespace Connect.Player
                     continue;
                 }
                 var parts = current is CompositeViewModel composite ? composite.ViewModels.Cast<object>() : new[] { current };
-                var owner = parts.FirstOrDefault(p => p?.GetType().GetProperty(name) != null);
-                if (owner == null && CurrentValue(current) is object inner && inner != NoValue && inner?.GetType().GetProperty(name) != null)
+                var owner = parts.FirstOrDefault(p => Member(p, name) != null);
+                if (owner == null && CurrentValue(current) is object inner && inner != NoValue && Member(inner, name) != null)
                     owner = inner;
                 if (owner == null) throw new ArgumentException($"no {name} on {Describe(current)}");
-                current = owner.GetType().GetProperty(name).GetValue(owner);
+                current = ValueOf(Member(owner, name), owner);
             }
             return current;
         }
+
+        /// <summary>A public property (not an indexer) or field: what a view binds.</summary>
+        static bool IsValue(MemberInfo member) => member is PropertyInfo p ? p.GetIndexParameters().Length == 0 : member is FieldInfo;
+
+        static MemberInfo Member(object owner, string name) =>
+            owner?.GetType().GetMember(name, BindingFlags.Public | BindingFlags.Instance).FirstOrDefault(IsValue);
+
+        static object ValueOf(MemberInfo member, object owner) =>
+            member is PropertyInfo property ? property.GetValue(owner) : ((FieldInfo) member).GetValue(owner);
 
         /// <summary>Executes a command or presses a button; a command that takes a parameter gets argument.</summary>
         void Press(object target, string name, Func<Type, object> argument)

@@ -25,14 +25,21 @@ namespace Connect.Tests;
 static partial class ConnectLoopback
 {
     public static int ForwardPort;
-    public static WebSocket Accepted;
+    static WebSocket accepted;
     static readonly HttpClient Http = new();
+
+    /// <summary>Drops the client's socket connection, as a network failure would.</summary>
+    public static void DropSocket()
+    {
+        try { accepted?.CloseOutputAsync(WebSocketCloseStatus.EndpointUnavailable, null, CancellationToken.None).Wait(); }
+        catch (Exception e) when (e.InnerException is WebSocketException || e.InnerException is ObjectDisposedException) { }
+    }
 
     /// <summary>Forwards from now on (0: no longer) and drops the client's socket, which reconnects through the new path.</summary>
     public static void ForwardTo(int port)
     {
         ForwardPort = port;
-        Accepted?.Abort();
+        DropSocket();
     }
 
     static async Task Forward(HttpListenerContext context)
@@ -45,7 +52,7 @@ static partial class ConnectLoopback
             upstream.Options.SetRequestHeader("Cookie", Injector.Resolve<WebApiClient>().Cookie.Value ?? "");
             try { await upstream.ConnectAsync(new Uri("ws" + target.Substring(4)), CancellationToken.None); }
             catch (WebSocketException) { context.Response.StatusCode = 401; context.Response.Close(); return; }
-            var socket = Accepted = (await context.AcceptWebSocketAsync(null)).WebSocket;
+            var socket = accepted = (await context.AcceptWebSocketAsync(null)).WebSocket;
             await Task.WhenAny(Pump(socket, upstream), Pump(upstream, socket));
             socket.Abort();
             upstream.Abort();
@@ -112,10 +119,7 @@ static class ChatClient
             }
             finally
             {
-                // back to the loopback server's own socket, as the other tests expect it
-                var forwarded = ConnectLoopback.Accepted;
                 ConnectLoopback.ForwardTo(0);
-                TestEnvironment.RunFramesUntil(() => ConnectLoopback.Accepted != forwarded, 20000);
             }
         });
     }
@@ -188,6 +192,7 @@ sealed class Peer : IDisposable
     readonly byte[] privateKey;
     readonly byte[] aesKey = (byte[]) Call("CreateAESKey");
     readonly Dictionary<Guid, byte[]> receivedKeys = new();
+    readonly Dictionary<Guid, IMessage> opened = new();
     ClientWebSocket socket;
     string cookie;
     public readonly Guid ID;
@@ -240,9 +245,14 @@ sealed class Peer : IDisposable
                     if (!result.EndOfMessage) continue;
                     var remoting = RemotingMessage.Parser.ParseFrom(frame.ToArray());
                     frame.SetLength(0);
-                    if (Any.Unpack(remoting.Message) is AESKey key)
-                        lock (receivedKeys) receivedKeys[key.SenderUserId.ToGuid()] = (byte[]) Call("DecryptAsymmetric", key.EncryptedKey.ToByteArray(), privateKey);
-                    lock (Received) Received.Add(remoting);
+                    var message = Any.Unpack(remoting.Message);
+                    if (message is AESKey key)
+                        receivedKeys[key.SenderUserId.ToGuid()] = (byte[]) Call("DecryptAsymmetric", key.EncryptedKey.ToByteArray(), privateKey);
+                    lock (Received)
+                    {
+                        Received.Add(remoting);
+                        if (message is ChatMessage chat) opened[chat.Id.ToGuid()] = Decrypt(chat);
+                    }
                 }
             }
             catch (Exception e) when (e is WebSocketException || e is ObjectDisposedException) { }
@@ -276,14 +286,19 @@ sealed class Peer : IDisposable
         return found;
     }
 
-    /// <summary>The payload of a chat message from the user, decrypted with the AES key that user sent this peer.</summary>
+    /// <summary>The payload of a chat message from the user, as decrypted when it arrived with the latest AES key that user
+    /// had sent (as a client keeps it); null if it could not be.</summary>
     public IMessage Open(ChatMessage message)
+    {
+        lock (Received) return opened[message.Id.ToGuid()];
+    }
+
+    IMessage Decrypt(ChatMessage message)
     {
         var payload = Any.Unpack(message.Payload);
         if (payload is not ChatMessagePayloadEncrypted encrypted) return payload;
-        byte[] key;
-        lock (receivedKeys) key = receivedKeys[message.Sender.ToGuid()];
-        return Any.Unpack((Any) Any.Deserialize((byte[]) Call("DecryptSymmetric", encrypted, key)));
+        try { return Any.Unpack((Any) Any.Deserialize((byte[]) Call("DecryptSymmetric", encrypted, receivedKeys[message.Sender.ToGuid()]))); }
+        catch (Exception e) when (e is KeyNotFoundException || e.InnerException is CryptographicException) { return null; }
     }
 
     /// <summary>Sends the user a chat message as a client does: its AES key (RSA-encrypted with the user's account key) first,

@@ -108,7 +108,7 @@ static partial class ConnectLoopback
     static async Task Relay(HttpListenerContext context)
     {
         WebSocketCookie = context.Request.Headers["Cookie"];
-        var socket = Accepted = (await context.AcceptWebSocketAsync(null)).WebSocket;
+        var socket = accepted = (await context.AcceptWebSocketAsync(null)).WebSocket;
         var buffer = new byte[65536];
         while (socket.State == System.Net.WebSockets.WebSocketState.Open)
         {

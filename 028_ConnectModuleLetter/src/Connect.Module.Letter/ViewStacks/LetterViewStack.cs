@@ -49,6 +49,12 @@ namespace Connect.Letter
 					ContactService.RequestFocusContact (UnityBridge.Provider.FocusObject.CONTACTS, contactInfo);
 				}
 			);
+			//- and the other way round: a contact in focus (its profile opened) is the one the letter writes to
+			ContactService.FocusContact
+				.WhereNotNull ()
+				.Select (contactInfo => MessageService.GetOrCreateConversationWithUser (contactInfo.NetworkUserInfos [0].NetworkUser))
+				.WhereNotNull ()
+				.Subscribe (conversation => MessageService.ActiveConversation.Value = conversation);
 
 
 		}

@@ -23,7 +23,6 @@ namespace Connect.Crypto.Internal
 		[Inject]
 		private RSAKeyRepository	RSAKeyRepository;
 
-		[Inject]
 		void					ForTestingDeleteAllKeys()
 		{
 			Database.Alter((ClientContext db) =>

@@ -11,6 +11,9 @@ namespace Connect.StickerGallery.ViewModels
 
         public ReactiveCommand<StickerManifestation> SendStickerCommand { get; }
 
+        /// <summary>The stickers to choose from (the view shows their art from the asset bundle).</summary>
+        public StickerManifestation[] Stickers { get; private set; }
+
         public StickerGallery2d(
             ReactiveCommand<StickerManifestation> sendStickerCommand,
             Action goBackAction
@@ -22,6 +25,12 @@ namespace Connect.StickerGallery.ViewModels
 
         internal class Builder
         {
+            static readonly StickerManifestation[] Catalogue =
+            {
+                new StickerManifestation(new AssetUri("basic", "Stickers/2D/Smile")),
+                new StickerManifestation(new AssetUri("basic", "Stickers/2D/Heart")),
+            };
+
             public StackedViewModel Build(IObserver<StickerManifestation> observer)
             {
                 StickerGallery2d vm = null;
@@ -40,6 +49,7 @@ namespace Connect.StickerGallery.ViewModels
                         observer.OnCompleted();
                     }
                 );
+                vm.Stickers = Catalogue;
                 return vm;
             }
         }

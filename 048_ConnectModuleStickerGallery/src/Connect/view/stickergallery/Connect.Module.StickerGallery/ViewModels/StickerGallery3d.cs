@@ -1,5 +1,6 @@
 using System;
 using UniRx;
+using Connect.AssetLoader;
 using Connect.GUISupport;
 using Connect.Utilities.ExtensionMethods.Reactive;
 
@@ -9,6 +10,9 @@ namespace Connect.StickerGallery.ViewModels
     {
 
         public ReactiveCommand<StickerManifestation> SendStickerCommand { get; }
+
+        /// <summary>The stickers to choose from (the view shows their art from the asset bundle).</summary>
+        public StickerManifestation[] Stickers { get; private set; }
 
         public StickerGallery3d(
             ReactiveCommand<StickerManifestation> sendStickerCommand,
@@ -21,6 +25,12 @@ namespace Connect.StickerGallery.ViewModels
 
         internal class Builder
         {
+            static readonly StickerManifestation[] Catalogue =
+            {
+                new StickerManifestation(new AssetUri("basic", "Stickers/2D/Duckling"), new AssetUri("basic", "Stickers/3D/Duckling")),
+                new StickerManifestation(new AssetUri("basic", "Stickers/2D/Rose"), new AssetUri("basic", "Stickers/3D/Rose")),
+            };
+
             public StackedViewModel Build(IObserver<StickerManifestation> observer)
             {
                 StickerGallery3d vm = null;
@@ -39,6 +49,7 @@ namespace Connect.StickerGallery.ViewModels
                         observer.OnCompleted();
                     }
                 );
+                vm.Stickers = Catalogue;
                 return vm;
             }
         }
