@@ -6,6 +6,7 @@ using Connect.Common.Interfaces;
 using Connect.Crypto;
 using Connect.Crypto.Internal;
 using Connect.DependencyInjection;
+using Connect.ServerProxy._Generated.DTOs;
 using Connect.ServerProxy._Generated.Enums;
 using Connect.ServerProxy._Generated.WebServices;
 using Connect.ServerProxy.Internal;
@@ -113,8 +114,7 @@ static class ChatClient
             {
                 if (first) Register();
                 else LogIn();
-                TestEnvironment.RunFramesUntil(() => Server.Console.Split('\n').Count(l => l.StartsWith($"User {UserID} ") && l.Contains(" connected"))
-                    > Server.Console.Split('\n').Count(l => l.StartsWith($"User {UserID} ") && l.Contains(" disconnected")), 20000);
+                TestEnvironment.RunFramesUntil(() => Server.IsOnline(UserID), 20000);
                 body();
             }
             finally
@@ -257,15 +257,25 @@ sealed class Peer : IDisposable
             }
             catch (Exception e) when (e is WebSocketException || e is ObjectDisposedException) { }
         });
-        TestEnvironment.WaitUntil(() => server.Console.Contains($"User {ID} (") && server.Console.Split('\n').Count(l => l.StartsWith($"User {ID} ") && l.Contains(" connected"))
-            > server.Console.Split('\n').Count(l => l.StartsWith($"User {ID} ") && l.Contains(" disconnected")));
+        TestEnvironment.WaitUntil(() => server.IsOnline(ID));
     }
 
     public void Disconnect()
     {
         socket.CloseAsync(WebSocketCloseStatus.NormalClosure, null, CancellationToken.None).Wait();
-        TestEnvironment.WaitUntil(() => server.Console.Split('\n').Count(l => l.StartsWith($"User {ID} ") && l.Contains(" connected"))
-            == server.Console.Split('\n').Count(l => l.StartsWith($"User {ID} ") && l.Contains(" disconnected")));
+        TestEnvironment.WaitUntil(() => !server.IsOnline(ID));
+    }
+
+    /// <summary>A file uploaded to the server, once it is there (the server answers 404 until then).</summary>
+    public FileDTOD Download(Guid fileID)
+    {
+        FileDTOD file = default;
+        TestEnvironment.RunFramesUntil(() =>
+        {
+            try { file = Post<Guid, FileDTOD>("File/DownloadFile", fileID); return true; }
+            catch (HttpRequestException) { return false; }
+        });
+        return file;
     }
 
     public void Send(PID receiver, IMessage message, PID sender = null) =>

@@ -105,4 +105,86 @@ public class ChatTests
             TestEnvironment.RunFramesUntil(() => letter.LastMessageSeenByMe.Value == letter.Messages.Last());
         });
     }
+
+    [Fact]
+    public void StickersChosenInTheGalleriesArriveAndAReceived3dStickerOpensInTheStickerStack()
+    {
+        ChatClient.Run(() =>
+        {
+            using var peer = new Peer(ChatClient.Server);
+            var letter = OpenLetterWith(peer);
+            letter.SubmitSticker2dCommand.Execute();
+            var gallery2d = (StickerGallery2d) ViewStacks.ScreenSpace.Value;
+            gallery2d.SendStickerCommand.Execute(gallery2d.Stickers[1]);
+            letter.SubmitSticker3dCommand.Execute();
+            var gallery3d = (StickerGallery3d) ViewStacks.ScreenSpace.Value;
+            gallery3d.SendStickerCommand.Execute(gallery3d.Stickers[0]);
+            Assert.IsNotType<StickerGallery3d>(ViewStacks.ScreenSpace.Value);
+
+            TestEnvironment.RunFramesUntil(() => peer.All<ChatMessage>().Count == 2);
+            var stickers = peer.All<ChatMessage>().Select(m => (ChatMessagePayloadSticker) peer.Open(m)).ToList();
+            Assert.Equal(gallery2d.Stickers[1].TwoDim, new AssetLoader.AssetUri(stickers[0].AssetContext2D, stickers[0].AssetPath2D));
+            Assert.Equal("", stickers[0].AssetPath3D);
+            Assert.Equal(gallery3d.Stickers[0].ThreeDim, new AssetLoader.AssetUri(stickers[1].AssetContext3D, stickers[1].AssetPath3D));
+            Assert.False(((MessageContentSticker) letter.Messages.Last(m => m.IsSentByMe && m.Content is MessageContentSticker s && !s.Manifestation.ThreeDim.HasValue).Content)
+                .ClickCommand.CanExecute.Value);
+
+            peer.SendChat(ChatClient.UserID, MyAccountKey(), stickers[1]);
+            TestEnvironment.RunFramesUntil(() => letter.Messages.Last() is var last && !last.IsSentByMe);
+            ((MessageContentSticker) letter.Messages.Last().Content).ClickCommand.Execute();
+            var shown = (Sticker3d) ViewStacks.Sticker3d.Value;
+            Assert.Equal(gallery3d.Stickers[0].ThreeDim.Value, shown.AssetUri);
+            shown.ClickCommand.Execute();
+            Assert.Null(ViewStacks.Sticker3d.Value);
+        });
+    }
+
+    [Fact]
+    public void MessagesWaitForAnOfflineUserAndLeaveAnOfflineClientInTheOrderWritten()
+    {
+        ChatClient.Run(() =>
+        {
+            using var peer = new Peer(ChatClient.Server);
+            var letter = OpenLetterWith(peer);
+            peer.Disconnect();
+            Write(letter, "one");
+            Write(letter, "two");
+            var written = letter.Messages.TakeLast(2).ToList();
+            TestEnvironment.RunFramesUntil(() => written.All(m => m.TimeReachedServer.Value != null));
+            Assert.Empty(peer.All<ChatMessage>());
+
+            peer.Connect();
+            TestEnvironment.RunFramesUntil(() => peer.All<ChatMessage>().Count == 2);
+
+            // this client's socket is down: what it writes meanwhile (each message after the AES key it needs) leaves in order once it is back
+            ConnectLoopback.DropSocket();
+            TestEnvironment.RunFramesUntil(() => !ChatClient.Server.IsOnline(ChatClient.UserID));
+            Write(letter, "three");
+            Write(letter, "four");
+            TestEnvironment.RunFramesUntil(() => peer.All<ChatMessage>().Count == 4);
+            Assert.Equal(new[] { "one", "two", "three", "four" }, peer.All<ChatMessage>().Select(m => (peer.Open(m) as ChatMessagePayloadText)?.Text));
+        });
+    }
+
+    [Fact]
+    public void ALogFileRequestIsAnsweredOnceWithTheLogFileUploaded()
+    {
+        ChatClient.Run(() =>
+        {
+            using var peer = new Peer(ChatClient.Server);
+            var letter = OpenLetterWith(peer);
+            peer.SendChat(ChatClient.UserID, MyAccountKey(), new ChatMessagePayloadLogFileRequest());
+            TestEnvironment.RunFramesUntil(() => letter.Messages.LastOrDefault()?.Content is MessageContentLogFileRequest);
+            var request = (MessageContentLogFileRequest) letter.Messages.Last().Content;
+            request.SendLogFileCommand.Execute();
+            Assert.False(request.SendLogFileCommand.CanExecute.Value);
+
+            var logFile = (ChatMessagePayloadLogFile) peer.Open(peer.WaitFor<ChatMessage>());
+            var uploaded = peer.Download(logFile.FileId.ToGuid());
+            Assert.Equal(logFile.FileId.ToGuid() + ".log", uploaded.FileName);
+            Assert.Equal(File.ReadAllBytes(UnityBridge.Storage.PersistentFilePath("Files/" + uploaded.FileName)), uploaded.Content);
+            for (var frame = 0; frame < 20; frame++) UnityEngine.FrameLoop.RunFrame();
+            Assert.Single(peer.All<ChatMessage>());
+        });
+    }
 }

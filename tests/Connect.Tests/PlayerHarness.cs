@@ -28,6 +28,13 @@ sealed class ServerUnderTest : IDisposable
         return code.Split(':')[1].Trim().Split(' ')[0];
     }
 
+    /// <summary>Whether the user's socket is connected, by what the server printed.</summary>
+    public bool IsOnline(Guid user)
+    {
+        var lines = Console.Split('\n').Where(l => l.StartsWith($"User {user} (")).ToList();
+        return lines.Count(l => l.EndsWith(" connected")) > lines.Count(l => l.EndsWith(" disconnected"));
+    }
+
     public void Dispose() => app.StopAsync().Wait();
 }
 
