@@ -52,7 +52,9 @@ namespace Connect.Player
                 var stack = Stacks().FirstOrDefault(s => string.Equals(s.Key, words[0], StringComparison.OrdinalIgnoreCase)).Value;
                 if (stack == null) throw new ArgumentException("no view stack " + words[0]);
                 if (words.Length < 2) throw new ArgumentException("say what to press or fill on " + words[0]);
-                var target = Find(stack.Value, words[1]);
+                object target;
+                try { target = Find(stack.Value, words[1]); }
+                catch (ArgumentException) { target = Find(stack, words[1]); } // what the stack itself offers its views (the organizer's tabs)
                 if (words.Length == 3) SetValue(stack.Value, target, words[1], words[2]);
                 else Press(target, words[1], null);
             }
@@ -77,6 +79,7 @@ namespace Connect.Player
             {
                 output.WriteLine($"[{stack.Key}] {Describe(stack.Value.Value)}");
                 if (stack.Value.Value != null) Print(stack.Value.Value, "  ", 0);
+                PrintMembers(stack.Value, stack.Value.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly), "  ", 0);
             }
         }
 
@@ -95,7 +98,12 @@ namespace Connect.Player
                 foreach (var part in composite.ViewModels) Print(part, indent, depth);
                 return;
             }
-            foreach (var property in viewModel.GetType().GetMembers(BindingFlags.Public | BindingFlags.Instance).Where(IsValue))
+            PrintMembers(viewModel, viewModel.GetType().GetMembers(BindingFlags.Public | BindingFlags.Instance).Where(IsValue), indent, depth);
+        }
+
+        void PrintMembers(object viewModel, IEnumerable<MemberInfo> members, string indent, int depth)
+        {
+            foreach (var property in members)
             {
                 object value;
                 try { value = ValueOf(property, viewModel); }

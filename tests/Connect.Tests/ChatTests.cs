@@ -46,10 +46,19 @@ public class ChatTests
         return key;
     }
 
+    /// <summary>Types and sends a text, at the pace of the player's console (a line a frame, 30 frames a second).</summary>
     static void Write(ActiveConversation letter, string text)
     {
         letter.CurrentlyEnteredText.Value = text;
+        PlayerFrame();
         letter.SubmitMessageCommand.Execute();
+        PlayerFrame();
+    }
+
+    static void PlayerFrame()
+    {
+        UnityEngine.FrameLoop.RunFrame();
+        Thread.Sleep(33);
     }
 
     static void Tell(Peer peer, ChatMessage message, ChatMessageEventType type) => peer.Send(PID.User(ChatClient.UserID, "ChatSystem"),

@@ -58,9 +58,8 @@ namespace Connect.Crypto.Internal
 				Key			= Internal.Crypto.CreateAESKey()
 			};
 
-			Database.Save(entity);
-
-			return UploadEncryptionKey(entity).Select(_ => entity);
+			// kept for the next messages only once the receiver has been sent it, so none of them leaves before the key that opens it
+			return UploadEncryptionKey(entity).Do(_ => Database.Save(entity)).Select(_ => entity);
 		}
 
 		private IObservable<Unit>	UploadEncryptionKey(AESEncryptionKey entity)
