@@ -128,7 +128,7 @@ namespace Connect.Player
 
         /// <summary>A view model, or an object of the program's own (a message's content, a user) that a view shows.</summary>
         static bool IsModel(object value) =>
-            value is ViewModel || value != null && value.GetType().Assembly == typeof(ViewModel).Assembly && value.GetType().IsClass
+            value is ViewModel || value != null && value.GetType().Assembly == typeof(ViewModel).Assembly && !value.GetType().IsEnum
             && !value.GetType().IsDefined(typeof(System.Runtime.CompilerServices.CompilerGeneratedAttribute), false)
             && !(value is FormElement) && !IsCommand(value.GetType()) && Entries(value) == null;
 

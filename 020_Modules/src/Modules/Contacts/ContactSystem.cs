@@ -48,6 +48,7 @@ namespace Connect.Contacts.Internal
 
 		public void Initialize()
 		{
+			Database.Read(db => db.ReverseContacts).Subscribe(reverseContact => _reverseContacts[reverseContact.UserID] = reverseContact);
 			MessengerNetworkService.Contacts.Subscribe(nui => AddContact(nui, ProtoContactCategoryType.Public.Yield()));
 			
 			_unorderedContacts
