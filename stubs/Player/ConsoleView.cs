@@ -48,6 +48,8 @@ namespace Connect.Player
                     case "focus":
                         focus.RequestFocus((FocusObject) Enum.Parse(typeof(FocusObject), words[1], true));
                         return 0;
+                    case "sms": AndroidDevice.Phone.ReceiveSms(words[1], words[2]); return 0;
+                    case "messenger": Injector.Resolve<Connect.MessengerNetwork.IMessengerNetworkService>().ShowConfigurationOptions(words[1]); return 0;
                 }
                 var stack = Stacks().FirstOrDefault(s => string.Equals(s.Key, words[0], StringComparison.OrdinalIgnoreCase)).Value;
                 if (stack == null) throw new ArgumentException("no view stack " + words[0]);
@@ -55,7 +57,8 @@ namespace Connect.Player
                 object target;
                 try { target = Find(stack.Value, words[1]); }
                 catch (ArgumentException) { target = Find(stack, words[1]); } // what the stack itself offers its views (the organizer's tabs)
-                if (words.Length == 3) SetValue(stack.Value, target, words[1], words[2]);
+                if (words.Length == 3)
+                    ((MobileKeyboardProvider) Injector.Resolve<IMobileKeyboardProvider>()).Type(target, () => SetValue(stack.Value, target, words[1], words[2]));
                 else Press(target, words[1], null);
             }
             catch (Exception e)
@@ -98,7 +101,8 @@ namespace Connect.Player
                 foreach (var part in composite.ViewModels) Print(part, indent, depth);
                 return;
             }
-            PrintMembers(viewModel, viewModel.GetType().GetMembers(BindingFlags.Public | BindingFlags.Instance).Where(IsValue), indent, depth);
+            PrintMembers(viewModel, viewModel.GetType().GetMembers(BindingFlags.Public | BindingFlags.Instance)
+                .Where(m => m is PropertyInfo p ? p.GetIndexParameters().Length == 0 : m is FieldInfo), indent, depth); // fields too, e.g. a memo's text
         }
 
         void PrintMembers(object viewModel, IEnumerable<MemberInfo> members, string indent, int depth)
@@ -106,7 +110,7 @@ namespace Connect.Player
             foreach (var property in members)
             {
                 object value;
-                try { value = ValueOf(property, viewModel); }
+                try { value = property is PropertyInfo p ? p.GetValue(viewModel) : ((FieldInfo) property).GetValue(viewModel); }
                 catch (Exception e) { value = "(" + (e.InnerException ?? e).Message + ")"; }
                 var line = Line(property.Name, value);
                 if (line != null) output.WriteLine(indent + line);
@@ -219,19 +223,18 @@ namespace Connect.Player
                 if (owner == null && CurrentValue(current) is object inner && inner != NoValue && Member(inner, name) != null)
                     owner = inner;
                 if (owner == null) throw new ArgumentException($"no {name} on {Describe(current)}");
-                current = ValueOf(Member(owner, name), owner);
+                current = Member(owner, name)();
             }
             return current;
         }
 
-        /// <summary>A public property (not an indexer) or field: what a view binds.</summary>
-        static bool IsValue(MemberInfo member) => member is PropertyInfo p ? p.GetIndexParameters().Length == 0 : member is FieldInfo;
-
-        static MemberInfo Member(object owner, string name) =>
-            owner?.GetType().GetMember(name, BindingFlags.Public | BindingFlags.Instance).FirstOrDefault(IsValue);
-
-        static object ValueOf(MemberInfo member, object owner) =>
-            member is PropertyInfo property ? property.GetValue(owner) : ((FieldInfo) member).GetValue(owner);
+        /// <summary>Reads a public property or field (a memo's text, the camera's command) of an object.</summary>
+        static Func<object> Member(object owner, string name)
+        {
+            var property = owner?.GetType().GetProperty(name);
+            var field = owner?.GetType().GetField(name);
+            return property != null ? () => property.GetValue(owner) : field != null ? () => field.GetValue(owner) : null;
+        }
 
         /// <summary>Executes a command or presses a button; a command that takes a parameter gets argument.</summary>
         void Press(object target, string name, Func<Type, object> argument)
