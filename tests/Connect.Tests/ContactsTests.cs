@@ -95,4 +95,31 @@ public class ContactsTests
             TestEnvironment.RunFramesUntil(() => Contacts.Contacts.Value.All(c => c.ConnectUserID != peer.ID));
         });
     }
+
+    [Fact]
+    public void ARestoreRequestGetsTheUsersContactsAndHowTheOthersFileIt()
+    {
+        ActorThread.Run(() =>
+        {
+            using var server = new ServerUnderTest();
+            using var a = new Peer(server);
+            using var b = new Peer(server);
+            using var c = new Peer(server);
+            a.Send(PID.Server("ContactSystem"), new ContactUpdate { ContactUserId = b.ID.ToUUID(), InCategoryFriends = true });
+            b.Send(PID.Server("ContactSystem"), new ContactUpdate { ContactUserId = a.ID.ToUUID(), InCategoryColleagues = true });
+            c.Send(PID.Server("ContactSystem"), new ContactUpdate { ContactUserId = a.ID.ToUUID(), InCategoryPublic = true });
+            c.Send(PID.Server("ContactSystem"), new ContactRemoved { ContactUserId = a.ID.ToUUID() });
+            a.WaitFor<ReverseContactUpdate>(r => r.ContactUpdate.ContactUserId.ToGuid() == c.ID && !r.ContactUpdate.InCategoryPublic);
+
+            a.Send(PID.Server("ContactSystem"), new ContactRestoreRequest(), PID.User(a.ID, "7"));
+            var restored = a.WaitFor<ContactRestoreResponse>();
+            var contact = Assert.Single(restored.Contacts);
+            Assert.Equal(b.ID, contact.ContactUserId.ToGuid());
+            Assert.True(contact.InCategoryFriends);
+            var reverse = Assert.Single(restored.ReverseContacts);
+            Assert.Equal(b.ID, reverse.ContactUserId.ToGuid());
+            Assert.True(reverse.InCategoryColleagues);
+            Assert.False(reverse.InCategoryFriends);
+        });
+    }
 }
