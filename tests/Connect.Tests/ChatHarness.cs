@@ -1,5 +1,4 @@
 using System.Net;
-using System.Net.Http.Headers;
 using System.Net.WebSockets;
 using System.Security.Cryptography;
 using Connect.Common.Interfaces;
@@ -15,7 +14,6 @@ using Connect.Shared.ProtoMessages.Chat;
 using Connect.Shared.ProtoMessages.Crypto;
 using Google.Protobuf;
 using ProtoBuf;
-using Connect.UnityBridge.Provider;
 using UniRx;
 using static Connect.ServerProxy._Generated.WebServices.AccountWebService;
 
@@ -99,6 +97,7 @@ static class ChatClient
 {
     public static ServerUnderTest Server;
     public static Guid UserID;
+    static Guid sessionID;
 
     /// <summary>Runs the body on the actor thread with this client logged in to the server and its socket connected.</summary>
     public static void Run(Action body)
@@ -152,7 +151,7 @@ static class ChatClient
             new AccountInfo { EmailAddress = address, PhoneNumber = "", PublicKey = key }, new DeviceInfo { Identifier = "tests" }));
         Await(Injector.Resolve<SessionWebService>().ActivateSession(Server.ActivationCodeFor(address)));
         UserID = created.UserID;
-        _sessionID = created.SessionID;
+        sessionID = created.SessionID;
         Injector.ResolveAll<IAccountLoginListener>().ToList().ForEach(x => x.OnLogin(UserID));
         Injector.ResolveAll<IInitializePostLogin>().ToList().ForEach(x => x.Initialize());
     }
@@ -162,19 +161,12 @@ static class ChatClient
         if (!Injector.ResolveAll<T>().Any()) Injector.RegisterInstance((T) instance);
     }
 
-    static Guid _sessionID;
-
     /// <summary>Logs in again (another test may have set another cookie and local address meanwhile).</summary>
     static void LogIn()
     {
         Injector.Resolve<WebApiClient>().CurrentSecurityLevel.Value = SecurityLevel.None;
-        Assert(Await(Injector.Resolve<SessionWebService>().Login(_sessionID)));
+        Xunit.Assert.True(Await(Injector.Resolve<SessionWebService>().Login(sessionID)));
         Injector.ResolveAll<IAccountLoginListener>().First(l => l.GetType().Name == "ActorService").OnLogin(UserID);
-    }
-
-    static void Assert(bool condition)
-    {
-        if (!condition) throw new InvalidOperationException("login refused");
     }
 }
 
