@@ -1,6 +1,7 @@
 // Stand-in of the Connect game server, written for this project (a game's server is not rebuilt): the seeded catalogue of
 // item definitions, one for each item whose desk object the client's code shows, with the unlock code that grants it.
 using System;
+using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
@@ -19,7 +20,7 @@ namespace ConnectServer
             public ItemRarity Rarity;
         }
 
-        public const string ImageFile = "static/Items/Item.png";
+        public static readonly Lazy<byte[]> Image = new Lazy<byte[]>(() => File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "static/Items/Item.png")));
 
         public static readonly Item[] Items =
         {

@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Connect.ServerProxy._Generated.DTOs;
 using Connect.Shared.ProtoMessages;
 using Connect.Shared.ProtoMessages.Items;
 using Google.Protobuf;
@@ -19,7 +20,7 @@ namespace ConnectServer
 
     partial class ActorHub
     {
-        /// <summary>RestoreItemsRequest: the whole catalogue and the sender's stacks. ProbeUnlockCodeRequest: the item a code
+        /// <summary>RestoreItemsRequest: the whole catalogue (its images become files api/File serves) and the sender's stacks. ProbeUnlockCodeRequest: the item a code
         /// grants (unset for a wrong code). UnlockItemRequest: adds one to the sender's stack of that item (a new stack for
         /// an item not owned yet) and answers that stack; nothing for a wrong code. TutorialsState is recorded.</summary>
         IMessage ItemSystem(User from, IMessage message)
@@ -27,6 +28,8 @@ namespace ConnectServer
             switch (message)
             {
                 case RestoreItemsRequest _:
+                    foreach (var known in ItemCatalogue.Items)
+                        _state.Files.TryAdd(known.ImageFileID, new FileDTOD { FileName = known.Name + ".png", Content = ItemCatalogue.Image.Value });
                     var restored = new RestoreItemsResponse { UpdatedAt = DateTime.UtcNow };
                     restored.ItemDefinitions.AddRange(ItemCatalogue.Items.Select(ItemDefinition));
                     restored.ItemStacks.AddRange(from.ItemStacks.Select(stack => stack.Clone()));

@@ -21,11 +21,18 @@ namespace ConnectServer
         /// <summary>This user's profile label values by label id, each with who may see it and when it last changed.</summary>
         public readonly Dictionary<string, (LabelValue Value, DateTime LastModified)> LabelValues = new Dictionary<string, (LabelValue, DateTime)>();
 
-        /// <summary>Whether viewer may see a label value of this user: the user always, anybody a value shown to the public.</summary>
+        /// <summary>Whether viewer may see a label value of this user: the user always, anybody a value shown to the public,
+        /// a contact a value shown to a category this user put the contact in.</summary>
         public bool Shows(LabelValue value, User viewer)
         {
-            return viewer == this || value.IsVisiblePublic;
+            if (viewer == this || value.IsVisiblePublic) return true;
+            return Contacts.TryGetValue(viewer.ID, out var c) && (c.InCategoryPrivate && value.IsVisiblePrivate || c.InCategoryFriends && value.IsVisibleFriends
+                || c.InCategoryColleagues && value.IsVisibleColleagues);
         }
+        /// <summary>Whether a label value of this user that viewer may see holds value (any case); the nickname label is the name.</summary>
+        public bool Holds(string labelID, string value, User viewer) =>
+            (labelID == "nickname" ? Name : LabelValues.TryGetValue(labelID, out var v) && Shows(v.Value, viewer) ? v.Value.Value : "")
+                .Contains(value.Trim(), StringComparison.OrdinalIgnoreCase);
     }
 
     /// <summary>The profile schema every client downloads: the standard section ".." ("[NoSection]", shown first, its labels
@@ -68,7 +75,7 @@ namespace ConnectServer
 
         /// <summary>api/ProfileLabel: the schema parts changed after the client's last-modified; a user's label values changed
         /// after it, a value the caller may not see (or an empty one) without Value, which makes the client delete its copy.
-        /// api/Profile/UpdateNickname: the caller's nickname.</summary>
+        /// api/Profile: the caller's nickname, and photo (kept as a file under its id).</summary>
         static byte[] Profiles(Call call, string route)
         {
             var user = call.Session.User;
@@ -93,10 +100,17 @@ namespace ConnectServer
                         })
                         .ToList();
                     return Proto(new ListOutput<GetProfileLabelValueDTOD> { Value = values });
-                default:
+                case "Profile/UpdateNickname":
                     user.Nickname = call.Read<string>();
                     user.LastModified = DateTime.UtcNow;
                     call.State.Console.WriteLine("Profile: user {0} is now called {1}", user.ID, user.Name);
+                    return Array.Empty<byte>();
+                default:
+                    var photo = call.Read<FileDTOU>();
+                    call.State.Files[photo.FileID] = new FileDTOD { FileName = photo.FileName, Content = photo.Content ?? Array.Empty<byte>() };
+                    user.PhotoFileID = photo.FileID;
+                    user.LastModified = DateTime.UtcNow;
+                    call.State.Console.WriteLine("Profile: user {0} has a new photo {1} ({2} bytes)", user.ID, photo.FileID, call.State.Files[photo.FileID].Content.Length);
                     return Array.Empty<byte>();
             }
         }

@@ -54,7 +54,9 @@ namespace Connect.Player
                 var stack = Stacks().FirstOrDefault(s => string.Equals(s.Key, words[0], StringComparison.OrdinalIgnoreCase)).Value;
                 if (stack == null) throw new ArgumentException("no view stack " + words[0]);
                 if (words.Length < 2) throw new ArgumentException("say what to press or fill on " + words[0]);
-                var target = Find(stack, words[1]);
+                object target;
+                try { target = Find(stack.Value, words[1]); }
+                catch (ArgumentException) { target = Find(stack, words[1]); } // what the stack itself offers its views (the organizer's tabs)
                 if (words.Length == 3)
                     ((MobileKeyboardProvider) Injector.Resolve<IMobileKeyboardProvider>()).Type(target, () => SetValue(stack.Value, target, words[1], words[2]));
                 else Press(target, words[1], null);
@@ -80,7 +82,7 @@ namespace Connect.Player
             {
                 output.WriteLine($"[{stack.Key}] {Describe(stack.Value.Value)}");
                 if (stack.Value.Value != null) Print(stack.Value.Value, "  ", 0);
-                Print(stack.Value, "  ", 0);
+                PrintMembers(stack.Value, stack.Value.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly), "  ", 0);
             }
         }
 
@@ -99,10 +101,16 @@ namespace Connect.Player
                 foreach (var part in composite.ViewModels) Print(part, indent, depth);
                 return;
             }
-            foreach (var property in Members(viewModel.GetType()))
+            PrintMembers(viewModel, viewModel.GetType().GetMembers(BindingFlags.Public | BindingFlags.Instance)
+                .Where(m => m is PropertyInfo p ? p.GetIndexParameters().Length == 0 : m is FieldInfo), indent, depth); // fields too, e.g. a memo's text
+        }
+
+        void PrintMembers(object viewModel, IEnumerable<MemberInfo> members, string indent, int depth)
+        {
+            foreach (var property in members)
             {
                 object value;
-                try { value = Member(viewModel, property.Name)(); }
+                try { value = property is PropertyInfo p ? p.GetValue(viewModel) : ((FieldInfo) property).GetValue(viewModel); }
                 catch (Exception e) { value = "(" + (e.InnerException ?? e).Message + ")"; }
                 var line = Line(property.Name, value);
                 if (line != null) output.WriteLine(indent + line);
@@ -121,13 +129,6 @@ namespace Connect.Player
         }
 
         const int MaxDepth = 4;
-
-        /// <summary>The public properties and fields a view binds to (a memo's text, the profile's page elements); of a view
-        /// stack, those its own class adds (the organizer's tabs).</summary>
-        static IEnumerable<MemberInfo> Members(Type type) =>
-            type.GetProperties(BindingFlags.Public | BindingFlags.Instance).Where(p => p.GetIndexParameters().Length == 0)
-                .Concat<MemberInfo>(type.GetFields(BindingFlags.Public | BindingFlags.Instance))
-                .Where(m => m.DeclaringType != typeof(ViewStack));
 
         /// <summary>A view model, or an object of the program's own (a message's content, a user) that a view shows.</summary>
         static bool IsModel(object value) =>
@@ -202,13 +203,6 @@ namespace Connect.Player
             var canExecute = command.GetType().GetProperty("CanExecute")?.GetValue(command);
             var current = CurrentValue(canExecute);
             return !(current is bool) || (bool) current;
-        }
-
-        /// <summary>Finds a property by a dotted path on a stack's active view model, else on the stack itself.</summary>
-        static object Find(ViewStack stack, string path)
-        {
-            try { return Find((object) stack.Value, path); }
-            catch (ArgumentException) when (Member(stack, path.Split('.')[0]) != null) { return Find((object) stack, path); }
         }
 
         /// <summary>Finds a property by a dotted path, looking into every part of a composite view model, into the value
