@@ -44,7 +44,7 @@ namespace Connect.Organizer.ViewModels.Profiles
                     .Select(labelDef => CreateLabel(labelDef, false, vm.IsStandardSection))
                     .ToArray();
 
-                vm.Labels = vm.IsFoldedOut.Select(isOpen => isOpen || vm.Name == "[NoSection]" ? vm.AllProfileLabels : new ProfileLabel[0]).ToReactiveProperty();
+                vm.Labels = vm.IsFoldedOut.Select(isOpen => isOpen || vm.IsStandardSection ? vm.AllProfileLabels : new ProfileLabel[0]).ToReactiveProperty();
 
                 return vm;
             }
