@@ -135,15 +135,7 @@ static class ChatClient
     static void Register()
     {
         Injector.Resolve<WebApiClient>().CurrentSecurityLevel.Value = SecurityLevel.None;
-        // the scene's providers, as the player hands them in (a test that binds its own keeps it)
-        foreach (var provider in System.Reflection.Assembly.Load("Player").GetTypes().Where(t => t.Name.EndsWith("Provider")))
-        {
-            var instance = Activator.CreateInstance(provider, true);
-            foreach (var contract in provider.GetInterfaces())
-                typeof(ChatClient).GetMethod(nameof(Provide), System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
-                    .MakeGenericMethod(contract).Invoke(null, new[] { instance });
-        }
-
+        BindProviders();
         if (Connect.Translation.Translator.Provider == null) Connect.TranslationImpl.JsonTranslator.Initialize();
         var key = Await(Injector.Resolve<ICryptoService>().GetAccountPublicKey());
         var address = "me-" + Guid.NewGuid().ToString("N") + "@example.org";
@@ -154,6 +146,18 @@ static class ChatClient
         sessionID = created.SessionID;
         Injector.ResolveAll<IAccountLoginListener>().ToList().ForEach(x => x.OnLogin(UserID));
         Injector.ResolveAll<IInitializePostLogin>().ToList().ForEach(x => x.Initialize());
+    }
+
+    /// <summary>The scene's providers, as the player hands them in (a test that binds its own keeps it).</summary>
+    public static void BindProviders()
+    {
+        foreach (var provider in System.Reflection.Assembly.Load("Player").GetTypes().Where(t => t.Name.EndsWith("Provider")))
+        {
+            var instance = Activator.CreateInstance(provider, true);
+            foreach (var contract in provider.GetInterfaces())
+                typeof(ChatClient).GetMethod(nameof(Provide), System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+                    .MakeGenericMethod(contract).Invoke(null, new[] { instance });
+        }
     }
 
     static void Provide<T>(object instance) where T : class
