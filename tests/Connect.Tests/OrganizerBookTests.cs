@@ -50,7 +50,15 @@ public class OrganizerBookTests
         TestEnvironment.StartBackgroundWorker();
         ChatClient.BindProviders();
         ConnectLoopback.MakeReachable();
-        Injector.Resolve<WebApiClient>().CurrentSecurityLevel.Value = SecurityLevel.Confirmed;
+        var client = Injector.Resolve<WebApiClient>();
+        var level = client.CurrentSecurityLevel.Value;
+        client.CurrentSecurityLevel.Value = SecurityLevel.Confirmed;
+        try { AskForNewerValues(); }
+        finally { client.CurrentSecurityLevel.Value = level; }
+    }
+
+    static void AskForNewerValues()
+    {
         var user = Guid.NewGuid();
         DateTime older = new(2020, 1, 1, 0, 0, 0, DateTimeKind.Utc), newest = older.AddDays(1), changed = older.AddDays(2);
         var stored = false;
@@ -190,7 +198,10 @@ public class OrganizerBookTests
         {
             var album = TurnTo<ItemsList>(OrganizerTabType.Album);
             Assert.False(album.UnlockItemCommand.CanExecute.Value);
-            var restored = false; // the catalogue the client restored after logging in
+            // the catalogue, as every login restores it (the answers to this client's first login may be lost when the
+            // harness replaces its socket)
+            Injector.ResolveAll<Connect.Common.Interfaces.IInitializePostLogin>().Single(i => i.GetType().Name == "ItemSystem").Initialize();
+            var restored = false;
             TestEnvironment.RunFramesUntil(() => { Database.Read(db => db.ItemDefinitions.Any(d => d.Name == "Locket")).Subscribe(x => restored = x); return restored; });
             album.UnlockCodeInput.TrySetValue("locket01");
             TestEnvironment.RunFramesUntil(() => album.UnlockCodeLocalizedText.Value == "Redeem Locket" && album.UnlockItemCommand.CanExecute.Value);
