@@ -144,6 +144,8 @@ namespace ConnectServer
                 }
                 else if (server.Id == "CryptoSystem" && message is RSAPublicKeyRestoreRequest request)
                     reply = RestorePublicKeys(from, request);
+                else if (server.Id == "VideoSystem" && message is Connect.Shared.ProtoMessages.Videos.GetVideoInfosRequest)
+                    reply = GetVideoInfos(from);
                 else
                     _state.Console.WriteLine("No server actor answers {0} to {1}", message.Descriptor.FullName, server.Id);
             }

@@ -61,6 +61,7 @@ namespace ConnectServer
             WebServices.Map(app, state);
 
             app.Start();
+            state.Url = app.Urls.First();
             return app;
         }
     }

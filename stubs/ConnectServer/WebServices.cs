@@ -102,6 +102,8 @@ namespace ConnectServer
                     return Array.Empty<byte>();
                 case "UserInfo/GetUserInfo":
                     return level >= SecurityLevel.Confirmed ? GetUserInfo(call) : Unauthorized(call);
+                case "Readables/GetReadables":
+                    return level >= SecurityLevel.Confirmed ? GetReadables(call) : Unauthorized(call);
                 default:
                     call.Context.Response.StatusCode = StatusCodes.Status501NotImplemented;
                     return null;

@@ -172,7 +172,7 @@ namespace Connect.GUISupport {
 
 		public static Texture2D Crop(this Texture2D src, Rect normalizedSrcRect)
 		{
-			return src.Crop(normalizedSrcRect, new IntSize2(src.width, src.height));
+			return src.Crop(normalizedSrcRect, new IntSize2((int)Math.Round(src.width * normalizedSrcRect.width), (int)Math.Round(src.height * normalizedSrcRect.height)));
 		}
 
 		public static Texture2D Crop(this Texture2D src, Rect normalizedSrcRect, IntSize2 targetSize)

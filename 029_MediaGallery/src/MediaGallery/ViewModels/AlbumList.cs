@@ -76,7 +76,7 @@ namespace Connect.MediaGallery.ViewModels
             IReadOnlyReactiveProperty<AlbumListEntry[]> GetAlbumsFromStandalone()
             {
                 string windowsPicturesFolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyPictures);
-                string windowsDownloadFolder = GetKnownFolderPath(new Guid("A520A1A4-1780-4FF6-BD18-167343C5AF16"));
+                string windowsDownloadFolder = RuntimeInformation.IsOSPlatform(OSPlatform.Windows) ? GetKnownFolderPath(new Guid("A520A1A4-1780-4FF6-BD18-167343C5AF16")) : Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile), "Downloads");
                 string connectDLFolderPath = $"{windowsDownloadFolder}/belrorel/connect/Files";
 
                 return windowsPicturesFolder.YieldObservable()

@@ -15,8 +15,14 @@ namespace Connect.Reader.Internal
     internal class ReaderController
     {
         [Inject] readonly ReadableRepository ReadableRepository;
+        [Inject] readonly Model.Readable.Builder ReadableBuilder;
 
         public GUISupport.ViewModelSelector<Model.Readable> ActiveModel { get; } = new GUISupport.ViewModelSelector<Model.Readable>();
+
+        [Inject] void Init()
+        {
+            ReadableRepository.Readables.Subscribe(entity => ActiveModel.Value = ReadableBuilder.Build(entity));
+        }
 
         public Types.Page GetRenderedPage(Entity.Readable entity, int numPage)
         {

@@ -14,6 +14,9 @@ namespace Connect.Reader.Internal
     {
         [Inject] Webservice.ReadablesWebService ReadableWebService;
 
+        /// <summary>Each readable once it is downloaded and stored, described by the "readable.json" among its files.</summary>
+        public ReplaySubject<Entity.Readable> Readables { get; } = new ReplaySubject<Entity.Readable>();
+
         [Inject] void Init()
         {
             ReadableWebService.GetReadables()
@@ -30,6 +33,10 @@ namespace Connect.Reader.Internal
                         if (IsPathInsideReaderFolder(folderPath, filePath))
                             File.WriteAllBytes(filePath, f.Content);
                     });
+
+                    var entity = Newtonsoft.Json.JsonConvert.DeserializeObject<Entity.Readable>(File.ReadAllText($"{folderPath}/readable.json"));
+                    entity.ID = x.ID;
+                    Persistence.Types.Database.Write(db => db.Add(entity)).Subscribe(_ => Readables.OnNext(entity));
                 });
         }
 
