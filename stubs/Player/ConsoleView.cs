@@ -28,7 +28,7 @@ namespace Connect.Player
             this.hardwareButtons = hardwareButtons;
             this.focus = focus;
             this.output = output;
-            Stacks().ToList(); // the scene's views bind every stack when it loads
+            Views().ToList(); // the scene's views bind every stack and the reader when it loads
         }
 
         /// <summary>Runs one line; returns the number of frames to run before the next line.</summary>
@@ -49,11 +49,11 @@ namespace Connect.Player
                         focus.RequestFocus((FocusObject) Enum.Parse(typeof(FocusObject), words[1], true));
                         return 0;
                 }
-                var stack = Stacks().FirstOrDefault(s => string.Equals(s.Key, words[0], StringComparison.OrdinalIgnoreCase)).Value;
-                if (stack == null) throw new ArgumentException("no view stack " + words[0]);
+                var view = Views().FirstOrDefault(s => string.Equals(s.Key, words[0], StringComparison.OrdinalIgnoreCase));
+                if (view.Key == null) throw new ArgumentException("no view stack " + words[0]);
                 if (words.Length < 2) throw new ArgumentException("say what to press or fill on " + words[0]);
-                var target = Find(stack.Value, words[1]);
-                if (words.Length == 3) SetValue(stack.Value, target, words[1], words[2]);
+                var target = Find(view.Value, words[1]);
+                if (words.Length == 3) SetValue(view.Value, target, words[1], words[2]);
                 else Press(target, words[1], null);
             }
             catch (Exception e)
@@ -71,12 +71,21 @@ namespace Connect.Player
                 .Select(p => new KeyValuePair<string, ViewStack>(p.Name, (ViewStack) p.GetValue(null)));
         }
 
+        /// <summary>The active view model of each stack, and first the reader's readable (ReaderController.ActiveModel),
+        /// which the scene's reader object shows.</summary>
+        static IEnumerable<KeyValuePair<string, ViewModel>> Views()
+        {
+            var reader = Injector.Resolve(Type.GetType("Connect.Reader.Internal.ReaderController, Connect.Module", true));
+            yield return new KeyValuePair<string, ViewModel>("Reader", (ViewModel) CurrentValue(reader.GetType().GetProperty("ActiveModel").GetValue(reader)));
+            foreach (var stack in Stacks()) yield return new KeyValuePair<string, ViewModel>(stack.Key, stack.Value.Value);
+        }
+
         void List()
         {
-            foreach (var stack in Stacks())
+            foreach (var view in Views())
             {
-                output.WriteLine($"[{stack.Key}] {Describe(stack.Value.Value)}");
-                if (stack.Value.Value != null) Print(stack.Value.Value, "  ", 0);
+                output.WriteLine($"[{view.Key}] {Describe(view.Value)}");
+                if (view.Value != null) Print(view.Value, "  ", 0);
             }
         }
 
@@ -95,11 +104,10 @@ namespace Connect.Player
                 foreach (var part in composite.ViewModels) Print(part, indent, depth);
                 return;
             }
-            foreach (var property in viewModel.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
+            foreach (var property in viewModel.GetType().GetMembers(BindingFlags.Public | BindingFlags.Instance).Where(IsValue))
             {
-                if (property.GetIndexParameters().Length > 0) continue;
                 object value;
-                try { value = property.GetValue(viewModel); }
+                try { value = Get(property, viewModel); }
                 catch (Exception e) { value = "(" + (e.InnerException ?? e).Message + ")"; }
                 var line = Line(property.Name, value);
                 if (line != null) output.WriteLine(indent + line);
@@ -118,6 +126,16 @@ namespace Connect.Player
         }
 
         const int MaxDepth = 4;
+
+        /// <summary>A property, or a field (some view models hold their commands in fields).</summary>
+        static bool IsValue(MemberInfo member) =>
+            member is PropertyInfo p && p.GetIndexParameters().Length == 0 || member is FieldInfo;
+
+        static MemberInfo Member(object owner, string name) =>
+            (MemberInfo) owner?.GetType().GetProperty(name) ?? owner?.GetType().GetField(name);
+
+        static object Get(MemberInfo member, object owner) =>
+            member is PropertyInfo p ? p.GetValue(owner) : ((FieldInfo) member).GetValue(owner);
 
         /// <summary>A view model, or an object of the program's own (a message's content, a user) that a view shows.</summary>
         static bool IsModel(object value) =>
@@ -208,11 +226,11 @@ namespace Connect.Player
                     continue;
                 }
                 var parts = current is CompositeViewModel composite ? composite.ViewModels.Cast<object>() : new[] { current };
-                var owner = parts.FirstOrDefault(p => p?.GetType().GetProperty(name) != null);
-                if (owner == null && CurrentValue(current) is object inner && inner != NoValue && inner?.GetType().GetProperty(name) != null)
+                var owner = parts.FirstOrDefault(p => Member(p, name) != null);
+                if (owner == null && CurrentValue(current) is object inner && inner != NoValue && Member(inner, name) != null)
                     owner = inner;
                 if (owner == null) throw new ArgumentException($"no {name} on {Describe(current)}");
-                current = owner.GetType().GetProperty(name).GetValue(owner);
+                current = Get(Member(owner, name), owner);
             }
             return current;
         }
@@ -229,7 +247,7 @@ namespace Connect.Player
         }
 
         /// <summary>Fills a form element, sets a reactive property, or executes a command with value as its parameter:
-        /// converted to the parameter's type, or, for a view model or entry, found by value as a dotted path.</summary>
+        /// value converted to the property's or parameter's type, or, for a view model or entry, found by value as a dotted path.</summary>
         void SetValue(object root, object target, string name, string value)
         {
             if (target is FormElement element && !(target is FormElementButton))
@@ -245,9 +263,9 @@ namespace Connect.Player
             var property = target?.GetType().GetInterfaces()
                 .FirstOrDefault(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IReactiveProperty<>))
                 ?.GetProperty("Value");
-            if (property == null || !IsPlainType(property.PropertyType))
-                throw new ArgumentException(name + " is not a form element, a reactive value or a command");
-            property.SetValue(target, Convert(value, property.PropertyType));
+            if (property == null) throw new ArgumentException(name + " is not a form element, a reactive value or a command");
+            var type = property.PropertyType;
+            property.SetValue(target, IsPlainType(type) ? Convert(value, type) : Argument(root, value, type));
         }
 
         /// <summary>The view model or entry that value names as a dotted path, or else a type of plain values (a URL, a

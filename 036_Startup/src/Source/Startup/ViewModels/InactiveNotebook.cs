@@ -35,7 +35,7 @@ namespace Connect.Notebook.ViewModels
       {
         var powerOnCommand = Command.CreateSingleUse(() => {
           VideoGalleryService.Videos(VideoCategory.Notebook).First(v => v.Any(video => video.Name == "Tutorial (full)"))
-            .Select(v => v.First().Url)
+            .Select(v => v.First(video => video.Name == "Tutorial (full)").Url)
             .Select(NotebookTutorialBuilder.Build)
             .Subscribe(NotebookViewStack.Load);
         });

@@ -67,7 +67,9 @@ namespace Connect.Reader.ViewModels
                 };
 
                 model.OpenCommand.Subscribe(loadPages);
+                model.OpenCommand.Subscribe(() => isOpen.Value = true);
                 model.CloseCommand.Subscribe(() => currentlyVisiblePages.Value = new Page[] {});
+                model.CloseCommand.Subscribe(() => isOpen.Value = false);
 
                 model.TurnToPreviousPageCommand.Subscribe(() =>
                 {
