@@ -1,194 +1,49 @@
-using System.Reflection;
 using Connect.DependencyInjection;
 using Connect.GUISupport;
-using Connect.MediaGallery;
-using Connect.MediaGallery.ViewModels;
 using Connect.Networking;
-using Connect.Notebook;
 using Connect.Notebook.ViewModels;
-using Connect.Objects.Camera;
-using Connect.ScreenSpace;
-using Connect.Shared.ProtoMessages.Videos;
-using Connect.Startup;
 using Connect.UnityBridge;
-using Connect.UnityBridge.Provider;
-using Connect.Utilities.Collections;
-using Connect.VideoGallery;
-using UniRx;
 using UnityEngine;
 using Xunit;
 using Entity = Connect.Persistence.Entities;
-using Camera = Connect.Objects.Camera.ViewModels.Camera;
 
 namespace Connect.Tests;
 
-/// <summary>The media gallery, camera, notebook and reader, in this process, joined by the Injector.</summary>
+/// <summary>The rules the media jobs rest on, in this process, joined by the Injector. (The media gallery loads into the
+/// screen-space stack, whose start downloads this process's asset bundles: its jobs are tested in the player.)</summary>
 public class MediaTests
 {
-    /// <summary>A user's desktop folders for the gallery: HOME (and the pictures folder in it) point at a fresh folder
-    /// holding the images, each of its size, until disposed.</summary>
-    sealed class Desktop : IDisposable
+    static object Build(string builder, params object[] arguments)
     {
-        readonly string home = Environment.GetEnvironmentVariable("HOME"), pictures = Environment.GetEnvironmentVariable("XDG_PICTURES_DIR");
-        public readonly string Folder = Path.Combine(TestEnvironment.DataPath, "home-" + Guid.NewGuid().ToString("N"));
-
-        public Desktop(params (string Path, int Width, int Height)[] images)
-        {
-            Environment.SetEnvironmentVariable("HOME", Folder);
-            Environment.SetEnvironmentVariable("XDG_PICTURES_DIR", Path.Combine(Folder, "Pictures"));
-            var written = DateTime.Now;
-            foreach (var image in images)
-            {
-                var file = Path.Combine(Folder, image.Path);
-                Directory.CreateDirectory(Path.GetDirectoryName(file));
-                File.WriteAllBytes(file, new Texture2D(image.Width, image.Height).EncodeToPNG());
-                File.SetLastWriteTime(file, written = written.AddMinutes(-1)); // the gallery shows the newest first
-            }
-        }
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("HOME", home);
-            Environment.SetEnvironmentVariable("XDG_PICTURES_DIR", pictures);
-        }
-    }
-
-    /// <summary>The translations, and the scene's providers as the player hands them in (one that a test has bound already stays).</summary>
-    static MediaTests()
-    {
-        if (Connect.Translation.Translator.Provider == null) Connect.TranslationImpl.JsonTranslator.Initialize();
-        foreach (var provider in Assembly.Load("Player").GetTypes().Where(t => t.Name.EndsWith("Provider")))
-        {
-            var instance = Activator.CreateInstance(provider, true);
-            foreach (var contract in provider.GetInterfaces())
-                typeof(MediaTests).GetMethod(nameof(Provide), BindingFlags.NonPublic | BindingFlags.Static)
-                    .MakeGenericMethod(contract).Invoke(null, new[] { instance });
-        }
-    }
-
-    static void Provide<T>(object instance) where T : class
-    {
-        if (Injector.TryResolve<T>() == null) Injector.RegisterInstance((T) instance);
-    }
-
-    static ScreenSpaceViewStack Screen => Injector.Resolve<ScreenSpaceViewStack>();
-
-    /// <summary>Opens the album at index of the album list on the screen; returns its image cells.</summary>
-    static AlbumGridCell[] OpenAlbum(int index)
-    {
-        var albums = Assert.IsType<AlbumList>(Screen.Value).Albums;
-        TestEnvironment.RunFramesUntil(() => albums.Value.Length > index);
-        albums.Value[index].SelectCommand.Execute();
-        return Assert.IsType<Album>(Screen.Value).Rows.Value.SelectMany(row => row.Cells).Where(cell => cell != null).ToArray();
-    }
-
-    static string FileOf(Image image)
-    {
-        URL url = null;
-        image.FileURL.Subscribe(u => url = u);
-        return url.ToFilePath();
+        var instance = Injector.Resolve(Type.GetType(builder + ", Connect.Module", true));
+        return instance.GetType().GetMethod("Build").Invoke(instance, arguments);
     }
 
     [Fact]
-    public void TheGalleryListsTheDesktopAlbumsPagesThroughOneAndSendsTheSelectedImages()
+    public void ACropTakesTheChosenRectangleAtTheImagesScale()
     {
-        using var desktop = new Desktop(("Pictures/Holiday/a.png", 40, 30), ("Pictures/Holiday/b.png", 40, 30), ("Pictures/Holiday/c.jpg", 40, 30),
-            ("Pictures/.thumbnails/d.png", 8, 8), ("Downloads/belrorel/connect/Files/Chat/e.png", 20, 20), ("Downloads/f.png", 20, 20));
-        var sent = new List<URL>();
-        Injector.Resolve<IMediaGalleryService>().SelectMultipleImages().Subscribe(sent.Add);
-
-        var albums = Assert.IsType<AlbumList>(Screen.Value).Albums;
-        TestEnvironment.RunFramesUntil(() => albums.Value.Length > 0);
-        Assert.Equal(new[] { "Holiday 3", "Chat 1" }, albums.Value.Select(album => album.Name + " " + album.NumPhotosInAlbum));
-
-        var cells = OpenAlbum(0);
-        Assert.Equal(new[] { "a.png", "b.png", "c.jpg" }, cells.Select(cell => Path.GetFileName(FileOf(cell.Image))));
-
-        // a long click toggles an image's selection; the large image shows the count and pages to its neighbours
-        cells[0].LongClickCommand.Execute();
-        cells[1].LongClickCommand.Execute();
-        cells[1].LongClickCommand.Execute();
-        cells[2].LongClickCommand.Execute();
-        cells[2].ClickCommand.Execute();
-        var large = Assert.IsType<LargeImage>(Screen.Value);
-        Assert.Same(cells[2].Image, large.Image);
-        Assert.Equal(2, large.NumberOfSelectedImages.Value);
-        Assert.False(large.SwipeLeftCommand.CanExecute.Value);
-        large.SwipeRightCommand.Execute();
-        large = Assert.IsType<LargeImage>(Screen.Value);
-        Assert.Same(cells[1].Image, large.Image);
-        Assert.False(large.Image.IsSelected.Value);
-
-        large.SubmitCommand.Execute();
-        Assert.Equal(new[] { "a.png", "c.jpg" }, sent.Select(url => Path.GetFileName(url.ToFilePath())).OrderBy(n => n));
-        Assert.Null(Screen.Value);
+        var cropped = new Texture2D(200, 100).Crop(new Rect(0.25f, 0f, 0.5f, 1f));
+        Assert.Equal((100, 100), (cropped.width, cropped.height));
     }
 
     [Fact]
-    public void CroppingSendsAPngOfTheChosenSquare()
+    public void AwayFromWiFiTheVideoWaitsForForceLoadingThenPlayAndPauseDrivePlaying()
     {
-        using var desktop = new Desktop(("Pictures/Wide/w.png", 200, 100));
-        var sent = new List<URL>();
-        Injector.Resolve<IMediaGalleryService>().SelectSingleImage(true).Subscribe(sent.Add);
-
-        var cell = Assert.Single(OpenAlbum(0));
-        Assert.False(cell.LongClickCommand.CanExecute.Value);
-        cell.ClickCommand.Execute();
-        TestEnvironment.RunFramesUntil(() => Screen.Value is CropImage);
-        var crop = (CropImage) Screen.Value;
-        Assert.Equal((200, 100), (crop.Texture.width, crop.Texture.height));
-
-        crop.SubmitCommand.Execute(new Rect(0.25f, 0f, 0.5f, 1f));
-        var file = Assert.Single(sent).ToFilePath();
-        Assert.StartsWith(Storage.PersistentFilePath("Temp/"), file);
-        var png = new Texture2D(1, 1);
-        png.LoadImage(File.ReadAllBytes(file));
-        Assert.Equal((100, 100), (png.width, png.height));
-    }
-
-    [Fact]
-    public void AwayFromTheLetterTheCameraOpensTheGalleryOnlyToBrowse()
-    {
-        using var desktop = new Desktop(("Pictures/Holiday/a.png", 40, 30), ("Pictures/Holiday/b.png", 40, 30));
-        Injector.Resolve<IFocusObjectProvider>().RequestFocus(FocusObject.OrganizerLeft);
-        var camera = Assert.IsType<Camera>(Injector.Resolve<CameraViewStack>().Value);
-
-        camera.OpenMediaGallery.Execute();
-        var cells = OpenAlbum(0);
-        Assert.False(cells[0].LongClickCommand.CanExecute.Value);
-        cells[0].ClickCommand.Execute();
-        var large = Assert.IsType<LargeImage>(Screen.Value);
-        Assert.False(large.SubmitCommand.CanExecute.Value);
-        Assert.False(large.ToggleSelectionCommand.CanExecute.Value);
-        Screen.Clear();
-    }
-
-    [Fact]
-    public void TheNotebookWaitsForTheTutorialVideoPlaysItAndTakesItsWallpaperFromTheGallery()
-    {
-        var notebook = Injector.Resolve<NotebookViewStack>();
-        var inactive = Assert.IsType<InactiveNotebook>(notebook.Value);
-        var videos = (ReactiveList<VideoInfo>) Injector.Resolve<IVideoGalleryService>().Videos(VideoCategory.Notebook);
         Application.internetReachability = NetworkReachability.ReachableViaCarrierDataNetwork;
         try
         {
             TestEnvironment.RunFramesUntil(() => !NetworkStatus.HasWIFI.Value);
-            inactive.PowerOnCommand.Execute();
-            Assert.False(inactive.PowerOnCommand.CanExecute.Value);
-            videos.Value = new[] { new VideoInfo { Name = "Intro", Url = "http://127.0.0.1/intro.mp4" } };
-            Assert.Same(inactive, notebook.Value);
-            videos.Value = new[] { videos.Value[0], new VideoInfo { Name = "Tutorial (full)", Url = "http://127.0.0.1/tutorial.mp4" } };
-
-            // away from WiFi the video waits for the force-load button; then play and pause drive playing
-            var player = Assert.IsType<NotebookTutorial>(notebook.Value).VideoPlayer;
-            Assert.Equal("http://127.0.0.1/tutorial.mp4", player.VideoURL);
+            var player = (VideoPlayer) Build("Connect.Notebook.ViewModels.VideoPlayer+Builder", "http://127.0.0.1/tutorial.mp4", true);
             Assert.False(player.IsPlaying.Value);
             Assert.False(player.PlayButton.IsVisible.Value);
+
             player.ForceLoadButton.ClickCommand.Execute();
             Assert.True(player.IsPlaying.Value);
+            Assert.False(player.ForceLoadButton.IsVisible.Value);
             player.PauseButton.ClickCommand.Execute();
             Assert.False(player.IsPlaying.Value);
             Assert.True(player.PlayButton.IsVisible.Value);
+            Assert.False(player.PauseButton.IsVisible.Value);
             player.PlayButton.ClickCommand.Execute();
             Assert.True(player.IsPlaying.Value);
         }
@@ -196,15 +51,6 @@ public class MediaTests
         {
             Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         }
-        ((NotebookTutorial) notebook.Value).PowerOffCommand.Execute();
-        inactive = Assert.IsType<InactiveNotebook>(notebook.Value);
-
-        using var desktop = new Desktop(("Pictures/Walls/sky.png", 64, 48));
-        inactive.LongClickCommand.Execute();
-        OpenAlbum(0)[0].ClickCommand.Execute();
-        Assert.IsType<LargeImage>(Screen.Value).SubmitCommand.Execute();
-        TestEnvironment.RunFramesUntil(() => inactive.BackgroundTexture.Value?.width == 64);
-        Assert.Equal(File.ReadAllBytes(Path.Combine(desktop.Folder, "Pictures/Walls/sky.png")), File.ReadAllBytes(NotebookBackground.FilePath));
     }
 
     [Fact]
@@ -213,8 +59,7 @@ public class MediaTests
         TestEnvironment.StartBackgroundWorker();
         var binder = new Entity.Readable { ID = Guid.NewGuid(), Type = Entity.Readable.ReadableType.Binder, NumPages = 4 };
         File.WriteAllText(Storage.PersistentFilePath($"Reader/{binder.ID}/0.pdf"), "%PDF-1.4 << /Type /Page /MediaBox [0 0 420 595] >>");
-        var builder = Injector.Resolve(Type.GetType("Connect.Reader.ViewModels.Readable+Builder, Connect.Module", true));
-        var readable = (Connect.Reader.ViewModels.Readable) builder.GetType().GetMethod("Build").Invoke(builder, new object[] { binder });
+        var readable = (Connect.Reader.ViewModels.Readable) Build("Connect.Reader.ViewModels.Readable+Builder", binder);
         int[] Pages() => readable.CurrentlyVisiblePages.Value.Select(page => page.PageNumber).ToArray();
 
         Assert.False(readable.TurnToNextPageCommand.CanExecute.Value);
@@ -237,23 +82,104 @@ public class MediaTests
     }
 }
 
-/// <summary>The TV, notebook and reader as a user runs them: the player stand-in against the stand-in server's media.</summary>
+/// <summary>The media jobs as a user runs them: the player stand-in against the stand-in server's media and a home folder
+/// of pictures.</summary>
 [Collection("Player")]
 public class MediaPlayerTests
 {
+    static string NewFolder(string name) => Path.Combine(TestEnvironment.DataPath, name + "-" + Guid.NewGuid().ToString("N"));
+
+    static void LogIn(PlayerUnderTest player, ServerUnderTest server, string address)
+    {
+        player.WaitForStack("ScreenSpace", s => s.Contains("AccountCreationByEmail"));
+        player.Send("ScreenSpace EmailAddress " + address);
+        player.Send("ScreenSpace SubmitButton");
+        var code = server.ActivationCodeFor(address);
+        player.WaitForStack("ScreenSpace", s => s.Contains("element ActivationCode") && !s.Contains("ActivationCode = \"\" (hidden)"));
+        player.Send("ScreenSpace ActivationCode " + code);
+        player.Send("ScreenSpace SubmitButton");
+    }
+
+    /// <summary>A home folder with blank images of the given sizes, the first the newest.</summary>
+    static string Home(params (string Path, int Width, int Height)[] images)
+    {
+        var home = NewFolder("home");
+        var written = DateTime.Now;
+        foreach (var image in images)
+        {
+            var file = Path.Combine(home, image.Path);
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllBytes(file, new Texture2D(image.Width, image.Height).EncodeToPNG());
+            File.SetLastWriteTime(file, written = written.AddMinutes(-1));
+        }
+        return home;
+    }
+
+    [Fact]
+    public void TheGalleryShowsTheDesktopAlbumsSendsTheCamerasPicksBrowsesAwayFromTheLetterAndCrops()
+    {
+        using var server = new ServerUnderTest();
+        var home = Home(("Pictures/Holiday/a.png", 40, 30), ("Pictures/Holiday/b.png", 41, 30), ("Pictures/Holiday/c.jpg", 42, 30),
+            ("Pictures/Wide/w.png", 200, 100), ("Pictures/Wide/x.png", 20, 20), ("Pictures/.thumbnails/t.png", 8, 8),
+            ("Downloads/belrorel/connect/Files/Chat/e.png", 20, 20), ("Downloads/f.png", 20, 20));
+        var dataDir = NewFolder("player");
+        using var player = new PlayerUnderTest(dataDir, server.Port, home: home);
+        LogIn(player, server, "gina@example.org");
+        player.WaitForStack("Letter", s => s.Contains("ActiveConversation"));
+
+        // on the letter with a conversation, the camera's picks go into the conversation
+        player.Send("focus Letter");
+        player.Send("Camera OpenMediaGallery");
+        var albums = player.WaitForStack("ScreenSpace", s => s.Contains("AlbumList"));
+        Assert.Matches("Albums: 3 entries\\s+\\[0\\] AlbumListEntry\\s+Name = \"Holiday\"[^\\[]*NumPhotosInAlbum = 3"
+            + "\\s+command SelectCommand\\s+\\[1\\] AlbumListEntry\\s+Name = \"Wide\"[^\\[]*\\[2\\] AlbumListEntry\\s+Name = \"Chat\"", albums);
+        player.Send("ScreenSpace Albums.0.SelectCommand");
+        player.WaitForStack("ScreenSpace", s => s.Contains("Name = \"Holiday\"\n  Rows: 1 entries"));
+        foreach (var cell in new[] { 0, 1, 1, 2 }) player.Send($"ScreenSpace Rows.0.Cells.{cell}.LongClickCommand");
+        player.Send("ScreenSpace Rows.0.Cells.2.ClickCommand");
+        var large = player.WaitForStack("ScreenSpace", s => s.Contains("LargeImage"));
+        Assert.Contains("NumberOfSelectedImages = 2", large);
+        Assert.Contains("IsSelected = True", large);
+        Assert.Contains("command SwipeLeftCommand (disabled)", large);
+        player.Send("ScreenSpace SwipeRightCommand");
+        player.WaitForStack("ScreenSpace", s => s.Contains("IsSelected = False") && s.Contains("command SwipeLeftCommand\n"));
+        player.Send("ScreenSpace SubmitCommand");
+        var letter = player.WaitForStack("Letter", s => s.Split("MessageContentImage").Length == 3);
+        Assert.Matches("MessageContentImage\\s+Width = 40\\s+Height = 30", letter);
+        Assert.Matches("MessageContentImage\\s+Width = 42\\s+Height = 30", letter);
+
+        // away from the letter, the gallery only browses
+        player.Send("focus OrganizerLeft");
+        player.Send("Camera OpenMediaGallery");
+        player.Send("ScreenSpace Albums.2.SelectCommand");
+        player.Send("ScreenSpace Rows.0.Cells.0.ClickCommand");
+        large = player.WaitForStack("ScreenSpace", s => s.Contains("LargeImage"));
+        Assert.Contains("command SubmitCommand (disabled)", large);
+        Assert.Contains("command ToggleSelectionCommand (disabled)", large);
+        player.Send("back");
+        player.Send("back");
+        player.Send("back");
+
+        // the profile photo is cropped: the chosen rectangle of the image, as a PNG
+        player.Send("Organizer Entries.0.SelectNewPhotoCommand");
+        player.Send("ScreenSpace Albums.1.SelectCommand");
+        player.Send("ScreenSpace Rows.0.Cells.0.ClickCommand");
+        player.WaitForStack("ScreenSpace", s => s.Contains("CropImage"));
+        player.Send("ScreenSpace SubmitCommand 0.25,0,0.5,1");
+        player.WaitForStack("ScreenSpace", s => s.Contains("(empty)"));
+        var cropped = new Texture2D(1, 1);
+        cropped.LoadImage(File.ReadAllBytes(Assert.Single(Directory.GetFiles(Path.Combine(dataDir, "Temp"), "*.png"))));
+        Assert.Equal((100, 100), (cropped.width, cropped.height));
+    }
+
     [Fact]
     public void TvNotebookAndReaderShowTheServersMediaAfterLogin()
     {
         using var server = new ServerUnderTest();
-        var dataDir = Path.Combine(TestEnvironment.DataPath, "player-" + Guid.NewGuid().ToString("N"));
-        using var player = new PlayerUnderTest(dataDir, server.Port);
-        player.WaitForStack("ScreenSpace", s => s.Contains("AccountCreationByEmail"));
-        player.Send("ScreenSpace EmailAddress vera@example.org");
-        player.Send("ScreenSpace SubmitButton");
-        var code = server.ActivationCodeFor("vera@example.org");
-        player.WaitForStack("ScreenSpace", s => s.Contains("element ActivationCode") && !s.Contains("ActivationCode = \"\" (hidden)"));
-        player.Send("ScreenSpace ActivationCode " + code);
-        player.Send("ScreenSpace SubmitButton");
+        var home = Home(("Pictures/Walls/sky.png", 64, 48));
+        var dataDir = NewFolder("player");
+        using var player = new PlayerUnderTest(dataDir, server.Port, home: home);
+        LogIn(player, server, "vera@example.org");
 
         // the TV's lists come from the server after login: special features on top, tutorials below; choosing one plays it
         var tv = player.WaitForStack("TV", s => s.Contains("Organizer.mp4"));
@@ -262,6 +188,7 @@ public class MediaPlayerTests
         player.Send("TV PlayingVideo BottomVideos.1");
         player.WaitForStack("TV", s => s.Contains("PlayingVideo: VideoInfo\n    Name = \"Organizer\""));
 
+        // the notebook plays the tutorial of its category, pauses, powers off and takes a wallpaper from the gallery
         player.Send("Notebook PowerOnCommand");
         var notebook = player.WaitForStack("Notebook", s => s.Contains("NotebookTutorial"));
         Assert.Contains($"VideoURL = \"http://127.0.0.1:{server.Port}/static/Videos/Notebook/Tutorial%20%28full%29.mp4\"", notebook);
@@ -269,6 +196,13 @@ public class MediaPlayerTests
         player.WaitForStack("Notebook", s => s.Contains("IsPlaying = False"));
         player.Send("Notebook PowerOffCommand");
         player.WaitForStack("Notebook", s => s.Contains("InactiveNotebook"));
+        player.Send("Notebook LongClickCommand");
+        player.Send("ScreenSpace Albums.0.SelectCommand");
+        player.Send("ScreenSpace Rows.0.Cells.0.ClickCommand");
+        player.WaitForStack("ScreenSpace", s => s.Contains("LargeImage"));
+        player.Send("ScreenSpace SubmitCommand");
+        player.WaitForStack("Notebook", s => s.Contains("BackgroundTexture = file:///" + Path.Combine(home, "Pictures/Walls/sky.png")));
+        Assert.Equal(File.ReadAllBytes(Path.Combine(home, "Pictures/Walls/sky.png")), File.ReadAllBytes(Path.Combine(dataDir, "Resources/notebook_background.png")));
 
         // the server's readable is stored with its file and shown by the reader
         player.WaitForStack("Reader", s => s.Contains("NumPages = 4"));

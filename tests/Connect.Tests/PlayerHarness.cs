@@ -37,16 +37,19 @@ sealed class PlayerUnderTest : IDisposable
     readonly Process process;
     readonly StringBuilder output = new();
 
-    public PlayerUnderTest(string dataDir, int serverPort, string extraConfig = "")
+    /// <param name="home">the user's home folder (its Pictures and Downloads hold the media gallery's albums), if not the real one</param>
+    public PlayerUnderTest(string dataDir, int serverPort, string extraConfig = "", string home = null)
     {
         Directory.CreateDirectory(dataDir);
         var config = Path.Combine(dataDir, "config.yaml");
         if (!File.Exists(config))
             File.WriteAllText(config, $"ConnectServer:\n  Protocol: http\n  URL: 127.0.0.1\n  Port: \"{serverPort}\"\n  WebsocketProtocol: ws\n{extraConfig}");
-        process = Process.Start(new ProcessStartInfo("dotnet", $"\"{Path.Combine(AppContext.BaseDirectory, "Player.dll")}\" \"{dataDir}\"")
+        var start = new ProcessStartInfo("dotnet", $"\"{Path.Combine(AppContext.BaseDirectory, "Player.dll")}\" \"{dataDir}\"")
         {
             RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false
-        });
+        };
+        if (home != null) (start.Environment["HOME"], start.Environment["XDG_PICTURES_DIR"]) = (home, Path.Combine(home, "Pictures"));
+        process = Process.Start(start);
         process.OutputDataReceived += (_, e) => { if (e.Data != null) lock (output) output.AppendLine(e.Data); };
         process.ErrorDataReceived += (_, e) => { if (e.Data != null) lock (output) output.AppendLine(e.Data); };
         process.BeginOutputReadLine();

@@ -34,7 +34,7 @@ public class StartupServicesTests
         port.Set(server.Port.ToString());
         try
         {
-            if (Injector.TryResolve<ILoadLevelAssetBundleProvider>() == null) Injector.RegisterInstance<ILoadLevelAssetBundleProvider>(new LoadLevels());
+            Injector.RegisterInstance<ILoadLevelAssetBundleProvider>(new LoadLevels());
             var loader = Injector.Resolve<IAssetLoaderService>();
 
             var progress = new List<DownloadProgress>();
