@@ -104,12 +104,12 @@ namespace Connect.Player
                 foreach (var part in composite.ViewModels) Print(part, indent, depth);
                 return;
             }
-            foreach (var property in viewModel.GetType().GetMembers(BindingFlags.Public | BindingFlags.Instance).Where(IsValue))
+            foreach (var member in viewModel.GetType().GetMembers(BindingFlags.Public | BindingFlags.Instance).Where(IsValue))
             {
                 object value;
-                try { value = Get(property, viewModel); }
+                try { value = Get(member, viewModel); }
                 catch (Exception e) { value = "(" + (e.InnerException ?? e).Message + ")"; }
-                var line = Line(property.Name, value);
+                var line = Line(member.Name, value);
                 if (line != null) output.WriteLine(indent + line);
                 if (depth >= MaxDepth) continue;
                 var shown = CurrentValue(value) is var current && current != NoValue ? current : value;
