@@ -48,12 +48,15 @@ namespace Connect.Player
                     case "focus":
                         focus.RequestFocus((FocusObject) Enum.Parse(typeof(FocusObject), words[1], true));
                         return 0;
+                    case "sms": AndroidDevice.Phone.ReceiveSms(words[1], words[2]); return 0;
+                    case "messenger": Injector.Resolve<Connect.MessengerNetwork.IMessengerNetworkService>().ShowConfigurationOptions(words[1]); return 0;
                 }
                 var view = Views().FirstOrDefault(s => string.Equals(s.Key, words[0], StringComparison.OrdinalIgnoreCase));
                 if (view.Key == null) throw new ArgumentException("no view stack " + words[0]);
                 if (words.Length < 2) throw new ArgumentException("say what to press or fill on " + words[0]);
                 var target = Find(view.Value, words[1]);
-                if (words.Length == 3) SetValue(view.Value, target, words[1], words[2]);
+                if (words.Length == 3)
+                    ((MobileKeyboardProvider) Injector.Resolve<IMobileKeyboardProvider>()).Type(target, () => SetValue(view.Value, target, words[1], words[2]));
                 else Press(target, words[1], null);
             }
             catch (Exception e)
@@ -104,12 +107,13 @@ namespace Connect.Player
                 foreach (var part in composite.ViewModels) Print(part, indent, depth);
                 return;
             }
-            foreach (var member in viewModel.GetType().GetMembers(BindingFlags.Public | BindingFlags.Instance).Where(IsValue))
+            foreach (var property in viewModel.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
             {
+                if (property.GetIndexParameters().Length > 0) continue;
                 object value;
-                try { value = Get(member, viewModel); }
+                try { value = property.GetValue(viewModel); }
                 catch (Exception e) { value = "(" + (e.InnerException ?? e).Message + ")"; }
-                var line = Line(member.Name, value);
+                var line = Line(property.Name, value);
                 if (line != null) output.WriteLine(indent + line);
                 if (depth >= MaxDepth) continue;
                 var shown = CurrentValue(value) is var current && current != NoValue ? current : value;
@@ -123,19 +127,11 @@ namespace Connect.Player
                             Print(entries[i], indent + "    ", depth + 1);
                         }
             }
+            foreach (var field in viewModel.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance)) // e.g. a memo's text
+                if (Line(field.Name, field.GetValue(viewModel)) is string text) output.WriteLine(indent + text);
         }
 
         const int MaxDepth = 4;
-
-        /// <summary>A property, or a field (some view models hold their commands in fields).</summary>
-        static bool IsValue(MemberInfo member) =>
-            member is PropertyInfo p && p.GetIndexParameters().Length == 0 || member is FieldInfo;
-
-        static MemberInfo Member(object owner, string name) =>
-            (MemberInfo) owner?.GetType().GetProperty(name) ?? owner?.GetType().GetField(name);
-
-        static object Get(MemberInfo member, object owner) =>
-            member is PropertyInfo p ? p.GetValue(owner) : ((FieldInfo) member).GetValue(owner);
 
         /// <summary>A view model, or an object of the program's own (a message's content, a user) that a view shows.</summary>
         static bool IsModel(object value) =>
@@ -230,9 +226,17 @@ namespace Connect.Player
                 if (owner == null && CurrentValue(current) is object inner && inner != NoValue && Member(inner, name) != null)
                     owner = inner;
                 if (owner == null) throw new ArgumentException($"no {name} on {Describe(current)}");
-                current = Get(Member(owner, name), owner);
+                current = Member(owner, name)();
             }
             return current;
+        }
+
+        /// <summary>Reads a public property or field (a memo's text, the camera's command) of an object.</summary>
+        static Func<object> Member(object owner, string name)
+        {
+            var property = owner?.GetType().GetProperty(name);
+            var field = owner?.GetType().GetField(name);
+            return property != null ? () => property.GetValue(owner) : field != null ? () => field.GetValue(owner) : null;
         }
 
         /// <summary>Executes a command or presses a button; a command that takes a parameter gets argument.</summary>
