@@ -56,7 +56,7 @@ namespace ConnectServer
                 {
                     ID = Guid.Parse(Path.GetFileName(dir)),
                     Files = Directory.GetFiles(dir)
-                        .Select(file => new FileDTOD { FileName = Path.GetFileName(file), Content = File.ReadAllBytes(file) })
+                        .Select(file => new FileDTOD { FileName = Path.GetFileName(file), Content = System.IO.File.ReadAllBytes(file) })
                         .ToArray(),
                 })
                 .ToArray();

@@ -51,12 +51,14 @@ namespace Connect.Player
                     case "sms": AndroidDevice.Phone.ReceiveSms(words[1], words[2]); return 0;
                     case "messenger": Injector.Resolve<Connect.MessengerNetwork.IMessengerNetworkService>().ShowConfigurationOptions(words[1]); return 0;
                 }
-                var view = Views().FirstOrDefault(s => string.Equals(s.Key, words[0], StringComparison.OrdinalIgnoreCase));
-                if (view.Key == null) throw new ArgumentException("no view stack " + words[0]);
+                var view = Views().FirstOrDefault(s => string.Equals(s.Name, words[0], StringComparison.OrdinalIgnoreCase));
+                if (view.Name == null) throw new ArgumentException("no view stack " + words[0]);
                 if (words.Length < 2) throw new ArgumentException("say what to press or fill on " + words[0]);
-                var target = Find(view.Value, words[1]);
+                object target;
+                try { target = Find(view.Model, words[1]); }
+                catch (ArgumentException) { target = Find(view.Stack, words[1]); } // what the stack itself offers its views (the organizer's tabs)
                 if (words.Length == 3)
-                    ((MobileKeyboardProvider) Injector.Resolve<IMobileKeyboardProvider>()).Type(target, () => SetValue(view.Value, target, words[1], words[2]));
+                    ((MobileKeyboardProvider) Injector.Resolve<IMobileKeyboardProvider>()).Type(target, () => SetValue(view.Model, target, words[1], words[2]));
                 else Press(target, words[1], null);
             }
             catch (Exception e)
@@ -76,19 +78,21 @@ namespace Connect.Player
 
         /// <summary>The active view model of each stack, and first the reader's readable (ReaderController.ActiveModel),
         /// which the scene's reader object shows.</summary>
-        static IEnumerable<KeyValuePair<string, ViewModel>> Views()
+        static IEnumerable<(string Name, ViewModel Model, ViewStack Stack)> Views()
         {
             var reader = Injector.Resolve(Type.GetType("Connect.Reader.Internal.ReaderController, Connect.Module", true));
-            yield return new KeyValuePair<string, ViewModel>("Reader", (ViewModel) CurrentValue(reader.GetType().GetProperty("ActiveModel").GetValue(reader)));
-            foreach (var stack in Stacks()) yield return new KeyValuePair<string, ViewModel>(stack.Key, stack.Value.Value);
+            yield return ("Reader", (ViewModel) CurrentValue(reader.GetType().GetProperty("ActiveModel").GetValue(reader)), null);
+            foreach (var stack in Stacks()) yield return (stack.Key, stack.Value.Value, stack.Value);
         }
 
         void List()
         {
             foreach (var view in Views())
             {
-                output.WriteLine($"[{view.Key}] {Describe(view.Value)}");
-                if (view.Value != null) Print(view.Value, "  ", 0);
+                output.WriteLine($"[{view.Name}] {Describe(view.Model)}");
+                if (view.Model != null) Print(view.Model, "  ", 0);
+                if (view.Stack != null)
+                    PrintMembers(view.Stack, view.Stack.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly), "  ", 0);
             }
         }
 
@@ -107,11 +111,16 @@ namespace Connect.Player
                 foreach (var part in composite.ViewModels) Print(part, indent, depth);
                 return;
             }
-            foreach (var property in viewModel.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
+            PrintMembers(viewModel, viewModel.GetType().GetMembers(BindingFlags.Public | BindingFlags.Instance)
+                .Where(m => m is PropertyInfo p ? p.GetIndexParameters().Length == 0 : m is FieldInfo), indent, depth); // fields too, e.g. a memo's text
+        }
+
+        void PrintMembers(object viewModel, IEnumerable<MemberInfo> members, string indent, int depth)
+        {
+            foreach (var property in members)
             {
-                if (property.GetIndexParameters().Length > 0) continue;
                 object value;
-                try { value = property.GetValue(viewModel); }
+                try { value = property is PropertyInfo p ? p.GetValue(viewModel) : ((FieldInfo) property).GetValue(viewModel); }
                 catch (Exception e) { value = "(" + (e.InnerException ?? e).Message + ")"; }
                 var line = Line(property.Name, value);
                 if (line != null) output.WriteLine(indent + line);
@@ -127,15 +136,13 @@ namespace Connect.Player
                             Print(entries[i], indent + "    ", depth + 1);
                         }
             }
-            foreach (var field in viewModel.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance)) // e.g. a memo's text
-                if (Line(field.Name, field.GetValue(viewModel)) is string text) output.WriteLine(indent + text);
         }
 
         const int MaxDepth = 4;
 
         /// <summary>A view model, or an object of the program's own (a message's content, a user) that a view shows.</summary>
         static bool IsModel(object value) =>
-            value is ViewModel || value != null && value.GetType().Assembly == typeof(ViewModel).Assembly && value.GetType().IsClass
+            value is ViewModel || value != null && value.GetType().Assembly == typeof(ViewModel).Assembly && !value.GetType().IsEnum
             && !value.GetType().IsDefined(typeof(System.Runtime.CompilerServices.CompilerGeneratedAttribute), false)
             && !(value is FormElement) && !IsCommand(value.GetType()) && Entries(value) == null;
 
