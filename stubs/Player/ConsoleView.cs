@@ -166,6 +166,7 @@ namespace Connect.Player
             if (element != null) return $"element {name} = \"{element.Content.Value}\"{State(element)}{Options(element)}";
             if (value != null && IsCommand(value.GetType()))
                 return $"command {name}{(CanExecute(value) ? "" : " (disabled)")}";
+            if (value is IObservable<URL> url) return $"{name} = {Shown(url)}";
             if (IsModel(value)) return $"{name}: {Describe(value)}";
             var current = CurrentValue(value);
             if (IsModel(current)) return $"{name}: {Describe(current)}";
@@ -177,6 +178,18 @@ namespace Connect.Player
         }
 
         static readonly object NoValue = new object();
+
+        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<IObservable<URL>, string[]> shown =
+            new System.Runtime.CompilerServices.ConditionalWeakTable<IObservable<URL>, string[]>();
+
+        /// <summary>The address of an image or file a view shows: subscribed once, as the view does (a chat image is
+        /// fetched then), to its newest value.</summary>
+        static string Shown(IObservable<URL> url) => shown.GetValue(url, source =>
+        {
+            var latest = new[] { "(loading)" };
+            source.Subscribe(u => latest[0] = u.Url, e => latest[0] = "(" + e.Message + ")");
+            return latest;
+        })[0];
 
         static object CurrentValue(object value)
         {

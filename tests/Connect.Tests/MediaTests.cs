@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using Connect.DependencyInjection;
 using Connect.GUISupport;
 using Connect.Networking;
@@ -115,50 +116,42 @@ public class MediaPlayerTests
         return home;
     }
 
+    static readonly (string Path, int Width, int Height)[] Pictures =
+    {
+        ("Pictures/Holiday/a.png", 40, 30), ("Pictures/Holiday/b.png", 41, 30), ("Pictures/Holiday/c.jpg", 42, 30),
+        ("Pictures/Wide/w.png", 200, 100), ("Pictures/Wide/x.png", 20, 20), ("Pictures/.thumbnails/t.png", 8, 8),
+        ("Downloads/belrorel/connect/Files/Chat/e.png", 20, 20), ("Downloads/f.png", 20, 20),
+    };
+
     [Fact]
-    public void TheGalleryShowsTheDesktopAlbumsSendsTheCamerasPicksBrowsesAwayFromTheLetterAndCrops()
+    public void TheGalleryShowsTheDesktopAlbumsBrowsesAwayFromTheLetterAndCropsTheProfilePhoto()
     {
         using var server = new ServerUnderTest();
-        var home = Home(("Pictures/Holiday/a.png", 40, 30), ("Pictures/Holiday/b.png", 41, 30), ("Pictures/Holiday/c.jpg", 42, 30),
-            ("Pictures/Wide/w.png", 200, 100), ("Pictures/Wide/x.png", 20, 20), ("Pictures/.thumbnails/t.png", 8, 8),
-            ("Downloads/belrorel/connect/Files/Chat/e.png", 20, 20), ("Downloads/f.png", 20, 20));
+        var home = Home(Pictures);
         var dataDir = NewFolder("player");
         using var player = new PlayerUnderTest(dataDir, server.Port, home: home);
         LogIn(player, server, "gina@example.org");
-        player.WaitForStack("Letter", s => s.Contains("ActiveConversation"));
+        player.WaitForStack("Organizer", s => s.StartsWith("[Organizer] SelfProfile"));
 
-        // on the letter with a conversation, the camera's picks go into the conversation
-        player.Send("focus Letter");
+        // away from the letter, the camera's gallery only browses: the albums with images, newest first, paged one by one
+        player.Send("focus OrganizerLeft");
         player.Send("Camera OpenMediaGallery");
         var albums = player.WaitForStack("ScreenSpace", s => s.Contains("AlbumList"));
         Assert.Matches("Albums: 3 entries\\s+\\[0\\] AlbumListEntry\\s+Name = \"Holiday\"[^\\[]*NumPhotosInAlbum = 3"
             + "\\s+command SelectCommand\\s+\\[1\\] AlbumListEntry\\s+Name = \"Wide\"[^\\[]*\\[2\\] AlbumListEntry\\s+Name = \"Chat\"", albums);
         player.Send("ScreenSpace Albums.0.SelectCommand");
-        player.WaitForStack("ScreenSpace", s => s.Contains("Name = \"Holiday\"\n  Rows: 1 entries"));
-        foreach (var cell in new[] { 0, 1, 1, 2 }) player.Send($"ScreenSpace Rows.0.Cells.{cell}.LongClickCommand");
+        var album = player.WaitForStack("ScreenSpace", s => s.Contains("Name = \"Holiday\"\n  Rows: 1 entries"));
+        Assert.Matches("a.png[^\\]]*\\[1\\] AlbumGridCell[^\\]]*b.png[^\\]]*\\[2\\] AlbumGridCell[^\\]]*c.jpg", album);
+        Assert.Contains("command LongClickCommand (disabled)", album);
         player.Send("ScreenSpace Rows.0.Cells.2.ClickCommand");
-        var large = player.WaitForStack("ScreenSpace", s => s.Contains("LargeImage"));
-        Assert.Contains("NumberOfSelectedImages = 2", large);
-        Assert.Contains("IsSelected = True", large);
+        var large = player.WaitForStack("ScreenSpace", s => s.Contains("LargeImage") && s.Contains("c.jpg"));
         Assert.Contains("command SwipeLeftCommand (disabled)", large);
-        player.Send("ScreenSpace SwipeRightCommand");
-        player.WaitForStack("ScreenSpace", s => s.Contains("IsSelected = False") && s.Contains("command SwipeLeftCommand\n"));
-        player.Send("ScreenSpace SubmitCommand");
-        var letter = player.WaitForStack("Letter", s => s.Split("MessageContentImage").Length == 3);
-        Assert.Matches("MessageContentImage\\s+Width = 40\\s+Height = 30", letter);
-        Assert.Matches("MessageContentImage\\s+Width = 42\\s+Height = 30", letter);
-
-        // away from the letter, the gallery only browses
-        player.Send("focus OrganizerLeft");
-        player.Send("Camera OpenMediaGallery");
-        player.Send("ScreenSpace Albums.2.SelectCommand");
-        player.Send("ScreenSpace Rows.0.Cells.0.ClickCommand");
-        large = player.WaitForStack("ScreenSpace", s => s.Contains("LargeImage"));
         Assert.Contains("command SubmitCommand (disabled)", large);
         Assert.Contains("command ToggleSelectionCommand (disabled)", large);
-        player.Send("back");
-        player.Send("back");
-        player.Send("back");
+        player.Send("ScreenSpace SwipeRightCommand");
+        player.WaitForStack("ScreenSpace", s => s.Contains("LargeImage") && s.Contains("b.png") && s.Contains("command SwipeLeftCommand\n"));
+        foreach (var _ in new[] { 1, 2, 3, 4 }) player.Send("back");
+        player.WaitForStack("ScreenSpace", s => s.Contains("(empty)"));
 
         // the profile photo is cropped: the chosen rectangle of the image, as a PNG
         player.Send("Organizer Entries.0.SelectNewPhotoCommand");
@@ -170,6 +163,54 @@ public class MediaPlayerTests
         var cropped = new Texture2D(1, 1);
         cropped.LoadImage(File.ReadAllBytes(Assert.Single(Directory.GetFiles(Path.Combine(dataDir, "Temp"), "*.png"))));
         Assert.Equal((100, 100), (cropped.width, cropped.height));
+    }
+
+    [Fact]
+    public void OnTheLetterTheCamerasPicksGoIntoTheConversationAndTheOtherPlayerFetchesThemFromTheServer()
+    {
+        using var server = new ServerUnderTest();
+        var home = Home(Pictures);
+        var dataB = NewFolder("player");
+        using var a = new PlayerUnderTest(NewFolder("player"), server.Port, home: home);
+        using var b = new PlayerUnderTest(dataB, server.Port);
+        LogIn(a, server, "anna@example.org");
+        LogIn(b, server, "bert@example.org");
+        foreach (var player in new[] { a, b }) player.WaitForStack("Organizer", s => s.StartsWith("[Organizer] SelfProfile"));
+
+        // A adds B and opens B's profile: A's letter writes to B
+        foreach (var line in new[] { "Organizer OrganizerTabs.1.ClickCommand", "wait 3", "Organizer LoadNextModelCommand", "Organizer UnloadPreviousModelCommand",
+                     "Organizer OpenContactSearchCommand", "wait 3", "Organizer SearchCommand" })
+            a.Send(line);
+        a.WaitForStack("Organizer", s => s.Contains("Name = \"bert\""));
+        foreach (var line in new[] { "Organizer Entries.0.AddUserContactCommand", "Organizer GoBackCommand", "wait 3", "Organizer GoBackCommand" })
+            a.Send(line);
+        a.WaitForStack("Organizer", s => s.StartsWith("[Organizer] ContactList") && s.Contains("Name = \"bert\""));
+        a.Send("Organizer Entries.0.OpenProfileCommand");
+        a.WaitForStack("Letter", s => s.Contains("ChatPartner: NetworkUserInfo\n    Name = \"bert\""));
+
+        // a long click toggles an image's selection; both picks are sent
+        a.Send("focus Letter");
+        a.Send("Camera OpenMediaGallery");
+        a.Send("ScreenSpace Albums.0.SelectCommand");
+        a.WaitForStack("ScreenSpace", s => s.Contains("Name = \"Holiday\"\n  Rows: 1 entries"));
+        foreach (var cell in new[] { 0, 1, 1, 2 }) a.Send($"ScreenSpace Rows.0.Cells.{cell}.LongClickCommand");
+        a.Send("ScreenSpace Rows.0.Cells.2.ClickCommand");
+        var large = a.WaitForStack("ScreenSpace", s => s.Contains("LargeImage"));
+        Assert.Contains("NumberOfSelectedImages = 2", large);
+        Assert.Contains("IsSelected = True", large);
+        a.Send("ScreenSpace SubmitCommand");
+        a.WaitForStack("Letter", s => Regex.Matches(s, "MessageContentImage").Count == 2);
+
+        // B's letter shows them, each fetched from the server as the view shows it
+        var notifications = b.WaitForStack("MessengerNotifications", s => s.Contains("ChatPartnerName = \"anna\"\n      ChatPartnerPhoto: ScaledTextureLoader\n      Count = 2"));
+        b.Send($"MessengerNotifications Notifications.{(notifications.IndexOf("anna") < notifications.IndexOf("TutorBot") ? 0 : 1)}.OpenConversationCommand");
+        var letter = b.WaitForStack("Letter", s => Regex.Matches(s, "FileURL = file:///").Count == 2);
+        Assert.Matches("Width = 40\\s+Height = 30", letter);
+        Assert.Matches("Width = 42\\s+Height = 30", letter);
+        var received = Regex.Matches(letter, "FileURL = file:///(.*)").Select(m => File.ReadAllBytes(m.Groups[1].Value)).ToList();
+        Assert.All(received, bytes => Assert.True(File.ReadAllBytes(Path.Combine(home, "Pictures/Holiday/a.png")).SequenceEqual(bytes)
+            || File.ReadAllBytes(Path.Combine(home, "Pictures/Holiday/c.jpg")).SequenceEqual(bytes)));
+        Assert.All(Regex.Matches(letter, "FileURL = file:///(.*)"), m => Assert.StartsWith(Path.Combine(dataB, "Files"), Path.GetFullPath(m.Groups[1].Value)));
     }
 
     [Fact]
