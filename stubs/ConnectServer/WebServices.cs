@@ -106,6 +106,8 @@ namespace ConnectServer
                     return level >= SecurityLevel.Confirmed ? SearchUsers(call) : Unauthorized(call);
                 case "File/UploadFile": case "File/DownloadFile":
                     return level >= SecurityLevel.Confirmed ? File(call, route) : Unauthorized(call);
+                case "Readables/GetReadables":
+                    return level >= SecurityLevel.Confirmed ? GetReadables(call) : Unauthorized(call);
                 case "ProfileLabel/GetProfileSections": case "ProfileLabel/GetProfileLabels": case "ProfileLabel/GetProfileLabelOptions":
                 case "ProfileLabel/GetProfileLabelValues": case "Profile/UpdateNickname": case "Profile/UpdateProfilePhoto":
                     return level >= SecurityLevel.Confirmed ? Profiles(call, route) : Unauthorized(call);
