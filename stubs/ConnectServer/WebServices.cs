@@ -102,6 +102,15 @@ namespace ConnectServer
                     return Array.Empty<byte>();
                 case "UserInfo/GetUserInfo":
                     return level >= SecurityLevel.Confirmed ? GetUserInfo(call) : Unauthorized(call);
+                case "UserSearch/SearchUsers":
+                    return level >= SecurityLevel.Confirmed ? SearchUsers(call) : Unauthorized(call);
+                case "File/UploadFile": case "File/DownloadFile":
+                    return level >= SecurityLevel.Confirmed ? File(call, route) : Unauthorized(call);
+                case "Readables/GetReadables":
+                    return level >= SecurityLevel.Confirmed ? GetReadables(call) : Unauthorized(call);
+                case "ProfileLabel/GetProfileSections": case "ProfileLabel/GetProfileLabels": case "ProfileLabel/GetProfileLabelOptions":
+                case "ProfileLabel/GetProfileLabelValues": case "Profile/UpdateNickname": case "Profile/UpdateProfilePhoto":
+                    return level >= SecurityLevel.Confirmed ? Profiles(call, route) : Unauthorized(call);
                 default:
                     call.Context.Response.StatusCode = StatusCodes.Status501NotImplemented;
                     return null;
@@ -227,7 +236,7 @@ namespace ConnectServer
             var user = call.State.Users.FirstOrDefault(u => u.ID == input.userID);
             UserInfoDTO info = null;
             if (user != null)
-                info = new UserInfoDTO { Name = user.Name, LastModified = user.LastModified };
+                info = new UserInfoDTO { Name = user.Name, PhotoFileID = user.PhotoFileID, LastModified = user.LastModified };
             else if (input.userID == TutorBotID)
                 info = new UserInfoDTO { Name = "TutorBot", LastModified = new DateTime(2018, 1, 1, 0, 0, 0, DateTimeKind.Utc) };
 

@@ -28,7 +28,7 @@ namespace Connect.Player
             this.hardwareButtons = hardwareButtons;
             this.focus = focus;
             this.output = output;
-            Stacks().ToList(); // the scene's views bind every stack when it loads
+            Views().ToList(); // the scene's views bind every stack and the reader when it loads
         }
 
         /// <summary>Runs one line; returns the number of frames to run before the next line.</summary>
@@ -51,12 +51,14 @@ namespace Connect.Player
                     case "sms": AndroidDevice.Phone.ReceiveSms(words[1], words[2]); return 0;
                     case "messenger": Injector.Resolve<Connect.MessengerNetwork.IMessengerNetworkService>().ShowConfigurationOptions(words[1]); return 0;
                 }
-                var stack = Stacks().FirstOrDefault(s => string.Equals(s.Key, words[0], StringComparison.OrdinalIgnoreCase)).Value;
-                if (stack == null) throw new ArgumentException("no view stack " + words[0]);
+                var view = Views().FirstOrDefault(s => string.Equals(s.Name, words[0], StringComparison.OrdinalIgnoreCase));
+                if (view.Name == null) throw new ArgumentException("no view stack " + words[0]);
                 if (words.Length < 2) throw new ArgumentException("say what to press or fill on " + words[0]);
-                var target = Find(stack.Value, words[1]);
+                object target;
+                try { target = Find(view.Model, words[1]); }
+                catch (ArgumentException) { target = Find(view.Stack, words[1]); } // what the stack itself offers its views (the organizer's tabs)
                 if (words.Length == 3)
-                    ((MobileKeyboardProvider) Injector.Resolve<IMobileKeyboardProvider>()).Type(target, () => SetValue(stack.Value, target, words[1], words[2]));
+                    ((MobileKeyboardProvider) Injector.Resolve<IMobileKeyboardProvider>()).Type(target, () => SetValue(view.Model, target, words[1], words[2]));
                 else Press(target, words[1], null);
             }
             catch (Exception e)
@@ -74,13 +76,24 @@ namespace Connect.Player
                 .Select(p => new KeyValuePair<string, ViewStack>(p.Name, (ViewStack) p.GetValue(null)));
         }
 
+        /// <summary>The active view model of each stack, and first the reader's readable (ReaderController.ActiveModel),
+        /// which the scene's reader object shows.</summary>
+        static IEnumerable<(string Name, ViewModel Model, ViewStack Stack)> Views()
+        {
+            var reader = Injector.Resolve(Type.GetType("Connect.Reader.Internal.ReaderController, Connect.Module", true));
+            yield return ("Reader", (ViewModel) CurrentValue(reader.GetType().GetProperty("ActiveModel").GetValue(reader)), null);
+            foreach (var stack in Stacks()) yield return (stack.Key, stack.Value.Value, stack.Value);
+        }
+
         void List()
         {
             output.WriteLine($"focus {focus.CurrentFocusObject.Value}{(focus.IsInZoomInMode.Value ? ", zoomed in" : "")}");
-            foreach (var stack in Stacks())
+            foreach (var view in Views())
             {
-                output.WriteLine($"[{stack.Key}] {Describe(stack.Value.Value)}");
-                if (stack.Value.Value != null) Print(stack.Value.Value, "  ", 0);
+                output.WriteLine($"[{view.Name}] {Describe(view.Model)}");
+                if (view.Model != null) Print(view.Model, "  ", 0);
+                if (view.Stack != null)
+                    PrintMembers(view.Stack, view.Stack.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly), "  ", 0);
             }
         }
 
@@ -99,11 +112,16 @@ namespace Connect.Player
                 foreach (var part in composite.ViewModels) Print(part, indent, depth);
                 return;
             }
-            foreach (var property in viewModel.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
+            PrintMembers(viewModel, viewModel.GetType().GetMembers(BindingFlags.Public | BindingFlags.Instance)
+                .Where(m => m is PropertyInfo p ? p.GetIndexParameters().Length == 0 : m is FieldInfo), indent, depth); // fields too, e.g. a memo's text
+        }
+
+        void PrintMembers(object viewModel, IEnumerable<MemberInfo> members, string indent, int depth)
+        {
+            foreach (var property in members)
             {
-                if (property.GetIndexParameters().Length > 0) continue;
                 object value;
-                try { value = property.GetValue(viewModel); }
+                try { value = property is PropertyInfo p ? p.GetValue(viewModel) : ((FieldInfo) property).GetValue(viewModel); }
                 catch (Exception e) { value = "(" + (e.InnerException ?? e).Message + ")"; }
                 var line = Line(property.Name, value);
                 if (line != null) output.WriteLine(indent + line);
@@ -119,15 +137,13 @@ namespace Connect.Player
                             Print(entries[i], indent + "    ", depth + 1);
                         }
             }
-            foreach (var field in viewModel.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance)) // e.g. a memo's text
-                if (Line(field.Name, field.GetValue(viewModel)) is string text) output.WriteLine(indent + text);
         }
 
         const int MaxDepth = 4;
 
         /// <summary>A view model, or an object of the program's own (a message's content, a user) that a view shows.</summary>
         static bool IsModel(object value) =>
-            value is ViewModel || value != null && value.GetType().Assembly == typeof(ViewModel).Assembly && value.GetType().IsClass
+            value is ViewModel || value != null && value.GetType().Assembly == typeof(ViewModel).Assembly && !value.GetType().IsEnum
             && !value.GetType().IsDefined(typeof(System.Runtime.CompilerServices.CompilerGeneratedAttribute), false)
             && !(value is FormElement) && !IsCommand(value.GetType()) && Entries(value) == null;
 
@@ -151,6 +167,7 @@ namespace Connect.Player
             if (element != null) return $"element {name} = \"{element.Content.Value}\"{State(element)}{Options(element)}";
             if (value != null && IsCommand(value.GetType()))
                 return $"command {name}{(CanExecute(value) ? "" : " (disabled)")}";
+            if (value is IObservable<URL> url) return $"{name} = {Shown(url)}";
             if (IsModel(value)) return $"{name}: {Describe(value)}";
             var current = CurrentValue(value);
             if (IsModel(current)) return $"{name}: {Describe(current)}";
@@ -162,6 +179,18 @@ namespace Connect.Player
         }
 
         static readonly object NoValue = new object();
+
+        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<IObservable<URL>, string[]> shown =
+            new System.Runtime.CompilerServices.ConditionalWeakTable<IObservable<URL>, string[]>();
+
+        /// <summary>The address of an image or file a view shows: subscribed once, as the view does (a chat image is
+        /// fetched then), to its newest value.</summary>
+        static string Shown(IObservable<URL> url) => shown.GetValue(url, source =>
+        {
+            var latest = new[] { "(loading)" };
+            source.Subscribe(u => latest[0] = u.Url, e => latest[0] = "(" + e.Message + ")");
+            return latest;
+        })[0];
 
         static object CurrentValue(object value)
         {
@@ -243,7 +272,7 @@ namespace Connect.Player
         }
 
         /// <summary>Fills a form element, sets a reactive property, or executes a command with value as its parameter:
-        /// converted to the parameter's type, or, for a view model or entry, found by value as a dotted path.</summary>
+        /// value converted to the property's or parameter's type, or, for a view model or entry, found by value as a dotted path.</summary>
         void SetValue(object root, object target, string name, string value)
         {
             if (target is FormElement element && !(target is FormElementButton))
@@ -259,9 +288,9 @@ namespace Connect.Player
             var property = target?.GetType().GetInterfaces()
                 .FirstOrDefault(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IReactiveProperty<>))
                 ?.GetProperty("Value");
-            if (property == null || !IsPlainType(property.PropertyType))
-                throw new ArgumentException(name + " is not a form element, a reactive value or a command");
-            property.SetValue(target, Convert(value, property.PropertyType));
+            if (property == null) throw new ArgumentException(name + " is not a form element, a reactive value or a command");
+            var type = property.PropertyType;
+            property.SetValue(target, IsPlainType(type) ? Convert(value, type) : Argument(root, value, type));
         }
 
         /// <summary>The view model or entry that value names as a dotted path, or else a type of plain values (a URL, a

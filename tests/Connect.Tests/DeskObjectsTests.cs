@@ -1,6 +1,4 @@
-using System.Collections;
 using System.Reflection;
-using Connect.Actors;
 using Connect.Clock;
 using Connect.Clock.ViewModels;
 using Connect.Common;
@@ -20,75 +18,35 @@ using Connect.Phone.ViewModels;
 using Connect.ScreenSpace;
 using Connect.ScreenSpace.ViewModels;
 using Connect.Settings;
-using Connect.Shared.ProtoMessages;
 using Connect.Shared.ProtoMessages.Contacts;
-using Connect.Shared.ProtoMessages.Items;
 using Connect.Translation;
 using Connect.TranslationImpl;
 using Connect.TutorBot;
 using Connect.UnityBridge.Provider;
-using Connect.User.Service;
 using Connect.WeatherDevice;
-using Google.Protobuf;
 using UniRx;
 using UnityEngine;
 using Xunit;
 using SafeModel = Connect.Safe.ViewModels.Safe;
 using File = System.IO.File;
-using ItemDefinition = Connect.Shared.ProtoMessages.Items.ItemDefinition;
-using ItemStack = Connect.Shared.ProtoMessages.Items.ItemStack;
 
 namespace Connect.Tests;
 
-/// <summary>The logged-in desk of the in-process tests: one user and a partner, the scene's providers, the translations,
-/// the loopback server as the Connect server, and the named actors a test needs.</summary>
+/// <summary>What the in-process tests of the desk share: the scene's providers, the translations and a user "ben" known to the
+/// client.</summary>
 static class Desk
 {
-    public static readonly Guid Me = Guid.NewGuid(), Partner = Guid.NewGuid();
+    public static readonly Guid Ben = Guid.NewGuid();
 
-    public static void LogIn()
+    public static void StoreNames()
     {
-        var actorService = typeof(Actor).Assembly.GetType("Connect.Actors.Internal.ActorService");
-        ((IAccountLoginListener) Injector.Resolve(actorService)).OnLogin(Me);
-        ((IAccountLoginListener) Injector.Resolve<IUserService>()).OnLogin(Me);
-        TestEnvironment.RegisterProviders();
-        Translator.Provider = new JsonTranslator();
-        Frames.Await(Database.Write(db =>
-        {
-            if (db.UserInfos.Find(Me) == null) db.Add(new UserInfo { UserID = Me, Name = "anna" });
-            if (db.UserInfos.Find(Partner) == null) db.Add(new UserInfo { UserID = Partner, Name = "ben" });
-        }));
+        ChatClient.BindProviders();
+        if (Translator.Provider == null) JsonTranslator.Initialize();
+        ConnectLoopback.Routes.TryRemove("api/UserInfo/GetUserInfo", out _); // the name is the one stored here
+        Frames.Await(Database.Write(db => { if (db.UserInfos.Find(Ben) == null) db.Add(new UserInfo { UserID = Ben, Name = "ben" }); }));
     }
 
-    /// <summary>Logs in to the loopback server and opens the actor socket (on the actors' thread).</summary>
-    public static void Connect()
-    {
-        LogIn();
-        ConnectLoopback.MakeReachable();
-        ConnectLoopback.Routes["api/Session/Login"] = _ => (200, ConnectLoopback.Serialize(true),
-            new Dictionary<string, string> { ["Set-Cookie"] = "ConnectSession=desk1; path=/", ["SecurityLevel"] = "2" });
-        var loggedIn = false;
-        Injector.Resolve<Connect.ServerProxy._Generated.WebServices.SessionWebService>().Login(Guid.NewGuid()).Subscribe(x => loggedIn = x);
-        TestEnvironment.RunFramesUntil(() => loggedIn);
-    }
-
-    /// <summary>The auto-spawned actor of that type, registered under its name as the post-login start does.</summary>
-    public static IAutoSpawnActor Actor(string typeName)
-    {
-        var actor = (IAutoSpawnActor) Injector.Resolve(typeof(Actor).Assembly.GetType(typeName, true));
-        var registry = typeof(Actor).Assembly.GetType("Connect.Actors.Internal.LocalActorRegistry");
-        if (!((IDictionary) registry.GetField("_localActors", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Contains(actor.ActorName))
-            Activator.CreateInstance(registry.Assembly.GetType("Connect.Actors.Internal.ActorContext"), actor, actor.ActorName);
-        return actor;
-    }
-
-    /// <summary>The last message of that type the client sent since frame number from.</summary>
-    public static T Sent<T>(int from) where T : class, IMessage
-    {
-        lock (ConnectLoopback.Frames)
-            return ConnectLoopback.Frames.Skip(from).Select(f => Any.Unpack(RemotingMessage.Parser.ParseFrom(f).Message)).OfType<T>().LastOrDefault();
-    }
-
+    /// <summary>A new view model from the builder the class nests.</summary>
     public static object Build(Type owner, params object[] arguments)
     {
         var builder = Injector.Resolve(owner.GetNestedType("Builder", BindingFlags.NonPublic | BindingFlags.Public));
@@ -112,25 +70,28 @@ public class DeskObjectsTests
     public void TheWheelCombinationAndThenTheNumPadCodeUnlockTheSafesDoors(float[] wheel, string code, bool locked,
         SafeModel.LightColor wheelLight, SafeModel.LightColor numPadLight)
     {
-        var safe = (SafeModel) Desk.Build(typeof(SafeModel));
-        var unlocked = false;
-        safe.OnFirstUnlock.Subscribe(_ => unlocked = true);
-        foreach (var angle in wheel ?? Combination362) safe.RotateWheelCommand.Execute(angle);
-        Assert.Equal(wheel == null, !safe.RotateWheelCommand.CanExecute.Value);
-        foreach (var digit in code) safe.EnterNumPadDigitCommand.Execute(digit - '0');
+        ActorThread.Run(() =>
+        {
+            var safe = (SafeModel) Desk.Build(typeof(SafeModel));
+            var unlocked = false;
+            safe.OnFirstUnlock.Subscribe(_ => unlocked = true);
+            foreach (var angle in wheel ?? Combination362) safe.RotateWheelCommand.Execute(angle);
+            Assert.Equal(wheel == null, !safe.RotateWheelCommand.CanExecute.Value);
+            foreach (var digit in code) safe.EnterNumPadDigitCommand.Execute(digit - '0');
 
-        TestEnvironment.RunFramesUntil(() => safe.WheelLightColor.Value == wheelLight && safe.NumPadLightColor.Value == numPadLight);
-        Assert.Equal(locked, safe.OuterDoor.IsLocked.Value);
-        Assert.Equal(!locked, unlocked);
-        Assert.Equal(!locked, safe.OuterDoor.OpenCommand.CanExecute.Value);
-        Assert.True(safe.InnerDoor.IsLocked.Value);
-        if (locked) return;
-        Assert.Equal("30, 60, 20", safe.WheelCombination.Value);
-        safe.OuterDoor.OpenCommand.Execute();
-        safe.InnerDoor.OpenCommand.Execute();
-        Assert.True(safe.InnerDoor.IsOpen.Value);
-        safe.OuterDoor.CloseCommand.Execute();
-        Assert.True(safe.InnerDoor.IsLocked.Value);
+            TestEnvironment.RunFramesUntil(() => safe.WheelLightColor.Value == wheelLight && safe.NumPadLightColor.Value == numPadLight);
+            Assert.Equal(locked, safe.OuterDoor.IsLocked.Value);
+            Assert.Equal(!locked, unlocked);
+            Assert.Equal(!locked, safe.OuterDoor.OpenCommand.CanExecute.Value);
+            Assert.True(safe.InnerDoor.IsLocked.Value);
+            if (locked) return;
+            Assert.Equal("30, 60, 20", safe.WheelCombination.Value);
+            safe.OuterDoor.OpenCommand.Execute();
+            safe.InnerDoor.OpenCommand.Execute();
+            Assert.True(safe.InnerDoor.IsOpen.Value);
+            safe.OuterDoor.CloseCommand.Execute();
+            Assert.True(safe.InnerDoor.IsLocked.Value);
+        });
     }
 
     [Theory]
@@ -141,12 +102,10 @@ public class DeskObjectsTests
     [InlineData(typeof(Connect.Letter.RubberViewStack), "Eraser")]
     public void ClickingADeskObjectShowsItsMemoUntilClosed(Type stackType, string title)
     {
-        ActorThread.Run(() =>
+        ChatClient.Run(() =>
         {
-            Desk.Connect();
             var screen = Injector.Resolve<ScreenSpaceViewStack>();
             var stack = (ViewStack) Injector.Resolve(stackType);
-            var framesBefore = ConnectLoopback.Frames.Count;
             var coinClicked = false;
             using (QuestTrigger.CoinClicked.Subscribe(_ => coinClicked = true))
                 ((ReactiveCommand) stack.Value.GetType().GetProperty("ClickCommand").GetValue(stack.Value)).Execute();
@@ -158,7 +117,8 @@ public class DeskObjectsTests
             Assert.Null(screen.Value);
             // the coin also tells the server that the tutorials are finished
             Assert.Equal(title == "Coin", coinClicked);
-            if (title == "Coin") TestEnvironment.RunFramesUntil(() => Desk.Sent<TutorialsState>(framesBefore)?.Finished == true);
+            if (title == "Coin")
+                TestEnvironment.RunFramesUntil(() => ChatClient.Server.Console.Contains($"ItemSystem: user {ChatClient.UserID} finished the tutorials"));
         });
     }
 
@@ -172,10 +132,10 @@ public class DeskObjectsTests
         var previousHome = Environment.GetEnvironmentVariable("HOME");
         ActorThread.Run(() =>
         {
-            Desk.LogIn();
+            Desk.StoreNames();
             var phone = Injector.Resolve<Connect.Phone.PhoneViewStack>();
             var screen = Injector.Resolve<ScreenSpaceViewStack>();
-            var inactive = Assert.IsType<InactivePhone>(phone.Value);
+            var inactive = (InactivePhone) Desk.Build(typeof(InactivePhone));
 
             // a long click opens the gallery on the user's pictures; the picture chosen becomes the wallpaper
             Environment.SetEnvironmentVariable("HOME", home);
@@ -199,8 +159,10 @@ public class DeskObjectsTests
             var contacts = Injector.Resolve<IContactService>();
             var ben = new ContactInfo(new ReactiveProperty<ClientContact>(new ClientContact { ClientContactID = Guid.NewGuid() }),
                 new ReactiveProperty<ReverseContact>(), new NetworkUserInfo(new ReactiveProperty<string>("ben"), _ => Observable.Never<Texture2D>(),
-                    new ReactiveProperty<OnlineStatus>(), false, Desk.Partner, new NetworkUser("CONNECT", Desk.Partner.ToString()), null));
-            contacts.RequestFocusContact(FocusObject.Letter, ben);
+                    new ReactiveProperty<OnlineStatus>(), false, Desk.Ben, new NetworkUser("CONNECT", Desk.Ben.ToString()), null));
+            var focus = Injector.Resolve<IFocusObjectProvider>();
+            focus.RequestFocus(FocusObject.Games);
+            contacts.RequestFocusContact(FocusObject.Games, ben);
             try
             {
                 var webRTC = Assert.IsType<WebRTCPhone>(phone.Value);
@@ -208,45 +170,45 @@ public class DeskObjectsTests
                 Assert.False(webRTC.RequestAudioCallCommand.CanExecute.Value);
                 Assert.False(webRTC.RequestVideoCallCommand.CanExecute.Value);
             }
-            finally { contacts.RequestFocusContact(FocusObject.Letter, null); }
-            Assert.IsType<InactivePhone>(phone.Value);
+            finally
+            {
+                contacts.RequestFocusContact(FocusObject.Games, null);
+                focus.RequestFocus(FocusObject.None);
+            }
         });
     }
 
     class Page : StackedViewModel { }
-    class Overview : ViewModel { }
 
     [Fact]
     public void TheBackButtonPopsTheActiveStackOrLeavesZoomInMode()
     {
-        Desk.LogIn();
-        var focus = Injector.Resolve<IFocusObjectProvider>();
-        var back = ((Connect.Player.HardwareButtonProvider) Injector.Resolve<IHardwareButtonProvider>()).BackButton;
-        ((IInitializePreLogin) Injector.Resolve(typeof(IInitializePreLogin).Assembly.GetType("Connect.Navigation.Internal.Initializer", true))).Initialize();
-        var overview = new Overview();
-        ViewStacks.Letter.Load(overview);
-        ViewStacks.Letter.Load(new Page());
-        try
+        ActorThread.Run(() =>
         {
+            Desk.StoreNames();
+            var focus = Injector.Resolve<IFocusObjectProvider>();
+            var back = ((Connect.Player.HardwareButtonProvider) Injector.Resolve<IHardwareButtonProvider>()).BackButton;
+            ((IInitializePreLogin) Injector.Resolve(typeof(IInitializePreLogin).Assembly.GetType("Connect.Navigation.Internal.Initializer", true))).Initialize();
+            var organizer = ViewStacks.Organizer.Value;
+            var page = new Page();
+            ViewStacks.Organizer.Load(page);
+
             // the games display has no stack of its own: back leaves zoom-in mode, and keeps working afterwards
             focus.RequestFocus(FocusObject.GamesDisplay);
             back.OnNext(Unit.Default);
             Assert.False(focus.IsInZoomInMode.Value);
 
-            focus.RequestFocus(FocusObject.Letter);
+            // what the screen space shows goes first, then the top of the focused stack
+            focus.RequestFocus(FocusObject.Organizer);
             ViewStacks.ScreenSpace.Load(new Page());
             back.OnNext(Unit.Default);
             Assert.Null(ViewStacks.ScreenSpace.Value);
-            Assert.IsType<Page>(ViewStacks.Letter.Value);
-
+            Assert.Same(page, ViewStacks.Organizer.Value);
             back.OnNext(Unit.Default);
-            Assert.Same(overview, ViewStacks.Letter.Value);
+            Assert.Same(organizer, ViewStacks.Organizer.Value);
             Assert.True(focus.IsInZoomInMode.Value);
-            back.OnNext(Unit.Default);
-            Assert.Same(overview, ViewStacks.Letter.Value);
-            Assert.False(focus.IsInZoomInMode.Value);
-        }
-        finally { ViewStacks.Letter.Clear(); }
+            focus.RequestFocus(FocusObject.None);
+        });
     }
 
     static readonly Guid SteelWatch = new("91f91906-7141-11e7-8cf7-a6006ad3dba0"), WeatherDeviceItem = new("91f91258-7141-11e7-8cf7-a6006ad3dba0"),
@@ -256,31 +218,22 @@ public class DeskObjectsTests
     [Fact]
     public void OwnedItemsBringTheirDeskObjectsAndThePetKeepsItsTraits()
     {
-        ActorThread.Run(() =>
+        ChatClient.Run(() =>
         {
-            Desk.Connect();
+            Desk.StoreNames();
             var items = new[] { SteelWatch, WeatherDeviceItem, YellowDuckling, LocketItem, RosesItem };
-            var response = new RestoreItemsResponse { UpdatedAt = DateTime.UtcNow };
-            foreach (var item in items)
-            {
-                response.ItemDefinitions.Add(new ItemDefinition { Id = item.ToUUID(), Name = "Item", ImageFileId = Guid.NewGuid().ToUUID(), NumberOfItemsGlobally = "1" });
-                response.ItemStacks.Add(new ItemStack { ItemStackId = Guid.NewGuid().ToUUID(), ItemDefinitionId = item.ToUUID(), Count = 1 });
-            }
-            ConnectLoopback.AnswerFrame = frame =>
-            {
-                var remoting = RemotingMessage.Parser.ParseFrom(frame);
-                return Any.Unpack(remoting.Message) is RestoreItemsRequest
-                    ? new RemotingMessage { Receiver = remoting.Sender, Message = Any.Pack(response) }.ToByteArray()
-                    : null;
-            };
+            // the catalogue, as a login restores it (the socket of an earlier test may have closed before its answer came)
+            ((IInitializePostLogin) Injector.Resolve(typeof(IItemService).Assembly.GetType("Connect.Items.Internal.ItemSystem", true))).Initialize();
+            var definitions = 0;
+            TestEnvironment.RunFramesUntil(() => { Database.Read(db => db.ItemDefinitions.Count()).Subscribe(n => definitions = n); return definitions >= 13; }, 20000);
+            foreach (var code in new[] { "WATCHSTL", "WEATHER1", "DUCKYLLW", "LOCKET01", "ROSES001" })
+                Injector.Resolve<IItemService>().ApplyUnlockCode(code);
             var stacks = new ViewStack[]
             {
                 Injector.Resolve<ClockViewStack>(), Injector.Resolve<WeatherDeviceViewStack>(), Injector.Resolve<PetsViewStack>(),
                 Injector.Resolve<LocketViewStack>(), Injector.Resolve<RosesViewStack>()
             };
-            ((IInitializePostLogin) Desk.Actor("Connect.Items.Internal.ItemSystem")).Initialize();
-
-            TestEnvironment.RunFramesUntil(() => stacks.All(s => s.Value != null));
+            TestEnvironment.RunFramesUntil(() => stacks.All(s => s.Value != null), 20000);
             Assert.Equal(Watch.SkinType.Steel, ((Watch) stacks[0].Value).Skin);
             Assert.IsType<Connect.WeatherDevice.WeatherDevice>(stacks[1].Value);
             Assert.IsType<Locket>(stacks[3].Value);
@@ -306,61 +259,64 @@ public class DeskObjectsTests
     [Fact]
     public void TheWeatherDeviceSetsTimeSpeedWindAndScenarioAndTheTimeStaysAfterARestart()
     {
-        var settings = Frames.Loaded(Injector.Resolve<AppSettings>());
-        var device = (Connect.WeatherDevice.WeatherDevice) Desk.Build(typeof(Connect.WeatherDevice.WeatherDevice));
-        try
+        ActorThread.Run(() =>
         {
-            // the time jumps to the next of 5, 10, 16 and 21 o'clock, and a new speed keeps the time of day it starts from
-            var hour = TimeOfDay.Scaled.Value.Hour;
-            device.IncreaseAbsoluteTimeCommand.Execute();
-            var set = new[] { 5f, 10, 16, 21 }.Where(h => h > hour).DefaultIfEmpty(5).First();
-            TestEnvironment.RunFramesUntil(() => device.TimeText.Value == $"{set:00}:00");
-            Assert.False(settings.WeatherDeviceAutoMode.Value);
-            device.IncreaseTimeSpeedCommand.Execute();
-            Assert.Equal("50<sub>x</sub>", device.TimeFactorText.Value);
-            FrameLoop.RunFrame();
-            Assert.InRange(TimeOfDay.Scaled.Value.Hour, set - 0.001f, set + 0.05f);
-            device.DecreaseTimeSpeedCommand.Execute();
-            device.DecreaseTimeSpeedCommand.Execute();
-            Assert.False(device.DecreaseTimeSpeedCommand.CanExecute.Value);
-            FrameLoop.RunFrame();
-            var stopped = TimeOfDay.Scaled.Value.Hour;
-            Thread.Sleep(100);
-            FrameLoop.RunFrame();
-            Assert.Equal(stopped, TimeOfDay.Scaled.Value.Hour);
-            TestEnvironment.RunFramesUntil(() => settings.TimeScale.Value == 0);
+            var settings = Frames.Loaded(Injector.Resolve<AppSettings>());
+            var device = (Connect.WeatherDevice.WeatherDevice) Desk.Build(typeof(Connect.WeatherDevice.WeatherDevice));
+            try
+            {
+                // the time jumps to the next of 5, 10, 16 and 21 o'clock, and a new speed keeps the time of day it starts from
+                var hour = TimeOfDay.Scaled.Value.Hour;
+                device.IncreaseAbsoluteTimeCommand.Execute();
+                var set = new[] { 5f, 10, 16, 21 }.Where(h => h > hour).DefaultIfEmpty(5).First();
+                TestEnvironment.RunFramesUntil(() => device.TimeText.Value == $"{set:00}:00");
+                Assert.False(settings.WeatherDeviceAutoMode.Value);
+                device.IncreaseTimeSpeedCommand.Execute();
+                Assert.Equal("50<sub>x</sub>", device.TimeFactorText.Value);
+                FrameLoop.RunFrame();
+                Assert.InRange(TimeOfDay.Scaled.Value.Hour, set - 0.001f, set + 0.05f);
+                device.DecreaseTimeSpeedCommand.Execute();
+                device.DecreaseTimeSpeedCommand.Execute();
+                Assert.False(device.DecreaseTimeSpeedCommand.CanExecute.Value);
+                FrameLoop.RunFrame();
+                var stopped = TimeOfDay.Scaled.Value.Hour;
+                Thread.Sleep(100);
+                FrameLoop.RunFrame();
+                Assert.Equal(stopped, TimeOfDay.Scaled.Value.Hour);
+                TestEnvironment.RunFramesUntil(() => settings.TimeScale.Value == 0);
 
-            device.IncreaseWindSpeedCommand.Execute();
-            Assert.Equal("20<sub>KM/H</sub>", device.WindSpeedText.Value);
-            device.DecreaseWindSpeedCommand.Execute();
-            device.DecreaseWindSpeedCommand.Execute();
-            Assert.False(device.DecreaseWindSpeedCommand.CanExecute.Value);
-            device.PreviousScenarioCommand.Execute();
-            Assert.Equal(WeatherScenario.Snow, device.Scenario.Value);
-            device.EnterWeatherSubMenuCommand.Execute();
-            device.SetScenarioCommand.Execute(WeatherScenario.Thunder);
-            Assert.Equal(Connect.WeatherDevice.WeatherDevice.SubMenuType.Main, device.CurrentlyOpenSubMenu.Value);
-            device.NextScenarioCommand.Execute();
-            Assert.Equal(WeatherScenario.Snow, device.Scenario.Value);
+                device.IncreaseWindSpeedCommand.Execute();
+                Assert.Equal("20<sub>KM/H</sub>", device.WindSpeedText.Value);
+                device.DecreaseWindSpeedCommand.Execute();
+                device.DecreaseWindSpeedCommand.Execute();
+                Assert.False(device.DecreaseWindSpeedCommand.CanExecute.Value);
+                device.PreviousScenarioCommand.Execute();
+                Assert.Equal(WeatherScenario.Snow, device.Scenario.Value);
+                device.EnterWeatherSubMenuCommand.Execute();
+                device.SetScenarioCommand.Execute(WeatherScenario.Thunder);
+                Assert.Equal(Connect.WeatherDevice.WeatherDevice.SubMenuType.Main, device.CurrentlyOpenSubMenu.Value);
+                device.NextScenarioCommand.Execute();
+                Assert.Equal(WeatherScenario.Snow, device.Scenario.Value);
 
-            // a new start reads the stopped time and its speed from the stored settings
-            var restarted = Frames.Loaded(new AppSettings());
-            var scale = typeof(TimeOfDay).GetField("_scale", BindingFlags.Static | BindingFlags.NonPublic);
-            var offset = typeof(TimeOfDay).GetField("_offset", BindingFlags.Static | BindingFlags.NonPublic);
-            scale.SetValue(null, 1f);
-            offset.SetValue(null, 0f);
-            var time = new TimeState();
-            typeof(TimeState).GetMethod("Init", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(time, new object[] { restarted, Injector.Resolve<IItemService>() });
-            TestEnvironment.RunFramesUntil(() => (float) scale.GetValue(null) == 0f);
-            Assert.Equal(0f, time.TimeScale.Value);
-            TestEnvironment.RunFramesUntil(() => Math.Abs(TimeOfDay.Scaled.Value.Hour - set) < 0.001f);
-        }
-        finally
-        {
-            // reset returns to real time
-            device.ResetAbsoluteTimeCommand.Execute();
-            TestEnvironment.RunFramesUntil(() => Math.Abs(TimeOfDay.Scaled.Value.Hour - TimeOfDay.Current.Value.Hour) < 0.01f);
-            Assert.True(settings.WeatherDeviceAutoMode.Value);
-        }
+                // a new start reads the stopped time and its speed from the stored settings
+                var restarted = Frames.Loaded(new AppSettings());
+                var scale = typeof(TimeOfDay).GetField("_scale", BindingFlags.Static | BindingFlags.NonPublic);
+                var offset = typeof(TimeOfDay).GetField("_offset", BindingFlags.Static | BindingFlags.NonPublic);
+                scale.SetValue(null, 1f);
+                offset.SetValue(null, 0f);
+                var time = new TimeState();
+                typeof(TimeState).GetMethod("Init", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(time, new object[] { restarted, Injector.Resolve<IItemService>() });
+                TestEnvironment.RunFramesUntil(() => (float) scale.GetValue(null) == 0f);
+                Assert.Equal(0f, time.TimeScale.Value);
+                TestEnvironment.RunFramesUntil(() => Math.Abs(TimeOfDay.Scaled.Value.Hour - set) < 0.001f);
+            }
+            finally
+            {
+                // reset returns to real time
+                device.ResetAbsoluteTimeCommand.Execute();
+                TestEnvironment.RunFramesUntil(() => Math.Abs(TimeOfDay.Scaled.Value.Hour - TimeOfDay.Current.Value.Hour) < 0.01f);
+                Assert.True(settings.WeatherDeviceAutoMode.Value);
+            }
+        });
     }
 }

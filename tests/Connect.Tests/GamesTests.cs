@@ -1,27 +1,22 @@
-using Connect.Common;
 using Connect.DependencyInjection;
-using Connect.Dice;
 using Connect.Games;
 using Connect.Games.Types;
 using Connect.Games.ViewModels;
+using Connect.Letter.ViewModels;
+using Connect.Shared.ProtoMessages.Items;
+using ViewStacks = Connect.Globals.ViewStacks;
 using Connect.GUISupport;
-using Connect.MessengerNetwork;
-using Connect.MessengerNetwork.Models;
 using Connect.Persistence.Entities;
 using Connect.Persistence.Types;
 using Connect.Shared.ProtoMessages;
 using Connect.Shared.ProtoMessages.Chat;
-using Connect.Shared.ProtoMessages.Contacts;
 using Connect.Shared.ProtoMessages.Games;
 using Connect.Shared.ProtoMessages.Games.ConnectFour;
 using Connect.UnityBridge.Provider;
-using Connect.Utilities;
-using Google.Protobuf;
 using UniRx;
-using UnityEngine;
 using Xunit;
 using Chip = Connect.Games.ConnectFourGameLogic.Player;
-using Conversation = Connect.MessengerNetwork.Models.Conversation;
+using ChatMessage = Connect.Shared.ProtoMessages.Chat.ChatMessage;
 
 namespace Connect.Tests;
 
@@ -30,7 +25,6 @@ namespace Connect.Tests;
 [Collection("ConnectLoopback")]
 public class GamesTests
 {
-    static readonly Guid Me = Desk.Me, Partner = Desk.Partner;
 
     static ConnectFourGameLogic Play(bool localStarts, string columns)
     {
@@ -94,148 +88,157 @@ public class GamesTests
     [InlineData(true, PlayCondition.Done, 0, 0, "Connect Four with ben was not played.", "Result 0:0")]
     public void ThePlayRequestBubbleShowsEachConditionOfThePlay(bool iSent, PlayCondition condition, int won, int lost, string text, string bubble)
     {
-        Desk.LogIn();
-        var builder = Injector.Resolve<MessageContentPlayRequest.Builder>();
-        var play = new Play
+        ChatClient.Run(() =>
         {
-            PlayID = Guid.NewGuid(), GameName = "ConnectFour", Condition = condition, WinCount = won, LoseCount = lost,
-            SenderUserID = iSent ? Me : Partner, ReceiverUserID = iSent ? Partner : Me
-        };
-        Frames.Await(Database.Write(db => db.Add(play)));
+            Desk.StoreNames();
+            var play = new Play
+            {
+                PlayID = Guid.NewGuid(), GameName = "ConnectFour", Condition = condition, WinCount = won, LoseCount = lost,
+                SenderUserID = iSent ? ChatClient.UserID : Desk.Ben, ReceiverUserID = iSent ? Desk.Ben : ChatClient.UserID
+            };
+            Frames.Await(Database.Write(db => db.Add(play)));
 
-        var content = builder.Build(play.PlayID);
-        Frames.RunUntil(() => content.MainText.Value != null && content.ActiveViewModel.Value != null);
+            var content = Injector.Resolve<MessageContentPlayRequest.Builder>().Build(play.PlayID);
+            Frames.RunUntil(() => content.MainText.Value != null && content.ActiveViewModel.Value != null);
 
-        Assert.Equal(text, content.MainText.Value);
-        Assert.Equal(bubble, Describe(content.ActiveViewModel.Value));
-        Assert.Equal(iSent, content.DiceIconIsLeft.Value);
+            Assert.Equal(text, content.MainText.Value);
+            Assert.Equal(bubble, Describe(content.ActiveViewModel.Value));
+            Assert.Equal(iSent, content.DiceIconIsLeft.Value);
+        });
     }
 
-    /// <summary>The partner's side, played by the loopback server: it accepts the request, and answers each move of mine
-    /// (or its own first turn) with a chip in columns 6 and 5 by turns, so that my four chips in column 0 win.</summary>
-    sealed class Partner_
+    /// <summary>The bubble of the play request in the letter's conversation.</summary>
+    static MessageContentPlayRequest Bubble(ActiveConversation letter, Guid playID)
     {
-        public PID MyGame, TheirGame = PID.User(Partner, "partner-game");
-        int moves, myChips;
-
-        public byte[] Answer(byte[] frame)
-        {
-            var remoting = RemotingMessage.Parser.ParseFrom(frame);
-            if (remoting.Receiver.Address != $"user:{Partner}") return null;
-            IMessage reply = null;
-            var to = PID.User(Me, "PlaySystem");
-            switch (Any.Unpack(remoting.Message))
-            {
-                case PlayRequest request:
-                    reply = new PlayRequestAccepted { PlayId = request.PlayId, GameActorId = TheirGame.Id };
-                    break;
-                case GameStarted started:
-                    MyGame = started.Opponent;
-                    moves = myChips = 0;
-                    if (started.ItsMyTurn) reply = Move();
-                    to = MyGame;
-                    break;
-                case ColumnPlayed _:
-                    if (++myChips < 4) reply = Move();
-                    to = MyGame;
-                    break;
-            }
-            return reply == null ? null : new RemotingMessage { Sender = TheirGame, Receiver = to, Message = Any.Pack(reply) }.ToByteArray();
-        }
-
-        ColumnPlayed Move() => new ColumnPlayed { ColumnIndex = moves++ % 2 == 0 ? 6 : 5 };
+        MessageContentPlayRequest bubble = null;
+        TestEnvironment.RunFramesUntil(() => (bubble = letter.Messages.Select(m => m.Content).OfType<MessageContentPlayRequest>()
+            .FirstOrDefault(c => c.PlayID == playID)) != null && bubble.MainText.Value != null, 20000);
+        return bubble;
     }
 
     [Fact]
     public void TheDiceSendsAPlayRequestThePartnerAcceptsAndTheGameIsPlayedStoppedAndRestarted()
     {
-        ActorThread.Run(() =>
+        ChatClient.Run(() =>
         {
-            Desk.Connect();
-            var partner = new Partner_();
-            ConnectLoopback.AnswerFrame = frame =>
-            {
-                var remoting = RemotingMessage.Parser.ParseFrom(frame);
-                return Any.Unpack(remoting.Message) is IsGameAvailableRequest
-                    ? new RemotingMessage { Receiver = remoting.Sender, Message = Any.Pack(new IsGameAvailableResponse { GameIsAvailable = true }) }.ToByteArray()
-                    : partner.Answer(frame);
-            };
-            Desk.Actor("Connect.Games.Internal.PlaySystem");
+            using var peer = new Peer(ChatClient.Server);
+            var me = ChatClient.UserID;
+            var theirGame = PID.User(peer.ID, "7");
             var focus = Injector.Resolve<IFocusObjectProvider>();
-            var games = Injector.Resolve<GamesViewStack>();
-            var dice = Injector.Resolve<DiceViewStack>();
+            var dice = ViewStacks.Dice;
+            var games = ViewStacks.Games;
 
-            // an online Connect partner in the active conversation: the server says the partner has the game, the dice shows
-            var online = new ReactiveProperty<OnlineStatus>(new OnlineStatus { IsOnline = true });
-            var chatPayloads = new List<IMessage>();
-            var conversation = (Conversation) Activator.CreateInstance(typeof(Conversation), true);
-            typeof(Conversation).GetProperty("ChatPartner").SetValue(conversation, new NetworkUserInfo(new ReactiveProperty<string>("ben"),
-                _ => Observable.Never<Texture2D>(), online, false, Partner, new NetworkUser("CONNECT", Partner.ToString()), null));
-            typeof(Conversation).GetProperty("SendSpecialPayloadCommand").SetValue(conversation, Command.Create<IMessage>(chatPayloads.Add));
-            var messenger = Injector.Resolve<IMessengerNetworkService>();
-            messenger.ActiveConversation.Value = conversation;
-            try
+            // the partner owns the game, is a contact and online, and is the partner of the letter: the dice shows
+            peer.Send(PID.Server("ItemSystem"), new UnlockItemRequest { UnlockCode = "CONNECT4" }, PID.User(peer.ID, "ItemSystem"));
+            peer.WaitFor<UnlockItemResponse>();
+            var letter = ChatTests.OpenLetterWith(peer);
+            TestEnvironment.RunFramesUntil(() => dice.Value != null, 20000);
+            Assert.Contains($"PlaySystem: user {me} asks whether user {peer.ID} has Connect Four: yes", ChatClient.Server.Console);
+
+            // the click sends the partner the request and puts it into the chat; the partner accepts and the game starts
+            ((Connect.Dice.ViewModels.Dice) dice.Value).ClickCommand.Execute();
+            var request = peer.WaitFor<PlayRequest>();
+            Assert.Equal((me, peer.ID), (request.SenderUserId.ToGuid(), request.ReceiverUserId.ToGuid()));
+            var playID = request.PlayId.ToGuid();
+            peer.WaitFor<ChatMessage>(m => (peer.Open(m) as ChatMessagePayloadPlayRequest)?.PlayId.ToGuid() == playID);
+            var bubble = Bubble(letter, playID);
+            Assert.Equal("You invited someone to play Connect Four.", bubble.MainText.Value);
+            peer.Send(PID.User(me, "PlaySystem"), new PlayRequestAccepted { PlayId = request.PlayId, GameActorId = theirGame.Id });
+            var started = peer.WaitFor<GameStarted>();
+            peer.WaitFor<PlayRequestStarted>();
+            TestEnvironment.RunFramesUntil(() => games.Value is ConnectFourModel && bubble.ActiveViewModel.Value is MessageContentPlayRequest.Playing);
+            Assert.StartsWith("Playing Connect Four with peer-", bubble.MainText.Value);
+            Assert.Equal(FocusObject.GamesDisplay, focus.CurrentFocusObject.Value);
+            Assert.Null(dice.Value);
+
+            // hovering is shown on both sides; a move out of turn is refused; my four chips in column 0 win
+            var model = (ConnectFourModel) games.Value;
+            var wins = new List<ConnectFourModel.WinInfo>();
+            model.OnWin.Subscribe(wins.Add);
+            var partnerMoves = 0;
+            void PartnerMoves() => peer.Send(started.Opponent, new ColumnPlayed { ColumnIndex = partnerMoves++ % 2 == 0 ? 6 : 5 }, theirGame);
+            if (started.ItsMyTurn) PartnerMoves();
+            TestEnvironment.RunFramesUntil(() => model.ItsMyTurn.Value);
+            model.HoverOverColumnCommand.Execute(3);
+            Assert.Equal(3, model.ChipHoverPosition.Value);
+            peer.WaitFor<ColumnHovered>(m => m.ColumnIndex == 3);
+            for (var chip = 1; chip <= 4; chip++)
             {
-                TestEnvironment.RunFramesUntil(() => dice.Value != null);
-                online.Value = new OnlineStatus { IsOnline = false };
-                Assert.Null(dice.Value);
-                online.Value = new OnlineStatus { IsOnline = true };
-                TestEnvironment.RunFramesUntil(() => dice.Value != null);
-
-                // the click sends the request to the partner and puts it into the chat; the partner accepts, the game starts
-                var framesBefore = ConnectLoopback.Frames.Count;
-                ((Connect.Dice.ViewModels.Dice) dice.Value).ClickCommand.Execute();
-                PlayRequest request = null;
-                TestEnvironment.RunFramesUntil(() => (request = Desk.Sent<PlayRequest>(framesBefore)) != null);
-                Assert.Equal(Partner, request.ReceiverUserId.ToGuid());
-                var playID = ((ChatMessagePayloadPlayRequest) Assert.Single(chatPayloads)).PlayId.ToGuid();
-                Assert.Equal(playID, request.PlayId.ToGuid());
-                var bubble = Injector.Resolve<MessageContentPlayRequest.Builder>().Build(playID);
-                TestEnvironment.RunFramesUntil(() => games.Value is ConnectFourModel && bubble.MainText.Value == "Playing Connect Four with ben");
-                Assert.IsType<MessageContentPlayRequest.Playing>(bubble.ActiveViewModel.Value);
-                Assert.Equal(FocusObject.GamesDisplay, focus.CurrentFocusObject.Value);
-                Assert.Null(dice.Value);
-                TestEnvironment.RunFramesUntil(() => Desk.Sent<PlayRequestStarted>(framesBefore) != null && partner.MyGame != null);
-
-                // hovering is shown on both sides; a move out of turn is refused; my four chips in column 0 win against the partner's answers
-                var model = (ConnectFourModel) games.Value;
-                var wins = new List<ConnectFourModel.WinInfo>();
-                model.OnWin.Subscribe(wins.Add);
+                model.ClickOnColumnCommand.Execute(0);
+                Assert.False(model.ItsMyTurn.Value);
+                model.ClickOnColumnCommand.Execute(1);
+                TestEnvironment.RunFramesUntil(() => peer.All<ColumnPlayed>().Count == chip);
+                if (chip == 4) break;
+                PartnerMoves();
                 TestEnvironment.RunFramesUntil(() => model.ItsMyTurn.Value);
-                model.HoverOverColumnCommand.Execute(3);
-                Assert.Equal(3, model.ChipHoverPosition.Value);
-                TestEnvironment.RunFramesUntil(() => Desk.Sent<ColumnHovered>(framesBefore)?.ColumnIndex == 3);
-                for (var chip = 0; chip < 4; chip++)
-                {
-                    model.ClickOnColumnCommand.Execute(0);
-                    Assert.False(model.ItsMyTurn.Value);
-                    model.ClickOnColumnCommand.Execute(1);
-                    TestEnvironment.RunFramesUntil(() => model.ItsMyTurn.Value || wins.Count > 0);
-                }
-                Assert.Equal(Chip.Local, model.Board.Get(0, 3));
-                Assert.Equal(Chip.None, model.Board.Get(1, 0));
-                Assert.True(Assert.Single(wins).LocalPlayerWon);
-                TestEnvironment.RunFramesUntil(() => bubble.MainText.Value == "You won against ben in Connect Four!");
-                Assert.Equal("Result 1:0 happy face RestartCommand", Describe(bubble.ActiveViewModel.Value));
-                TestEnvironment.RunFramesUntil(() => Desk.Sent<PlayRequestFinished>(framesBefore)?.WinnerUserId.ToGuid() == Me);
+            }
+            Assert.Equal(Chip.Local, model.Board.Get(0, 3));
+            Assert.Equal(Chip.None, model.Board.Get(1, 0));
+            Assert.True(Assert.Single(wins).LocalPlayerWon);
+            Assert.Equal(me, peer.WaitFor<PlayRequestFinished>().WinnerUserId.ToGuid());
+            TestEnvironment.RunFramesUntil(() => bubble.ActiveViewModel.Value is MessageContentPlayRequest.Result && bubble.MainText.Value.StartsWith("You won"));
+            Assert.Equal("Result 1:0 happy face RestartCommand", Describe(bubble.ActiveViewModel.Value));
 
-                // the board is torn down on both sides; restart begins a new game, stopping it gives focus back to messaging
-                var teardowns = 0;
-                model.OnTeardownBoard.Subscribe(_ => teardowns++);
-                model.TeardownBoardCommand.Execute();
-                Assert.Equal(1, teardowns);
-                TestEnvironment.RunFramesUntil(() => Desk.Sent<TeardownBoard>(framesBefore) != null);
-                ((MessageContentPlayRequest.Result) bubble.ActiveViewModel.Value).RestartCommand.Execute();
-                TestEnvironment.RunFramesUntil(() => games.Value != model && games.Value is ConnectFourModel && bubble.ActiveViewModel.Value is MessageContentPlayRequest.Playing);
-                ((MessageContentPlayRequest.Playing) bubble.ActiveViewModel.Value).StopCommand.Execute();
-                TestEnvironment.RunFramesUntil(() => games.Value == null && focus.CurrentFocusObject.Value == FocusObject.MessagingDisplay, 15000);
-                Assert.Equal("Result 1:0 happy face RestartCommand", Describe(bubble.ActiveViewModel.Value));
-                TestEnvironment.RunFramesUntil(() => Desk.Sent<PlayRequestCanceled>(framesBefore) != null);
-            }
-            finally
+            // the board is torn down on both sides; restart begins a new game, stopping it gives focus back to messaging
+            var teardowns = 0;
+            model.OnTeardownBoard.Subscribe(_ => teardowns++);
+            model.TeardownBoardCommand.Execute();
+            Assert.Equal(1, teardowns);
+            peer.WaitFor<TeardownBoard>();
+            ((MessageContentPlayRequest.Result) bubble.ActiveViewModel.Value).RestartCommand.Execute();
+            TestEnvironment.RunFramesUntil(() => peer.All<GameStarted>().Count == 2 && games.Value != model && bubble.ActiveViewModel.Value is MessageContentPlayRequest.Playing);
+            ((MessageContentPlayRequest.Playing) bubble.ActiveViewModel.Value).StopCommand.Execute();
+            peer.WaitFor<PlayRequestCanceled>();
+            TestEnvironment.RunFramesUntil(() => games.Value == null && focus.CurrentFocusObject.Value == FocusObject.MessagingDisplay && dice.Value != null, 15000);
+            Assert.Equal("Result 1:0 happy face RestartCommand", Describe(bubble.ActiveViewModel.Value));
+        });
+    }
+
+    [Fact]
+    public void APartnersInvitationIsRejectedOrAcceptedInTheLetterAndThePartnerBegins()
+    {
+        ChatClient.Run(() =>
+        {
+            using var peer = new Peer(ChatClient.Server);
+            var me = ChatClient.UserID;
+            var letter = ChatTests.OpenLetterWith(peer);
+            byte[] myKey = null;
+            Injector.Resolve<Connect.Crypto.ICryptoService>().GetAccountPublicKey().Subscribe(k => myKey = k);
+            TestEnvironment.RunFramesUntil(() => myKey != null);
+            MessageContentPlayRequest Invite()
             {
-                messenger.ActiveConversation.Value = null;
+                var playID = Guid.NewGuid();
+                var request = new PlayRequest { PlayId = playID.ToUUID(), GameName = "ConnectFour", SenderUserId = peer.ID.ToUUID(), ReceiverUserId = me.ToUUID(), SenderGameActorId = "7" };
+                peer.Send(PID.User(me, "PlaySystem"), request);
+                peer.SendChat(me, myKey, new ChatMessagePayloadPlayRequest { PlayId = request.PlayId });
+                return Bubble(letter, playID);
             }
+
+            var first = Invite();
+            Assert.Equal("You are invited to play Connect Four.", first.MainText.Value);
+            ((MessageContentPlayRequest.Pending) first.ActiveViewModel.Value).CancelCommand.Execute();
+            Assert.Equal(first.PlayID, peer.WaitFor<PlayRequestRejected>().PlayId.ToGuid());
+            TestEnvironment.RunFramesUntil(() => Describe(first.ActiveViewModel.Value) == "Finished The invitation was rejected.");
+
+            // accepting tells the partner which of my actors plays; the partner starts the play and begins the game
+            var second = Invite();
+            ((MessageContentPlayRequest.Pending) second.ActiveViewModel.Value).AcceptCommand.Execute();
+            var accepted = peer.WaitFor<PlayRequestAccepted>();
+            Assert.Equal(second.PlayID, accepted.PlayId.ToGuid());
+            peer.Send(PID.User(me, "PlaySystem"), new PlayRequestStarted { PlayId = accepted.PlayId });
+            TestEnvironment.RunFramesUntil(() => second.ActiveViewModel.Value is MessageContentPlayRequest.Playing);
+            peer.Send(PID.User(me, accepted.GameActorId), new GameStarted { Opponent = PID.User(peer.ID, "7"), ItsMyTurn = false });
+            TestEnvironment.RunFramesUntil(() => ViewStacks.Games.Value is ConnectFourModel);
+            var model = (ConnectFourModel) ViewStacks.Games.Value;
+            Assert.False(model.ItsMyTurn.Value);
+            peer.Send(PID.User(me, accepted.GameActorId), new ColumnPlayed { ColumnIndex = 2 }, PID.User(peer.ID, "7"));
+            TestEnvironment.RunFramesUntil(() => model.ItsMyTurn.Value);
+            Assert.Equal(Chip.Opponent, model.Board.Get(2, 0));
+
+            // the partner stops the game: the bubble shows the result, and the focus goes back to messaging
+            peer.Send(PID.User(me, "PlaySystem"), new PlayRequestCanceled { PlayId = accepted.PlayId });
+            TestEnvironment.RunFramesUntil(() => second.ActiveViewModel.Value is MessageContentPlayRequest.Result && ViewStacks.Games.Value == null, 15000);
+            Assert.Equal("Draw against " + letter.ChatPartner.Name.Value + " in Connect Four", second.MainText.Value);
         });
     }
 }

@@ -1,9 +1,7 @@
 using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Runtime.CompilerServices;
-using Connect.DependencyInjection;
 using UnityEngine;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -27,25 +25,6 @@ static class TestEnvironment
 
     /// <summary>Starts the background worker once for the whole run, as the program's start does.</summary>
     public static void StartBackgroundWorker() => _ = backgroundWorker.Value;
-
-    static readonly Lazy<bool> providers = new(() =>
-    {
-        foreach (var provider in Assembly.Load("Player").GetTypes().Where(t => t.Name.EndsWith("Provider")))
-        {
-            var instance = Activator.CreateInstance(provider, true);
-            foreach (var contract in provider.GetInterfaces())
-                typeof(TestEnvironment).GetMethod(nameof(Provide), BindingFlags.NonPublic | BindingFlags.Static).MakeGenericMethod(contract).Invoke(null, new[] { instance });
-        }
-        return true;
-    });
-
-    static void Provide<T>(object instance) where T : class
-    {
-        if (!Injector.ResolveAll<T>().Any()) Injector.RegisterInstance((T) instance);
-    }
-
-    /// <summary>Binds the scene's providers as the player hands them in, once for the run (a test that binds its own keeps it).</summary>
-    public static void RegisterProviders() => _ = providers.Value;
 
     /// <summary>Runs frames until the condition holds (real I/O may take a moment), failing after the timeout.</summary>
     public static void RunFramesUntil(Func<bool> condition, int timeoutMs = 10000)

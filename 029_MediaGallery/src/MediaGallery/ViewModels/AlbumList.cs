@@ -76,7 +76,7 @@ namespace Connect.MediaGallery.ViewModels
             IReadOnlyReactiveProperty<AlbumListEntry[]> GetAlbumsFromStandalone()
             {
                 string windowsPicturesFolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyPictures);
-                string windowsDownloadFolder = GetKnownFolderPath(new Guid("A520A1A4-1780-4FF6-BD18-167343C5AF16"));
+                string windowsDownloadFolder = RuntimeInformation.IsOSPlatform(OSPlatform.Windows) ? GetKnownFolderPath(new Guid("A520A1A4-1780-4FF6-BD18-167343C5AF16")) : Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile), "Downloads");
                 string connectDLFolderPath = $"{windowsDownloadFolder}/belrorel/connect/Files";
 
                 return windowsPicturesFolder.YieldObservable()
@@ -93,7 +93,6 @@ namespace Connect.MediaGallery.ViewModels
 
             string GetKnownFolderPath(Guid knownFolderId)
             {
-                if (!RuntimeInformation.IsOSPlatform(OSPlatform.Windows)) return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "Downloads");
                 IntPtr pszPath = IntPtr.Zero;
                 try
                 {
