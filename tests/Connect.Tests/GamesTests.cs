@@ -2,30 +2,29 @@ using Connect.DependencyInjection;
 using Connect.Games;
 using Connect.Games.Types;
 using Connect.Games.ViewModels;
-using Connect.Letter.ViewModels;
-using Connect.Shared.ProtoMessages.Items;
-using ViewStacks = Connect.Globals.ViewStacks;
 using Connect.GUISupport;
+using Connect.Letter.ViewModels;
 using Connect.Persistence.Entities;
 using Connect.Persistence.Types;
 using Connect.Shared.ProtoMessages;
 using Connect.Shared.ProtoMessages.Chat;
 using Connect.Shared.ProtoMessages.Games;
 using Connect.Shared.ProtoMessages.Games.ConnectFour;
+using Connect.Shared.ProtoMessages.Items;
 using Connect.UnityBridge.Provider;
 using UniRx;
 using Xunit;
 using Chip = Connect.Games.ConnectFourGameLogic.Player;
 using ChatMessage = Connect.Shared.ProtoMessages.Chat.ChatMessage;
+using ViewStacks = Connect.Globals.ViewStacks;
 
 namespace Connect.Tests;
 
-/// <summary>Dice, play requests and Connect Four (J30, J33–J35): the rules, the chat bubble of each play condition, and a
-/// game from the dice to its end against a partner the loopback server plays.</summary>
+/// <summary>Dice, play requests and Connect Four (J30, J33–J35): the rules, the chat bubble of each play condition, and the
+/// game between the client in this process and another user through the stand-in server, from either side's request.</summary>
 [Collection("ConnectLoopback")]
 public class GamesTests
 {
-
     static ConnectFourGameLogic Play(bool localStarts, string columns)
     {
         var game = new ConnectFourGameLogic(localStarts);
