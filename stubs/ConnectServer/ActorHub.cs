@@ -150,6 +150,8 @@ namespace ConnectServer
                     reply = RestorePublicKeys(from, request);
                 else if (server.Id == "ContactSystem")
                     reply = ContactSystem(from, message);
+                else if (server.Id == "UserActivityStatisticSystem")
+                    reply = UserActivityStatisticSystem(from, message);
                 else
                     _state.Console.WriteLine("No server actor answers {0} to {1}", message.Descriptor.FullName, server.Id);
             }

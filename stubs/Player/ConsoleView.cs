@@ -10,7 +10,9 @@ using System.Reflection;
 using Connect.DependencyInjection;
 using Connect.GUISupport;
 using Connect.GUISupport.FormElements;
+using Connect.TutorBot;
 using Connect.UnityBridge.Provider;
+using Connect.Utilities.Types;
 using UniRx;
 
 namespace Connect.Player
@@ -49,7 +51,14 @@ namespace Connect.Player
                         focus.RequestFocus((FocusObject) Enum.Parse(typeof(FocusObject), words[1], true));
                         return 0;
                     case "sms": AndroidDevice.Phone.ReceiveSms(words[1], words[2]); return 0;
-                    case "messenger": Injector.Resolve<Connect.MessengerNetwork.IMessengerNetworkService>().ShowConfigurationOptions(words[1]); return 0;
+                    case "messenger":
+                        Injector.Resolve<Connect.MessengerNetwork.IMessengerNetworkService>().ShowConfigurationOptions(words[1]);
+                        QuestTrigger.ExternalMessengerIconLongClicked.Execute(); // the icon's long click tells the tutor bot too
+                        return 0;
+                    case "trigger": // what only the 3D scene or the Unity view fires (free navigation, gyro, VR, the chat's attachment panel)
+                        ((Trigger) (typeof(QuestTrigger).GetField(words[1], BindingFlags.Public | BindingFlags.Static | BindingFlags.IgnoreCase)
+                            ?? throw new ArgumentException("no quest trigger " + words[1])).GetValue(null)).Execute();
+                        return 0;
                 }
                 var stack = Stacks().FirstOrDefault(s => string.Equals(s.Key, words[0], StringComparison.OrdinalIgnoreCase)).Value;
                 if (stack == null) throw new ArgumentException("no view stack " + words[0]);

@@ -152,6 +152,7 @@ namespace Connect.Letter.ViewModels
 				vm.CurrentlyEnteredText = conversation.CurrentlyEnteredText;
 				vm.SubmitMessageCommand = conversation.SendTextMessageCommand;
 				vm.SubmitMessageCommand.Subscribe (_ => QuestTrigger.ChatMessageSent.Execute ());
+				vm.GoBackCommand.Subscribe (_ => QuestTrigger.GoBackFromConversation.Execute ());
 
 				vm.SubmitImageCommand = new ReactiveCommand ();
 				vm.SubmitImageCommand.Then (_ => MediaGalleryService.SelectMultipleImages ()).Subscribe (url => conversation.SendImageCommand.Execute (url));
@@ -184,7 +185,7 @@ namespace Connect.Letter.ViewModels
 							AssetPath3D = sm.ThreeDim.Value.AssetPathInBundle
 						}
 					).Subscribe (
-						mc => conversation.SendSpecialPayloadCommand.Execute (mc)
+						mc => { conversation.SendSpecialPayloadCommand.Execute (mc); QuestTrigger.Sticker3DSent.Execute (); }
 					)
 				);
 				AndroidKeyboardPlugin?.KeyboardShortcut.Where (shortcut => shortcut == AndroidKeyboardPlugin.SpecialButton.StickerButton).Subscribe (

@@ -111,6 +111,7 @@ namespace Connect.TutorBot.Internal
             AppSettings
                 .SettingsAreLoaded
                 .WhereTrue()
+                .Then(_ => Injector.Resolve<IAccountService>().IsLoginComplete.FirstTrue()) // the list is whole once logged in
                 .Subscribe(_ =>
                 {
                     StartNextQuest();
