@@ -150,6 +150,8 @@ namespace ConnectServer
                     reply = RestorePublicKeys(from, request);
                 else if (server.Id == "ContactSystem")
                     reply = ContactSystem(from, message);
+                else if (server.Id == "VideoSystem" && message is Connect.Shared.ProtoMessages.Videos.GetVideoInfosRequest)
+                    reply = GetVideoInfos(from);
                 else if (server.Id == "UserActivityStatisticSystem")
                     reply = UserActivityStatisticSystem(from, message);
                 else

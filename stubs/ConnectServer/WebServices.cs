@@ -106,6 +106,8 @@ namespace ConnectServer
                     return level >= SecurityLevel.Confirmed ? SearchUsers(call) : Unauthorized(call);
                 case "File/UploadFile": case "File/DownloadFile":
                     return level >= SecurityLevel.Confirmed ? File(call, route) : Unauthorized(call);
+                case "Readables/GetReadables":
+                    return level >= SecurityLevel.Confirmed ? GetReadables(call) : Unauthorized(call);
                 default:
                     call.Context.Response.StatusCode = StatusCodes.Status501NotImplemented;
                     return null;

@@ -30,7 +30,7 @@ namespace Connect.Player
             this.hardwareButtons = hardwareButtons;
             this.focus = focus;
             this.output = output;
-            Stacks().ToList(); // the scene's views bind every stack when it loads
+            Views().ToList(); // the scene's views bind every stack and the reader when it loads
         }
 
         /// <summary>Runs one line; returns the number of frames to run before the next line.</summary>
@@ -60,14 +60,14 @@ namespace Connect.Player
                             ?? throw new ArgumentException("no quest trigger " + words[1])).GetValue(null)).Execute();
                         return 0;
                 }
-                var stack = Stacks().FirstOrDefault(s => string.Equals(s.Key, words[0], StringComparison.OrdinalIgnoreCase)).Value;
-                if (stack == null) throw new ArgumentException("no view stack " + words[0]);
+                var view = Views().FirstOrDefault(s => string.Equals(s.Name, words[0], StringComparison.OrdinalIgnoreCase));
+                if (view.Name == null) throw new ArgumentException("no view stack " + words[0]);
                 if (words.Length < 2) throw new ArgumentException("say what to press or fill on " + words[0]);
                 object target;
-                try { target = Find(stack.Value, words[1]); }
-                catch (ArgumentException) { target = Find(stack, words[1]); } // what the stack itself offers its views (the organizer's tabs)
+                try { target = Find(view.Model, words[1]); }
+                catch (ArgumentException) { target = Find(view.Stack, words[1]); } // what the stack itself offers its views (the organizer's tabs)
                 if (words.Length == 3)
-                    ((MobileKeyboardProvider) Injector.Resolve<IMobileKeyboardProvider>()).Type(target, () => SetValue(stack.Value, target, words[1], words[2]));
+                    ((MobileKeyboardProvider) Injector.Resolve<IMobileKeyboardProvider>()).Type(target, () => SetValue(view.Model, target, words[1], words[2]));
                 else Press(target, words[1], null);
             }
             catch (Exception e)
@@ -85,13 +85,23 @@ namespace Connect.Player
                 .Select(p => new KeyValuePair<string, ViewStack>(p.Name, (ViewStack) p.GetValue(null)));
         }
 
+        /// <summary>The active view model of each stack, and first the reader's readable (ReaderController.ActiveModel),
+        /// which the scene's reader object shows.</summary>
+        static IEnumerable<(string Name, ViewModel Model, ViewStack Stack)> Views()
+        {
+            var reader = Injector.Resolve(Type.GetType("Connect.Reader.Internal.ReaderController, Connect.Module", true));
+            yield return ("Reader", (ViewModel) CurrentValue(reader.GetType().GetProperty("ActiveModel").GetValue(reader)), null);
+            foreach (var stack in Stacks()) yield return (stack.Key, stack.Value.Value, stack.Value);
+        }
+
         void List()
         {
-            foreach (var stack in Stacks())
+            foreach (var view in Views())
             {
-                output.WriteLine($"[{stack.Key}] {Describe(stack.Value.Value)}");
-                if (stack.Value.Value != null) Print(stack.Value.Value, "  ", 0);
-                PrintMembers(stack.Value, stack.Value.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly), "  ", 0);
+                output.WriteLine($"[{view.Name}] {Describe(view.Model)}");
+                if (view.Model != null) Print(view.Model, "  ", 0);
+                if (view.Stack != null)
+                    PrintMembers(view.Stack, view.Stack.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly), "  ", 0);
             }
         }
 
@@ -165,6 +175,7 @@ namespace Connect.Player
             if (element != null) return $"element {name} = \"{element.Content.Value}\"{State(element)}{Options(element)}";
             if (value != null && IsCommand(value.GetType()))
                 return $"command {name}{(CanExecute(value) ? "" : " (disabled)")}";
+            if (value is IObservable<URL> url) return $"{name} = {Shown(url)}";
             if (IsModel(value)) return $"{name}: {Describe(value)}";
             var current = CurrentValue(value);
             if (IsModel(current)) return $"{name}: {Describe(current)}";
@@ -176,6 +187,18 @@ namespace Connect.Player
         }
 
         static readonly object NoValue = new object();
+
+        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<IObservable<URL>, string[]> shown =
+            new System.Runtime.CompilerServices.ConditionalWeakTable<IObservable<URL>, string[]>();
+
+        /// <summary>The address of an image or file a view shows: subscribed once, as the view does (a chat image is
+        /// fetched then), to its newest value.</summary>
+        static string Shown(IObservable<URL> url) => shown.GetValue(url, source =>
+        {
+            var latest = new[] { "(loading)" };
+            source.Subscribe(u => latest[0] = u.Url, e => latest[0] = "(" + e.Message + ")");
+            return latest;
+        })[0];
 
         static object CurrentValue(object value)
         {
@@ -257,7 +280,7 @@ namespace Connect.Player
         }
 
         /// <summary>Fills a form element, sets a reactive property, or executes a command with value as its parameter:
-        /// converted to the parameter's type, or, for a view model or entry, found by value as a dotted path.</summary>
+        /// value converted to the property's or parameter's type, or, for a view model or entry, found by value as a dotted path.</summary>
         void SetValue(object root, object target, string name, string value)
         {
             if (target is FormElement element && !(target is FormElementButton))
@@ -273,9 +296,9 @@ namespace Connect.Player
             var property = target?.GetType().GetInterfaces()
                 .FirstOrDefault(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IReactiveProperty<>))
                 ?.GetProperty("Value");
-            if (property == null || !IsPlainType(property.PropertyType))
-                throw new ArgumentException(name + " is not a form element, a reactive value or a command");
-            property.SetValue(target, Convert(value, property.PropertyType));
+            if (property == null) throw new ArgumentException(name + " is not a form element, a reactive value or a command");
+            var type = property.PropertyType;
+            property.SetValue(target, IsPlainType(type) ? Convert(value, type) : Argument(root, value, type));
         }
 
         /// <summary>The view model or entry that value names as a dotted path, or else a type of plain values (a URL, a
