@@ -90,7 +90,7 @@ public class MediaPlayerTests
 {
     static string NewFolder(string name) => Path.Combine(TestEnvironment.DataPath, name + "-" + Guid.NewGuid().ToString("N"));
 
-    static void LogIn(PlayerUnderTest player, ServerUnderTest server, string address)
+    internal static void LogIn(PlayerUnderTest player, ServerUnderTest server, string address)
     {
         player.WaitForStack("ScreenSpace", s => s.Contains("AccountCreationByEmail"));
         player.Send("ScreenSpace EmailAddress " + address);

@@ -54,3 +54,46 @@ public class TutorBotTests
         }
     }
 }
+
+/// <summary>The tutor bot's lessons as a user meets them: the player stand-in against the stand-in server.</summary>
+[Collection("Player")]
+public class TutorBotPlayerTests
+{
+    static int Count(string text, string part) => text.Split(part).Length - 1;
+
+    // The first login opens the bot's conversation with the first lesson; doing what it asks brings the success text and the
+    // next lesson; the scene's and the view's lessons are met by the console's trigger line; after a restart the lessons go on
+    // where they were once logged in again (past the first three, which the list holds before the login); each lesson start
+    // and the scenes that load reach the server.
+    [Fact]
+    public void ALessonDoneBringsTheNextAndTheLessonsGoOnAfterARestart()
+    {
+        using var server = new ServerUnderTest();
+        var dataDir = Path.Combine(TestEnvironment.DataPath, "player-" + Guid.NewGuid().ToString("N"));
+        using (var player = new PlayerUnderTest(dataDir, server.Port))
+        {
+            MediaPlayerTests.LogIn(player, server, "tom@example.org");
+            var letter = player.WaitForStack("Letter", s => s.Contains("Text = \"Write me a message and send it.\""));
+            Assert.Matches("Name = \"TutorBot\"[^\\[]*Messages: 4 entries[\\s\\S]*\"Hi, I'm TutorBot![\\s\\S]*\"Lesson 1: Messages.[\\s\\S]*"
+                + "MessageContentAssetImage[\\s\\S]*\"Write me a message", letter);
+
+            player.Send("Letter CurrentlyEnteredText hello");
+            player.Send("Letter SubmitMessageCommand");
+            player.WaitForStack("Letter", s => s.Contains("\"Great, your message arrived!\"") && s.Contains("\"Open the attachments in a conversation.\""));
+            player.Send("trigger ChatAttachmentsOpened");
+            player.Send("trigger MovedToLeftViewport");
+            player.Send("trigger MovedToRightViewport");
+            player.WaitForStack("Letter", s => s.Contains("\"Switch to free navigation mode.\""));
+            Assert.Equal(0, player.Quit());
+        }
+        Assert.Equal(1, Count(server.Console, "UserActivityStatisticSystem: user"));
+
+        using (var player = new PlayerUnderTest(dataDir, server.Port))
+        {
+            TestEnvironment.WaitUntil(() => Count(server.Console, "UserActivityStatisticSystem: user") == 2, 60000);
+            player.Send("trigger FreeNavigationModeEntered");
+            player.WaitForStack("MessengerNotifications", s => s.Contains("LastMessageText = \"Open your profile, change your photo and edit your nickname.\""));
+        }
+        Assert.Contains("loads Home True, Media True", server.Console);
+    }
+}
