@@ -22,7 +22,7 @@ namespace Connect.Tests;
 public class ChatTests
 {
     /// <summary>Adds the peer as a contact and opens its profile: the letter writes to it.</summary>
-    static ActiveConversation OpenLetterWith(Peer peer)
+    internal static ActiveConversation OpenLetterWith(Peer peer)
     {
         Injector.Resolve<IContactService>().AddContact(NetworkUser.FromConnectUserID(peer.ID), ContactCategoryType.Public);
         TestEnvironment.RunFramesUntil(() => Injector.Resolve<IContactService>().Contacts.Value.Any(c => c.ConnectUserID == peer.ID));
