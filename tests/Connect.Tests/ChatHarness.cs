@@ -135,6 +135,7 @@ static class ChatClient
     static void Register()
     {
         Injector.Resolve<WebApiClient>().CurrentSecurityLevel.Value = SecurityLevel.None;
+        Connect.UnityBridge.Context.BuildConfiguration.GitBranch ??= "master"; // as the player's start hands it (asset bundle paths)
         // the scene's providers, as the player hands them in (a test that binds its own keeps it)
         foreach (var provider in System.Reflection.Assembly.Load("Player").GetTypes().Where(t => t.Name.EndsWith("Provider")))
         {
