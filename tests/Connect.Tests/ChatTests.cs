@@ -12,6 +12,7 @@ using Connect.Shared.ProtoMessages;
 using Connect.Shared.ProtoMessages.Chat;
 using Connect.Shared.ProtoMessages.Contacts;
 using Connect.StickerGallery.ViewModels;
+using Connect.TutorBot;
 using Xunit;
 using ViewStacks = Connect.Globals.ViewStacks;
 
@@ -22,7 +23,7 @@ namespace Connect.Tests;
 public class ChatTests
 {
     /// <summary>Adds the peer as a contact and opens its profile: the letter writes to it.</summary>
-    internal static ActiveConversation OpenLetterWith(Peer peer)
+    static ActiveConversation OpenLetterWith(Peer peer)
     {
         Injector.Resolve<IContactService>().AddContact(NetworkUser.FromConnectUserID(peer.ID), ContactCategoryType.Public);
         TestEnvironment.RunFramesUntil(() => Injector.Resolve<IContactService>().Contacts.Value.Any(c => c.ConnectUserID == peer.ID));
@@ -145,6 +146,31 @@ public class ChatTests
             Assert.Equal(gallery3d.Stickers[0].ThreeDim.Value, shown.AssetUri);
             shown.ClickCommand.Execute();
             Assert.Null(ViewStacks.Sticker3d.Value);
+        });
+    }
+
+    // The letter tells the tutor bot of a 3D sticker sent (a 2D one is no 3D sticker) and of going back from a conversation.
+    [Fact]
+    public void TheLetterTellsOfA3dStickerSentAndOfGoingBackToTheOverview()
+    {
+        ChatClient.Run(() =>
+        {
+            using var peer = new Peer(ChatClient.Server);
+            var letter = OpenLetterWith(peer);
+            var (sent, back) = (0, 0);
+            using var sticker = QuestTrigger.Sticker3DSent.Subscribe(_ => sent++);
+            using var goBack = QuestTrigger.GoBackFromConversation.Subscribe(_ => back++);
+            letter.SubmitSticker2dCommand.Execute();
+            ((StickerGallery2d) ViewStacks.ScreenSpace.Value).SendStickerCommand.Execute(((StickerGallery2d) ViewStacks.ScreenSpace.Value).Stickers[0]);
+            Assert.Equal(0, sent);
+            letter.SubmitSticker3dCommand.Execute();
+            ((StickerGallery3d) ViewStacks.ScreenSpace.Value).SendStickerCommand.Execute(((StickerGallery3d) ViewStacks.ScreenSpace.Value).Stickers[0]);
+            Assert.Equal(1, sent);
+
+            Assert.Equal(0, back);
+            letter.GoBackCommand.Execute();
+            Assert.IsType<LetterChatOverview>(ViewStacks.Letter.Value);
+            Assert.Equal(1, back);
         });
     }
 

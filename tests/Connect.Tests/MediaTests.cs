@@ -99,6 +99,8 @@ public class MediaPlayerTests
         player.WaitForStack("ScreenSpace", s => s.Contains("element ActivationCode") && !s.Contains("ActivationCode = \"\" (hidden)"));
         player.Send("ScreenSpace ActivationCode " + code);
         player.Send("ScreenSpace SubmitButton");
+        // the tutor bot's first lesson takes the letter once its conversation is there (on a loaded machine, seconds later)
+        player.WaitForStack("Letter", s => s.Contains("Name = \"TutorBot\""));
     }
 
     /// <summary>A home folder with blank images of the given sizes, the first the newest.</summary>

@@ -1,7 +1,4 @@
 using System.Reflection;
-using Connect.Globals;
-using Connect.Letter.ViewModels;
-using Connect.StickerGallery.ViewModels;
 using Connect.TutorBot;
 using Connect.Utilities.Types;
 using UniRx;
@@ -9,7 +6,6 @@ using Xunit;
 
 namespace Connect.Tests;
 
-[Collection("ConnectLoopback")]
 public class TutorBotTests
 {
     static readonly Assembly Module = typeof(QuestTrigger).Assembly;
@@ -41,31 +37,6 @@ public class TutorBotTests
         trigger.Execute();
         trigger.Execute();
         Assert.Equal(1, met);
-    }
-
-    // The letter tells the tutor bot of a 3D sticker sent (a 2D one is no 3D sticker) and of going back from a conversation.
-    [Fact]
-    public void TheLetterTellsOfA3dStickerSentAndOfGoingBackToTheOverview()
-    {
-        ChatClient.Run(() =>
-        {
-            using var peer = new Peer(ChatClient.Server);
-            var letter = ChatTests.OpenLetterWith(peer);
-            var (sent, back) = (0, 0);
-            using var sticker = QuestTrigger.Sticker3DSent.Subscribe(_ => sent++);
-            using var goBack = QuestTrigger.GoBackFromConversation.Subscribe(_ => back++);
-            letter.SubmitSticker2dCommand.Execute();
-            ((StickerGallery2d) ViewStacks.ScreenSpace.Value).SendStickerCommand.Execute(((StickerGallery2d) ViewStacks.ScreenSpace.Value).Stickers[0]);
-            Assert.Equal(0, sent);
-            letter.SubmitSticker3dCommand.Execute();
-            ((StickerGallery3d) ViewStacks.ScreenSpace.Value).SendStickerCommand.Execute(((StickerGallery3d) ViewStacks.ScreenSpace.Value).Stickers[0]);
-            Assert.Equal(1, sent);
-
-            Assert.Equal(0, back);
-            letter.GoBackCommand.Execute();
-            Assert.IsType<LetterChatOverview>(ViewStacks.Letter.Value);
-            Assert.Equal(1, back);
-        });
     }
 
     // Progress is kept as the names of the completed quests, so no two quests of one list (mobile, or _PC) may share a name.

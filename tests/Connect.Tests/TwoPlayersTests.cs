@@ -52,6 +52,7 @@ public class TwoPlayersTests
                 Lines(player, "ScreenSpace ActivationCode " + server.ActivationCodeFor(address), "ScreenSpace SubmitButton");
             }
             foreach (var player in new[] { a, b }) player.WaitForStack("Organizer", s => s.StartsWith("[Organizer] SelfProfile"));
+            foreach (var player in new[] { a, b }) player.WaitForStack("Letter", s => s.Contains("Name = \"TutorBot\"")); // the bot's first lesson takes the letter
 
             // A finds B and adds B, then asks B to be filed as a friend; B accepts
             OpenContactsTab(a);
