@@ -156,6 +156,8 @@ namespace ConnectServer
                     reply = server.Id == "ItemSystem" ? ItemSystem(from, message) : ProfileSystem(from, message);
                 else if (server.Id == "PlaySystem")
                     reply = PlaySystem(from, message);
+                else if (server.Id == "UserActivityStatisticSystem")
+                    reply = UserActivityStatisticSystem(from, message);
                 else
                     _state.Console.WriteLine("No server actor answers {0} to {1}", message.Descriptor.FullName, server.Id);
             }

@@ -135,6 +135,7 @@ static class ChatClient
     static void Register()
     {
         Injector.Resolve<WebApiClient>().CurrentSecurityLevel.Value = SecurityLevel.None;
+        Connect.UnityBridge.Context.BuildConfiguration.GitBranch ??= "master"; // as the player's start hands it (asset bundle paths)
         BindProviders();
         if (Connect.Translation.Translator.Provider == null) Connect.TranslationImpl.JsonTranslator.Initialize();
         var key = Await(Injector.Resolve<ICryptoService>().GetAccountPublicKey());
