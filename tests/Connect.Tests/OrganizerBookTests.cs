@@ -334,6 +334,8 @@ public class OrganizerBookTests
             TestEnvironment.RunFramesUntil(() => requests.Entries.Value.Length == service.ContactRequests.Value.Length
                 && service.ContactRequests.Value.All(r => r.Requester.ConnectUserID != dan.ID && r.Requester.ConnectUserID != eve.ID));
             Assert.DoesNotContain(service.Contacts.Value, c => c.ConnectUserID == eve.ID);
+            // the overview filters by the categories the client knows when a filter is clicked
+            TestEnvironment.RunFramesUntil(() => service.Contacts.Value.Any(c => c.ConnectUserID == dan.ID && c.AssignedCategories.Value.Contains(ContactCategoryType.Friends)));
             Assert.Empty(eve.All<ReverseContactUpdate>());
 
             // dan writes: his conversation is on the messages tab, under friends but not under colleagues, and opens in the letter
