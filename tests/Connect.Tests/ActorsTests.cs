@@ -116,7 +116,7 @@ public class ActorsTests
             var framesBefore = ConnectLoopback.Frames.Count;
             PID.Server("PlaySystem").Request<IsGameAvailableResponse>(new IsGameAvailableRequest())
                 .Subscribe(x => available = x.GameIsAvailable, () => completed = true);
-            TestEnvironment.RunFramesUntil(() => completed);
+            TestEnvironment.RunFramesUntil(() => completed, 30000); // a socket an earlier test dropped reconnects first
 
             Assert.True(available);
             Assert.Contains("ConnectSession=", ConnectLoopback.WebSocketCookie);
