@@ -152,8 +152,10 @@ namespace ConnectServer
                     reply = ContactSystem(from, message);
                 else if (server.Id == "VideoSystem" && message is Connect.Shared.ProtoMessages.Videos.GetVideoInfosRequest)
                     reply = GetVideoInfos(from);
-                else if (server.Id == "ItemSystem" || server.Id == "ProfileSystem")
-                    reply = server.Id == "ItemSystem" ? ItemSystem(from, message) : ProfileSystem(from, message);
+                else if (server.Id == "ItemSystem")
+                    reply = ItemSystem(from, message);
+                else if (server.Id == "ProfileSystem")
+                    reply = ProfileSystem(from, message);
                 else if (server.Id == "PlaySystem")
                     reply = PlaySystem(from, message);
                 else if (server.Id == "UserActivityStatisticSystem")

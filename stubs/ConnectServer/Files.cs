@@ -21,14 +21,17 @@ namespace ConnectServer
             if (route == "File/UploadFile")
             {
                 var file = call.Read<FileDTOU>();
-                call.State.Files[file.FileID] = new FileDTOD { FileName = file.FileName, Content = file.Content ?? Array.Empty<byte>() };
                 call.State.Console.WriteLine("File {0} ({1}, {2} bytes) uploaded by user {3}", file.FileID, file.FileName,
-                    call.State.Files[file.FileID].Content.Length, call.Session.User.ID);
+                    Store(call, file).Content.Length, call.Session.User.ID);
                 return Array.Empty<byte>();
             }
             if (call.State.Files.TryGetValue(call.Read<Guid>(), out var stored)) return Proto(stored);
             call.Context.Response.StatusCode = StatusCodes.Status404NotFound;
             return null;
         }
+
+        /// <summary>Keeps an uploaded file (a chat image, a log file, a profile photo) under its id, replacing one before.</summary>
+        static FileDTOD Store(Call call, FileDTOU file) =>
+            call.State.Files[file.FileID] = new FileDTOD { FileName = file.FileName, Content = file.Content ?? Array.Empty<byte>() };
     }
 }

@@ -11,7 +11,7 @@ namespace ConnectServer
 {
     partial class ActorHub
     {
-        static readonly Guid ConnectFourItem = new Guid("91f91122-7141-11e7-8cf7-a6006ad3dba0");
+        static readonly Guid ConnectFourItem = ItemCatalogue.ByUnlockCode("CONNECT4").ID;
 
         /// <summary>IsGameAvailableRequest: whether the user asked about owns the Connect Four item.</summary>
         IMessage PlaySystem(User from, IMessage message)

@@ -107,10 +107,10 @@ namespace ConnectServer
                     return Array.Empty<byte>();
                 default:
                     var photo = call.Read<FileDTOU>();
-                    call.State.Files[photo.FileID] = new FileDTOD { FileName = photo.FileName, Content = photo.Content ?? Array.Empty<byte>() };
+                    var stored = Store(call, photo);
                     user.PhotoFileID = photo.FileID;
                     user.LastModified = DateTime.UtcNow;
-                    call.State.Console.WriteLine("Profile: user {0} has a new photo {1} ({2} bytes)", user.ID, photo.FileID, call.State.Files[photo.FileID].Content.Length);
+                    call.State.Console.WriteLine("Profile: user {0} has a new photo {1} ({2} bytes)", user.ID, photo.FileID, stored.Content.Length);
                     return Array.Empty<byte>();
             }
         }
