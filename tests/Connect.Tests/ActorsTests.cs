@@ -107,16 +107,24 @@ public class ActorsTests
             client.CurrentSecurityLevel.Value = SecurityLevel.None;
             Injector.Resolve<Router>();
 
+            // the login's cookie closes an open socket, which reconnects at once and maybe again 2 s later, and a frame sent
+            // while it closes is lost: the request waits until the server has seen no new connection for 3 s
+            var connections = ConnectLoopback.Connections;
+            var lastConnection = System.Diagnostics.Stopwatch.StartNew();
             var loggedIn = false;
             Injector.Resolve<SessionWebService>().Login(Guid.NewGuid()).Subscribe(x => loggedIn = x);
-            TestEnvironment.RunFramesUntil(() => loggedIn);
+            TestEnvironment.RunFramesUntil(() =>
+            {
+                if (ConnectLoopback.Connections != connections) { connections = ConnectLoopback.Connections; lastConnection.Restart(); }
+                return loggedIn && lastConnection.ElapsedMilliseconds > 3000;
+            }, 30000);
 
             bool? available = null;
             var completed = false;
             var framesBefore = ConnectLoopback.Frames.Count;
             PID.Server("PlaySystem").Request<IsGameAvailableResponse>(new IsGameAvailableRequest())
                 .Subscribe(x => available = x.GameIsAvailable, () => completed = true);
-            TestEnvironment.RunFramesUntil(() => completed, 30000); // a socket an earlier test dropped reconnects first
+            TestEnvironment.RunFramesUntil(() => completed);
 
             Assert.True(available);
             Assert.Contains("ConnectSession=", ConnectLoopback.WebSocketCookie);

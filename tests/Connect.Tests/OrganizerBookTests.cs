@@ -124,6 +124,18 @@ public class OrganizerBookTests
         return page;
     }
 
+    /// <summary>Waits until the profile schema that the client downloads after logging in is stored.</summary>
+    static void WaitForProfileSchema()
+    {
+        var schema = false;
+        TestEnvironment.RunFramesUntil(() =>
+        {
+            Injector.Resolve<IProfileService>().GetAllProfileSectionDefinition()
+                .Subscribe(sections => schema = sections.Any(section => section.ProfileLabels.Any(l => l.ProfileLabelID == "city")), _ => { });
+            return schema;
+        });
+    }
+
     static void WaitForServer(string line) => TestEnvironment.RunFramesUntil(() => ChatClient.Server.Console.Contains(line));
 
     /// <summary>The page elements that follow a label's name on my profile in edit mode: its input, then its permissions.</summary>
@@ -139,6 +151,7 @@ public class OrganizerBookTests
         ChatClient.Run(() =>
         {
             var me = ChatClient.UserID;
+            WaitForProfileSchema(); // the page reads it once, when it is built
             var profile = TurnTo<SelfProfile>(OrganizerTabType.Profile);
             TestEnvironment.RunFramesUntil(() => ShownLabels(profile).Contains("City"));
             profile.Entries.Value.OfType<ProfileElements.ProfileLabelNameDouble>().First().LongPressCommand.Execute();
@@ -249,13 +262,7 @@ public class OrganizerBookTests
             carl.Send(PID.Server("ProfileSystem"), new LabelValue { ProfileLabelId = "city", Value = town, IsVisibleFriends = true });
             WaitForServer($"ProfileSystem: user {carl.ID} set city");
 
-            var schema = false; // the profile schema the client downloaded after logging in, which the search form shows
-            TestEnvironment.RunFramesUntil(() =>
-            {
-                Injector.Resolve<IProfileService>().GetAllProfileSectionDefinition()
-                    .Subscribe(sections => schema = sections.Any(section => section.ProfileLabels.Any(l => l.ProfileLabelID == "city")), _ => { });
-                return schema;
-            });
+            WaitForProfileSchema(); // which the search form shows
             var list = TurnTo<ContactList>(OrganizerTabType.Contacts);
             list.OpenContactSearchCommand.Execute();
             var search = Page<ContactSearch>(p => p.Sections.Value?.Length > 0);
