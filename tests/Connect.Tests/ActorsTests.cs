@@ -1,4 +1,5 @@
 using System.Collections.Concurrent;
+using System.Reflection;
 using Connect.Actors;
 using Connect.Actors.Internal;
 using Connect.Common.Interfaces;
@@ -9,6 +10,7 @@ using Connect.ServerProxy.Internal;
 using Connect.Shared.ProtoMessages;
 using Connect.Shared.ProtoMessages.Games;
 using Google.Protobuf;
+using WebSocketSharp;
 using Xunit;
 
 namespace Connect.Tests;
@@ -105,19 +107,18 @@ public class ActorsTests
             };
             var client = Injector.Resolve<WebApiClient>();
             client.CurrentSecurityLevel.Value = SecurityLevel.None;
-            Injector.Resolve<Router>();
 
-            // the login's cookie closes an open socket, which reconnects at once and maybe again 2 s later, and a frame sent
-            // while it closes is lost: the request waits until the server has seen no new connection for 3 s
-            var connections = ConnectLoopback.Connections;
-            var lastConnection = System.Diagnostics.Stopwatch.StartNew();
+            // the login sets the socket's cookie, which WebSocketSharp refuses while the socket is open (007 then closes it and
+            // reconnects, racing with what is sent meanwhile): the socket an earlier test left open is dropped first
+            var router = Injector.Resolve<Router>();
+            var wrapper = typeof(Router).GetField("_socket", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(router);
+            var socket = (WebSocket) wrapper.GetType().GetField("_socket", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(wrapper);
+            ConnectLoopback.DropSocket();
+            TestEnvironment.RunFramesUntil(() => socket.ReadyState != WebSocketState.Open && socket.ReadyState != WebSocketState.Closing);
+
             var loggedIn = false;
             Injector.Resolve<SessionWebService>().Login(Guid.NewGuid()).Subscribe(x => loggedIn = x);
-            TestEnvironment.RunFramesUntil(() =>
-            {
-                if (ConnectLoopback.Connections != connections) { connections = ConnectLoopback.Connections; lastConnection.Restart(); }
-                return loggedIn && lastConnection.ElapsedMilliseconds > 3000;
-            }, 30000);
+            TestEnvironment.RunFramesUntil(() => loggedIn && socket.ReadyState == WebSocketState.Open);
 
             bool? available = null;
             var completed = false;

@@ -29,11 +29,17 @@ public class TwoPlayersTests
         player.WaitForStack("Organizer", s => s.StartsWith("[Organizer] ContactList"));
     }
 
+    /// <summary>Clicks the partner's notification, and again while the letter does not follow: a player that has just started
+    /// may miss the first click.</summary>
     static void OpenConversationWith(PlayerUnderTest player, string name)
     {
-        var notifications = player.WaitForStack("MessengerNotifications", s => s.Contains($"ChatPartnerName = \"{name}\""));
-        player.Send($"MessengerNotifications Notifications.{IndexOf(notifications, "Notifications", $"ChatPartnerName = \"{name}\"")}.OpenConversationCommand");
-        player.WaitForStack("Letter", s => s.Contains($"ChatPartner: NetworkUserInfo\n    Name = \"{name}\""));
+        TestEnvironment.WaitUntil(() =>
+        {
+            var notifications = player.WaitForStack("MessengerNotifications", s => s.Contains($"ChatPartnerName = \"{name}\""));
+            player.Send($"MessengerNotifications Notifications.{IndexOf(notifications, "Notifications", $"ChatPartnerName = \"{name}\"")}.OpenConversationCommand");
+            try { player.WaitForStack("Letter", s => s.Contains($"ChatPartner: NetworkUserInfo\n    Name = \"{name}\""), 10000); return true; }
+            catch (TimeoutException) { return false; }
+        }, 60000);
     }
 
     [Fact]

@@ -30,7 +30,6 @@ static partial class ConnectLoopback
     public static readonly List<byte[]> Frames = new();
     public static Func<byte[], byte[]> AnswerFrame = _ => null;
     public static string WebSocketCookie;
-    public static int Connections;
     public static readonly string Url;
 
     static readonly HttpListener Listener = new();
@@ -110,7 +109,6 @@ static partial class ConnectLoopback
     {
         WebSocketCookie = context.Request.Headers["Cookie"];
         var socket = accepted = (await context.AcceptWebSocketAsync(null)).WebSocket;
-        Interlocked.Increment(ref Connections);
         var buffer = new byte[65536];
         while (socket.State == System.Net.WebSockets.WebSocketState.Open)
         {
