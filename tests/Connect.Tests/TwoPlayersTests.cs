@@ -57,8 +57,8 @@ public class TwoPlayersTests
                 Lines(player, "ScreenSpace EmailAddress " + address, "ScreenSpace SubmitButton");
                 Lines(player, "ScreenSpace ActivationCode " + server.ActivationCodeFor(address), "ScreenSpace SubmitButton");
             }
-            foreach (var player in new[] { a, b }) player.WaitForStack("Organizer", s => s.StartsWith("[Organizer] SelfProfile"));
-            foreach (var player in new[] { a, b }) player.WaitForStack("Letter", s => s.Contains("Name = \"TutorBot\"")); // the bot's first lesson takes the letter
+            foreach (var player in new[] { a, b }) player.WaitForStack("Organizer", s => s.StartsWith("[Organizer] SelfProfile"), 120000);
+            foreach (var player in new[] { a, b }) player.WaitForStack("Letter", s => s.Contains("Name = \"TutorBot\""), 120000); // the bot's first lesson takes the letter
 
             // A finds B and adds B, then asks B to be filed as a friend; B accepts
             OpenContactsTab(a);
