@@ -41,6 +41,7 @@ public class StartTests
             player.Send("ScreenSpace EmailAddress anna@example.org");
             player.Send("ScreenSpace SubmitButton");
             var code = server.ActivationCodeFor("anna@example.org");
+            player.WaitForStack("ScreenSpace", s => s.Contains("element ActivationCode") && !s.Contains("ActivationCode = \"\" (hidden)"));
 
             player.Send("ScreenSpace ActivationCode " + (code == "000000" ? "111111" : "000000"));
             player.Send("ScreenSpace SubmitButton");

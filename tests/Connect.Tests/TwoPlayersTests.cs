@@ -55,6 +55,7 @@ public class TwoPlayersTests
             {
                 player.WaitForStack("ScreenSpace", s => s.Contains("AccountCreationByEmail"), 120000);
                 Lines(player, "ScreenSpace EmailAddress " + address, "ScreenSpace SubmitButton");
+                player.WaitForStack("ScreenSpace", s => s.Contains("element ActivationCode") && !s.Contains("ActivationCode = \"\" (hidden)")); // the code's field shows once the mail is sent
                 Lines(player, "ScreenSpace ActivationCode " + server.ActivationCodeFor(address), "ScreenSpace SubmitButton");
             }
             foreach (var player in new[] { a, b }) player.WaitForStack("Organizer", s => s.StartsWith("[Organizer] SelfProfile"), 120000);
