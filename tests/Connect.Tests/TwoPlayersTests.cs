@@ -51,15 +51,9 @@ public class TwoPlayersTests
         var b = new PlayerUnderTest(dataB, server.Port);
         try
         {
-            foreach (var (player, address) in new[] { (a, "a@example.org"), (b, "b@example.org") })
-            {
-                player.WaitForStack("ScreenSpace", s => s.Contains("AccountCreationByEmail"), 120000);
-                Lines(player, "ScreenSpace EmailAddress " + address, "ScreenSpace SubmitButton");
-                player.WaitForStack("ScreenSpace", s => s.Contains("element ActivationCode") && !s.Contains("ActivationCode = \"\" (hidden)")); // the code's field shows once the mail is sent
-                Lines(player, "ScreenSpace ActivationCode " + server.ActivationCodeFor(address), "ScreenSpace SubmitButton");
-            }
-            foreach (var player in new[] { a, b }) player.WaitForStack("Organizer", s => s.StartsWith("[Organizer] SelfProfile"), 120000);
-            foreach (var player in new[] { a, b }) player.WaitForStack("Letter", s => s.Contains("Name = \"TutorBot\""), 120000); // the bot's first lesson takes the letter
+            foreach (var player in new[] { a, b }) player.WaitForStack("ScreenSpace", s => s.Contains("AccountCreationByEmail"), 120000);
+            foreach (var (player, address) in new[] { (a, "a@example.org"), (b, "b@example.org") }) MediaPlayerTests.LogIn(player, server, address);
+            foreach (var player in new[] { a, b }) player.WaitForStack("Organizer", s => s.StartsWith("[Organizer] SelfProfile"));
 
             // A finds B and adds B, then asks B to be filed as a friend; B accepts
             OpenContactsTab(a);
