@@ -10,6 +10,7 @@ using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.StaticFiles;
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.FileProviders;
 using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
@@ -41,9 +42,10 @@ namespace ConnectServer
             var builder = WebApplication.CreateBuilder(new WebApplicationOptions { ContentRootPath = AppContext.BaseDirectory });
             builder.Logging.ClearProviders();
             builder.WebHost.UseUrls(url);
+            var state = new ServerState(console);
+            builder.Services.AddSingleton(state); // for the tests
             var app = builder.Build();
 
-            var state = new ServerState(console);
             var hub = new ActorHub(state);
             app.UseWebSockets();
             app.Use((HttpContext context, Func<Task> next) => context.WebSockets.IsWebSocketRequest && context.Request.Path == "/"
@@ -97,6 +99,7 @@ namespace ConnectServer
         public readonly TextWriter Console;
         public readonly List<User> Users = new List<User>();
         public readonly Dictionary<Guid, Session> Sessions = new Dictionary<Guid, Session>();
+        public TimeSpan ActivationCodeLifetime = TimeSpan.FromMinutes(10);
         readonly Dictionary<string, Session> _cookies = new Dictionary<string, Session>();
 
         public ServerState(TextWriter console)

@@ -21,7 +21,6 @@ namespace ConnectServer
     /// state. Business errors are 200 with an error payload (the client hangs on other errors, retries on 404).</summary>
     static partial class WebServices
     {
-        static readonly TimeSpan ActivationCodeLifetime = TimeSpan.FromMinutes(10);
         static readonly Guid TutorBotID = new Guid("d6055417-0267-487f-a864-da3d6ead5d25");
         const int ActivationSucceeded = 0, WrongActivationCode = 1, ExpiredActivationCode = 2;
 
@@ -165,7 +164,7 @@ namespace ConnectServer
                 ID = Guid.NewGuid(),
                 User = user,
                 ActivationCode = RandomNumberGenerator.GetInt32(1000000).ToString("D6"),
-                ActivationCodeValidUntil = DateTime.UtcNow + ActivationCodeLifetime,
+                ActivationCodeValidUntil = DateTime.UtcNow + call.State.ActivationCodeLifetime,
                 PendingPublicKey = info.PublicKey,
             };
             call.State.Sessions[session.ID] = session;

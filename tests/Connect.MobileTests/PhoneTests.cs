@@ -33,10 +33,18 @@ public class PhoneTests
         using var screen = NewAccountCreation();
         var loggedIn = false;
         Injector.Resolve<IAccountService>().IsLoginComplete.Subscribe(complete => loggedIn = complete);
+        Mobile.Server.ActivationCodeLifetime = TimeSpan.FromMinutes(-1); // the first code has expired when it arrives
         screen.SubmitButton.ClickCommand.Execute();
         TestEnvironment.RunFramesUntil(() => Mobile.Server.Console.Contains("Activation code for +4917012345678"), 30000);
         var code = Mobile.Server.ActivationCodeFor("+4917012345678");
+        Mobile.Server.ActivationCodeLifetime = TimeSpan.FromMinutes(10);
         TestEnvironment.RunFramesUntil(() => screen.ActivationCode.IsVisible.Value);
+
+        AndroidDevice.Phone.ReceiveSms("connect", "Your Connect code: " + code);
+        TestEnvironment.RunFramesUntil(() => screen.StatusMessage.Value.StartsWith("The activation code has expired.") && screen.SubmitButton.IsEnabled.Value);
+        screen.SubmitButton.ClickCommand.Execute(); // "Request a new activation code"
+        TestEnvironment.RunFramesUntil(() => Mobile.Server.Console.Split("Activation code for +4917012345678").Length == 3, 30000);
+        code = Mobile.Server.ActivationCodeFor("+4917012345678");
 
         AndroidDevice.Phone.ReceiveSms("connect", "Your Connect code: " + (code == "000000" ? "111111" : "000000"));
         TestEnvironment.RunFramesUntil(() => screen.StatusMessage.Value == "The activation code is not valid.");

@@ -1,3 +1,4 @@
+using System.Reflection;
 using Connect.Audio;
 using Connect.Configuration;
 using Connect.DependencyInjection;
@@ -164,5 +165,22 @@ public class FoundationTests
         fileLogger.PauseLoggingAndExecute(() => text = File.ReadAllText(fileLogger.LogFilePath));
         Assert.Contains("[Warning] shown 42", text);
         Assert.DoesNotContain("hidden", text);
+
+        // two more starts within one minute write to one file: the first one's lines stay whole before the second one's
+        string[] lines = null;
+        fileLogger.PauseLoggingAndExecute(() =>
+        {
+            TestEnvironment.WaitUntil(() => DateTime.Now.Second < 59);
+            FileLogger Run(string line)
+            {
+                var run = (FileLogger)Activator.CreateInstance(typeof(FileLogger), true);
+                run.Log(LogLevel.Information, line);
+                ((StreamWriter)typeof(FileLogger).GetField("logWriter", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(run)).Close();
+                return run;
+            }
+            Run("the first run's line, longer than the second's");
+            lines = File.ReadAllLines(Run("the second run").LogFilePath);
+        });
+        Assert.Equal(new[] { "[Information] the first run's line, longer than the second's", "[Information] the second run" }, lines[^2..]);
     }
 }

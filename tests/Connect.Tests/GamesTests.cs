@@ -178,14 +178,20 @@ public class GamesTests
             TestEnvironment.RunFramesUntil(() => bubble.ActiveViewModel.Value is MessageContentPlayRequest.Result && bubble.MainText.Value.StartsWith("You won"));
             Assert.Equal("Result 1:0 happy face RestartCommand", Describe(bubble.ActiveViewModel.Value));
 
-            // the board is torn down on both sides; restart begins a new game, stopping it gives focus back to messaging
+            // the board is torn down on both sides; restart from the board before it clears begins a new game whose board
+            // stays after the three seconds, stopping it gives focus back to messaging
             var teardowns = 0;
             model.OnTeardownBoard.Subscribe(_ => teardowns++);
             model.TeardownBoardCommand.Execute();
             Assert.Equal(1, teardowns);
             peer.WaitFor<TeardownBoard>();
-            ((MessageContentPlayRequest.Result) bubble.ActiveViewModel.Value).RestartCommand.Execute();
+            Assert.Same(model, games.Value);
+            var restarted = DateTime.UtcNow;
+            model.RestartGameCommand.Execute();
             TestEnvironment.RunFramesUntil(() => peer.All<GameStarted>().Count == 2 && games.Value != model && bubble.ActiveViewModel.Value is MessageContentPlayRequest.Playing);
+            TestEnvironment.RunFramesUntil(() => DateTime.UtcNow > restarted.AddSeconds(4));
+            Assert.IsType<ConnectFourModel>(games.Value);
+            Assert.Equal(FocusObject.GamesDisplay, focus.CurrentFocusObject.Value);
             ((MessageContentPlayRequest.Playing) bubble.ActiveViewModel.Value).StopCommand.Execute();
             peer.WaitFor<PlayRequestCanceled>();
             TestEnvironment.RunFramesUntil(() => games.Value == null && focus.CurrentFocusObject.Value == FocusObject.MessagingDisplay && dice.Value != null, 15000);

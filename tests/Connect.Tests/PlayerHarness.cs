@@ -1,6 +1,7 @@
 using System.Diagnostics;
 using System.Text;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
 namespace Connect.Tests;
@@ -26,6 +27,12 @@ sealed class ServerUnderTest : IDisposable
         string code = null;
         TestEnvironment.WaitUntil(() => (code = Console.Split('\n').LastOrDefault(l => l.StartsWith("Activation code for " + address + ":"))) != null);
         return code.Split(':')[1].Trim().Split(' ')[0];
+    }
+
+    /// <summary>How long the activation codes handed out from now on stay valid (a negative time: expired ones).</summary>
+    public TimeSpan ActivationCodeLifetime
+    {
+        set { var state = app.Services.GetRequiredService<ConnectServer.ServerState>(); lock (state) state.ActivationCodeLifetime = value; }
     }
 
     /// <summary>Whether the user's socket is connected, by what the server printed.</summary>

@@ -38,10 +38,19 @@ public class StartTests
         using (var player = new PlayerUnderTest(dataDir, server.Port, "LogLevel: Debug\n"))
         {
             player.WaitForStack("ScreenSpace", s => s.Contains("AccountCreationByEmail"));
+            server.ActivationCodeLifetime = TimeSpan.FromMinutes(-1); // the first code has expired when it arrives
             player.Send("ScreenSpace EmailAddress anna@example.org");
             player.Send("ScreenSpace SubmitButton");
             var code = server.ActivationCodeFor("anna@example.org");
+            server.ActivationCodeLifetime = TimeSpan.FromMinutes(10);
             player.WaitForStack("ScreenSpace", s => s.Contains("element ActivationCode") && !s.Contains("ActivationCode = \"\" (hidden)"));
+
+            player.Send("ScreenSpace ActivationCode " + code);
+            player.Send("ScreenSpace SubmitButton");
+            player.WaitForStack("ScreenSpace", s => s.Contains("StatusMessage = \"The activation code has expired.") && s.Contains("\"Send a new activation code (-"));
+            player.Send("ScreenSpace SubmitButton");
+            TestEnvironment.WaitUntil(() => server.Console.Split("Activation code for anna@example.org").Length == 3);
+            code = server.ActivationCodeFor("anna@example.org");
 
             player.Send("ScreenSpace ActivationCode " + (code == "000000" ? "111111" : "000000"));
             player.Send("ScreenSpace SubmitButton");

@@ -14,7 +14,7 @@ namespace Connect.LoggingImpl.Loggers
 		{
 			LogFilePath = Storage.PersistentFilePath($"Logs/{DateTime.Now:yy-MM-dd-HH-mm}.log");
 			
-		logWriter = new StreamWriter(File.Open(LogFilePath, FileMode.OpenOrCreate));
+		logWriter = new StreamWriter(File.Open(LogFilePath, FileMode.Append));
 		}
 		
 		StreamWriter logWriter;

@@ -143,7 +143,7 @@ namespace Connect.Account.ViewModels
 				{
 					x.Case(Phase.SubmitAccountDetails).Return(this.SubmitAccountDetails(model, activationCodeExpirationDate));
 					x.Case(Phase.SubmitActivationCode).Return(this.SubmitActivationCode(model));
-					x.Case(Phase.RequestNewActivationCode).Return(this.RequestNewActivationCode());
+					x.Case(Phase.RequestNewActivationCode).Return(this.RequestNewActivationCode(model, activationCodeExpirationDate));
 				})
 				.Subscribe(action => action.Subscribe(_ => currentlyExecutingSubmitAction.Value = false));
 
@@ -261,9 +261,9 @@ namespace Connect.Account.ViewModels
                     .SelectUnit();
             }
 
-            private IObservable<Unit> RequestNewActivationCode()
+            private IObservable<Unit> RequestNewActivationCode(AccountCreation vm, ReactiveProperty<DateTime> activationCodeExpirationDate)
             {
-                return Observable.ReturnUnit();
+                return SubmitAccountDetails(vm, activationCodeExpirationDate);
             }
 
             private enum Phase

@@ -136,7 +136,7 @@ namespace Connect.Account.ViewModels
 
 						x.Case(Phase.SubmitActivationCode).Return(SubmitActivationCode(model));
 
-						x.Case(Phase.RequestNewActivationCode).Return(RequestNewActivationCode());
+						x.Case(Phase.RequestNewActivationCode).Return(RequestNewActivationCode(model, activationCodeExpirationDate));
 					})
 					.Subscribe(x => x.Subscribe(_ => currentlyExecutingSubmitAction.Value = false));
 
@@ -207,9 +207,9 @@ namespace Connect.Account.ViewModels
 					.SelectUnit();
 			}
 
-			private IObservable<Unit> RequestNewActivationCode()
+			private IObservable<Unit> RequestNewActivationCode(AccountCreationByEmail vm, ReactiveProperty<DateTime> activationCodeExpirationDate)
 			{
-				return Observable.ReturnUnit();
+				return SubmitAccountDetails(vm, activationCodeExpirationDate);
 			}
 		}
 	}

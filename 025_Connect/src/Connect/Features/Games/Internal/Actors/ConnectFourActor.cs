@@ -34,6 +34,7 @@ namespace Connect.Games.Internal.Actors
         private void Process(GameStarted m)
         {
             _opponent = m.Opponent;
+            _clearBoard?.Dispose();
             _game = new ConnectFourGameLogic(m.ItsMyTurn);
 
             _canRestart.Value = false;
@@ -45,7 +46,7 @@ namespace Connect.Games.Internal.Actors
 
         private void Process(GameStopped m)
         {
-            Connect.Utilities.Timer.Seconds(3, () =>
+            _clearBoard = Connect.Utilities.Timer.Seconds(3, () =>
             {
                 this.FocusObjectProvider.RequestFocus(FocusObject.MessagingDisplay);
                 this.GamesViewStack.Clear();
@@ -156,6 +157,7 @@ namespace Connect.Games.Internal.Actors
         private ConnectFourGameLogic _game;
         private PID _opponent;
         private PID _self;
+        private IDisposable _clearBoard;
 
         public ConnectFourActor()
         {
