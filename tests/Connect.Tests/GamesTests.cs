@@ -175,6 +175,7 @@ public class GamesTests
             Assert.Equal(Chip.None, model.Board.Get(1, 0));
             Assert.True(Assert.Single(wins).LocalPlayerWon);
             Assert.Equal(me, peer.WaitFor<PlayRequestFinished>().WinnerUserId.ToGuid());
+            peer.Send(started.Opponent, new GameStopped(), theirGame); // the partner's client stops the game on both sides too
             TestEnvironment.RunFramesUntil(() => bubble.ActiveViewModel.Value is MessageContentPlayRequest.Result && bubble.MainText.Value.StartsWith("You won"));
             Assert.Equal("Result 1:0 happy face RestartCommand", Describe(bubble.ActiveViewModel.Value));
 

@@ -46,6 +46,7 @@ namespace Connect.Games.Internal.Actors
 
         private void Process(GameStopped m)
         {
+            _clearBoard?.Dispose();
             _clearBoard = Connect.Utilities.Timer.Seconds(3, () =>
             {
                 this.FocusObjectProvider.RequestFocus(FocusObject.MessagingDisplay);
