@@ -189,5 +189,6 @@ namespace UnityEngine
         public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object { return new AssetBundleRequest().CompleteNextFrame(); }
         public AssetBundleRequest LoadAllAssetsAsync<T>() where T : Object { return new AssetBundleRequest().CompleteNextFrame(); }
         public AssetBundleRequest LoadAllAssetsAsync() { return new AssetBundleRequest().CompleteNextFrame(); }
+        public void Unload(bool unloadAllLoadedObjects) { }
     }
 }

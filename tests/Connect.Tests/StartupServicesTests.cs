@@ -56,6 +56,29 @@ public class StartupServicesTests
     }
 
     [Fact]
+    public void ABundleWhoseManifestTheServerLacksFailsWithTheServersAnswer()
+    {
+        using var server = new ServerUnderTest();
+        Context.BuildConfiguration.GitBranch ??= "master";
+        var port = Singleton<GlobalConfiguration>.Instance.ConnectServer.Port;
+        var previousPort = port.Get();
+        port.Set(server.Port.ToString());
+        try
+        {
+            var downloader = Injector.Resolve(typeof(IAssetLoaderService).Assembly.GetType("Connect.AssetLoader.Internal.AssetBundleDownloader", true));
+            var download = (IObservable<Connect.Networking.FileDownload.Progress>) downloader.GetType().GetMethod("DownloadAssetBundles").Invoke(downloader, new object[] { new[] { "nosuch" } });
+            Exception error = null;
+            download.Subscribe(_ => { }, e => error = e);
+            TestEnvironment.RunFramesUntil(() => error != null, 30000);
+            Assert.IsType<WWWErrorException>(error);
+        }
+        finally
+        {
+            port.Set(previousPort);
+        }
+    }
+
+    [Fact]
     public void LocalKeysAreCreatedOnceAndKeptInTheDatabase()
     {
         TestEnvironment.StartBackgroundWorker();

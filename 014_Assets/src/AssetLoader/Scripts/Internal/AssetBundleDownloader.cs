@@ -71,7 +71,7 @@ namespace Connect.AssetLoader.Internal
         string cloudManifest = Manifest(Cloud(relativePath));
 
         return ObservableWWW.GetAndGetBytes(cloudManifest)
-            .CatchIgnore((Exception error) => Log.Error("Unable to access {manifestURL}", cloudManifest))
+            .DoOnError(error => Log.Error("Unable to access {manifestURL}", cloudManifest))
             .Do(bytes => File.WriteAllBytes(localManifest, bytes));
       }
     }

@@ -41,6 +41,7 @@ namespace Connect.AssetLoader.Internal
 		public void Dispose()
 		{
 			Unlock();
+			foreach (var dependency in Dependencies) dependency.Dispose();
 		}
 
 		public IObservable<T> LoadSingle<T>(string path = null) where T : UnityEngine.Object
@@ -73,6 +74,13 @@ namespace Connect.AssetLoader.Internal
 		{
 			Assert.That(_lockCount > 0);
 			_lockCount--;
+			if (_lockCount > 0) return;
+			_unloadTimer?.Dispose();
+			_unloadTimer = Observable.Timer(TimeSpan.FromMinutes(1)).Where(_ => _lockCount == 0).Subscribe(_ =>
+			{
+				_assetBundle.Value?.Unload(DestroyAssetsOnDispose);
+				_assetBundle.Value = null;
+			});
 		}
 
 		void LoadIntoMemory()
@@ -95,6 +103,7 @@ namespace Connect.AssetLoader.Internal
 			}
 			catch
 			{
+				_currentlyLoading = false;
 				Observable.NextFrame().Subscribe(LoadIntoMemory);
 			}
 		}

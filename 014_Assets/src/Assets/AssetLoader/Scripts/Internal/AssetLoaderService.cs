@@ -69,7 +69,7 @@ namespace Connect.AssetLoader.Internal
 		{
 			return LoadAssetBundle(assetBundleRelativePath, false, false).Then(ab =>
 			{
-				return ab.LoadSingle<T>(assetPath).Do(a => ab.Dispose());
+				return ab.LoadSingle<T>(assetPath).Do(a => ab.Dispose()).DoOnError(_ => ab.Dispose());
 			});
 		}
 	}
