@@ -93,6 +93,12 @@ public class ContactsTests
             Contacts.RemoveContact(contact.ClientContactID);
             peer.WaitFor<ReverseContactUpdate>(r => !r.ContactUpdate.InCategoryPublic);
             TestEnvironment.RunFramesUntil(() => Contacts.Contacts.Value.All(c => c.ConnectUserID != peer.ID));
+
+            // a later change of the list leaves the removed contact out
+            using var other = new Peer(ChatClient.Server);
+            Contacts.AddContact(NetworkUser.FromConnectUserID(other.ID), ContactCategoryType.Public);
+            WaitForContact(other.ID);
+            Assert.DoesNotContain(Contacts.Contacts.Value, c => c.ConnectUserID == peer.ID);
         });
     }
 

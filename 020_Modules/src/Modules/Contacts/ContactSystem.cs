@@ -89,6 +89,7 @@ namespace Connect.Contacts.Internal
 			})
 			.Subscribe(networkUserID =>
 			{
+				_unorderedContacts.Value = _unorderedContacts.Value.Where(ci => ci.ClientContactID != clientContactID).ToArray();
 				Contacts.Value = Contacts.Value.Where(ci => ci.ClientContactID != clientContactID).ToArray();
 
 				if (networkUserID != null)
@@ -285,7 +286,10 @@ namespace Connect.Contacts.Internal
 					}
 
 					if (removeAllOther)
+					{
 						db.RemoveRange(allReverseContactsSet);
+						allReverseContacts.RemoveAll(allReverseContactsSet.Contains);
+					}
 
 					return allReverseContacts;
 				})
