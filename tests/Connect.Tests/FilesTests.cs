@@ -74,6 +74,33 @@ public class FilesTests
     }
 
     [Fact]
+    public void FilesAddedWhileAnUploadRunsAreUploadedOnceEach()
+    {
+        var uploads = new List<Guid>();
+        ConnectLoopback.Routes["api/File/UploadFile"] = body =>
+        {
+            lock (uploads) uploads.Add(Serializer.Deserialize<FileDTOU>(ConnectLoopback.Payload(body)).FileID);
+            return (200, new byte[0], null);
+        };
+        var fileService = LoggedInFileService();
+        var photo = Path.Combine(TestEnvironment.DataPath, "queued.png");
+        File.WriteAllBytes(photo, new byte[] { 5, 6 });
+
+        var ids = new[] { fileService.AddFileToUpload(photo.ToURL()), fileService.AddFileToUpload(photo.ToURL()) };
+
+        TestEnvironment.RunFramesUntil(() => { lock (uploads) return ids.All(uploads.Contains); });
+        bool? queued = true;
+        while (queued == true)
+        {
+            queued = null;
+            Database.Read(db => db.FilesToUpload.Any(x => ids.Contains(x.ID))).Subscribe(x => queued = x);
+            TestEnvironment.RunFramesUntil(() => queued != null);
+        }
+        for (var frame = 0; frame < 20; frame++) UnityEngine.FrameLoop.RunFrame();
+        lock (uploads) Assert.All(ids, id => Assert.Single(uploads, id));
+    }
+
+    [Fact]
     public void DownloadFilesWritesEveryFileReportsProgressAndQueuesTheNext()
     {
         var first = Enumerable.Range(0, 300000).Select(i => (byte) i).ToArray();

@@ -86,15 +86,24 @@ namespace Connect.Files.Internal
 
 		#region Upload
 
+		bool _uploading;
+
 		private void UploadNextFile ()
 		{
-			if (!NetworkStatus.IsServerReachable.Value)
+			if (!NetworkStatus.IsServerReachable.Value || _uploading)
 				return;
 
+			_uploading = true;
 			Database.Read<FileToUpload>(db => db.FilesToUpload.FirstOrDefault())
+				.Do(entity => _uploading = entity != null)
 				.WhereNotNull()
 				.Then(UploadSingleFile)
-				.Subscribe(_ => UploadNextFile());
+				.DoOnError(_ => _uploading = false)
+				.Subscribe(_ =>
+				{
+					_uploading = false;
+					UploadNextFile();
+				});
 		}
 
 		private IObservable<Unit> UploadSingleFile (FileToUpload entity)
