@@ -7,6 +7,7 @@ using Connect.MessengerNetwork.Connect.MessageContents;
 using Connect.MessengerNetwork.Types.MessageContents;
 using Connect.GUISupport;
 using Connect.Organizer;
+using Connect.Persistence.Types;
 using Connect.Organizer.ViewModels;
 using Connect.Shared.ProtoMessages;
 using Connect.Shared.ProtoMessages.Chat;
@@ -83,6 +84,13 @@ public class ChatTests
             var mine = letter.Messages.TakeLast(2).ToList();
             TestEnvironment.RunFramesUntil(() => mine.All(m => m.TimeReachedServer.Value != null));
             Assert.Null(letter.LastMessageReceivedByThem.Value);
+            // nothing has told this client that they received a message yet
+            var read = false;
+            Guid? receivedByThem = null;
+            Database.Read(db => db.Conversations.Single(c => c.ChatPartnerID == peer.ID).LastMessageIDReceivedByChatPartner)
+                .Subscribe(x => { receivedByThem = x; read = true; });
+            TestEnvironment.RunFramesUntil(() => read);
+            Assert.Null(receivedByThem);
 
             sent.ForEach(m => Tell(peer, m, ChatMessageEventType.ReachedReceiver));
             TestEnvironment.RunFramesUntil(() => letter.LastMessageReceivedByThem.Value == mine[1]);

@@ -132,7 +132,7 @@ namespace Connect.MessengerNetwork.Connect.Internal
                     EventType = ChatMessageEventType.ReachedReceiver,
                     Time = result.NewMessage.TimeReachedReceiver
                 };
-                sender.Tell(updateMessage);
+                if (result.NewMessage.SenderID != UserService.LocalUserID) sender.Tell(updateMessage);
 
                 if(result.NewConversation != null) OnConversationAdded.OnNext(result.NewConversation);
                 OnMessageAdded.OnNext(result.NewMessage);

@@ -63,7 +63,7 @@ namespace Connect.MessengerNetwork.SMS.Types
 
 
                 return new SMSMessage(
-                    nativeMessage.DateSent,
+                    nativeMessage.Date,
                     nativeMessage.Outgoing ? AndroidUserRepository.LocalUser : conversation.ChatPartner,
                     new MessageContentText(nativeMessage.Body),
                     new ReactiveProperty<DateTime?>(lastActivityTime),

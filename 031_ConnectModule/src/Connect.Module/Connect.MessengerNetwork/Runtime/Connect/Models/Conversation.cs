@@ -181,9 +181,9 @@ namespace Connect.MessengerNetwork.Connect.Models
 				return Command.Create<URL>(url =>
 				                           {
 					                           TextureUtils.GetRescaledImageURL(url, 1024)
-					                              .Select(rescaledUrl =>
+					                              .SelectMany(rescaledUrl => ObservableWWW.GetWWW(rescaledUrl.Url).Select(www =>
 					                                      {
-						                                      var image = new WWW(rescaledUrl.Url).texture;
+						                                      var image = www.texture;
 						                                      var messageContent = new ChatMessagePayloadImage
 						                                                           {
 							                                                           FileId = FileService.AddFileToUpload(rescaledUrl).ToUUID(),
@@ -194,7 +194,7 @@ namespace Connect.MessengerNetwork.Connect.Models
 						                                                           };
 						                                      UnityEngine.Object.Destroy(image);
 						                                      return messageContent;
-					                                      })
+					                                      }))
 					                              .Subscribe(messageContent => ChatSystem.AddAndSend(theirUserID, messageContent));
 				                           }
 				);
