@@ -211,6 +211,10 @@ public class OrganizerBookTests
         {
             var album = TurnTo<ItemsList>(OrganizerTabType.Album);
             Assert.False(album.UnlockItemCommand.CanExecute.Value);
+            // the Blog tab has no page: a click leaves the book on the album
+            Organizer.OrganizerTabs.Single(t => t.Type == OrganizerTabType.Blog).ClickCommand.Execute();
+            for (var frame = 0; frame < 5; frame++) UnityEngine.FrameLoop.RunFrame();
+            Assert.Same(album, Organizer.Value);
             // the catalogue, as every login restores it (the answers to this client's first login may be lost when the
             // harness replaces its socket)
             Injector.ResolveAll<Connect.Common.Interfaces.IInitializePostLogin>().Single(i => i.GetType().Name == "ItemSystem").Initialize();

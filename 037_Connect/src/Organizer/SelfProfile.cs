@@ -240,6 +240,7 @@ namespace Connect.Organizer.ViewModels.Profiles
                 return isInEditMode.CombineLatest(profileSections, somethingChangedTrigger, (inEditMode, sections, _) => new {inEditMode, sections})
                     .Select((t, s) =>
                     {
+                        isLastEntryDivider = false;
                         var list = new List<object>
                         {
                             new ProfileElements.ProfilePicture(photoTexture, selectNewPhotoCommand)
@@ -350,6 +351,7 @@ namespace Connect.Organizer.ViewModels.Profiles
                 var originalPermissionValues = new Dictionary<ProfileLabel, Dictionary<ContactCategoryType, ProfileLabelPermissionType>>();
                 var newPermissionValues = new Dictionary<ProfileLabel, Dictionary<ContactCategoryType, ProfileLabelPermissionType>>();
                 var isDirty = isSomethingChange;
+                var subscriptions = new CompositeDisposable();
 
                 allSections.Split().SelectMany(section => section.AllProfileLabels)
                     .Subscribe(label =>
@@ -361,12 +363,12 @@ namespace Connect.Organizer.ViewModels.Profiles
                         {
                             newInternalLabelValues[label] = newValue;
                             isDirty.Value = true;
-                        });
+                        }).AddTo(subscriptions);
 
                         label.LabelValue.Skip(1).Subscribe(newValue =>
                         {
                             newDisplayValues[label] = newValue;
-                        });
+                        }).AddTo(subscriptions);
                         
                         
                         var categoryLabelPermissions = new Dictionary<ContactCategoryType, ProfileLabelPermissionType>();
@@ -377,20 +379,21 @@ namespace Connect.Organizer.ViewModels.Profiles
                             {
                                 newPermissionValues[label][key] = newPermission;
                                 isDirty.Value = true;
-                            });
+                            }).AddTo(subscriptions);
                         });
                         originalPermissionValues[label] = categoryLabelPermissions;
                         newPermissionValues[label] = categoryLabelPermissions.ToDictionary(item => item.Key, item => item.Value);
-                    });
+                    }).AddTo(subscriptions);
 
                 name.Skip(1).Subscribe(_ =>
                 {
                     isDirty.Value = true;
                     QuestTrigger.SelfProfileNickNameEditModeActivated.Execute();
-                });
+                }).AddTo(subscriptions);
 
                 isInEditMode.WhereFalse().Subscribe(_ =>
                 {
+                    subscriptions.Dispose();
                     newInternalLabelValues.Clear();
                     newPermissionValues.Clear();
                     newDisplayValues.Clear();
@@ -403,7 +406,7 @@ namespace Connect.Organizer.ViewModels.Profiles
                     name.Value = originalName;
                     
                     isDirty.Value = false;
-                });
+                }).AddTo(subscriptions);
 
                 return Command.Create(isDirty, () =>
                 {

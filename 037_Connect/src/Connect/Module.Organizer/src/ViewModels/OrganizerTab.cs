@@ -90,7 +90,7 @@ namespace Connect.Organizer.ViewModels
             ////wer kann geklickt werden
             private ReactiveCommand GetClickCommand(OrganizerTabType type)
             {
-                ReactiveCommand cmd = Command.Create();
+                ReactiveCommand cmd = type == OrganizerTabType.Blog ? Command.CreateDisabled() : Command.Create();
                 cmd.ThrottleFirst(TimeSpan.FromSeconds(1)).Subscribe(_ => OrganizerViewStack.TurnToPageCommand.Execute((IHasPageIndex)GetPageModel())); // ohne throttle können 2 ClickAnimations existieren
                 return cmd;
 

@@ -117,7 +117,8 @@ namespace Connect.Organizer.ViewModels.Items
                             return new ReactiveProperty<string>(Translator.tr("R.RedeemNamedItem", name));
 		                })
 		            .Select(s => s.Value)
-		            .ToReactiveProperty();
+		            .ToReactiveProperty()
+		            .AddTo(disposer);
 
                 return disposer;
 		    }

@@ -76,9 +76,9 @@ namespace Connect.Organizer.ViewModels.Profiles
                             break;
                         }
 
-                        if (label.Value == entries[i])
+                        if (label.Value == entries[i + 1])
                         {
-                            selection = i;
+                            selection = i + 1;
                             break;
                         }
                     }
