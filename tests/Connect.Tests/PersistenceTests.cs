@@ -140,6 +140,20 @@ namespace Connect.Tests
         }
 
         [Fact]
+        public void TheConditionMigrationKeepsFinishedPlaysDone()
+        {
+            var migrations = (string[]) typeof(Play).Assembly.GetType("Connect.Persistence.Internal.DatabaseMigrations", true).GetField("Migrations").GetValue(null);
+            using (var connection = new SqliteConnection("Data Source=:memory:"))
+            {
+                connection.Open();
+                Scalar(connection, "create table Play (PlayID TEXT, Condition TEXT); insert into Play values ('won', 'Finished'), ('left', 'Cancelled');");
+                Scalar(connection, migrations[7]);
+                Assert.Equal(PlayCondition.Done, Enum.Parse<PlayCondition>((string) Scalar(connection, "select Condition from Play where PlayID = 'won'")));
+                Assert.Equal("Canceled", Scalar(connection, "select Condition from Play where PlayID = 'left'"));
+            }
+        }
+
+        [Fact]
         public void LoadLevelLoadTypesOrderFromNoneToLoadAtBoot()
         {
             Assert.Equal(LoadLevelLoadType.DontLoad, LoadLevelLoadType.noDownload);

@@ -23,6 +23,7 @@ namespace Connect.Persistence.Internal
 					catch (Exception e)
 					{
 						observer.OnError(e);
+						return;
 					}
 					observer.OnNext(result);
 					observer.OnCompleted();

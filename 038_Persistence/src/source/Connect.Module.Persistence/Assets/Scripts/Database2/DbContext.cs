@@ -76,7 +76,8 @@ namespace Connect.Persistence.Types {
             }
 
             public void Remove<TID>(TID id) {
-                _session.Delete(Find(id));
+                var entity = Find(id);
+                if (entity != null) _session.Delete(entity);
             }
         }
     }

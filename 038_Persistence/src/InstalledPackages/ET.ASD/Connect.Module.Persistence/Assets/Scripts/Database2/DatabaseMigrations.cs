@@ -76,7 +76,7 @@ namespace Connect.Persistence.Internal {
             // Fix condition mistake
             @"
                 update Play set Condition='Canceled' where Condition='Cancelled';
-                update Play set Condition='Canceled' where Condition='Finished';",
+                update Play set Condition='Done' where Condition='Finished';",
             // Add useful indices
             @"
                 create index idx_ConversationID on ChatMessage (ConversationID);
