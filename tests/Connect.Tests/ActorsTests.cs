@@ -135,12 +135,25 @@ public class ActorsTests
             Assert.IsType<IsGameAvailableRequest>(Any.Unpack(sent.Message));
 
             // the temporary request actor is gone once it has its answer
-            Assert.Throws<KeyNotFoundException>(() => sent.Sender.Tell(new IsGameAvailableResponse()));
+            var registry = typeof(Router).Assembly.GetType("Connect.Actors.Internal.LocalActorRegistry");
+            Assert.Null(registry.GetMethod("Get").Invoke(null, new object[] { sent.Sender.Id }));
 
             // a Tell leaves without a sender
             PID.User(Guid.NewGuid(), "ChatSystem").Tell(new IsGameAvailableRequest());
             TestEnvironment.RunFramesUntil(() => ConnectLoopback.Frames.Count == framesBefore + 2);
             Assert.Null(RemotingMessage.Parser.ParseFrom(ConnectLoopback.Frames[framesBefore + 1]).Sender);
+
+            // a late answer to that gone request actor is dropped, and the answers after it still come in
+            ConnectLoopback.AnswerFrame = frame =>
+            {
+                var remoting = RemotingMessage.Parser.ParseFrom(frame);
+                var receiver = remoting.Receiver.Id == "PlaySystem" ? remoting.Sender : remoting.Receiver.Id == "ChatSystem" ? sent.Sender : null;
+                return receiver == null ? null : new RemotingMessage { Receiver = receiver, Message = Any.Pack(new IsGameAvailableResponse { GameIsAvailable = true }) }.ToByteArray();
+            };
+            PID.User(Guid.NewGuid(), "ChatSystem").Tell(new IsGameAvailableRequest());
+            completed = false;
+            PID.Server("PlaySystem").Request<IsGameAvailableResponse>(new IsGameAvailableRequest()).Subscribe(_ => { }, () => completed = true);
+            TestEnvironment.RunFramesUntil(() => completed);
         });
     }
 }

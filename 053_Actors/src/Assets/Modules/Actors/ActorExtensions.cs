@@ -24,7 +24,7 @@ namespace Connect.Actors
 				var sender = new Internal.ActorContext(new Internal.RequestActor<T>(subject)).PID;
 				var subscription = subject.DoOnCompleted(() => LocalActorRegistry.Unregister(sender)).Subscribe(observer);
 				@this.Request(message, sender);
-				return subscription;
+				return StableCompositeDisposable.Create(subscription, Disposable.Create(() => LocalActorRegistry.Unregister(sender)));
 			});
 	}
 }

@@ -16,7 +16,7 @@ namespace Connect.Actors.Internal
 
 		public static ActorContext Get(string id)
 		{
-			return _localActors[id];
+			return _localActors.TryGetValue(id, out var ctx) ? ctx : null;
 		}
 
 		public static PID Register(ActorContext ctx, [CanBeNull] string id)

@@ -114,7 +114,7 @@ namespace Connect.Actors.Internal
 		private void SendLocal(PID receiver, IMessage message) // use this for local messages
 		{
 			"[{actorName}]> {type}{message}".Verbose(receiver.Id, message.GetType().Name, message);
-			LocalActorRegistry.Get(receiver.Id).Receive(message);
+			LocalActorRegistry.Get(receiver.Id)?.Receive(message);
 		}
 	}
 }
