@@ -185,7 +185,7 @@ public class WebServicesTests
     }
 
     [Fact]
-    public void A503IsRetriedAndAServerErrorEndsTheCallWithoutAValue()
+    public void A503IsRetriedAndAServerErrorFailsTheCall()
     {
         var client = Injector.Resolve<WebApiClient>();
         client.Cookie.Value = SessionCookie;
@@ -204,11 +204,13 @@ public class WebServicesTests
 
         ConnectLoopback.Routes["api/File/UploadFile"] = _ => (500, new byte[0], null);
         var uploadsBefore = ConnectLoopback.RequestsTo("api/File/UploadFile").Count;
-        bool completed = false, gotValue = false;
+        var gotValue = false;
+        Exception error = null;
         Injector.Resolve<FileWebService>().UploadFile(new FileDTOU { FileID = Guid.NewGuid(), FileName = "b.txt", Content = new byte[1] })
-            .Subscribe(_ => gotValue = true, () => completed = true);
-        TestEnvironment.RunFramesUntil(() => completed);
+            .Subscribe(_ => gotValue = true, e => error = e);
+        TestEnvironment.RunFramesUntil(() => error != null);
         Assert.False(gotValue);
+        Assert.Equal(System.Net.HttpStatusCode.InternalServerError, Assert.IsType<WWWErrorException>(error).StatusCode);
         Assert.Equal(uploadsBefore + 1, ConnectLoopback.RequestsTo("api/File/UploadFile").Count);
     }
 }

@@ -110,7 +110,7 @@ namespace Connect.ServerProxy.Internal
 
         private IObservable<Stream> HandleError(WWWErrorException ex, string requestPath, SecurityLevel securityLevel, MemoryStream body, int nRetry)
         {
-            Log.Warning("Request failed for {requestPath}: {RawErrorMessage} ({statusCode})", requestPath, ex.RawErrorMessage, ex.Text, ex.StatusCode);
+            Log.Warning("Request failed for {requestPath}: {RawErrorMessage} {text} ({statusCode})", requestPath, ex.RawErrorMessage, ex.Text, ex.StatusCode);
             ex.WWW.Dispose();
             switch (ex.StatusCode)
             {
@@ -124,7 +124,7 @@ namespace Connect.ServerProxy.Internal
                         return Observable.Timer(span).ContinueWith(x => CallEndPointInternal(requestPath, securityLevel, body, nRetry));
                     }
                 default:
-                    return Observable.Empty<Stream>();
+                    return Observable.Throw<Stream>(ex);
             }
         }
     }
