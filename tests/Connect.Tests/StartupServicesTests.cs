@@ -3,6 +3,7 @@ using Connect.Configuration;
 using Connect.Crypto;
 using Connect.DependencyInjection;
 using Connect.Files;
+using Connect.GUISupport;
 using Connect.Persistence.Types;
 using Connect.UnityBridge;
 using Connect.UnityBridge.Provider;
@@ -74,4 +75,17 @@ public class StartupServicesTests
     }
 
     record RSALocalKeysStored(int Count, byte[] AccountKey);
+
+    // each loading query keeps the background chosen for it: a new media background leaves the home one as it was
+    [Fact]
+    public void ANewMediaBackgroundLeavesTheHomeBackground()
+    {
+        Directory.CreateDirectory(Storage.PersistentFilePath("Resources"));
+        byte[] Home() => File.Exists(Connect.Startup.HomeLoadingQueryBackground.FilePath) ? File.ReadAllBytes(Connect.Startup.HomeLoadingQueryBackground.FilePath) : null;
+        var home = Home();
+
+        Connect.Startup.MediaLoadingQueryBackground.UpdateFromFile(Path.Combine(AppContext.BaseDirectory, "Resources/DefaultTextures/default_splashscreen.png").ToURL());
+
+        Assert.Equal(home, Home());
+    }
 }

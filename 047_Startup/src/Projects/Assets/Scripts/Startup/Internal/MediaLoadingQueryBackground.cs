@@ -9,7 +9,7 @@ namespace Connect.Startup
 {
 	public static class MediaLoadingQueryBackground
 	{
-		public static string FilePath => Storage.PersistentFilePath("Resources/xyz.png");
+		public static string FilePath => Storage.PersistentFilePath("Resources/media_loading_query_background.png");
 
 
 		public static ReactiveProperty<UnityEngine.Texture2D> Texture { get; }

@@ -9,7 +9,7 @@ namespace Connect.Startup
 {
 	public static class OptionalModuleNotLoadingInfoBackground
 	{
-		public static string FilePath => Storage.PersistentFilePath("Resources/xyz.png");
+		public static string FilePath => Storage.PersistentFilePath("Resources/optional_module_not_loading_info_background.png");
 
 
 		public static ReactiveProperty<UnityEngine.Texture2D> Texture { get; }
