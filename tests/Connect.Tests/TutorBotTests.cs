@@ -39,6 +39,20 @@ public class TutorBotTests
         Assert.Equal(1, met);
     }
 
+    // Writing to a contact asks for two steps: the contact's profile opened and the messenger notification clicked; one is not enough.
+    [Fact]
+    public void WritingToAContactIsMetOnlyOnceBothStepsAreDone()
+    {
+        var quest = NewQuest(Module.GetType("Connect.TutorBot.Internal.Quests.Lecture18_WriteMessageToContact", true));
+        var met = 0;
+        using var subscription = Get<IObservable<Unit>>(quest, "OnConditionMet").Subscribe(_ => met++);
+
+        QuestTrigger.ContactProfileOpened.Execute();
+        Assert.Equal(0, met);
+        QuestTrigger.MessengerNotificationClicked.Execute();
+        Assert.Equal(1, met);
+    }
+
     // Progress is kept as the names of the completed quests, so no two quests of one list (mobile, or _PC) may share a name.
     [Fact]
     public void QuestNamesAreDistinctWithinEachList()

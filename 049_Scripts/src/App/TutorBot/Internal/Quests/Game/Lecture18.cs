@@ -25,6 +25,6 @@ namespace Connect.TutorBot.Internal.Quests
 
         public Any[] SuccessContent => new[] { Any.Pack(new ChatMessagePayloadText() { Text = Translator.tr($"Quests.{QuestName}.Success") }) };
 
-        public IObservable<Unit> OnConditionMet => Observable.Merge(QuestTrigger.ContactProfileOpened, QuestTrigger.MessengerNotificationClicked).Zip().Take(1).SelectUnit();
+        public IObservable<Unit> OnConditionMet => Observable.Zip(QuestTrigger.ContactProfileOpened, QuestTrigger.MessengerNotificationClicked).Take(1).SelectUnit();
     }
 }
