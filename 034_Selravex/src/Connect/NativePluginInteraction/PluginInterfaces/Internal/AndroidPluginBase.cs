@@ -82,6 +82,7 @@ namespace Connect.NativePluginInteraction.Internal
 				catch (Exception e)
 				{
 					Log.Error("Error executing {className}:{methodName} -- {ex}", JavaClassName, javaMethodName, e);
+					observer.OnCompleted();
 				}
 
 				return Disposable.Empty;
