@@ -72,7 +72,7 @@ namespace Connect.LoggingImpl.Loggers
 
             properties.Add("Application", "Client");
             properties.Add("DeviceID", Device.Identifier);
-            properties.Add("SourceContext", new StackTrace(false).GetFrame(2).GetMethod().DeclaringType?.FullName);
+            properties.Add("SourceContext", new StackTrace(false).GetFrames().Select(f => f.GetMethod().DeclaringType).FirstOrDefault(t => t?.Namespace?.StartsWith("Connect.Logging") != true)?.FullName);
             properties.Add("#Event", (++numEvent).ToString());
             var log = new LogEvent
             {

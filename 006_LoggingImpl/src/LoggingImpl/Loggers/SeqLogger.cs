@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Linq;
 using System.Text;
 using Connect.Logging;
 using Connect.Networking;
@@ -80,7 +81,7 @@ namespace Connect.LoggingImpl.Loggers
             };
             
 			logEvent.Properties.Add("Application", "Client");
-			logEvent.Properties.Add("SourceContext",new StackTrace(false).GetFrame(2).GetMethod().DeclaringType?.FullName);
+			logEvent.Properties.Add("SourceContext",new StackTrace(false).GetFrames().Select(f => f.GetMethod().DeclaringType).FirstOrDefault(t => t?.Namespace?.StartsWith("Connect.Logging") != true)?.FullName);
 			logEvent.Properties.Add("#Event", (++numEvent).ToString());
 
 		    serializedLogMessages.OnNext(SerializeJSON(logEvent));
