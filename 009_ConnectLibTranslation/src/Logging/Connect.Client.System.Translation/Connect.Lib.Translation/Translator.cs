@@ -57,7 +57,7 @@ namespace Connect.Translation
         [Obsolete("deprecated, use Translate instead")]
         public static IReadOnlyReactiveProperty<string> TranslateToReactiveProperty(R resource, params object[] args)
         {
-            return new ReactiveProperty<string>(Translate($"R.{resource}"));
+            return new ReactiveProperty<string>(Translate($"R.{resource}", args));
         }
     }
 }
