@@ -86,7 +86,7 @@ namespace Connect.AutoUpdater.Internal
             //--- conditionally allows download. if "wifi only" is turned off, skip wifi check
             var filter = NetworkStatus.HasWIFI.CombineLatest(AppSettings.DownloadOnlyWithWIFI, (hasWifi, onlyWifi) => hasWifi || !onlyWifi).ToReactiveProperty();
 
-            return FileDownload.Start(serverAddress, UpdateAPKFilePath, filter).DoOnCompleted(() => {
+            return FileDownload.Start(serverAddress, UpdateAPKFilePath, filter).DoOnTerminate(filter.Dispose).DoOnCompleted(() => {
                 PreUpdate();
                 AndroidUpdatePlugin.InstallAPK(UpdateAPKFilePath);
             }).CatchIgnore<FileDownload.Progress, Exception>(ex => Log.Error(ex)).ToReactiveProperty();            
