@@ -120,9 +120,9 @@ namespace Connect.Games.Types
                     s += formatter(Get(x, y));
                 s += "\n";
             }
-            s += $" +{new string('-', Size.Width - 1)}";
-            s += " ";
-            for (var x = 0; x <= Size.Width; x++)
+            s += $" +{new string('-', Size.Width)}";
+            s += "\n  ";
+            for (var x = 0; x < Size.Width; x++)
                 s += x;
             return s;
         }
