@@ -65,10 +65,11 @@ namespace Connect.MediaGallery.ViewModels
             public LargeImage Build(AlbumGridCell[] allGridCells, int index)
             {
                 var image = allGridCells[index].Image;
+                var numberOfSelectedImages = GetNumberOfSelectedImages();
 
-                return new LargeImage(
+                var largeImage = new LargeImage(
                     image: image,
-                    numberOfSelectedImages: GetNumberOfSelectedImages(),
+                    numberOfSelectedImages: numberOfSelectedImages,
                     toggleSelectionCommand: Command.Create(
                         MediaGalleryController.SelectMultiple,
                         () => MediaGalleryController.ToggleSelection(image)),
@@ -82,11 +83,13 @@ namespace Connect.MediaGallery.ViewModels
                         MediaGalleryController.SendImages(MediaGalleryController.SelectedImages.Value.DefaultIfEmpty(image));
                     })
                 );
+                numberOfSelectedImages.DisposeWith(largeImage);
+                return largeImage;
             }
 
             // Private methods
 
-            private IReadOnlyReactiveProperty<int> GetNumberOfSelectedImages()
+            private ReactiveProperty<int> GetNumberOfSelectedImages()
             {
                 return MediaGalleryController.SelectedImages.Select(imageIds => imageIds.Count).ToReactiveProperty();
             }

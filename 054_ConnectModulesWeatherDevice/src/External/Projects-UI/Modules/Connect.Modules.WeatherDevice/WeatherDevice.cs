@@ -134,11 +134,14 @@ namespace Connect.WeatherDevice {
 			public WeatherDevice Build() {
 				var currentlyOpenSubMenu =
 					new ReactiveProperty<SubMenuType>(SubMenuType.Main);
-				return new WeatherDevice(currentlyOpenSubMenu,
+				var timeText = GetTimeText();
+				var timeFactorText = GetTimeFactorText();
+				var windSpeedText = GetWindSpeedText();
+				var weatherDevice = new WeatherDevice(currentlyOpenSubMenu,
 					WeatherState.Scenario,
-					GetTimeText(), 
-					GetTimeFactorText(),
-					GetWindSpeedText(),
+					timeText, 
+					timeFactorText,
+					windSpeedText,
 					GetIncreaseAbsoluteTimeCommand(),
 					GetDecreaseAbsoluteTimeCommand(),
 					GetResetAbsoluteTimeCommand(),
@@ -151,22 +154,24 @@ namespace Connect.WeatherDevice {
 					GetPreviousScenarioCommand(),
 					GetSetScenarioCommand(currentlyOpenSubMenu),
 					GetEnterWeatherSubMenuCommand(currentlyOpenSubMenu));
+				weatherDevice.AddSubscriptions(timeText, timeFactorText, windSpeedText);
+				return weatherDevice;
 			}
 
 
-			private IReadOnlyReactiveProperty<string> GetTimeText() {
+			private ReactiveProperty<string> GetTimeText() {
 				return TimeOfDay.Scaled
 					.Select(tod => $"{Math.Floor(tod.Hour):00}:{Math.Floor(tod.Minute):00}")
 					.ToReactiveProperty();
 			}
 
-			private IReadOnlyReactiveProperty<string> GetTimeFactorText() {
+			private ReactiveProperty<string> GetTimeFactorText() {
 				return TimeState.TimeScale
 					.Select(f => string.Format("{0:0.}<sub>x</sub>", f))
 					.ToReactiveProperty();
 			}
 
-			private IReadOnlyReactiveProperty<string> GetWindSpeedText() {
+			private ReactiveProperty<string> GetWindSpeedText() {
 				return WeatherState.WindSpeed
 					.Select(ws => $"{ws}<sub>KM/H</sub>")
 					.ToReactiveProperty();

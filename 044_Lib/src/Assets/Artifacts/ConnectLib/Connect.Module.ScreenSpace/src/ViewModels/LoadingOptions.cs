@@ -105,6 +105,7 @@ namespace Connect.ScreenSpace.ViewModels
 
             public LoadingOptions Build()
             {
+                var settingSubscriptions = new CompositeDisposable();
                 var header = new ReactiveProperty<string>(Translator.tr("Startup.SettingsMenu.Header"));
                 var recommendationsHeader = new ReactiveProperty<string>(Translator.tr("Startup.SettingsMenu.RecommendationHeader"));
 
@@ -190,7 +191,9 @@ namespace Connect.ScreenSpace.ViewModels
                 if (!Context.BuildConfiguration.IsReleaseBuild)
                     optionModules.Add(logLevelDropdownModule);
 
-                return new LoadingOptions(header, recommendationsHeader, optionModules);
+                var loadingOptions = new LoadingOptions(header, recommendationsHeader, optionModules);
+                loadingOptions.AddSubscriptions(settingSubscriptions);
+                return loadingOptions;
 
             FormElementCheckbox createPatchOnlyWifiCheckbox()
             {
@@ -223,7 +226,7 @@ namespace Connect.ScreenSpace.ViewModels
                 {
                     textureQualityRecommendationText.Value = Translator.tr(AppSettings.TextureQuality.Value != AppSettings.RecommendedTextureQuality.Value ? $"R.{enumOptions[AppSettings.RecommendedTextureQuality.Value].ToString()}" : string.Empty);
                     isTextureQualityIconVisible.Value = AppSettings.TextureQuality.Value < AppSettings.RecommendedTextureQuality.Value;
-                });
+                }).AddTo(settingSubscriptions);
 
                 return new FormElementDropdown(textureQualityOptions, AppSettings.TextureQuality);
             }
@@ -265,7 +268,7 @@ namespace Connect.ScreenSpace.ViewModels
                     setting.Subscribe(value => {
                         isLoadLevelHomeIconVisible.Value = AppSettings.LoadLevelHome.Value > AppSettings.RecommendedEnableLoadLevelHome.Value;
                         loadLevelHomeRecommendationText.Value = AppSettings.LoadLevelHome.Value != AppSettings.RecommendedEnableLoadLevelHome.Value ? Translator.tr($"FormElementDropdownEnum.{AppSettings.RecommendedEnableLoadLevelHome.Value}") : string.Empty;
-                    });
+                    }).AddTo(settingSubscriptions);
                 
                 }
 
@@ -274,7 +277,7 @@ namespace Connect.ScreenSpace.ViewModels
                     setting.Subscribe(value => {
                         isLoadLevelMediaIconVisible.Value = AppSettings.LoadLevelMedia.Value > AppSettings.RecommendedEnableLoadLevelMedia.Value;
                         loadLevelMediaRecommendationText.Value = AppSettings.LoadLevelMedia.Value != AppSettings.RecommendedEnableLoadLevelMedia.Value ? Translator.tr($"FormElementDropdownEnum.{AppSettings.RecommendedEnableLoadLevelMedia.Value}") : string.Empty;
-                    });
+                    }).AddTo(settingSubscriptions);
                 }
                 
                 return FormElementDropdown.FromEnum(setting);
