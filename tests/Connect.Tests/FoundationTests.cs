@@ -11,6 +11,7 @@ using Connect.ThreadSupport;
 using Connect.UnityBridge;
 using Connect.Utilities;
 using Connect.Utilities.Collections;
+using Connect.Utilities.ExtensionMethods.Reactive;
 using UniRx;
 using UnityEngine;
 using Xunit;
@@ -182,5 +183,116 @@ public class FoundationTests
             lines = File.ReadAllLines(Run("the second run").LogFilePath);
         });
         Assert.Equal(new[] { "[Information] the first run's line, longer than the second's", "[Information] the second run" }, lines[^2..]);
+    }
+
+    static List<T> Values<T>(IObservable<T> source)
+    {
+        var values = new List<T>();
+        source.Subscribe(values.Add);
+        return values;
+    }
+
+    [Fact]
+    public void AnAsyncCommandIsEnabledAgainWhenItsWorkEndsWithoutAValueOrFails()
+    {
+        var work = new Subject<Unit>();
+        var command = Command.Create(() => work);
+        Assert.True(command.Execute());
+        Assert.False(command.CanExecute.Value);
+        work.OnCompleted();
+        Assert.True(command.CanExecute.Value);
+
+        work = new Subject<Unit>();
+        command.Execute();
+        work.OnError(new TimeoutException());
+        Assert.True(command.CanExecute.Value);
+    }
+
+    [Fact]
+    public void AFilteredSortedCollectionTakesItemsWithoutAFilterOrOrderAndReorders()
+    {
+        using (var plain = new SuperDuperReactiveCollection<int>())
+        {
+            plain.Add(2);
+            plain.Add(1);
+            Assert.Equal(new[] { 2, 1 }, plain);
+        }
+
+        var positive = new ReactiveProperty<Predicate<int>>(x => x > 0);
+        var filtered = new SuperDuperReactiveCollection<int>(positive);
+        foreach (var x in new[] { 3, -1, 1 }) filtered.Add(x);
+        Assert.Equal(new[] { 3, 1 }, filtered);
+
+        var order = new ReactiveProperty<Comparison<int>>((a, b) => a.CompareTo(b));
+        var sorted = new SuperDuperReactiveCollection<int>(positive, order);
+        foreach (var x in new[] { 1, 2, 3 }) sorted.Add(x);
+        order.Value = (a, b) => b.CompareTo(a);
+        Assert.Equal(new[] { 3, 2, 1 }, sorted);
+    }
+
+    [Fact]
+    public void ReactiveHelpersPassOnEndsAndErrorsAndStartAfreshForEachSubscriber()
+    {
+        var source = new Subject<Unit>();
+        var continued = false;
+        source.ContinueWith(() => { continued = true; return Observable.Return(1); }).Subscribe(_ => { }).Dispose();
+        source.OnCompleted();
+        Assert.False(continued);
+        Exception failed = null;
+        Observable.Throw<Unit>(new TimeoutException()).ContinueWith(() => Observable.Return(1)).Subscribe(_ => { }, e => failed = e);
+        Assert.IsType<TimeoutException>(failed);
+
+        var completed = false;
+        new[] { 1, 2, 3 }.ToObservable().TakeWhileInclusive(x => x < 2).Subscribe(_ => { }, () => completed = true);
+        Assert.True(completed);
+
+        var counts = new[] { 'a', 'b' }.ToObservable().Count();
+        Assert.Equal(new[] { 0, 1, 2 }, Values(counts));
+        Assert.Equal(new[] { 0, 1, 2 }, Values(counts));
+        var keys = new[] { 1, 2, 1 }.ToObservable().DistinctUntilChangedBy(x => x);
+        Assert.Equal(new[] { 1, 2, 1 }, Values(keys));
+        Assert.Equal(new[] { 1, 2, 1 }, Values(keys));
+    }
+
+    [Fact]
+    public void CollectionViewsFollowAReplacedItemAndAClear()
+    {
+        var list = new ReactiveCollection<string> { "a", "b" };
+        var array = list.AsReactiveArray();
+        var last = list.ObserveLast();
+
+        list[1] = "c";
+        Assert.Equal(new[] { "a", "c" }, array.Value);
+        Assert.Equal("c", last.Value);
+
+        list.Clear();
+        Assert.Empty(array.Value);
+        Assert.Null(last.Value);
+    }
+
+    [Fact]
+    public void BufferedValuesReachTheSubscriberWhole()
+    {
+        var numbers = new Subject<int>();
+        var words = new Subject<string>();
+        (List<int> Numbers, List<string> Words) got = default;
+        using var subscription = ObservableUtils.CombineBuffered(TimeSpan.Zero, numbers, words, (n, w) => (n, w)).Subscribe(x => got = x);
+
+        numbers.OnNext(1);
+        words.OnNext("one");
+        TestEnvironment.RunFramesUntil(() => got.Numbers != null);
+        Assert.Equal(new[] { 1 }, got.Numbers);
+        Assert.Equal(new[] { "one" }, got.Words);
+    }
+
+    [Fact]
+    public void AFailedCacheEntryFailsItsSubscriberAndIsEvaluatedAgain()
+    {
+        var cache = new ReactiveCache<int, string>();
+        Exception failed = null;
+        cache.Lookup(1, () => Observable.Throw<string>(new TimeoutException())).Subscribe(_ => { }, e => failed = e);
+        Assert.IsType<TimeoutException>(failed);
+
+        Assert.Equal(new[] { "again" }, Values(cache.Lookup(1, () => Observable.Return("again"))));
     }
 }

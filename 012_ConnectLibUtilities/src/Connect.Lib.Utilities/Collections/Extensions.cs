@@ -44,7 +44,8 @@ namespace Connect.Utilities.Collections
 
                 if (comparison(item, collection[j]) < 0)
                 {
-                    var k = collection.BinarySearch(item, comparison, 0, j);
+                    // the search answers above its lower bound: -1 lets the item go to the front
+                    var k = collection.BinarySearch(item, comparison, -1, j);
                     collection.Move(i, k);
                 }
             }

@@ -18,8 +18,8 @@ namespace Connect.Utilities.Collections
         {
             _collection = new ReactiveCollection<T>();
             _omittedItems = new List<T>();
-            _predicate = predicate;
-            _comparison = comparison;
+            _predicate = predicate ?? new ReactiveProperty<Predicate<T>>(_ => true);
+            _comparison = comparison ?? new ReactiveProperty<Comparison<T>>((a, b) => 0);
 
             if (_predicate != null && _comparison != null)
             {

@@ -48,6 +48,11 @@ namespace Connect.Utilities.Collections
 
                     evaluateFunc()
                         .Subscribe(value => subject.OnNext(value),
+                        error =>
+                        {
+                            _cache.Remove(key);
+                            subject.OnError(error);
+                        },
                         () =>
                         {
                             subject.OnCompleted();

@@ -54,7 +54,7 @@ namespace Connect.Utilities
             return Create(canExecute, () =>
             {
                 canExecute.Value = false;
-                action().Subscribe(_ => canExecute.Value = true);
+                action().Subscribe(_ => canExecute.Value = true, _ => canExecute.Value = true, () => canExecute.Value = true);
             });
         }
         
@@ -64,7 +64,7 @@ namespace Connect.Utilities
             return Create<T>(canExecute, value =>
             {
                 canExecute.Value = false;
-                action(value).Subscribe(_ => canExecute.Value = true);
+                action(value).Subscribe(_ => canExecute.Value = true, _ => canExecute.Value = true, () => canExecute.Value = true);
             });
         }
         
@@ -74,7 +74,7 @@ namespace Connect.Utilities
             return Create(canExecuteSource.And(canExecute), () =>
             {
                 canExecute.Value = false;
-                action().Subscribe(_ => canExecute.Value = true);
+                action().Subscribe(_ => canExecute.Value = true, _ => canExecute.Value = true, () => canExecute.Value = true);
             });
         }
         
@@ -84,7 +84,7 @@ namespace Connect.Utilities
             return Create<T>(canExecuteSource.And(canExecute), value =>
             {
                 canExecute.Value = false;
-                action(value).Subscribe(_ => canExecute.Value = true);
+                action(value).Subscribe(_ => canExecute.Value = true, _ => canExecute.Value = true, () => canExecute.Value = true);
             });
         }
         

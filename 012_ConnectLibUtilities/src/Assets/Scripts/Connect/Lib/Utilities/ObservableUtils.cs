@@ -42,8 +42,8 @@ namespace Connect.Utilities
                     .Select(_ => combineFunc(buffer1, buffer2))
                     .Do(_ => 
                     {
-                        buffer1.Clear();
-                        buffer2.Clear();
+                        buffer1 = new List<T1>();
+                        buffer2 = new List<T2>();
                         timerActive = false;
                     }).Subscribe(v => observer.OnNext(v));
                 };

@@ -44,11 +44,12 @@ public static class ExtensionMethods
             @this.Subscribe(
                 _ =>
                 { },
+                observer.OnError,
                 () =>
                 {
                     continuationSelector().Subscribe(observer).AddTo(d);
                 }
-            );
+            ).AddTo(d);
             return d;
         });
     }
@@ -83,32 +84,37 @@ public static class ExtensionMethods
     /// </summary>
     public static IObservable<int> Count<T>(this IObservable<T> @this)
     {
-        int count = 0;
-        return Observable.Return(0).Merge(
-            @this.Select(_ => ++count));
+        return Observable.Create<int>(observer =>
+        {
+            int count = 0;
+            return Observable.Return(0).Merge(
+                @this.Select(_ => ++count)).Subscribe(observer);
+        });
     }
 
     public static IObservable<T> DistinctUntilChangedBy<T, TP>(
         this IObservable<T> @this, Func<T, TP> propertySelector)
     {
-
-        Wrapper<TP> curValue = new Wrapper<TP>()
+        return Observable.Create<T>(observer =>
         {
-            HasValue = false
-        };
-
-        return @this.Where(x =>
-        {
-            var newValue = propertySelector(x);
-            if (!curValue.HasValue || !EqualityComparer<TP>.Default.Equals(curValue.Value, newValue))
+            Wrapper<TP> curValue = new Wrapper<TP>()
             {
-                curValue.HasValue = true;
-                curValue.Value = newValue;
+                HasValue = false
+            };
 
-                return true;
-            }
+            return @this.Where(x =>
+            {
+                var newValue = propertySelector(x);
+                if (!curValue.HasValue || !EqualityComparer<TP>.Default.Equals(curValue.Value, newValue))
+                {
+                    curValue.HasValue = true;
+                    curValue.Value = newValue;
 
-            return false;
+                    return true;
+                }
+
+                return false;
+            }).Subscribe(observer);
         });
     }
 
@@ -263,7 +269,9 @@ public static class ExtensionMethods
                 Observable.ReturnUnit(),
                 @this.ObserveAdd().SelectUnit(),
                 @this.ObserveRemove().SelectUnit(),
-                @this.ObserveMove().SelectUnit())
+                @this.ObserveMove().SelectUnit(),
+                @this.ObserveReplace().SelectUnit(),
+                @this.ObserveReset())
             .Select(a => @this.LastOrDefault())
             .ToReactiveProperty();
     }
@@ -275,7 +283,9 @@ public static class ExtensionMethods
             Observable.Merge(
                 @this.ObserveAdd().SelectUnit(),
                 @this.ObserveRemove().SelectUnit(),
-                @this.ObserveMove().SelectUnit())
+                @this.ObserveMove().SelectUnit(),
+                @this.ObserveReplace().SelectUnit(),
+                @this.ObserveReset())
                 .Select(a => @this.ToArray())
                 .ToReactiveProperty(@this.ToArray());
     }
@@ -544,7 +554,7 @@ public static class ExtensionMethods
             {
                 observer.OnNext(x);
                 return predicate(x);
-            }).Subscribe(x => { }));
+            }).Subscribe(x => { }, observer.OnError, observer.OnCompleted));
     }
 
     public static IObservable<TR> Then<T, TR>(this IObservable<T> @this, Func<T, IObservable<TR>> selectFunc)
