@@ -2,14 +2,17 @@ using System.Reflection;
 using Connect.Account;
 using Connect.Account.ViewModels;
 using Connect.Common.Interfaces;
+using Connect.Configuration;
 using Connect.DependencyInjection;
 using Connect.GUISupport;
 using Connect.GUISupport.FormElements;
 using Connect.MediaGallery;
 using Connect.MediaGallery.ViewModels;
+using Connect.Networking;
 using Connect.NativePluginInteraction.Plugins;
 using Connect.ScreenSpace;
 using Connect.UnityBridge.Provider;
+using Connect.Utilities;
 using UniRx;
 using Xunit;
 
@@ -65,6 +68,27 @@ public class PhoneTests
 
         screen.SwitchRegitrationModeButton.ClickCommand.Execute();
         Assert.IsType<AccountCreationByEmail>(Injector.Resolve<ScreenSpaceViewStack>().Value);
+    }
+
+    [Fact]
+    public void ASubmitThatTheServerFailsEnablesTheButtonAgain()
+    {
+        using var screen = NewAccountCreation();
+        using var failing = new LoopbackHttpServer(r => (r.Url.AbsolutePath == "/connectivityCheck" ? 200 : 500, new byte[0], null));
+        var port = Singleton<GlobalConfiguration>.Instance.ConnectServer.Port;
+        var serverPort = port.Get();
+        port.Set(new Uri(failing.Url).Port.ToString());
+        try
+        {
+            NetworkStatus.NetworkAvailabilityTrigger.Execute();
+            Assert.True(screen.SubmitButton.ClickCommand.Execute());
+            TestEnvironment.RunFramesUntil(() => { lock (failing.Requests) return failing.Requests.Any(r => r.Path == "/api/Account/CreateAccount"); }, 30000);
+            TestEnvironment.RunFramesUntil(() => screen.SubmitButton.IsEnabled.Value);
+        }
+        finally
+        {
+            port.Set(serverPort);
+        }
     }
 
     [Theory]

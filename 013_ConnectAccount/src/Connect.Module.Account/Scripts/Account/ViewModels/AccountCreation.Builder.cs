@@ -145,7 +145,7 @@ namespace Connect.Account.ViewModels
 					x.Case(Phase.SubmitActivationCode).Return(this.SubmitActivationCode(model));
 					x.Case(Phase.RequestNewActivationCode).Return(this.RequestNewActivationCode(model, activationCodeExpirationDate));
 				})
-				.Subscribe(action => action.Subscribe(_ => currentlyExecutingSubmitAction.Value = false));
+				.Subscribe(action => action.Subscribe(_ => currentlyExecutingSubmitAction.Value = false, _ => currentlyExecutingSubmitAction.Value = false, () => currentlyExecutingSubmitAction.Value = false));
 
                 AndroidPhonePlugin?
                     .GetPhoneNumber()

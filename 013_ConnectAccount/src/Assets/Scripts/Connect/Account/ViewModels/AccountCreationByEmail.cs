@@ -138,7 +138,7 @@ namespace Connect.Account.ViewModels
 
 						x.Case(Phase.RequestNewActivationCode).Return(RequestNewActivationCode(model, activationCodeExpirationDate));
 					})
-					.Subscribe(x => x.Subscribe(_ => currentlyExecutingSubmitAction.Value = false));
+					.Subscribe(x => x.Subscribe(_ => currentlyExecutingSubmitAction.Value = false, _ => currentlyExecutingSubmitAction.Value = false, () => currentlyExecutingSubmitAction.Value = false));
 
 				model.ErrorDescriptionLocalizedText = Translator.tr("Startup.RegisterScreen.ErrorReportDescription");
 				model.ErrorLinkButton = new FormElementButton();
