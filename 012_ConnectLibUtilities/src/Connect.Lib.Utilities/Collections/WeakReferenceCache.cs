@@ -12,9 +12,9 @@ namespace Connect.Utilities.Collections
         {
             WeakReference weakRef;
 
-            if (_cache.TryGetValue(key, out weakRef) && weakRef.IsAlive)
+            if (_cache.TryGetValue(key, out weakRef) && weakRef.Target is TValue target)
             {
-                return (TValue)weakRef.Target;
+                return target;
             }
 
             var value = buildFunc();

@@ -22,10 +22,10 @@ namespace Connect.Utilities.Collections
             if (_referenceCache.TryGetValue(key, out cachedObject))
             {
                 // First check if reference is still alive
-                if (cachedObject.IsAlive && cachedObject.IsAlive)
+                if (cachedObject.Target is TValue target)
                 {
                     // The cacheReference is a weak reference and so it could become unavailable
-                    return Observable.Return((TValue)cachedObject.Target);
+                    return Observable.Return(target);
                 }
             }
 

@@ -46,8 +46,8 @@ namespace Connect.Utilities
             float tMax = (float)timeSpan.TotalMilliseconds;
             return 
                 EveryUpdateMillis()
-                .TakeWhile(t => t <= tMax)
-                .Select(t => Linear(t, 0f, tMax, from, to));
+                .TakeWhileInclusive(t => t < tMax)
+                .Select(t => LinearCapped(t, 0f, tMax, from, to));
         }
         
         public static IObservable<float> SinusoidTimeSeries(TimeSpan wavelength, TimeSpan offset = new TimeSpan())
