@@ -71,10 +71,11 @@ public class PhoneTests
     }
 
     [Fact]
-    public void ASubmitThatTheServerFailsEnablesTheButtonAgain()
+    public void ASignUpThatTheServerFailsEnablesTheSubmitButtonAgainOnThePhoneAndTheEmailScreen()
     {
         using var screen = NewAccountCreation();
         using var failing = new LoopbackHttpServer(r => (r.Url.AbsolutePath == "/connectivityCheck" ? 200 : 500, new byte[0], null));
+        int CreateAccountRequests() { lock (failing.Requests) return failing.Requests.Count(r => r.Path == "/api/Account/CreateAccount"); }
         var port = Singleton<GlobalConfiguration>.Instance.ConnectServer.Port;
         var serverPort = port.Get();
         port.Set(new Uri(failing.Url).Port.ToString());
@@ -82,8 +83,15 @@ public class PhoneTests
         {
             NetworkStatus.NetworkAvailabilityTrigger.Execute();
             Assert.True(screen.SubmitButton.ClickCommand.Execute());
-            TestEnvironment.RunFramesUntil(() => { lock (failing.Requests) return failing.Requests.Any(r => r.Path == "/api/Account/CreateAccount"); }, 30000);
+            TestEnvironment.RunFramesUntil(() => CreateAccountRequests() == 1, 30000);
             TestEnvironment.RunFramesUntil(() => screen.SubmitButton.IsEnabled.Value);
+
+            screen.SwitchRegitrationModeButton.ClickCommand.Execute();
+            var byEmail = (AccountCreationByEmail)Injector.Resolve<ScreenSpaceViewStack>().Value;
+            byEmail.EmailAddress.Text.Value = "anna@example.org";
+            Assert.True(byEmail.SubmitButton.ClickCommand.Execute());
+            TestEnvironment.RunFramesUntil(() => CreateAccountRequests() == 2, 30000);
+            TestEnvironment.RunFramesUntil(() => byEmail.SubmitButton.IsEnabled.Value);
         }
         finally
         {

@@ -238,8 +238,10 @@ public class FoundationTests
         source.ContinueWith(() => { continued = true; return Observable.Return(1); }).Subscribe(_ => { }).Dispose();
         source.OnCompleted();
         Assert.False(continued);
+        var failing = new Subject<Unit>();
         Exception failed = null;
-        Observable.Throw<Unit>(new TimeoutException()).ContinueWith(() => Observable.Return(1)).Subscribe(_ => { }, e => failed = e);
+        failing.ContinueWith(() => Observable.Return(1)).Subscribe(_ => { }, e => failed = e);
+        failing.OnError(new TimeoutException());
         Assert.IsType<TimeoutException>(failed);
 
         var completed = false;

@@ -1,6 +1,3 @@
-using System.Reflection;
-using Connect.Account.ViewModels;
-using Connect.DependencyInjection;
 using Xunit;
 
 namespace Connect.Tests;
@@ -106,29 +103,6 @@ public class StartTests
             Assert.Contains("element Dropdown = \"Deutsch\"", options);
             Assert.Contains("element Dropdown = \"Warning\"", options);
             Assert.Matches("\\[5\\][^\\[]*element Dropdown = \"Nicht laden\"", options);
-        }
-    }
-
-    [Fact]
-    public void ASubmitThatTheServerFailsEnablesTheButtonAgain()
-    {
-        ChatClient.BindProviders();
-        if (Connect.Translation.Translator.Provider == null) Connect.TranslationImpl.JsonTranslator.Initialize();
-        var builder = Injector.Resolve(typeof(AccountCreationByEmail).GetNestedType("Builder", BindingFlags.NonPublic));
-        using var screen = (AccountCreationByEmail)builder.GetType().GetMethod("Build").Invoke(builder, null);
-        TestEnvironment.StartBackgroundWorker();
-        ConnectLoopback.Routes["api/Account/CreateAccount"] = _ => (500, new byte[0], null);
-        try
-        {
-            ConnectLoopback.MakeReachable();
-            screen.EmailAddress.Text.Value = "anna@example.org";
-            Assert.True(screen.SubmitButton.ClickCommand.Execute());
-            TestEnvironment.RunFramesUntil(() => ConnectLoopback.RequestsTo("api/Account/CreateAccount").Count > 0, 30000);
-            TestEnvironment.RunFramesUntil(() => screen.SubmitButton.IsEnabled.Value);
-        }
-        finally
-        {
-            ConnectLoopback.Routes.TryRemove("api/Account/CreateAccount", out _);
         }
     }
 }
