@@ -9,6 +9,6 @@ namespace Connect.Utilities
         public static int CeilDiv(this int dividend, int divisor) =>
             (dividend + divisor - 1) / divisor;
         public static int FloorDiv(int dividend, int divisor) =>
-            (int)Math.Floor((double)dividend / divisor);
+            dividend / divisor - (dividend % divisor != 0 && (dividend < 0) != (divisor < 0) ? 1 : 0);
     }
 }
