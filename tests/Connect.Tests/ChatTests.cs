@@ -11,6 +11,7 @@ using Connect.Organizer.ViewModels;
 using Connect.Shared.ProtoMessages;
 using Connect.Shared.ProtoMessages.Chat;
 using Connect.Shared.ProtoMessages.Contacts;
+using Connect.Shared.ProtoMessages.Crypto;
 using Connect.StickerGallery.ViewModels;
 using Connect.TutorBot;
 using Xunit;
@@ -89,6 +90,24 @@ public class ChatTests
             Tell(peer, sent[0], ChatMessageEventType.SeenByReceiver);
             TestEnvironment.RunFramesUntil(() => letter.LastMessageSeenByThem.Value == mine[0]);
             Assert.Null(mine[1].TimeSeenByReceiver.Value);
+        });
+    }
+
+    [Fact]
+    public void MessagesWrittenBeforeTheReceiversKeyIsStoredShareOneKey()
+    {
+        ChatClient.Run(() =>
+        {
+            using var peer = new Peer(ChatClient.Server);
+            var letter = OpenLetterWith(peer);
+            foreach (var text in new[] { "one", "two", "three" })
+            {
+                letter.CurrentlyEnteredText.Value = text;
+                letter.SubmitMessageCommand.Execute();
+            }
+            TestEnvironment.RunFramesUntil(() => peer.All<ChatMessage>().Count == 3);
+            Assert.Single(peer.All<AESKey>());
+            Assert.Equal(new[] { "one", "two", "three" }, peer.All<ChatMessage>().Select(m => (peer.Open(m) as ChatMessagePayloadText)?.Text));
         });
     }
 

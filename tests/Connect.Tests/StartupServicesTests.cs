@@ -65,6 +65,7 @@ public class StartupServicesTests
         crypto.GetDevicePublicKey().Subscribe(k => deviceKey = k);
         TestEnvironment.RunFramesUntil(() => accountKey != null && deviceKey != null, 30000);
         Assert.NotEqual(accountKey, deviceKey);
+        Assert.All(new[] { accountKey, deviceKey }, key => Assert.Equal(2048, Connect.Crypto.Internal.RSAKeyFormatter.FromBytes(key).Modulus.Length * 8));
 
         RSALocalKeysStored stored = null;
         Database.Read(db => db.RSALocalKeys.ToList()).Subscribe(keys => stored = new RSALocalKeysStored(keys.Count, keys.Single().AccountPublicKey));

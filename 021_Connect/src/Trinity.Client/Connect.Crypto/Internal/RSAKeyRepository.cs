@@ -52,13 +52,13 @@ namespace Connect.Crypto.Internal
                 {
                     var keys = new RSALocalKeys();
 
-                    using (var rsa1 = new RSACryptoServiceProvider())
+                    using (var rsa1 = new RSACryptoServiceProvider(2048))
                     {
                         keys.AccountPublicKey = rsa1.ExportParameters(false).ToBytes();
                         keys.AccountPrivateKey = rsa1.ExportParameters(true).ToBytes();
                     }
 
-                    using (var rsa2 = new RSACryptoServiceProvider())
+                    using (var rsa2 = new RSACryptoServiceProvider(2048))
                     {
                         keys.DevicePublicKey = rsa2.ExportParameters(false).ToBytes();
                         keys.DevicePrivateKey = rsa2.ExportParameters(true).ToBytes();

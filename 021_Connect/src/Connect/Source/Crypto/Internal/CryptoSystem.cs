@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Connect.Actors;
 using Connect.Persistence.Contexts;
@@ -53,14 +54,23 @@ namespace Connect.Crypto.Internal
 
 		private IObservable<AESEncryptionKey>	CreateEncryptionKey(Guid receiverID)
 		{
+			ReplaySubject<AESEncryptionKey> created;
+			if (KeysBeingCreated.TryGetValue(receiverID, out created)) return created;
+			KeysBeingCreated[receiverID] = created = new ReplaySubject<AESEncryptionKey>();
+
 			var entity = new AESEncryptionKey {
 				ReceiverID	= receiverID,
 				Key			= Internal.Crypto.CreateAESKey()
 			};
 
-			// kept for the next messages only once the receiver has been sent it, so none of them leaves before the key that opens it
-			return UploadEncryptionKey(entity).Do(_ => Database.Save(entity)).Select(_ => entity);
+			// kept for the next messages only once the receiver has been sent it, so none of them leaves before the key that opens it;
+			// the messages written until it is stored share it
+			UploadEncryptionKey(entity).Then(_ => Database.Write(db => db.Add(entity))).Select(_ => entity)
+				.DoOnTerminate(() => KeysBeingCreated.Remove(receiverID)).Subscribe(created);
+			return created;
 		}
+
+		private readonly Dictionary<Guid, ReplaySubject<AESEncryptionKey>>	KeysBeingCreated = new Dictionary<Guid, ReplaySubject<AESEncryptionKey>>();
 
 		private IObservable<Unit>	UploadEncryptionKey(AESEncryptionKey entity)
 		{
