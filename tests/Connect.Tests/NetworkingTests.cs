@@ -49,6 +49,22 @@ public class NetworkingTests
     }
 
     [Fact]
+    public void FileDownloadFailsOnAnErrorStatusOrANetworkErrorAndKeepsTheTarget()
+    {
+        using var server = new LoopbackHttpServer(_ => (404, Encoding.UTF8.GetBytes("not found"), null));
+        var target = Path.Combine(TestEnvironment.DataPath, "kept.bin");
+        File.WriteAllText(target, "kept");
+        foreach (var url in new[] { server.Url + "missing.bin", $"http://127.0.0.1:{TestEnvironment.FreePort()}/file.bin" })
+        {
+            Exception error = null;
+            FileDownload.Start(url, target).Subscribe(_ => { }, e => error = e, () => error = new Exception("completed"));
+            TestEnvironment.RunFramesUntil(() => error != null);
+            Assert.StartsWith("FileDownload " + url, error.Message);
+            Assert.Equal("kept", File.ReadAllText(target));
+        }
+    }
+
+    [Fact]
     public void NetworkStatusFollowsReachability()
     {
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
@@ -75,6 +91,29 @@ public class NetworkingTests
         TestEnvironment.RunFramesUntil(() => result == 42);
         Assert.NotEqual(Environment.CurrentManagedThreadId, workerThread);
         Assert.Equal(Environment.CurrentManagedThreadId, resultThread);
+
+        Exception error = null;
+        BackgroundWorkerThread.Enqueue<int>(() => throw new InvalidOperationException("failed")).Subscribe(_ => { }, e => error = e);
+        TestEnvironment.RunFramesUntil(() => error != null);
+        Assert.Equal("failed", error.Message);
+    }
+
+    /// <summary>An activity thread that keeps what its own constructor set.</summary>
+    sealed class NamedThread : ActivityThread
+    {
+        readonly string name;
+        public string Seen;
+        public NamedThread(string name) { this.name = name; }
+        protected override bool ExecuteNext() { Seen = name; return false; }
+    }
+
+    [Fact]
+    public void AnActivityThreadRunsOnceStartedAfterItsConstructor()
+    {
+        var thread = new NamedThread("worker");
+        thread.Start();
+        TestEnvironment.WaitUntil(() => thread.Seen != null);
+        Assert.Equal("worker", thread.Seen);
     }
 
     [Fact]

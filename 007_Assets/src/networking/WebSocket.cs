@@ -52,8 +52,9 @@ namespace Connect.Networking
             {
                 Log.Information("Websocket connection established");
 
-                while (_outgoingMessages.Count > 0)
-                    _socket.Send(_outgoingMessages.Dequeue());
+                lock (_outgoingMessages)
+                    while (_outgoingMessages.Count > 0)
+                        _socket.Send(_outgoingMessages.Dequeue());
             };
             _socket.OnError   += (sender, args) =>
             {
@@ -94,10 +95,12 @@ namespace Connect.Networking
 
         public void Send(byte[] message)
         {
-            if (_socket.ReadyState == WebSocketState.Open)
-                _socket.Send(message);
-            else
-                _outgoingMessages.Enqueue(message);
+            // the queue is drained on the thread that opens the connection; what waits there leaves first
+            lock (_outgoingMessages)
+                if (_socket.ReadyState == WebSocketState.Open && _outgoingMessages.Count == 0)
+                    _socket.Send(message);
+                else
+                    _outgoingMessages.Enqueue(message);
         }
 
         public void AddCookie(Cookie cookie)

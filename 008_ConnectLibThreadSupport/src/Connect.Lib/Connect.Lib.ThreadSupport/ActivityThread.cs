@@ -16,7 +16,6 @@ namespace Connect.ThreadSupport
         {
             Singleton<ActivityThreadPool>.Instance.RegisterThread(this);
             _thread = new Thread(RunInternal);
-            _thread.Start();
         }
 
         public void Start()

@@ -50,7 +50,17 @@ namespace Connect.ThreadSupport
             {
                 Action task = () =>
                 {
-                    observer.OnNext(func());
+                    T result;
+                    try
+                    {
+                        result = func();
+                    }
+                    catch (Exception e)
+                    {
+                        observer.OnError(e);
+                        return;
+                    }
+                    observer.OnNext(result);
                     observer.OnCompleted();
                 };
                 Tasks.Enqueue(task);

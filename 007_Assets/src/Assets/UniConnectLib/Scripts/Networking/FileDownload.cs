@@ -85,7 +85,9 @@ namespace Connect.Networking
                 _request = UnityWebRequest.Get(url);
                 _request.downloadHandler = this;
 
-                _request.Send().AsAsyncOperationObservable().LogError(string.Format("FileDownloadHandler {0} {{0}}", url)).Subscribe();
+                // a network error ends the download without its content; it fails the progress unless the download was canceled
+                _request.Send().AsAsyncOperationObservable().LogError(string.Format("FileDownloadHandler {0} {{0}}", url))
+                    .Where(_ => _stream.CanWrite && !_cancelable.IsDisposed).Subscribe(_ => Fail(_request.error));
 
                 _bytesDownloadedPerTick.Buffer(TimeSpan.FromSeconds(2)).Select(list => list.Sum()/2).Subscribe(UpdateBytesPerSecond);
             }
@@ -104,6 +106,7 @@ namespace Connect.Networking
                     Log.Verbose("FileDownload canceled: {url}. Deleting {filePath}", _url, _filePath);
                     _stream.Dispose();
                     File.Delete(_tmpFilePath);
+                    _bytesDownloadedPerTick.OnCompleted();
                     return false;
                 }
 
@@ -118,9 +121,17 @@ namespace Connect.Networking
 
             protected override void CompleteContent()
             {
+                var responseCode = _request.responseCode;
                 _request.Dispose();
 
                 _stream.Dispose();
+
+                if (responseCode >= 400 && !_cancelable.IsDisposed)
+                {
+                    File.Delete(_tmpFilePath);
+                    Fail(string.Format("HTTP {0}", responseCode));
+                    return;
+                }
 
                 if (!_cancelable.IsDisposed)
                 {
@@ -129,7 +140,15 @@ namespace Connect.Networking
                     File.Move(_tmpFilePath, _filePath);
                 }
 
+                _bytesDownloadedPerTick.OnCompleted();
                 _progress.OnCompleted();
+            }
+
+            private void Fail(string error)
+            {
+                _stream.Dispose();
+                _bytesDownloadedPerTick.OnCompleted();
+                _progress.OnError(new Exception(string.Format("FileDownload {0}: {1}", _url, error)));
             }
 
             private void UpdateProgress()

@@ -44,6 +44,7 @@ namespace Connect.Persistence.Internal
 		private void Init()
 		{
 			CreateDatabaseFile();
+			DatabaseThread.Start();
 			DatabaseThread.Schedule(() =>
 			{
 				InitDatabase();
