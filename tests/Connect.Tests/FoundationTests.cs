@@ -124,6 +124,15 @@ public class FoundationTests
         Assert.False(dropdown.TrySetValue("Ultra"));
         Assert.False(dropdown.TrySetValue("2"));
 
+        // a setting that holds none of its enum's values keeps it until an option is chosen
+        if (Connect.Translation.Translator.Provider == null) Connect.TranslationImpl.JsonTranslator.Initialize();
+        var setting = new ReactiveProperty<Connect.Persistence.Entities.LoadLevelLoadType>((Connect.Persistence.Entities.LoadLevelLoadType) 99);
+        var enumDropdown = FormElementDropdown.FromEnum(setting);
+        Assert.Equal("", enumDropdown.Content.Value);
+        Assert.Equal(99, (int) setting.Value);
+        Assert.True(enumDropdown.TrySetValue("1"));
+        Assert.Equal(Connect.Persistence.Entities.LoadLevelLoadType.Active, setting.Value);
+
         var input = new FormElementInput("", "");
         Assert.True(input.TrySetValue("me@example.org"));
         Assert.Equal("me@example.org", input.Content.Value);

@@ -12,7 +12,7 @@ namespace Connect.GUISupport {
 
 		int _nSubscribers;
 
-		readonly ReplaySubject<Texture2D> _srcTexture = new ReplaySubject<Texture2D>();
+		ReplaySubject<Texture2D> _srcTexture = new ReplaySubject<Texture2D>();
 
 		readonly Dictionary<int, ReplaySubject<Texture2D>> _cache
 			= new Dictionary<int, ReplaySubject<Texture2D>>();
@@ -79,6 +79,8 @@ namespace Connect.GUISupport {
 			_texturesToCleanUp.Clear();
 			_srcDisposable.Dispose();
 			_srcDisposable = null;
+			_srcTexture.Dispose();
+			_srcTexture = new ReplaySubject<Texture2D>();
 			_unloadTimer = null;
 		}
 	}

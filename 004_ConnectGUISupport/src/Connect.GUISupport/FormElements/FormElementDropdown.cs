@@ -46,7 +46,7 @@ namespace Connect.GUISupport.FormElements {
 			var dropdown = new FormElementDropdown(
 				values.Select(v => Translator.tr($"FormElementDropdownEnum.{v}")).ToArray(),
 				Array.IndexOf(values, setting.Value));
-			dropdown.SelectedOption.Subscribe(i => setting.Value = values[i]);
+			dropdown.SelectedOption.Where(i => i >= 0).Subscribe(i => setting.Value = values[i]);
 			return dropdown;
 		}
 	}
