@@ -16,8 +16,8 @@ namespace Connect.UnityBridge
 
         static Lifecycle()
         {
-            IObservable<DateTime> pauseTimings = Observable.EveryApplicationPause().WhereFalse().Select(_ => DateTime.UtcNow);
-            IObservable<DateTime> unpauseTimings = Observable.EveryApplicationPause().WhereTrue().Select(_ => DateTime.UtcNow);
+            IObservable<DateTime> pauseTimings = Observable.EveryApplicationPause().WhereTrue().Select(_ => DateTime.UtcNow);
+            IObservable<DateTime> unpauseTimings = Observable.EveryApplicationPause().WhereFalse().Select(_ => DateTime.UtcNow);
 
             OnApplicationUnpause = pauseTimings.Zip(unpauseTimings, (pt, ut) => new PauseTimings() { PauseTime = pt, UnpauseTime = ut });
         }

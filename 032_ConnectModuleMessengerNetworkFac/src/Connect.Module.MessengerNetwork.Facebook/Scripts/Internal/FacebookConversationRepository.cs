@@ -65,7 +65,7 @@ namespace Connect.MessengerNetwork.Facebook.Internal
 			// decide on the time with which we poll for updated conversations, based on recent activity
 			var minutes = DateTime.UtcNow.Subtract (_lastUpdateTime).TotalMinutes < 2 ? 1.0F : 5.0F;
 
-			Timer.Seconds (minutes, () => {
+			Timer.Seconds (minutes * 60, () => {
 
 				// check for updated conversations, then schedule the next poll
 				UpdateConversations (0)

@@ -86,6 +86,7 @@ namespace Connect.MessengerNetwork.Facebook.Models
 						{
 							if (messages.Count == 0)
 								hasOlderMessages.Value = false;
+							messageCountUnloaded -= messages.Count;
 
 							messages.Reverse();
 							messages.Select(FacebookMessageBuilder.Build)
