@@ -49,6 +49,18 @@ public class MessengerGatewayTests
         Assert.Equal("Great!", Text(anna.Messages.Last()));
     }
 
+    [Fact]
+    public void AnSmsStoredWhileTheAppWasPausedShowsOnceItResumes()
+    {
+        var anna = FirstConversation("SMS", "Anna Berg");
+        UnityEngine.Application.SetPaused(true);
+        var stored = DateTime.UtcNow.AddMilliseconds(5);
+        TestEnvironment.RunFramesUntil(() => DateTime.UtcNow > stored.AddMilliseconds(5));
+        AndroidDevice.Phone.State.Sms.Single(t => t.Partner == Mobile.AnnasNumber).Messages.Add(new AndroidDevice.Sms { Body = "Missed me?", Date = stored });
+        UnityEngine.Application.SetPaused(false);
+        TestEnvironment.RunFramesUntil(() => anna.Messages.Any(m => Text(m) == "Missed me?"));
+    }
+
     static Memo OpenFacebookMemo()
     {
         Injector.Resolve<IMessengerNetworkService>().ShowConfigurationOptions("FACEBOOK");
@@ -84,6 +96,13 @@ public class MessengerGatewayTests
         TestEnvironment.RunFramesUntil(() => carla.Messages.Count == 2);
         Assert.Equal("FACEBOOK message to t1: Hello Carla\n(sent by connect)", Mobile.RecordsSince(records).Single());
         Assert.True(carla.Messages.Last().IsSentByMe);
+
+        // the conversations are polled minutes apart: a message that arrives now is not loaded within seconds
+        AndroidDevice.Phone.State.Messengers["FACEBOOK"].Conversations.Single(c => c.Id == "t1").Messages
+            .Add(new AndroidDevice.MessengerMessage { Sender = "1001", Body = "Still there?", Date = DateTime.UtcNow.AddSeconds(2), Unread = true });
+        var polled = DateTime.UtcNow.AddSeconds(6);
+        TestEnvironment.RunFramesUntil(() => DateTime.UtcNow > polled || carla.Messages.Count > 2);
+        Assert.Equal(2, carla.Messages.Count);
 
         var logout = OpenFacebookMemo();
         ((Memo.Element.ImageTextButtonCentered)logout.Elements[1]).ClickCommand.Execute();
