@@ -76,13 +76,10 @@ namespace Connect.GUISupport {
 			var scaledPath = Storage.PersistentFilePath($@"ScaledTextures/{resolution}/{filePath.Replace(":", "")}");
 			scaledPath = Path.ChangeExtension(scaledPath, ".png");
 			if (!File.Exists(scaledPath)) {
-				return ObservableWWW.GetWWW(url.Url).Select(www => {
-					var tex = www.texture;
-					tex.RescaleWithAspectRatio(resolution);
-					File.WriteAllBytes(scaledPath, tex.EncodeToPNG());
-					UnityEngine.Object.Destroy(tex);
-					return (scaledPath).ToURL();
-				});
+				var tex = new WWW(url.Url).texture;
+				tex.RescaleWithAspectRatio(resolution);
+				File.WriteAllBytes(scaledPath, tex.EncodeToPNG());
+				UnityEngine.Object.Destroy(tex);
 			}
 			return Observable.Return((scaledPath).ToURL());
 		}
