@@ -22,7 +22,7 @@ namespace Connect.GUISupport {
 				{
 					var tex = GetFromCache(res);
 					return StableCompositeDisposable.Create(
-						textureDataCreator(tex, res).Subscribe(observer.OnNext),
+						textureDataCreator(tex, res).Subscribe(observer.OnNext, observer.OnError),
 						Disposable.Create(() => ReturnToCache(tex)));
 				});
 			});
