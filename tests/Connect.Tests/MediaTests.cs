@@ -201,7 +201,7 @@ public class MediaPlayerTests
         Assert.Contains("NumberOfSelectedImages = 2", large);
         Assert.Contains("IsSelected = True", large);
         a.Send("ScreenSpace SubmitCommand");
-        a.WaitForStack("Letter", s => Regex.Matches(s, "MessageContentImage").Count == 2);
+        a.WaitForStack("Letter", s => s.Contains("Messages: 2 entries") && Regex.Matches(s, "\n      Content: MessageContentImage").Count == 2);
 
         // B's letter shows them, each fetched from the server as the view shows it
         var notifications = b.WaitForStack("MessengerNotifications", s => s.Contains("ChatPartnerName = \"anna\"\n      ChatPartnerPhoto: ScaledTextureLoader\n      Count = 2"));

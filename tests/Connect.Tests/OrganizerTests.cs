@@ -34,8 +34,9 @@ public class OrganizerTests
     public void ReaderRendersAPageFromTheReadablesDownloadedPdfAndSkipsAMissingOne()
     {
         TestEnvironment.StartBackgroundWorker();
-        var failures = new List<Exception>();
-        using var _ = BackgroundWorkerThread.Exceptions.Subscribe(failures.Add);
+        var failures = new List<string>();
+        Application.LogCallback watch = (condition, _, type) => { if (type == LogType.Exception) failures.Add(condition); };
+        Application.logMessageReceived += watch;
 
         var book = new Readable { ID = Guid.NewGuid(), Type = Readable.ReadableType.Book, NumPages = 2 };
         var folder = Storage.PersistentFilePath($"Reader/{book.ID}");
@@ -50,8 +51,9 @@ public class OrganizerTests
         Assert.Equal(1, page.PageNumber);
         Assert.True(File.Exists(Path.Combine(folder, "1.png")));
 
-        // the prefetch of page 3 (PDF file 4, not downloaded) fails on the worker without rendering anything
-        TestEnvironment.RunFramesUntil(() => failures.OfType<FileNotFoundException>().Any(e => e.Message.Contains("4.pdf")));
+        // the prefetch of page 3 (PDF file 4, not downloaded) fails on the worker, and its error comes back, without rendering anything
+        TestEnvironment.RunFramesUntil(() => failures.Any(e => e.StartsWith("FileNotFoundException") && e.Contains("4.pdf")));
+        Application.logMessageReceived -= watch;
         Assert.False(File.Exists(Path.Combine(folder, "3.png")));
     }
 

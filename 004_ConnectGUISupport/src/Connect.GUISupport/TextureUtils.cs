@@ -76,10 +76,13 @@ namespace Connect.GUISupport {
 			var scaledPath = Storage.PersistentFilePath($@"ScaledTextures/{resolution}/{filePath.Replace(":", "")}");
 			scaledPath = Path.ChangeExtension(scaledPath, ".png");
 			if (!File.Exists(scaledPath)) {
-				var tex = new WWW(url.Url).texture;
-				tex.RescaleWithAspectRatio(resolution);
-				File.WriteAllBytes(scaledPath, tex.EncodeToPNG());
-				UnityEngine.Object.Destroy(tex);
+				return ObservableWWW.GetWWW(url.Url).Select(www => {
+					var tex = www.texture;
+					tex.RescaleWithAspectRatio(resolution);
+					File.WriteAllBytes(scaledPath, tex.EncodeToPNG());
+					UnityEngine.Object.Destroy(tex);
+					return (scaledPath).ToURL();
+				});
 			}
 			return Observable.Return((scaledPath).ToURL());
 		}
