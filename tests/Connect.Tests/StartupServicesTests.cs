@@ -25,58 +25,48 @@ public class StartupServicesTests
         public string[] GetAssetBundles(LoadLevel loadLevel) => loadLevel == LoadLevel.Basic ? new[] { "basic" } : new[] { "media", "home" };
     }
 
-    [Fact]
-    public void RelevantAssetBundlesDownloadFromTheServerWithProgress()
+    /// <summary>Points the client's configuration at server until disposed.</summary>
+    static IDisposable PointAt(ServerUnderTest server)
     {
-        using var server = new ServerUnderTest();
         Context.BuildConfiguration.GitBranch ??= "master";
         var port = Singleton<GlobalConfiguration>.Instance.ConnectServer.Port;
         var previousPort = port.Get();
         port.Set(server.Port.ToString());
-        try
-        {
-            if (Injector.TryResolve<ILoadLevelAssetBundleProvider>() == null) Injector.RegisterInstance<ILoadLevelAssetBundleProvider>(new LoadLevels());
-            var loader = Injector.Resolve<IAssetLoaderService>();
+        return Disposable.Create(() => port.Set(previousPort));
+    }
 
-            var progress = new List<DownloadProgress>();
-            var done = false;
-            loader.DownloadRelevantAssets(false).Subscribe(progress.Add, e => throw e, () => done = true);
-            TestEnvironment.RunFramesUntil(() => done, 30000);
+    [Fact]
+    public void RelevantAssetBundlesDownloadFromTheServerWithProgress()
+    {
+        using var server = new ServerUnderTest();
+        using var pointed = PointAt(server);
+        if (Injector.TryResolve<ILoadLevelAssetBundleProvider>() == null) Injector.RegisterInstance<ILoadLevelAssetBundleProvider>(new LoadLevels());
+        var loader = Injector.Resolve<IAssetLoaderService>();
 
-            Assert.True(File.Exists(Storage.PersistentFilePath("AssetBundles/master/Standalone/basic")));
-            Assert.Contains(progress, p => p.DownloadError == null && p.BytesTotal > 0);
-            Assert.Equal(1f, progress.Last().NormalizedProgress);
-            var downloaded = false;
-            loader.HasDownloadedRelevantAssets().Subscribe(d => downloaded = d);
-            TestEnvironment.RunFramesUntil(() => downloaded);
-        }
-        finally
-        {
-            port.Set(previousPort);
-        }
+        var progress = new List<DownloadProgress>();
+        var done = false;
+        loader.DownloadRelevantAssets(false).Subscribe(progress.Add, e => throw e, () => done = true);
+        TestEnvironment.RunFramesUntil(() => done, 30000);
+
+        Assert.True(File.Exists(Storage.PersistentFilePath("AssetBundles/master/Standalone/basic")));
+        Assert.Contains(progress, p => p.DownloadError == null && p.BytesTotal > 0);
+        Assert.Equal(1f, progress.Last().NormalizedProgress);
+        var downloaded = false;
+        loader.HasDownloadedRelevantAssets().Subscribe(d => downloaded = d);
+        TestEnvironment.RunFramesUntil(() => downloaded);
     }
 
     [Fact]
     public void ABundleWhoseManifestTheServerLacksFailsWithTheServersAnswer()
     {
         using var server = new ServerUnderTest();
-        Context.BuildConfiguration.GitBranch ??= "master";
-        var port = Singleton<GlobalConfiguration>.Instance.ConnectServer.Port;
-        var previousPort = port.Get();
-        port.Set(server.Port.ToString());
-        try
-        {
-            var downloader = Injector.Resolve(typeof(IAssetLoaderService).Assembly.GetType("Connect.AssetLoader.Internal.AssetBundleDownloader", true));
-            var download = (IObservable<Connect.Networking.FileDownload.Progress>) downloader.GetType().GetMethod("DownloadAssetBundles").Invoke(downloader, new object[] { new[] { "nosuch" } });
-            Exception error = null;
-            download.Subscribe(_ => { }, e => error = e);
-            TestEnvironment.RunFramesUntil(() => error != null, 30000);
-            Assert.IsType<WWWErrorException>(error);
-        }
-        finally
-        {
-            port.Set(previousPort);
-        }
+        using var pointed = PointAt(server);
+        var downloader = Injector.Resolve(typeof(IAssetLoaderService).Assembly.GetType("Connect.AssetLoader.Internal.AssetBundleDownloader", true));
+        var download = (IObservable<Connect.Networking.FileDownload.Progress>) downloader.GetType().GetMethod("DownloadAssetBundles").Invoke(downloader, new object[] { new[] { "nosuch" } });
+        Exception error = null;
+        download.Subscribe(_ => { }, e => error = e);
+        TestEnvironment.RunFramesUntil(() => error != null, 30000);
+        Assert.IsType<WWWErrorException>(error);
     }
 
     [Fact]
