@@ -189,7 +189,7 @@ namespace Connect.Organizer.ViewModels.Contacts
 				});
 				
 				return Memo2ButtonsBuilder.Build(
-					Translator.tr("R.RemoveContact", rtr.Value),
+					rtr.Value,
 					Command.Create(false, () => {} ), rc,
 					Translator.tr(addToCategory ? "R.AddContactToCategory" : "R.RemoveContactFromCategory", rtr.Value),
 					addToCategory ? "Sprites.ContactIcons.Add" : "Sprites.ContactIcons.Remove",
