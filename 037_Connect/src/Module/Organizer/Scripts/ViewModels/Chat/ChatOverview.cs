@@ -54,12 +54,15 @@ namespace Connect.Organizer.ViewModels.Chat
 
             public ChatOverview Build()
             {
-                return new ChatOverview(
+                var subscriptions = new CompositeDisposable();
+                var chatOverview = new ChatOverview(
                     GetContactCategoryTabs(),
                     Translator.tr2(R.ConversationsTitle),
-                    GetConversationInfos(),
+                    GetConversationInfos(subscriptions),
                     Command.Create(() => MessengerNetworkService.LoadMoreConversations())
                 );
+                chatOverview.AddSubscriptions(subscriptions);
+                return chatOverview;
             }
 
 
@@ -79,7 +82,7 @@ namespace Connect.Organizer.ViewModels.Chat
             }
 
 
-            IReadOnlyReactiveList<ConversationInfo> GetConversationInfos()
+            IReadOnlyReactiveList<ConversationInfo> GetConversationInfos(CompositeDisposable subscriptions)
             {
                 var list = new List<ConversationInfo>();
                 var orderedFilteredList = new ReactiveList<ConversationInfo>();
@@ -87,17 +90,17 @@ namespace Connect.Organizer.ViewModels.Chat
 
                 updateTrigger
                     .Sample(TimeSpan.FromMilliseconds(250))
-                    .Subscribe(() => OrderAndFilterReactiveList());
+                    .Subscribe(() => OrderAndFilterReactiveList()).AddTo(subscriptions);
 
                 MessengerNetworkService.ConversationInfos.Subscribe(ci =>
                 {
                     ci.TheirLastMessageDate
                         .Where(t => t.HasValue)
                         .DoOnFirst(_ => list.Add(ci))
-                        .Subscribe(_ => updateTrigger.Execute());
-                });
+                        .Subscribe(_ => updateTrigger.Execute()).AddTo(subscriptions);
+                }).AddTo(subscriptions);
 
-                UIStateRepository.ChatOverviewFilters.Subscribe(categories => OrderAndFilterReactiveList());
+                UIStateRepository.ChatOverviewFilters.Subscribe(categories => OrderAndFilterReactiveList()).AddTo(subscriptions);
 
                 void OrderAndFilterReactiveList()
                 {
