@@ -18,14 +18,18 @@ namespace Connect.Persistence.Internal
 
 		public IObservable<T> Read<T>(Func<ISession, T> dbInteraction)
 		{
-			return DatabaseThread.Schedule(() => dbInteraction(GetSession()));
+			return DatabaseThread.Schedule(() =>
+			{
+				using (ISession session = GetSession())
+					return dbInteraction(session);
+			});
 		}
 
 		public IObservable<T> Write<T>(Func<ISession, T> dbInteraction)
 		{
 			return DatabaseThread.Schedule(() =>
 			{
-				ISession session = GetSession();
+				using (ISession session = GetSession())
 				using (ITransaction tx = session.BeginTransaction())
 				{
 					T result = dbInteraction(session);
@@ -39,7 +43,7 @@ namespace Connect.Persistence.Internal
 		{
 			return DatabaseThread.Schedule(() =>
 			{
-				ISession session = GetSession();
+				using (ISession session = GetSession())
 				using (ITransaction tx = session.BeginTransaction())
 				{
 					dbInteraction(session);
