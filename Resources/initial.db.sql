@@ -1,5 +1,5 @@
 -- Schema of Resources/initial.db.bytes: the base version (0) of the client database that
--- DatabaseMigrations 1..24 start from. Rebuild: sqlite3 Resources/initial.db.bytes < initial.db.sql
+-- DatabaseMigrations 1..24 start from. Rebuild: sqlite3 Resources/initial.db.bytes < Resources/initial.db.sql
 pragma page_size = 1024;
 create table Account (
     UserID UNIQUEIDENTIFIER not null,
