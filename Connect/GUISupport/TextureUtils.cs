@@ -81,10 +81,10 @@ namespace Connect.GUISupport {
 					tex.RescaleWithAspectRatio(resolution);
 					File.WriteAllBytes(scaledPath, tex.EncodeToPNG());
 					UnityEngine.Object.Destroy(tex);
-					return (scaledPath).ToURL();
+					return scaledPath.ToURL();
 				});
 			}
-			return Observable.Return((scaledPath).ToURL());
+			return Observable.Return(scaledPath.ToURL());
 		}
 
 		[NotNull]

@@ -20,7 +20,7 @@ namespace Connect.GUISupport {
 
 			set {
 				if (_property.Value != value) {
-					(_property.Value as ViewModel)?.Dispose();
+					_property.Value?.Dispose();
 				}
 				_property.Value = default(TViewModel);
 				_property.Value = value;
