@@ -209,7 +209,7 @@ namespace Connect.Networking
                             })
                             .DoOnLast(progress =>
                             {
-                                bytesDownloadedBefore = bytesDownloadedBefore = progress.BytesDownloaded;
+                                bytesDownloadedBefore = progress.BytesDownloaded;
 
                                 fileProgress?.OnNext(new SingleFileProgress {Paths = f.paths, Finished = true});
                             });
