@@ -24,8 +24,7 @@ namespace Connect.Utilities
             var fileUri = new System.Uri(filepath);
             var directoryUri = new System.Uri(rootDirectoryPath + "/");
             var relativePath = directoryUri.MakeRelativeUri(fileUri);
-            var relPathStr = System.Uri.UnescapeDataString(relativePath.ToString());
-            return relPathStr;
+            return System.Uri.UnescapeDataString(relativePath.ToString());
         }
 
         public static IEnumerable<string> GetSubDirectoriesRecursive (string directoryRootPath, bool includeRoot = false)
