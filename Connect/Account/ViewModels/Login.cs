@@ -17,10 +17,7 @@ namespace Connect.Account.ViewModels
 		{
 			public Login Build()
 			{
-				var viewModel = new Login();
-
-
-				return viewModel;
+				return new Login();
 			}
 		}
 	}
