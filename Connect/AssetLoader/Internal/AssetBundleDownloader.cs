@@ -120,8 +120,7 @@ namespace Connect.AssetLoader.Internal
           if (split[i] == "Assets" && split[i+1] == "AssetBundles")
           {
             Assert.That(split[i+3] == "Android" || split[i+3] == "Standalone");
-            var denormalized = split.Skip(i+4).JoinStrings("/");
-            return denormalized;
+            return split.Skip(i+4).JoinStrings("/");
           }
         }
 
