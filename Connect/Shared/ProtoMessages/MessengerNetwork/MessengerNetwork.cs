@@ -8,7 +8,7 @@ using scg = global::System.Collections.Generic;
 #region Messages
 namespace Connect.Shared.ProtoMessages.MessengerNetwork {
 
-    /// <summary>MarkAsRead接口请求结构（已读消息ID）</summary>
+    /// <summary>Request of MarkAsRead (IDs of the messages read)</summary>
     public sealed class MarkAsReadRequest : pb::IMessage<MarkAsReadRequest> {
         private static readonly pb::MessageParser<MarkAsReadRequest> _parser = new pb::MessageParser<MarkAsReadRequest>(() => new MarkAsReadRequest());
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
@@ -24,7 +24,7 @@ namespace Connect.Shared.ProtoMessages.MessengerNetwork {
             get { return Descriptor; }
         }
 
-        /// <summary>聊天消息ID</summary>
+        /// <summary>Chat message IDs</summary>
         public const int ChatMessageIdsFieldNumber = 1;
         private static readonly pb::FieldCodec<string> _repeated_chatMessageIds_codec
             = pb::FieldCodec.ForString(10);
@@ -43,7 +43,7 @@ namespace Connect.Shared.ProtoMessages.MessengerNetwork {
             return new MarkAsReadRequest(this);
         }
 
-        /// <summary>聊天消息ID</summary>
+        /// <summary>Chat message IDs</summary>
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
         public pbc::RepeatedField<string> ChatMessageIds {
             get { return chatMessageIds_; }
