@@ -117,7 +117,7 @@ namespace Connect.Contacts.Internal
 					.Where(nc => nc.ClientContactID == clientContactID)
 					.Select(nc => nc.NetworkUser)
 					.Where(nu => nu.NetworkID == "CONNECT")
-					.Select(nc => nc.NetworkUserID)
+					.Select(nu => nu.NetworkUserID)
 					.SingleOrDefault();
 
 				return new { clientContact = cc, connectUserID = networkUserID };
