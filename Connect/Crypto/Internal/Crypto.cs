@@ -52,11 +52,9 @@ namespace Connect.Crypto.Internal
 						memoryStream.Write(encryptedMessage, 0, encryptedMessage.Length);
 					}
 
-					byte[] encryptedMessage2 = memoryStream.ToArray();
-
 					return new ChatMessagePayloadEncrypted 
 					{
-						CipherText				= ByteString.CopyFrom(encryptedMessage2),
+						CipherText				= ByteString.CopyFrom(memoryStream.ToArray()),
 						InitializationVector	= ByteString.CopyFrom(aes.IV)
 					};
 				}
@@ -74,9 +72,7 @@ namespace Connect.Crypto.Internal
 				{
 					byte[] encryptedMessage = message.CipherText.ToByteArray();
 
-					byte[] plainMessage = cryptoTransform.TransformFinalBlock(encryptedMessage, 0, encryptedMessage.Length);
-
-					return plainMessage;
+					return cryptoTransform.TransformFinalBlock(encryptedMessage, 0, encryptedMessage.Length);
 				}
 			}
 		}

@@ -52,16 +52,16 @@ namespace Connect.Crypto.Internal
                 {
                     var keys = new RSALocalKeys();
 
-                    using (var rsa1 = new RSACryptoServiceProvider(2048))
+                    using (var accountRsa = new RSACryptoServiceProvider(2048))
                     {
-                        keys.AccountPublicKey = rsa1.ExportParameters(false).ToBytes();
-                        keys.AccountPrivateKey = rsa1.ExportParameters(true).ToBytes();
+                        keys.AccountPublicKey = accountRsa.ExportParameters(false).ToBytes();
+                        keys.AccountPrivateKey = accountRsa.ExportParameters(true).ToBytes();
                     }
 
-                    using (var rsa2 = new RSACryptoServiceProvider(2048))
+                    using (var deviceRsa = new RSACryptoServiceProvider(2048))
                     {
-                        keys.DevicePublicKey = rsa2.ExportParameters(false).ToBytes();
-                        keys.DevicePrivateKey = rsa2.ExportParameters(true).ToBytes();
+                        keys.DevicePublicKey = deviceRsa.ExportParameters(false).ToBytes();
+                        keys.DevicePrivateKey = deviceRsa.ExportParameters(true).ToBytes();
                     }
 
                     return keys;
