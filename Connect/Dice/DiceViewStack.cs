@@ -17,7 +17,7 @@ namespace Connect.Dice {
         void Init()
         { 
             this.GamesService.SendPlayRequestCommand.CanExecute
-                .Select(b => b ? this.DiceBuilder.Build() : (ViewModels.Dice) null)
+                .Select(b => b ? this.DiceBuilder.Build() : null)
                 .Subscribe(Load);
         }
     }
