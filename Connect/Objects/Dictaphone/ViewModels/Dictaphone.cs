@@ -16,8 +16,7 @@ namespace Connect.Objects.Dictaphone.ViewModels
 
             public Dictaphone Build()
             {
-                var clickCommand = ((ViewStack)ScreenSpaceViewStack).CreateLoadCommand(NYIMemo, null);
-                return new Dictaphone(clickCommand);
+                return new Dictaphone(ScreenSpaceViewStack.CreateLoadCommand(NYIMemo, null));
             }
 
             Memo NYIMemo()
