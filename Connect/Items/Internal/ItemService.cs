@@ -33,15 +33,13 @@ namespace Connect.Items.Internal {
 			return OwnedItems.Select(items => {
 				var activatableItems = items
 					.Where(i => itemDefinitionIDs.Contains(i.ItemDefinitionID))
-					.Where(i => (object)i.IsActivated != null)
+					.Where(i => i.IsActivated != null)
 					.ToList();
 
-				var anyActivated = activatableItems.Select(i => i.IsActivated.Skip(1).SelectUnit())
+				return activatableItems.Select(i => i.IsActivated.Skip(1).SelectUnit())
 					.Merge()
 					.Merge(Observable.ReturnUnit())
 					.Select(_ => activatableItems.Where(m => m.IsActivated.Value).ToArray());
-
-				return anyActivated;
 			}).Flatten();
 		}
 	}
