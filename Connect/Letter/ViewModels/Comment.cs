@@ -25,8 +25,7 @@ namespace Connect.Letter.ViewModels
 		{
 			public Comment Build ()
 			{
-				var vm = new Comment ();
-				return vm;
+				return new Comment ();
 			}
 		}
 	}

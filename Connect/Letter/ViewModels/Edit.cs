@@ -24,8 +24,7 @@ namespace Connect.Letter.ViewModels
 		{
 			public Edit Build ()
 			{
-				var vm = new Edit ();
-				return vm;
+				return new Edit ();
 			}
 		}
 	}

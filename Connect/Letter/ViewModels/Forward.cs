@@ -33,8 +33,7 @@ namespace Connect.Letter.ViewModels
 		{
 			public Forward Build ()
 			{
-				var vm = new Forward ();
-				return vm;
+				return new Forward ();
 			}
 		}
 	}

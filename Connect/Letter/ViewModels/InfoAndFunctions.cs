@@ -33,8 +33,7 @@ namespace Connect.Letter.ViewModels
 		{
 			public InfoAndFunctions Build()
 			{
-				InfoAndFunctions infoAndFunctions = new InfoAndFunctions();
-				return infoAndFunctions;
+				return new InfoAndFunctions();
 			}
 		}
 	}

@@ -27,8 +27,7 @@ namespace Connect.Letter.ViewModels
 		{
 			public Quote Build()
 			{
-				Quote infoAndFunctions = new Quote();
-				return infoAndFunctions;
+				return new Quote();
 			}
 		}
 	}
