@@ -61,7 +61,7 @@ namespace Connect.MediaGallery.ViewModels
                 Image image = new Image(croppedTexture, fullSizedTexture, fileURL, isSelected);
 
                 MediaGalleryController.SelectedImages
-                    .Select(imageIds => imageIds.Contains(image))
+                    .Select(images => images.Contains(image))
                     .Subscribe(isSelected)
                     .DisposeWith(image);
 

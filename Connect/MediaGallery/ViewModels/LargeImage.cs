@@ -91,7 +91,7 @@ namespace Connect.MediaGallery.ViewModels
 
             private ReactiveProperty<int> GetNumberOfSelectedImages()
             {
-                return MediaGalleryController.SelectedImages.Select(imageIds => imageIds.Count).ToReactiveProperty();
+                return MediaGalleryController.SelectedImages.Select(images => images.Count).ToReactiveProperty();
             }
         }
     }
