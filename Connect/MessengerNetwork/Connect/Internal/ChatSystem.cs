@@ -171,11 +171,10 @@ namespace Connect.MessengerNetwork.Connect.Internal
         {
             Database.Read(db =>
             {
-                var dict = db.ChatMessages
+                return db.ChatMessages
                     .Where(m => m.SenderID == UserService.LocalUserID && m.TimeReachedServer == null)
                     .GroupBy(m => m.ConversationID)
                     .ToDictionary(g => db.Conversations.Find(g.Key).ChatPartnerID, g => g.ToList());
-                return dict;
             }).Subscribe(
                 dict => dict.ForEach(OnLoadApp)
             );
@@ -311,10 +310,10 @@ namespace Connect.MessengerNetwork.Connect.Internal
             if (ev.EventType == ChatMessageEventType.ReachedReceiver)
             {
                 var conv = db.Conversations.Find(msg.ConversationID);
-                var lastMessageIDReceivedByChatPartner = conv.LastMessageIDReceivedByChatPartner.HasValue
+                var lastMessageReceivedByChatPartner = conv.LastMessageIDReceivedByChatPartner.HasValue
                     ? db.ChatMessages.Find(conv.LastMessageIDReceivedByChatPartner.Value)
                     : null;
-                if (msg.ComesAfter(lastMessageIDReceivedByChatPartner))
+                if (msg.ComesAfter(lastMessageReceivedByChatPartner))
                 {
                     conv.LastMessageIDReceivedByChatPartner = msg.MessageID;
                     result.UpdatedConversation = conv;
@@ -324,10 +323,10 @@ namespace Connect.MessengerNetwork.Connect.Internal
             if (ev.EventType == ChatMessageEventType.SeenByReceiver)
             {
                 var conv = db.Conversations.Find(msg.ConversationID);
-                var lastMessageIDSeenByChatPartner = conv.LastMessageIDSeenByChatPartner.HasValue
+                var lastMessageSeenByChatPartner = conv.LastMessageIDSeenByChatPartner.HasValue
                     ? db.ChatMessages.Find(conv.LastMessageIDSeenByChatPartner.Value)
                     : null;
-                if (msg.ComesAfter(lastMessageIDSeenByChatPartner))
+                if (msg.ComesAfter(lastMessageSeenByChatPartner))
                 {
                     conv.LastMessageIDSeenByChatPartner = msg.MessageID;
                     result.UpdatedConversation = conv;

@@ -64,7 +64,7 @@ namespace Connect.MessengerNetwork.Connect.Models
 				var dequeMessages = GetMessages(messages);
 				ReceiveMessages(entity, messages);
 
-				var conversation = new ConnectConversation()
+				return new ConnectConversation()
 				                               {
 					                               ChatPartner = UserInfoBuilder.Build(entity.ChatPartnerID),
 
@@ -81,8 +81,6 @@ namespace Connect.MessengerNetwork.Connect.Models
 
 					                               ChatPartnerUserID = chatPartnerID,
 				                               };
-
-				return conversation;
 			}
 
 			private void ReceiveMessages(Conversation entity, ISubject<IMessage> messageSource)
