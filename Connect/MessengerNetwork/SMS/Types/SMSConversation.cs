@@ -89,7 +89,7 @@ namespace Connect.MessengerNetwork.SMS.Types
                 addMessageCommand.Subscribe(
                     message =>
                     {
-                        if (((message as IMessage)?.Content as MessageContentText)?.Text.Contains(" (sent by connect)") ?? false)
+                        if ((message?.Content as MessageContentText)?.Text.Contains(" (sent by connect)") ?? false)
                         {
                             if (message.TimeSent?.Value is DateTime timeSent) lastAppendixTime = timeSent;
                         }
@@ -103,22 +103,22 @@ namespace Connect.MessengerNetwork.SMS.Types
                         const int maxSmartSmsLength = 306;
 
                         var rest = text.Length;
-                        int numSegments;
+                        int charsLeft;
                         if (rest <= smsSegmentLength)
                         {
-                            numSegments = smsSegmentLength - rest;
+                            charsLeft = smsSegmentLength - rest;
                         }
                         else if (rest <= maxSmartSmsLength)
                         {
-                            numSegments = maxSmartSmsLength - rest;
+                            charsLeft = maxSmartSmsLength - rest;
                         }
                         else
                         {
                             rest = rest - maxSmartSmsLength;
-                            numSegments = (153 - rest % 153) % 153;
+                            charsLeft = (153 - rest % 153) % 153;
                         }
 
-                        if (numSegments >= " (sent by connect)".Length &&
+                        if (charsLeft >= " (sent by connect)".Length &&
                             DateTime.UtcNow - lastAppendixTime > TimeSpan.FromHours(6))
                         {
                             text += " (sent by connect)";
