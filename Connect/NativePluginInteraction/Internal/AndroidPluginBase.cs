@@ -72,9 +72,7 @@ namespace Connect.NativePluginInteraction.Internal
 				{
 					Initialize();
 
-					var value = default(T);
-
-					value = _instance.Call<T>(javaMethodName, parameters);
+					var value = _instance.Call<T>(javaMethodName, parameters);
 
 					observer.OnNext(value);
 					observer.OnCompleted();
@@ -93,7 +91,7 @@ namespace Connect.NativePluginInteraction.Internal
 		{
 			try
 			{
-				var observable = ExecuteMethod<byte[]>(javaMethodName, parameters)
+				return ExecuteMethod<byte[]>(javaMethodName, parameters)
 					.Select(bytes =>
 					{
 						using (var memoryStream = new MemoryStream(bytes))
@@ -101,8 +99,6 @@ namespace Connect.NativePluginInteraction.Internal
 							return Serializer.Deserialize<T>(memoryStream);
 						}
 					});
-
-				return observable;
 			}
 			catch (Exception e)
 			{
