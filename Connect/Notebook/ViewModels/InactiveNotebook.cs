@@ -42,10 +42,9 @@ namespace Connect.Notebook.ViewModels
         var longClickCommand = Command.Create(() => {
           MediaGalleryService.SelectSingleImage(false).Subscribe(NotebookBackground.UpdateFromFile);
         });
-        var texture = NotebookBackground.Texture;
         return new InactiveNotebook(
             powerOnCommand,
-            texture,
+            NotebookBackground.Texture,
             longClickCommand
           );
       }
