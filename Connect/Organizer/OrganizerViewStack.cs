@@ -30,10 +30,10 @@ namespace Connect.Organizer
         void Init() {
             CurrentPageIndex = this.OfType<IHasPageIndex>().Select(pageModel => pageModel.PageIndex).ToReactiveProperty();
 
-            OrganizerTabs = ((OrganizerTabType[]) EnumUtils.AsArray<OrganizerTabType>())
+            OrganizerTabs = EnumUtils.AsArray<OrganizerTabType>()
                 .Select(t => OrganizerTabBuilder.Build(t))
                 .ToArray();
-            CategoryTabs = ((ContactCategoryType[]) EnumUtils.AsArray<ContactCategoryType>())
+            CategoryTabs = EnumUtils.AsArray<ContactCategoryType>()
                 .Select(categoryType => CategoryTabBuilder.Build(categoryType, this.Select(vm => vm as IContactCategoryTabInteractor)))
                 .ToArray();
 

@@ -91,7 +91,7 @@ namespace Connect.Organizer.ViewModels
             private ReactiveCommand GetClickCommand(OrganizerTabType type)
             {
                 ReactiveCommand cmd = type == OrganizerTabType.Blog ? Command.CreateDisabled() : Command.Create();
-                cmd.ThrottleFirst(TimeSpan.FromSeconds(1)).Subscribe(_ => OrganizerViewStack.TurnToPageCommand.Execute((IHasPageIndex)GetPageModel())); // ohne throttle können 2 ClickAnimations existieren
+                cmd.ThrottleFirst(TimeSpan.FromSeconds(1)).Subscribe(_ => OrganizerViewStack.TurnToPageCommand.Execute(GetPageModel())); // ohne throttle können 2 ClickAnimations existieren
                 return cmd;
 
                 // Hier die Klasse bauen

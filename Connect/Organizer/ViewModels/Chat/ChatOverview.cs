@@ -70,10 +70,9 @@ namespace Connect.Organizer.ViewModels.Chat
             {
                 return EnumUtils.AsArray<ContactCategoryType>().Select(cat =>
                 {
-                    IReadOnlyReactiveProperty<string> label = null;
                     return ContactCategoryTabBuilder.Build(
                         cat: cat,
-                        label: (IReadOnlyReactiveProperty<string>)label,
+                        label: null,
                         filterIsChecked: UIStateRepository.ChatOverviewFilters.Contains(cat).ToReactiveProperty(),
                         badgeNumber: null,
                         action: () => UIStateRepository.ChatOverviewFilters.Toggle(cat)

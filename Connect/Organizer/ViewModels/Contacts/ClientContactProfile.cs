@@ -129,7 +129,7 @@ namespace Connect.Organizer.ViewModels.Contacts
 				});
 			}
 
-			private Color Colorized(ContactCategoryType ccType)
+			private Color ColorFromCategory(ContactCategoryType ccType)
 			{
 				switch (ccType)
 				{
@@ -143,7 +143,7 @@ namespace Connect.Organizer.ViewModels.Contacts
 
 			private Memo2Buttons CreateContactRemoveMemo(ContactInfo contactInfo)
 			{
-				ReactiveCommand rc = Command.Create( () => {
+				ReactiveCommand removeCommand = Command.Create( () => {
 					ContactService.RemoveContact(contactInfo.ClientContactID);
 					ScreenSpaceViewStack.Clear();
 					OrganizerViewStack.TurnToPageCommand.Execute(ContactListBuilder.Build());
@@ -152,8 +152,8 @@ namespace Connect.Organizer.ViewModels.Contacts
 				return Memo2ButtonsBuilder.Build(
 					Translator.tr("R.RemoveContact", contactInfo.Name),
 					Command.Create(false, () => {} ),
-					rc, Translator.tr("R.RemoveNamedContact", contactInfo.Name.Value), "Sprites.ContactIcons.Remove",
-					rc, "", "Sprites.ContactIcons.Remove");
+					removeCommand, Translator.tr("R.RemoveNamedContact", contactInfo.Name.Value), "Sprites.ContactIcons.Remove",
+					removeCommand, "", "Sprites.ContactIcons.Remove");
 			}
 
 			private void ShowContactRemoveMemo(ContactInfo contactInfo)
@@ -171,11 +171,11 @@ namespace Connect.Organizer.ViewModels.Contacts
 			private Memo2Buttons CreateContactToggleCategoryMemo(ContactInfo contactInfo, ContactCategoryType cat, ReactiveProperty<bool> isInCategory, ReactiveProperty<bool> isInCategoryReverse)
 			{
 				bool addToCategory = !isInCategory.Value;
-				bool cfr = !isInCategoryReverse.Value;
+				bool canCreateContactRequest = !isInCategoryReverse.Value;
 
-				ReactiveProperty<string> rtr = new ReactiveProperty<string>(ColorUtils.Colorized(Translator.tr(string.Format("ContactCategoryType.{0}", cat)), Colorized(cat)));
+				ReactiveProperty<string> categoryName = new ReactiveProperty<string>(ColorUtils.Colorized(Translator.tr(string.Format("ContactCategoryType.{0}", cat)), ColorFromCategory(cat)));
 
-				ReactiveCommand rc = Command.Create( () => {
+				ReactiveCommand toggleCategoryCommand = Command.Create( () => {
 					ContactService.SetContactCategories(
 						contactInfo.ClientContactID, 
 						new KeyValuePair<ContactCategoryType, bool>(cat, addToCategory));
@@ -183,19 +183,19 @@ namespace Connect.Organizer.ViewModels.Contacts
 					QuestTrigger.ContactAddedToCategory.Execute();
 				});
 
-				ReactiveCommand cfrse = Command.Create(Observable.Return(contactInfo.ConnectUserID.HasValue && cfr), () => {
+				ReactiveCommand contactRequestCommand = Command.Create(Observable.Return(contactInfo.ConnectUserID.HasValue && canCreateContactRequest), () => {
 					ContactService.CreateContactRequest(contactInfo.ConnectUserID.Value, cat);
 					ScreenSpaceViewStack.Clear();
 				});
 				
 				return Memo2ButtonsBuilder.Build(
-					rtr.Value,
-					Command.Create(false, () => {} ), rc,
-					Translator.tr(addToCategory ? "R.AddContactToCategory" : "R.RemoveContactFromCategory", rtr.Value),
+					categoryName.Value,
+					Command.Create(false, () => {} ), toggleCategoryCommand,
+					Translator.tr(addToCategory ? "R.AddContactToCategory" : "R.RemoveContactFromCategory", categoryName.Value),
 					addToCategory ? "Sprites.ContactIcons.Add" : "Sprites.ContactIcons.Remove",
-					cfrse, 
-					Translator.tr("R.ContactCategoryRequest", rtr.Value),
-					cfr ? "Sprites.ContactIcons.Inquiry" : "Sprites.ContactIcons.AlreadyAdded");
+					contactRequestCommand, 
+					Translator.tr("R.ContactCategoryRequest", categoryName.Value),
+					canCreateContactRequest ? "Sprites.ContactIcons.Inquiry" : "Sprites.ContactIcons.AlreadyAdded");
 			}
 		}
 	}

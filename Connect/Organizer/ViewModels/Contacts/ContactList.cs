@@ -88,10 +88,9 @@ namespace Connect.Organizer.ViewModels.Contacts
             {
                 return EnumUtils.AsArray<ContactCategoryType>().Select(cat =>
                 {
-                    IReadOnlyReactiveProperty<string> label = null;
                     return ContactCategoryTabBuilder.Build(
                         cat: cat,
-                        label: (IReadOnlyReactiveProperty<string>)label,
+                        label: null,
                         filterIsChecked: UIStateRepository.ContactListFilters.Contains(cat).ToReactiveProperty(),
                         badgeNumber: null,
                         action: () =>

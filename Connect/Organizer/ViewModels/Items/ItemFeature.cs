@@ -45,15 +45,13 @@ namespace Connect.Organizer.ViewModels.Items
         {
             public ItemFeature Build(ItemInfo info)
             {
-                var layoutVM = new ItemFeature(info.Name,
+                return new ItemFeature(info.Name,
                                                info.Image,
                                                FormatRarity(),
                                                FormatNumberOfItemsGlobally(),
                                                info.Description,
                                                new FormElementCheckbox(info.IsActivated),
                                                info.RarityColor);
-
-                return layoutVM;
 
                 string FormatRarity()
                 {
