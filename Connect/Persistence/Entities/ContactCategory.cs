@@ -1,25 +1,14 @@
 using System;
 using Connect.Persistence.Internal;
 using Connect.Persistence.Types;
+using Connect.Common;
 
 namespace Connect.Persistence.Entities
 {
-	public class ClientContactCategory : Entity
+	public class ContactCategory : Entity
 	{
-		/// <summary>
-		/// ID of type ClientContactCategory
-		/// </summary>
-		[Key]
-		public Guid ClientContactCategoryID { get; set; }
-
-		/// <summary>
-		/// ID of type ClientContact
-		/// </summary>
-		public Guid ClientContactID { get; set; }
-
-		/// <summary>
-		/// ID of type ContactCategory
-		/// </summary>
-		public Guid ContactCategoryID { get; set; }
+		[Key] public Guid ID { get; set; }
+		public string Name { get; set; }
+		public DateTime LastModified { get; set; }
 	}
 }
