@@ -84,8 +84,8 @@ namespace Connect.Profiles.Internal {
                                                                                ProfileLabelID = label.ProfileLabelID,
                                                                                Name = label.Name,
                                                                                Value = valueByLabel[label],
-                                                                               Options = optionsByLabelID.GetValueOr(label.ProfileLabelID, (List<ProfileLabelOptionDefinition>)null),
-                                                                               Permissions = permissionsByLabelID.GetValueOr(label.ProfileLabelID, (Dictionary<ContactCategoryType, ProfileLabelPermissionType>)null),
+                                                                               Options = optionsByLabelID.GetValueOr(label.ProfileLabelID, null),
+                                                                               Permissions = permissionsByLabelID.GetValueOr(label.ProfileLabelID, null),
                                                                                AnswerType = label.AnswerType
                                                                            })
                                                                           .ToArray()
@@ -118,7 +118,7 @@ namespace Connect.Profiles.Internal {
                                                                            ProfileLabelID = label.ProfileLabelID,
                                                                            Name = label.Name,
                                                                            Value = valueByLabel[label],
-                                                                           Options = optionsByLabelID.GetValueOr(label.ProfileLabelID, (List<ProfileLabelOptionDefinition>)null),
+                                                                           Options = optionsByLabelID.GetValueOr(label.ProfileLabelID, null),
                                                                            AnswerType = label.AnswerType
                                                                        })
                                                                       .ToArray()
