@@ -150,7 +150,7 @@ namespace Connect.ScreenSpace.ViewModels
                 new ReactiveProperty<bool>(false));
 
                 var languageDescription = new ReactiveProperty<string>(Translator.tr("Startup.SettingsMenu.LanguageDescription"));
-                var languageDropdown =  languageDropdowner();
+                var languageDropdown =  createLanguageDropdown();
 
                 var languageDropdownModule = new OptionsScreenDropdownModule(languageDescription, languageDropdown,
                 new ReactiveProperty<string>(string.Empty),
@@ -164,14 +164,14 @@ namespace Connect.ScreenSpace.ViewModels
                 var loadLevelMediaRecommendationText = new ReactiveProperty<string>(Translator.tr($"FormElementDropdownEnum.{AppSettings.RecommendedEnableLoadLevelHome.Value}"));
 
                 var loadLevelHomeDescription = new ReactiveProperty<string>(Translator.tr("Startup.SettingsMenu.LoadLevelHomeDescription"));
-                var loadLevelHomeDropdown = createDroptDownEnum(AppSettings.LoadLevelHome);
+                var loadLevelHomeDropdown = createDropdownEnum(AppSettings.LoadLevelHome);
                 var loadLevelHomeDropdownModule = new OptionsScreenDropdownModule(loadLevelHomeDescription, loadLevelHomeDropdown,
                 loadLevelHomeRecommendationText,
                 new ReactiveProperty<string>("Sprites.OptionsScreenIcons.Warning"),
                 isLoadLevelHomeIconVisible);
 
                 var loadLevelMediaDescription = new ReactiveProperty<string>(Translator.tr("Startup.SettingsMenu.LoadLevelMediaDescription"));
-                var loadLevelMediaDropdown = createDroptDownEnum(AppSettings.LoadLevelMedia);
+                var loadLevelMediaDropdown = createDropdownEnum(AppSettings.LoadLevelMedia);
                 var loadLevelMediaDropdownModule = new OptionsScreenDropdownModule(loadLevelMediaDescription, loadLevelMediaDropdown, 
                 loadLevelMediaRecommendationText,
                 new ReactiveProperty<string>("Sprites.OptionsScreenIcons.Warning"),
@@ -246,7 +246,7 @@ namespace Connect.ScreenSpace.ViewModels
                 return dropdown;
             }
 
-            FormElementDropdown languageDropdowner()
+            FormElementDropdown createLanguageDropdown()
             {
                 var dropdown = new FormElementDropdown(Translator.Provider.SupportedLanguages, Translator.Provider.SupportedLanguages.FindIndex(AppSettings.SelectedLanguage.Value));
 
@@ -261,7 +261,7 @@ namespace Connect.ScreenSpace.ViewModels
                 return dropdown;
             }
             
-            FormElementDropdown createDroptDownEnum(ReactiveProperty<LoadLevelLoadType> setting)
+            FormElementDropdown createDropdownEnum(ReactiveProperty<LoadLevelLoadType> setting)
             {
                 if (setting == AppSettings.LoadLevelHome)
                 {

@@ -212,7 +212,7 @@ namespace Connect.ScreenSpace.ViewModels
                                                 .Select(p => 1f * p.NumPrefabsLoadedInLoadLevel / p.NumPrefabsTotalInLoadLevel);
 
                 return isDownloading
-                       .Select(isPaused => isPaused ? normalizedDownloadProgress : normalizedLoadingProgress)
+                       .Select(downloading => downloading ? normalizedDownloadProgress : normalizedLoadingProgress)
                        .Switch()
                        .ToReactiveProperty();
             }

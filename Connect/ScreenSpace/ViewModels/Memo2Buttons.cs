@@ -44,7 +44,7 @@ namespace Connect.ScreenSpace.ViewModels
             ScreenSpaceViewStack ScreenSpaceViewStack;
 
             public Memo2Buttons Build(string title,
-                                      ReactiveCommand questioMarkCommand,
+                                      ReactiveCommand questionMarkCommand,
                                       ReactiveCommand firstButtonCommand,
                                       string firstButtonText,
                                       string firstButtonSprite,
@@ -52,17 +52,15 @@ namespace Connect.ScreenSpace.ViewModels
                                       string secondButtonText,
                                       string secondButtonSprite)
             {
-                var binding = new Memo2Buttons(title,
-                                                   questioMarkCommand,
-                                                   Command.Create(ScreenSpaceViewStack.Clear),
-                                                   firstButtonCommand,
-                                                   firstButtonText,
-                                                   firstButtonSprite,
-                                                   secondButtonCommand,
-                                                   secondButtonText,
-                                                   secondButtonSprite);
-
-                return binding;
+                return new Memo2Buttons(title,
+                                        questionMarkCommand,
+                                        Command.Create(ScreenSpaceViewStack.Clear),
+                                        firstButtonCommand,
+                                        firstButtonText,
+                                        firstButtonSprite,
+                                        secondButtonCommand,
+                                        secondButtonText,
+                                        secondButtonSprite);
             }
         }
     }
