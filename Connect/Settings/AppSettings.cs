@@ -134,10 +134,10 @@ namespace Connect.Settings
 
             int requiredGraphicsMemorySize = isMobilePlatform ? 1024 : 512;
 
-            int requiredSystemMemorySize = SystemInfo.systemMemorySize;
+            int systemMemorySize = SystemInfo.systemMemorySize;
 
             if (graphicsMemorySize >= requiredGraphicsMemorySize
-                && requiredSystemMemorySize >= 2000)
+                && systemMemorySize >= 2000)
             {
                 recommendedValues.enableLoadLevelMedia = LoadLevelLoadType.AsynchronousAndActivate;
                 recommendedValues.enableLoadLevelHome = LoadLevelLoadType.AsynchronousAndActivate;
