@@ -13,7 +13,7 @@ using Zenject;
 
 namespace Connect.Startup.ViewModels
 {
-	public class OptionalModuleLoadingQueryFormEelemnts
+	public class OptionalModuleLoadingQueryFormElements
 	{ 
 		public class ButtonFormElement 
 		{
@@ -31,20 +31,20 @@ namespace Connect.Startup.ViewModels
 	
 	public class OptionalModuleLoadingQuery : ViewModel
 	{
-		[Obsolete("UserAuthorization IWaitContext.OnOptionalModuleQueryCompleted instead")]
+		[Obsolete("Use IWaitingContext.OnOptionalModuleQueryCompleted instead")]
 		static readonly private Subject<Unit> yieldable = new Subject<Unit>();
-		[Obsolete("UserAuthorization IWaitContext.OnOptionalModuleQueryCompleted instead")]
+		[Obsolete("Use IWaitingContext.OnOptionalModuleQueryCompleted instead")]
 		public static IObservable<Unit> Yieldable => yieldable;
 		
 		
 		public IObservable<Texture2D> BackgroundTexture { get; }
-		public OptionalModuleLoadingQueryFormEelemnts.ButtonFormElement YesButton { get; }
-		public OptionalModuleLoadingQueryFormEelemnts.ButtonFormElement NoButton { get; }
+		public OptionalModuleLoadingQueryFormElements.ButtonFormElement YesButton { get; }
+		public OptionalModuleLoadingQueryFormElements.ButtonFormElement NoButton { get; }
 		public String DescriptionLocalizedText { get; }
 		
-		public OptionalModuleLoadingQuery( IObservable<Texture2D> backgrounTexture,  OptionalModuleLoadingQueryFormEelemnts.ButtonFormElement yesButton,  OptionalModuleLoadingQueryFormEelemnts.ButtonFormElement noButton, String descriptionLocalizedText)
+		public OptionalModuleLoadingQuery( IObservable<Texture2D> backgroundTexture,  OptionalModuleLoadingQueryFormElements.ButtonFormElement yesButton,  OptionalModuleLoadingQueryFormElements.ButtonFormElement noButton, String descriptionLocalizedText)
 		{
-			BackgroundTexture = backgrounTexture;
+			BackgroundTexture = backgroundTexture;
 			YesButton = yesButton;
 			NoButton = noButton;
 			DescriptionLocalizedText = descriptionLocalizedText;
@@ -76,8 +76,8 @@ namespace Connect.Startup.ViewModels
 				{
 					if (AppSettings.RecommendedEnableLoadLevelMedia.Value == LoadLevelLoadType.noDownload )
 					{
-						var backgrounTexture = OptionalModuleNotLoadingInfoBackground.Texture;
-						var yesButton = (new OptionalModuleLoadingQueryFormEelemnts.ButtonFormElement(
+						var backgroundTexture = OptionalModuleNotLoadingInfoBackground.Texture;
+						var yesButton = (new OptionalModuleLoadingQueryFormElements.ButtonFormElement(
 							Translator.tr("Startup.OptionalModuleLoadingQuery.Ok"), 
 							Command.Create(() =>
 							{
@@ -86,7 +86,7 @@ namespace Connect.Startup.ViewModels
 							}))
 						);
 						
-						var noButton = (new OptionalModuleLoadingQueryFormEelemnts.ButtonFormElement(
+						var noButton = (new OptionalModuleLoadingQueryFormElements.ButtonFormElement(
 							Translator.tr("Startup.OptionalModuleLoadingQuery.Ok"), 
 							Command.Create(
 								false,
@@ -98,7 +98,7 @@ namespace Connect.Startup.ViewModels
 						var descriptionLocalisedText = Translator.tr("Startup.OptionalModuleLoadingQuery.OptionalModulesNotLoadedDescription");
 
 						return new OptionalModuleLoadingQuery(
-							backgrounTexture,
+							backgroundTexture,
 							yesButton: yesButton,
 							noButton:  noButton,
 							descriptionLocalisedText
@@ -106,8 +106,8 @@ namespace Connect.Startup.ViewModels
 					}
 					else
 					{				
-						var backgrounTexture = MediaLoadingQueryBackground.Texture;
-						var yesButton = (new OptionalModuleLoadingQueryFormEelemnts.ButtonFormElement(
+						var backgroundTexture = MediaLoadingQueryBackground.Texture;
+						var yesButton = (new OptionalModuleLoadingQueryFormElements.ButtonFormElement(
 							Translator.tr("Startup.OptionalModuleLoadingQuery.YesButton"), 
 							Command.Create(() =>
 							{
@@ -116,7 +116,7 @@ namespace Connect.Startup.ViewModels
 							}))
 						);
 						
-						var noButton = (new OptionalModuleLoadingQueryFormEelemnts.ButtonFormElement(
+						var noButton = (new OptionalModuleLoadingQueryFormElements.ButtonFormElement(
 							Translator.tr("Startup.OptionalModuleLoadingQuery.NoButton"), 
 							Command.Create(() =>
 							{
@@ -127,7 +127,7 @@ namespace Connect.Startup.ViewModels
 						var descriptionLocalisedText = Translator.tr("Startup.OptionalModuleLoadingQuery.MediaDescription");
 
 						return new OptionalModuleLoadingQuery(
-							backgrounTexture,
+							backgroundTexture,
 							yesButton: yesButton,
 							noButton:  noButton,
 							descriptionLocalisedText
@@ -148,8 +148,8 @@ namespace Connect.Startup.ViewModels
 				}
 				else
 				{	
-					var backgrounTexture = HomeLoadingQueryBackground.Texture;
-					var yesButton = (new OptionalModuleLoadingQueryFormEelemnts.ButtonFormElement(
+					var backgroundTexture = HomeLoadingQueryBackground.Texture;
+					var yesButton = (new OptionalModuleLoadingQueryFormElements.ButtonFormElement(
 						Translator.tr("Startup.OptionalModuleLoadingQuery.YesButton"), 
 						Command.Create (() =>
 						{
@@ -158,7 +158,7 @@ namespace Connect.Startup.ViewModels
 						}))
 						);
 					
-					var noButton = (new OptionalModuleLoadingQueryFormEelemnts.ButtonFormElement(
+					var noButton = (new OptionalModuleLoadingQueryFormElements.ButtonFormElement(
 						Translator.tr("Startup.OptionalModuleLoadingQuery.NoButton"), 
 						Command.Create(() =>
 						{
@@ -169,7 +169,7 @@ namespace Connect.Startup.ViewModels
 					var descriptionLocalisedText  = Translator.tr("Startup.OptionalModuleLoadingQuery.HomeDescription");
 
 					return new OptionalModuleLoadingQuery(
-						backgrounTexture,
+						backgroundTexture,
 						yesButton: yesButton,
 						noButton:  noButton,
 						descriptionLocalisedText
