@@ -12,7 +12,7 @@ using Connect.Shared;
 
 namespace Connect.StickerGallery.Internal
 {
-    class StickerGalleyService: IStickerGalleryService
+    class StickerGalleryService: IStickerGalleryService
     {
         [Inject] StickerGallery2d.Builder StickerGallery2dBuilder;
         [Inject] StickerGallery3d.Builder StickerGallery3dBuilder;
