@@ -39,24 +39,24 @@ namespace Connect.TutorBot
 
         public void Initialize()
         {
-            IQuestList QuestList;
+            IQuestList questList;
             if (Application.isMobilePlatform)
             {
-                QuestList = Injector.Resolve<Internal.QuestList>();
+                questList = Injector.Resolve<Internal.QuestList>();
             }
             else
             {
-                QuestList = Injector.Resolve<Internal.PCQuestList>();
+                questList = Injector.Resolve<Internal.PCQuestList>();
             }
 
-            QuestList
+            questList
                 .NewQuest
                 .Subscribe(quest =>
                 {
                     quest.QuestContent.ForEach(SendMessage);
                 });
 
-            QuestList
+            questList
                 .CurrentQuest
                 .WhereNotNull()
                 .Subscribe(quest =>
@@ -66,19 +66,19 @@ namespace Connect.TutorBot
                         .Subscribe(_ =>
                            {
                                quest.SuccessContent.ForEach(SendMessage);
-                               QuestList.CompleteCurrentQuest();
+                               questList.CompleteCurrentQuest();
                            });
                 });
 
-            QuestList
+            questList
                 .CurrentQuest
                 .WhereNotNull()    
-                .Where(quest => QuestList.FirstQuest == quest)
+                .Where(quest => questList.FirstQuest == quest)
                 .Subscribe(quest =>
                 {
  
                         MessengerNetworkService.Conversations
-                            .Where(conversation => conversation.ChatPartner.ConnectUserID.ToString().Equals("d6055417-0267-487f-a864-da3d6ead5d25"))
+                            .Where(conversation => conversation.ChatPartner.ConnectUserID.ToString().Equals(UserID.ToString()))
                             .Take(1)
                             .Subscribe(conversation => 
                             {
@@ -93,7 +93,7 @@ namespace Connect.TutorBot
 
         private void SendMessage(Any payload)
         {
-            var writeDeviceCapability = _messageQueue.Count == 0;
+            var queueWasEmpty = _messageQueue.Count == 0;
             _messageQueue.Enqueue(new ChatMessage
             {
                 Id = Guid.NewGuid().ToUUID(),
@@ -103,7 +103,7 @@ namespace Connect.TutorBot
                 TimeSent = DateTime.UtcNow,
                 TimeReachedServer = DateTime.UtcNow
             });
-            if (writeDeviceCapability)
+            if (queueWasEmpty)
             {
                 DequeueNext();
             }

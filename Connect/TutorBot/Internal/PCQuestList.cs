@@ -14,6 +14,7 @@ using Connect.Actors;
 using UnityEngine;
 using Connect.TutorBot.Internal.Quests;
 using Connect.Logging;
+using Connect.Persistence.Entities;
 using System;
 using UnityEngine.VR;
 
@@ -60,7 +61,7 @@ namespace Connect.TutorBot.Internal
             Injector.Resolve<IAccountService>()
                     .IsLoginComplete
                     .FirstTrue()
-                    .Select(_ => AppSettings.LoadLevelHome.Value != 0)
+                    .Select(_ => AppSettings.LoadLevelHome.Value != LoadLevelLoadType.DontLoad)
                     .Subscribe(homeWillBeLoaded =>
                     {
                         var ignoredQuestsCount = 0;
@@ -121,7 +122,7 @@ namespace Connect.TutorBot.Internal
               .Resolve<IAccountService>()
               .IsLoginComplete
               .FirstTrue()
-              .Select(_ => new { homeWillBeLoaded = AppSettings.LoadLevelHome.Value != 0, mediaWillBeLoaded = AppSettings.LoadLevelMedia.Value != 0 })
+              .Select(_ => new { homeWillBeLoaded = AppSettings.LoadLevelHome.Value != LoadLevelLoadType.DontLoad, mediaWillBeLoaded = AppSettings.LoadLevelMedia.Value != LoadLevelLoadType.DontLoad })
               .Subscribe(val =>
                 {
                     PID.Server("UserActivityStatisticSystem").Tell(new global::Connect.Shared.ProtoMessages.UserActivityStatistic.ScenesStatus(){HomeActive = val.homeWillBeLoaded, MediaActive = val.mediaWillBeLoaded});
