@@ -61,8 +61,7 @@ namespace Connect.User.Internal
             return _downloadUserInfoCache.Lookup(userID, () =>
                 UserInfoWebService.GetUserInfo(userID, lastModified).WhereNotNull().Do(dto =>
                     {
-                        var id = dto.PhotoFileID;
-                        Assert.That(id != Guid.Empty);
+                        Assert.That(dto.PhotoFileID != Guid.Empty);
                     })
                     .Select(dto => new UserInfo
                     {
