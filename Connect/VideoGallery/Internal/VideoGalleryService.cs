@@ -25,7 +25,7 @@ namespace Connect.VideoGallery.Internal
             {
                 foreach (var folder in response.Folders)
                 {
-                    ((ReactiveProperty<IList<VideoInfo>>)_videos[folder.Category]).Value = folder.Videos.ToArray();
+                    _videos[folder.Category].Value = folder.Videos.ToArray();
                 }
             });
         }
