@@ -108,9 +108,9 @@ namespace Connect.Logging
                 return;
             }
 
-            foreach (var x in Loggers)
+            foreach (var logger in Loggers)
             {
-                x.Log(logLevel, message, args);
+                logger.Log(logLevel, message, args);
             }
         }
     }
