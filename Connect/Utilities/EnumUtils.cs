@@ -14,7 +14,7 @@ namespace Connect.Utilities
         }
         
         public static TEnum[] AsArray<TEnum>() =>
-            ((TEnum[])Enum.GetValues(typeof(TEnum)));
+            (TEnum[])Enum.GetValues(typeof(TEnum));
         
         public static T Parse<T>(string str) =>
             (T)Enum.Parse(typeof(T), str);

@@ -17,12 +17,12 @@ namespace Connect.Utilities.Collections
 
         public IObservable<TValue> Lookup(TKey key, Func<IObservable<TValue>> evaluateFunc)
         {
-            WeakReference cachedObject;
+            WeakReference cacheReference;
             
-            if (_referenceCache.TryGetValue(key, out cachedObject))
+            if (_referenceCache.TryGetValue(key, out cacheReference))
             {
                 // First check if reference is still alive
-                if (cachedObject.Target is TValue target)
+                if (cacheReference.Target is TValue target)
                 {
                     // The cacheReference is a weak reference and so it could become unavailable
                     return Observable.Return(target);

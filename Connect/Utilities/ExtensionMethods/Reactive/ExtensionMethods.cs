@@ -332,7 +332,7 @@ public static class ExtensionMethods
         where T : class
         where TR : class
     {
-        return @this.Select(x => x == null ? (TR)null : selectFunc(x));
+        return @this.Select(x => x == null ? null : selectFunc(x));
     }
 
     public static IObservable<TR> SelectManyOrNull<T, TR>(
@@ -370,18 +370,18 @@ public static class ExtensionMethods
     public static IObservable<List<TR>> SelectEach<T, TR>(
         this IObservable<List<T>> @this, Func<T, TR> selectFunc)
     {
-        return @this.Select(arr => arr.Select(selectFunc).ToList());
+        return @this.Select(list => list.Select(selectFunc).ToList());
     }
 
     public static IObservable<IEnumerable<TR>> SelectEach<T, TR>(
         this IObservable<IEnumerable<T>> @this, Func<T, TR> selectFunc)
     {
-        return @this.Select(arr => arr.Select(selectFunc));
+        return @this.Select(items => items.Select(selectFunc));
     }
 
     // Converting null to empty string is useful since
     // the null warning sign in the inspector obfuscates other warnings
-    // @this can be caused by things like property mismatchs in yaml
+    // this can be caused by things like property mismatchs in yaml
     public static IObservable<string> SelectNullToEmptyString(this IObservable<string> @this)
     {
         return @this.Select(x => x ?? "");
@@ -574,7 +574,7 @@ public static class ExtensionMethods
     }
 
     // Add a DateTime.Now every time called 
-    // and then project that to a TimeSpan that counts up every tickDuration.TotalSeconds, until referenceTime is called again
+    // and then project that to a TimeSpan that counts up every tickDuration.TotalSeconds, until the source emits again
     public static IObservable<TimeSpan?> TimeSinceActive<T>(
         this IObservable<T> @this, TimeSpan tickDuration)
     {
