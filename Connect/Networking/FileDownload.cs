@@ -44,9 +44,9 @@ namespace Connect.Networking
 
                 if (IsPaused) return string.Format("{0} (paused)", sizeString);
 
-                var bytesDownloadedPerSecond = (int) (100*BytesDownloadedPerSecond/(1024*1024))/100.0;
+                var megabytesPerSecond = (int) (100*BytesDownloadedPerSecond/(1024*1024))/100.0;
 
-                return string.Format("{0} ({1} MB/s)", sizeString, bytesDownloadedPerSecond);
+                return string.Format("{0} ({1} MB/s)", sizeString, megabytesPerSecond);
             }
 
             public float NormalizedProgress => (float) BytesDownloaded/BytesTotal;
