@@ -161,10 +161,10 @@ namespace Connect.Account.ViewModels
 
                         if (countryIndex < 0) return;
 
-                        var digits = $"+{cc.Value}".Length;
+                        var prefixLength = $"+{cc.Value}".Length;
 
                         model.Country.SelectedOption.Value = countryIndex;
-                        model.PhoneNumber.Text.Value = number.Substring(digits);
+                        model.PhoneNumber.Text.Value = number.Substring(prefixLength);
                     })
                     .DisposeWith(model);
 
