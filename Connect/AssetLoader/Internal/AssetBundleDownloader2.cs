@@ -76,10 +76,10 @@ namespace Connect.AssetLoader.Internal
 
                     IEnumerable<InitializationState> allStates = all.Select(a => a.initProbe.State);
 
-                    var atLeastOneNeedsDownloadButFailure = allStates.Any(s => s == InitializationState.NeedsDownload || s == InitializationState.NeedsDownloadButFailure);
-                    var atLeastOneMayBeOutdatedButFailure = allStates.Any(s => s == InitializationState.NeedsDownloadButFailure || s == InitializationState.MaybeOutdatedButFailure);
+                    var atLeastOneNeedsDownload = allStates.Any(s => s == InitializationState.NeedsDownload || s == InitializationState.NeedsDownloadButFailure);
+                    var atLeastOneFailure = allStates.Any(s => s == InitializationState.NeedsDownloadButFailure || s == InitializationState.MaybeOutdatedButFailure);
                 
-                    result.CriticalFailure = atLeastOneNeedsDownloadButFailure && atLeastOneMayBeOutdatedButFailure;
+                    result.CriticalFailure = atLeastOneNeedsDownload && atLeastOneFailure;
 
                     result.RelPathsToDownload = all
                         .Where(a => a.initProbe.State == InitializationState.NeedsDownload || a.initProbe.State == InitializationState.CanUpdate)
