@@ -173,16 +173,16 @@ namespace Connect.Files.Internal
 
 			var downloadOp = req.Send().AsAsyncOperationObservable().Subscribe();
 
-			var stayAlive = Observable
+			var hasEnded = Observable
 				.EveryUpdate()
-				.Select(b => {
+				.Select(_ => {
 					if (req.isDone) return true;
 					if (Canceled.IsDisposed) return true;
 					if (DownloadError.Value != null) return true;
 					return false;
 				});
 
-			return stayAlive
+			return hasEnded
 				.FirstTrue()
 				.Do(b => {
 					cancelSingleDownload.Dispose();
