@@ -40,7 +40,7 @@ namespace Connect.Games.Internal.Actors
             _canRestart.Value = false;
 
             this.ItsMyTurn.Value = m.ItsMyTurn;
-            this.GamesViewStack.Load(this.ConnectFourGameBuilder.Build(this));
+            this.GamesViewStack.Load(this.ConnectFourModelBuilder.Build(this));
             this.FocusObjectProvider.RequestFocus(FocusObject.GamesDisplay);
         }
 
@@ -124,7 +124,7 @@ namespace Connect.Games.Internal.Actors
         [Inject]
         private GamesViewStack GamesViewStack;
         [Inject]
-        private ConnectFourModel.Builder ConnectFourGameBuilder;
+        private ConnectFourModel.Builder ConnectFourModelBuilder;
         #endregion
 
         #region Model binding
