@@ -75,7 +75,7 @@ namespace Connect.Items.Internal {
 		}
 
 		private void Process(RestoreItemsResponse m) {
-			m.ItemDefinitions.ForEach(def => AddOrUpdateItemDefinitions(def, (DateTime)m.UpdatedAt));
+			m.ItemDefinitions.ForEach(def => AddOrUpdateItemDefinition(def, m.UpdatedAt));
 			m.ItemStacks.ForEach(AddOrUpdateItemStack);
 			UpdateOwnedItems();
 		}
@@ -91,7 +91,7 @@ namespace Connect.Items.Internal {
 
 		private PID Server => PID.Server(ActorName);
 		
-		private void AddOrUpdateItemDefinitions(ItemDefinition def, DateTime lastModified) {
+		private void AddOrUpdateItemDefinition(ItemDefinition def, DateTime lastModified) {
 			Database.Alter(db => {
 				var id = def.Id.ToGuid();
 				var definition = db.ItemDefinitions.Find(id);
