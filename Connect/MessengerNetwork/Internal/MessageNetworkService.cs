@@ -64,9 +64,9 @@ namespace Connect.MessengerNetwork.Internal
         private void SetNativePluginMode([InjectOptional] AndroidKeyboardPlugin plugin, IFocusObjectProvider focusObjectProvider)
         {
             if(plugin == null) return;
-            var convisSMS = ActiveConversation.Select(c => c?.NetworkID == "SMS");
+            var convIsSMS = ActiveConversation.Select(c => c?.NetworkID == "SMS");
             var convTabIsFocused = focusObjectProvider.CurrentFocusObject.Is(FocusObject.MessengerTab);
-            convisSMS.And(convTabIsFocused).Subscribe(b =>  plugin.SMSMode = b);
+            convIsSMS.And(convTabIsFocused).Subscribe(b =>  plugin.SMSMode = b);
 
         }
 

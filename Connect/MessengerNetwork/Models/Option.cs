@@ -19,9 +19,9 @@ namespace Connect.MessengerNetwork.Models {
       }
     }
 
-    void foo () {
+    void MapExample () {
       var opt = new Option<int>(true, 123);
-      var ret = opt.Map(i => i*2);
+      var doubled = opt.Map(i => i*2);
     }
   }
 }
