@@ -17,13 +17,13 @@ namespace Connect.MessengerNetwork.Facebook.Internal
 		public static readonly IUserInfo LocalUser = FacebookUserInfo.Builder.BuildLocalUser();
 
 		private readonly ReplaySubject<IUserInfo> _contacts = new ReplaySubject<IUserInfo>();
-		private readonly Dictionary<string, IUserInfo> _userInfoByNetworkID = new Dictionary<string, IUserInfo>();
+		private readonly Dictionary<string, IUserInfo> _userInfoByNetworkUserID = new Dictionary<string, IUserInfo>();
 
 		[Inject] private FacebookUserInfo.Builder FacebookUserInfoBuilder;
 
 		public IUserInfo GetUserInfo (string networkUserID)
 		{
-			return _userInfoByNetworkID.GetValueOr (networkUserID.Replace ("fbid:", ""), null);
+			return _userInfoByNetworkUserID.GetValueOr (networkUserID.Replace ("fbid:", ""), null);
 		}
 
 		public IObservable<Unit> Synchronize (FacebookPlugin plugin)
@@ -38,7 +38,7 @@ namespace Connect.MessengerNetwork.Facebook.Internal
 
 		private void IndexUserInfo (FacebookUserInfo userInfo)
 		{
-			_userInfoByNetworkID [userInfo.NetworkUserID] = userInfo;
+			_userInfoByNetworkUserID [userInfo.NetworkUserID] = userInfo;
 		}
 	}
 }

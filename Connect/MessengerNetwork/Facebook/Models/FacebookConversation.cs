@@ -126,9 +126,9 @@ namespace Connect.MessengerNetwork.Facebook.Models
 
 					messageCountTotal = cUpdate.MessageCount;
 					var loadedSinceLastNotice = messageCountTotal - messageCountUnloaded;
-					var unreadCount = props.Messages.Count;
-					var remainingUnread = loadedSinceLastNotice - unreadCount;
-					LoadMessages(remainingUnread ?? 50);
+					var loadedCount = props.Messages.Count;
+					var newMessageCount = loadedSinceLastNotice - loadedCount;
+					LoadMessages(newMessageCount ?? 50);
 
 					return true;
 				};
