@@ -40,7 +40,7 @@ namespace Connect.Notebook.ViewModels
         var playButton = new FormElementButton();
         var pauseButton = new FormElementButton();
         var forceLoadButton = new FormElementLabelButton("Force Loading");
-        var waitingLocalizedText = new ReactiveProperty<string>("Loading ...");
+        var loadingLocalizedText = new ReactiveProperty<string>("Loading ...");
         var wifiLocalizedText = new ReactiveProperty<string>("You currently don't use a WIFI connection!");
         var forceLoadButtonPressed = new ReactiveProperty<bool>(false);
         var loadingAllowed = forceLoadButtonPressed.Or(NetworkStatus.HasWIFI);
@@ -79,7 +79,7 @@ namespace Connect.Notebook.ViewModels
         return new VideoPlayer(videoURL,
                                 isPlaying,
                                 playButton, pauseButton, forceLoadButton,
-                                waitingLocalizedText, wifiLocalizedText);
+                                loadingLocalizedText, wifiLocalizedText);
       }
     }
   }
