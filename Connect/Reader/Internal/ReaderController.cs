@@ -45,26 +45,26 @@ namespace Connect.Reader.Internal
             if (File.Exists(filePath))
                 return Observable.Return(filePath.ToURL());
 
-            int pdfNumPage = 0;
-            int pdfNumImage = 0;
+            int numPdfFile = 0;
+            int numPageInPdf = 0;
 
             if (entity.Type == Entity.Readable.ReadableType.Binder)
             {
-                pdfNumPage = 0;
-                pdfNumImage = numPage - 1;
+                numPdfFile = 0;
+                numPageInPdf = numPage - 1;
             }
             else
             {
-                pdfNumPage = numPage + 1;
-                pdfNumImage = 0;
+                numPdfFile = numPage + 1;
+                numPageInPdf = 0;
             }
 
-            return ReadableRepository.LoadPdfFile(entity, pdfNumPage)
+            return ReadableRepository.LoadPdfFile(entity, numPdfFile)
                 .Do(x =>
                 {
                     using (PDFDocument document = new PDFDocument(x))
                     {
-                        using (PDFPage page = document.GetPage(pdfNumImage))
+                        using (PDFPage page = document.GetPage(numPageInPdf))
                         {
                             File.WriteAllBytes(filePath, document.Renderer.RenderPageToByteArray(page));
                         }
