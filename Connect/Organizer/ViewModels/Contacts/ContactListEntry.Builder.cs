@@ -8,7 +8,7 @@ using Connect.MessengerNetwork.Models;
 using Connect.Translation;
 using Connect.Utilities.ExtensionMethods;
 using Connect.Utilities.ExtensionMethods.Reactive;
-using ContactsReactive = Connect.Utilities.ExtensionMethods.Reactive.Extensions;
+using ReactiveExtensions = Connect.Utilities.ExtensionMethods.Reactive.Extensions;
 
 namespace Connect.Organizer.ViewModels.Contacts {
 	public partial class ContactListEntry
@@ -64,7 +64,7 @@ namespace Connect.Organizer.ViewModels.Contacts {
 			IObservable<Sprite[]> GetMessengerIcons(string[] messengerIDs)
 			{
 				if (messengerIDs.Length == 0)
-					return ContactsReactive.YieldObservable(new Sprite[0]);
+					return ReactiveExtensions.YieldObservable(new Sprite[0]);
 
 				return Observable
 					.CombineLatest(messengerIDs.Select(id => NetworkSpriteProvider.GetNormalNetworkSprite(id)).ToArray())

@@ -15,7 +15,7 @@ using Connect.Contacts.Types;
 using Connect.Items.Types;
 using Connect.Utilities.ExtensionMethods;
 using Connect.Organizer.Internal;
-using ContactsReactive = Connect.Utilities.ExtensionMethods.Reactive.Extensions;
+using ReactiveExtensions = Connect.Utilities.ExtensionMethods.Reactive.Extensions;
 
 
 namespace Connect.Organizer.ViewModels.Contacts {

@@ -79,7 +79,7 @@ namespace Connect.Organizer.ViewModels.Profiles
         internal class Builder
         {
             private IReactiveProperty<string> currentOpenedSection = new ReactiveProperty<string>();
-            private ReactiveProperty<bool> isSomethingChange = new ReactiveProperty<bool>(initialValue: false);
+            private ReactiveProperty<bool> isSomethingChanged = new ReactiveProperty<bool>(initialValue: false);
 
             [Inject] private IUserService UserService;
             [Inject] private IProfileService ProfileService;
@@ -120,7 +120,7 @@ namespace Connect.Organizer.ViewModels.Profiles
                     
                     return new EditModeInteractorView(GetSaveChangesCommand(allSections, isInEditMode, name),
                         Command.Create(() => OrganizerViewStack.TurnToPageCommand.Execute(this.Build())),
-                        isSomethingChange);
+                        isSomethingChanged);
                 }).ToReactiveProperty();
             }
 
@@ -129,7 +129,7 @@ namespace Connect.Organizer.ViewModels.Profiles
                 var enterEditModeCommand = Command.Create(!isInEditMode.Value, () => 
                 {
                     isInEditMode.Value = true;
-                    isSomethingChange.Value = false;
+                    isSomethingChanged.Value = false;
                 });
                 var isLastEntryDivider = false;
 
@@ -294,7 +294,7 @@ namespace Connect.Organizer.ViewModels.Profiles
                     }
                     else
                     {
-                        androidToastPlugin?.ShowToast(("No internet connectivity!"));
+                        androidToastPlugin?.ShowToast("No internet connectivity!");
                     }
                 });
             }
@@ -350,7 +350,7 @@ namespace Connect.Organizer.ViewModels.Profiles
                 var newDisplayValues = new Dictionary<ProfileLabel, string>();
                 var originalPermissionValues = new Dictionary<ProfileLabel, Dictionary<ContactCategoryType, ProfileLabelPermissionType>>();
                 var newPermissionValues = new Dictionary<ProfileLabel, Dictionary<ContactCategoryType, ProfileLabelPermissionType>>();
-                var isDirty = isSomethingChange;
+                var isDirty = isSomethingChanged;
                 var subscriptions = new CompositeDisposable();
 
                 allSections.Split().SelectMany(section => section.AllProfileLabels)
