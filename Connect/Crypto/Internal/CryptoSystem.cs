@@ -29,7 +29,7 @@ namespace Connect.Crypto.Internal
 			Database.Alter((ClientContext db) =>
 				{
 					db.RemoveRange(db.AESEncryptionKeys);
-					db.RemoveRange(db.AESDecyptionKeys);
+					db.RemoveRange(db.AESDecryptionKeys);
 				});
 		}
 
@@ -42,7 +42,7 @@ namespace Connect.Crypto.Internal
 
 		public IObservable<byte[]>	GetKeyForDecryption(Guid senderID)
 		{
-			return Database.Read(db => db.AESDecyptionKeys.Single(key => key.SenderID == senderID).Key);
+			return Database.Read(db => db.AESDecryptionKeys.Single(key => key.SenderID == senderID).Key);
 		}
 
 		public string				ActorName => "CryptoSystem";

@@ -9,7 +9,7 @@ namespace Connect.Persistence.Contexts {
 
         public DbSet<Account> Accounts => Query<Account>();
         public DbSet<AudioRecording> AudioRecordings => Query<AudioRecording>();
-        public DbSet<AESDecryptionKey> AESDecyptionKeys => Query<AESDecryptionKey>();
+        public DbSet<AESDecryptionKey> AESDecryptionKeys => Query<AESDecryptionKey>();
         public DbSet<AESEncryptionKey> AESEncryptionKeys => Query<AESEncryptionKey>();
         public DbSet<ChatMessage> ChatMessages => Query<ChatMessage>();
         public DbSet<ClientContact> ClientContacts => Query<ClientContact>();
