@@ -205,7 +205,7 @@ namespace Connect.Profiles.Internal {
             Database.Write(
                     db => {
                         string profileLabelValueID = ProfileLabelValue.CreateKey(UserService.LocalUserID, profileLabelID);
-                        ProfileLabelValue profileLabel = db.ProfileLabelValues
+                        ProfileLabelValue profileLabelValue = db.ProfileLabelValues
                                                            .FindOrAdd(profileLabelValueID,
                                                                () => new ProfileLabelValue() {
                                                                    ProfileLabelValueID = profileLabelValueID,
@@ -213,8 +213,8 @@ namespace Connect.Profiles.Internal {
                                                                    ProfileLabelID = profileLabelID
                                                                });
 
-                        profileLabel.Value = value;
-                        profileLabel.LastModified = DateTime.UtcNow;
+                        profileLabelValue.Value = value;
+                        profileLabelValue.LastModified = DateTime.UtcNow;
                     }).Subscribe(_ => SyncProfileLabel(profileLabelID));
         }
 
@@ -222,7 +222,7 @@ namespace Connect.Profiles.Internal {
             Database.Write(
                     db => {
                         string profileLabelPermissionID = ProfileLabelPermission.CreateKey(profileLabelID, categoryType);
-                        ProfileLabelPermission profileLabel = db.ProfileLabelPermissions
+                        ProfileLabelPermission profileLabelPermission = db.ProfileLabelPermissions
                                                                 .FindOrAdd(profileLabelPermissionID,
                                                                     () => new ProfileLabelPermission {
                                                                         ProfileLabelPermissionID = profileLabelPermissionID,
@@ -230,8 +230,8 @@ namespace Connect.Profiles.Internal {
                                                                         ContactCategory = categoryType
                                                                     });
 
-                        profileLabel.Permission = permissionType;
-                        profileLabel.LastModified = DateTime.UtcNow;
+                        profileLabelPermission.Permission = permissionType;
+                        profileLabelPermission.LastModified = DateTime.UtcNow;
                     })
                     .Subscribe(_ => SyncProfileLabel(profileLabelID));
         }
