@@ -206,15 +206,15 @@ namespace Connect.ScreenSpace.ViewModels
             
             FormElementCheckbox createReflectionsCheckbox()
             {
-                var reactivePropertyBoolean = new ReactiveProperty<bool>(AppSettings.UseReflections.Get());
-                reactivePropertyBoolean.Subscribe(AppSettings.UseReflections.Set);
-                reactivePropertyBoolean.Subscribe(_ =>
+                var useReflections = new ReactiveProperty<bool>(AppSettings.UseReflections.Get());
+                useReflections.Subscribe(AppSettings.UseReflections.Set);
+                useReflections.Subscribe(_ =>
                 {
                     reflectionsRecommendation.Value = AppSettings.UseReflections.Get() != AppSettings.RecommendedUseReflections.Value ? Translator.tr(AppSettings.RecommendedUseReflections.Value ? R.Global_Yes : R.Global_No) : string.Empty;
                     isReflectionIconVisible.Value = AppSettings.UseReflections.Get() != AppSettings.RecommendedUseReflections.Value && !AppSettings.RecommendedUseReflections.Value;
                 });
                 
-                return new FormElementCheckbox(reactivePropertyBoolean);
+                return new FormElementCheckbox(useReflections);
             }
 
             FormElementDropdown createTextureQualityDropdown()
@@ -235,8 +235,8 @@ namespace Connect.ScreenSpace.ViewModels
             {
 
                 var logLevels = EnumUtils.AsArray<LogLevel>().ToArray();
-                var minimalLoglevel = logLevels.FindIndex(ll => ll == Log.MinimumLogLevel);
-                var dropdown = new FormElementDropdown(logLevels.Select(ll => ll.ToString()).ToArray(), minimalLoglevel);
+                var minimumLogLevelIndex = logLevels.FindIndex(ll => ll == Log.MinimumLogLevel);
+                var dropdown = new FormElementDropdown(logLevels.Select(ll => ll.ToString()).ToArray(), minimumLogLevelIndex);
                 dropdown.SelectedOption.Select(i => logLevels[i]).Subscribe(ll =>
                 {
                     Singleton<Configuration.GlobalConfiguration>.Instance.LogLevel.Set(ll);

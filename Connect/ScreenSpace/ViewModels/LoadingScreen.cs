@@ -166,7 +166,7 @@ namespace Connect.ScreenSpace.ViewModels
                                                  isDownloading,
                                                  downloadProgressText,
                                                  loadingProgressText,
-                                                 (fail, check, downloading, dpt, lpt) =>
+                                                 (fail, check, downloading, downloadText, loadingText) =>
                                                  {
                                                      if (fail)
                                                      {
@@ -174,10 +174,10 @@ namespace Connect.ScreenSpace.ViewModels
                                                      }
                                                      else if (check || downloading)
                                                      {
-                                                         return dpt;
+                                                         return downloadText;
                                                      }
                                                      else
-                                                         return lpt;
+                                                         return loadingText;
                                                  })
                                  .ToReactiveProperty("");
             }
